@@ -1,0 +1,12 @@
+using syvelin.Eden;
+using GarvoTix;
+
+namespace Logic.Components.EVE
+{
+    class EVEDebug
+    {
+        public EVEDebug()
+        {
+        }
+    }
+}

@@ -1,0 +1,19 @@
+using syvelin.Eden;
+using Logic.Components.EVE;
+using System.Collections.Generic;
+
+namespace Logic.Components
+{
+    public class WidgetBase
+    {
+        public EVEParameter mainComponent = null;
+        public static List<WidgetBase> widgetList = new List<WidgetBase>();
+
+        public EVEParameter searchByParameterId(int id)
+        {
+            EVEParameter param = (EVEParameter)GarvoTix.PlugIn.globalComponentList.getByEVE_ID(id);
+
+            return param;
+        }
+    }
+}

@@ -1,0 +1,17 @@
+using Newtonsoft.Json;
+using System.Linq.Expressions;
+
+
+namespace Logic
+{
+    public static class JSON
+    {
+        public static JSONNode Parse(string aJSON)
+        {
+            // Thin entry point that hands the text straight to JSONNode.Parse, so parsing rules
+            // and failures are those of JSONNode.
+            return JSONNode.Parse(aJSON);
+        }
+    }
+
+}

@@ -1,0 +1,22 @@
+using GarvoTix;
+using Logic.TimeSeriesDataBase;
+using Logic.Functionality;
+using MQTTPublish_Plugin;
+
+
+
+namespace MQTTPublish
+{
+    /// <summary>
+    /// Holds a reference to the base component; configure does nothing.
+    /// </summary>
+    public class widgetFunction
+    {
+        public MQTTPublish_Base baseObject;
+        public void configure()
+        {       
+
+        }
+      
+    }
+}

@@ -1,0 +1,7 @@
+namespace jalrovex.Cloud.API.Client
+{
+    public enum ELinkedAccounType
+    {
+        NUMBER, TELEGRAM, GOOGLE, MICROSOFT, EVESERVER , LINKEDIN, AMAZON, UNKNOWN
+    }
+}

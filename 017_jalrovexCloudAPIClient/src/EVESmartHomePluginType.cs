@@ -1,0 +1,9 @@
+namespace jalrovex.Cloud.API.Client
+{
+    public enum EVESmartHomePluginType
+    {
+        Alexa,
+        GoogleHome,
+        IFTTT
+    }
+}

@@ -1,0 +1,7 @@
+namespace jalrovex.Cloud.API.Client
+{
+    public enum LogSource
+    {
+        Alexa,Unknown
+    };
+}

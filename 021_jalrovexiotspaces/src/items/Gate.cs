@@ -1,0 +1,110 @@
+using Newtonsoft.Json.Linq;
+using System.Collections.Generic;
+
+namespace jalrovex.iot.spaces.items
+{
+    /// <summary>
+    /// Gate device. It adds an open percentage, a lock state and a password to the common fields.
+    /// </summary>
+    public class Gate : Device
+    {
+        #region access
+
+        public override string ID { get; set; } = "";
+
+        public override string HardwareVersion { get; set; } = "";
+
+        public override string Manufacturer { get; set; } = "";
+
+        public override string Model { get; set; } = "";
+
+        public override string SoftwareVersion { get; set; } = "";
+
+        public override string RoomName { get; set; } = "";
+
+        public override List<DeviceTrait> Traits { get; set; }
+
+        public override List<DeviceAttribute> Attributes { get; set; }
+
+        public override ItemName Name { get; set; } = new ItemName();
+
+        public override ItemType ItemType { get; } = ItemType.Gate;
+
+        public override List<PluginSupported> PluginsSupported { get; set; } = new List<PluginSupported>();
+
+        public int OpenPercent { get; set; }
+
+        /// <summary>
+        /// Null means the lock state is unknown, which is separate from false.
+        /// </summary>
+        public bool? IsLocked { get; set; }
+
+        public string Password { get; set; }
+
+        public override DeviceMessageEvent OnMessage { get; set; }
+
+        #endregion
+        #region construct
+        /// <summary>
+        /// Only the ID is set here. Traits and Attributes stay null until they are assigned.
+        /// </summary>
+        public Gate(string ID)
+        {
+            this.ID = ID;
+        }
+
+        #endregion
+
+        #region method
+
+        /// <summary>
+        /// Joins the trait types as quoted, comma-separated items, and joins the attributes as
+        /// "name":value pairs with the value unquoted. The Count check keeps Substring away from an
+        /// empty string. Traits A and B give "A","B" after the trailing comma is cut. The method
+        /// always returns true.
+        /// </summary>
+        public override bool Init()
+        {
+            string traits = "";
+
+            if (Traits != null && Traits.Count > 0)
+            {
+                foreach (DeviceTrait trait in Traits)
+                {
+                    traits += $"\"{trait.TraitType}\",";
+                }
+
+                traits = traits.Substring(0, traits.Length - 1);
+            }
+
+            string attributes = "";
+
+            if (Attributes != null && Attributes.Count > 0)
+            {
+                foreach (DeviceAttribute attribute in Attributes)
+                {
+                    attributes += $"\"{attribute.Name}\":{attribute.Value},";
+                }
+
+                attributes = attributes.Substring(0, attributes.Length - 1);
+            }
+
+            return true;
+        }
+
+        public override JObject ToJson()
+        {
+            var jDesc = base.ToJson();
+
+            jDesc.Add("open_percent", OpenPercent);
+
+            // An unset IsLocked or Password is written as JSON null rather than left out.
+            // JObject.Add throws if any of these keys is already in the base description.
+            jDesc.Add("is_locked", IsLocked);
+            jDesc.Add("password", Password);
+
+            return jDesc;
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,10 @@
+using Xunit;
+
+namespace Logic.Tests
+{
+    public class SatelTests
+    {
+        [Fact]
+        public void Placeholder() { }
+    }
+}

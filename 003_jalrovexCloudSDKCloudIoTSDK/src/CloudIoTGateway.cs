@@ -675,13 +675,13 @@ namespace jalrovex.Cloud.SDK.CloudIoTSDK
 														}
 													}
 													// Trims the trailing comma only when the array had
-													// entries. The list built here is not added to the
-													// attributes.
+													// entries.
 													if (directions.Count() > 0)
 													{
 														directionsS = directionsS.Substring(0, directionsS.Length - 1);
 													}
 													directionsS += "]";
+													res.Attributes.Add(new CloudIoTDeviceAttribute() { Name = "openDirection", Value = directionsS });
 												}
 											}
 											break;

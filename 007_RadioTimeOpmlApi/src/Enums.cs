@@ -130,6 +130,7 @@ public enum EEVECommand
     PlayerInfo = 35,
     PlayerMode = 36,
     Browse = 37,
+    None = 38,
 }
 
 /// <summary>

@@ -1031,7 +1031,7 @@ public class UPnPDevice
 	/// This is the flat device record used for serialization. Its methods are command enum values,
 	/// whereas UPnPGraph.UPnPDevice holds method objects.
 	/// </summary>
-	private UPnPGraph.EUPnPDeviceType				_device_type = UPnPGraph.EUPnPDeviceType.Unknown;
+	private EUPnPDeviceType				_device_type = EUPnPDeviceType.Unknown;
 	private List<EmsUPnPCommand>	_methods = new List<EmsUPnPCommand>();
 	private string _name = "";
 	private string _ip = "";
@@ -1048,7 +1048,7 @@ public class UPnPDevice
 		get	{ return _model; }   
 		set	{ _model = value;}	
 	}
-	public UPnPGraph.EUPnPDeviceType				deviceType
+	public EUPnPDeviceType				deviceType
 	{
 		get	{ return _device_type;}
 		set	{ _device_type = value; }

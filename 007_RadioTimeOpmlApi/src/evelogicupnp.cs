@@ -5,9 +5,6 @@ using Logic;
 using Logic.Components;
 using Logic.Components.EVE;
 using System.Net.Sockets;
-using ElleZa;
-using ElleZa.Upnp;
-using System.Windows.Forms;
 
 /// <summary>
 /// Maps a two-state panel parameter to a held volume-up key: ON sends the key-down and OFF sends
@@ -492,13 +489,11 @@ class commandVolume : commandBase
             {
                 if (descriptor.arguments.ContainsKey("volume"))
                 {
-                    // The reported volume is multiplied by 10 before it is stored in the slider,
-                    // so a report of 5 becomes "50". The comparison on this line uses the raw
-                    // reported string against the scaled slider value. Int32.Parse throws on a
-                    // non-numeric report.
+                    // The reported volume is stored in the slider as it is, on the same scale
+                    // that Slider_Change sends as DesiredVolume.
                     if(descriptor.arguments["volume"] != (dispatcher as EVESlider).getValueAsString())
                     {
-                        (dispatcher as EVESlider).updateValue((Int32.Parse(descriptor.arguments["volume"]) * 10).ToString());
+                        (dispatcher as EVESlider).updateValue(descriptor.arguments["volume"]);
                     }
                 }
             }
@@ -605,6 +600,322 @@ class commandNextTrack: commandBase
     {
         string errorMessage = "";
         server.Execute(UDN, ECommandType.NextTrack, out errorMessage, null);
+    }
+}
+
+/// <summary>
+/// Thumbs-up key as a press/release pair driven by the parameter's ON and OFF edges.
+/// </summary>
+class commandThumbsUp : commandBase
+{
+    public override void init()
+    {
+        // :: Add listener to target EVEParameter to start command.
+        dispatcher.toOFF += new GarvoTix.Component.ChangingHandler(Dispatcher_toOFF);
+        dispatcher.toON += new GarvoTix.Component.ChangingHandler(Dispatcher_toON);
+    }
+
+    // ----------------------- Listener to real Component -----------------------
+
+    private void Dispatcher_toOFF(object sender, ComponentChangeEventArgs ca)
+    {
+        string errorMessage = "";
+        server.Execute(UDN, ECommandType.ThumbsUpKeyUp, out errorMessage, null);
+    }
+
+    private void Dispatcher_toON(object sender, ComponentChangeEventArgs ca)
+    {
+        string errorMessage = "";
+        server.Execute(UDN, ECommandType.ThumbsUpKeyDown, out errorMessage, null);
+    }
+}
+
+/// <summary>
+/// Thumbs-down key as a press/release pair driven by the parameter's ON and OFF edges.
+/// </summary>
+class commandThumbsDown : commandBase
+{
+    public override void init()
+    {
+        // :: Add listener to target EVEParameter to start command.
+        dispatcher.toOFF += new GarvoTix.Component.ChangingHandler(Dispatcher_toOFF);
+        dispatcher.toON += new GarvoTix.Component.ChangingHandler(Dispatcher_toON);
+    }
+
+    // ----------------------- Listener to real Component -----------------------
+
+    private void Dispatcher_toOFF(object sender, ComponentChangeEventArgs ca)
+    {
+        string errorMessage = "";
+        server.Execute(UDN, ECommandType.ThumbsDownKeyUp, out errorMessage, null);
+    }
+
+    private void Dispatcher_toON(object sender, ComponentChangeEventArgs ca)
+    {
+        string errorMessage = "";
+        server.Execute(UDN, ECommandType.ThumbsDownKeyDown, out errorMessage, null);
+    }
+}
+
+/// <summary>
+/// Bookmark key as a press/release pair driven by the parameter's ON and OFF edges.
+/// </summary>
+class commandBookmark : commandBase
+{
+    public override void init()
+    {
+        // :: Add listener to target EVEParameter to start command.
+        dispatcher.toOFF += new GarvoTix.Component.ChangingHandler(Dispatcher_toOFF);
+        dispatcher.toON += new GarvoTix.Component.ChangingHandler(Dispatcher_toON);
+    }
+
+    // ----------------------- Listener to real Component -----------------------
+
+    private void Dispatcher_toOFF(object sender, ComponentChangeEventArgs ca)
+    {
+        string errorMessage = "";
+        server.Execute(UDN, ECommandType.BookmarkKeyUp, out errorMessage, null);
+    }
+
+    private void Dispatcher_toON(object sender, ComponentChangeEventArgs ca)
+    {
+        string errorMessage = "";
+        server.Execute(UDN, ECommandType.BookmarkKeyDown, out errorMessage, null);
+    }
+}
+
+/// <summary>
+/// Power key as a press/release pair driven by the parameter's ON and OFF edges.
+/// </summary>
+class commandPower : commandBase
+{
+    public override void init()
+    {
+        // :: Add listener to target EVEParameter to start command.
+        dispatcher.toOFF += new GarvoTix.Component.ChangingHandler(Dispatcher_toOFF);
+        dispatcher.toON += new GarvoTix.Component.ChangingHandler(Dispatcher_toON);
+    }
+
+    // ----------------------- Listener to real Component -----------------------
+
+    private void Dispatcher_toOFF(object sender, ComponentChangeEventArgs ca)
+    {
+        string errorMessage = "";
+        server.Execute(UDN, ECommandType.PowerKeyUp, out errorMessage, null);
+    }
+
+    private void Dispatcher_toON(object sender, ComponentChangeEventArgs ca)
+    {
+        string errorMessage = "";
+        server.Execute(UDN, ECommandType.PowerKeyDown, out errorMessage, null);
+    }
+}
+
+/// <summary>
+/// Remove-favorite key as a press/release pair driven by the parameter's ON and OFF edges.
+/// </summary>
+class commandRemoveFavorite : commandBase
+{
+    public override void init()
+    {
+        // :: Add listener to target EVEParameter to start command.
+        dispatcher.toOFF += new GarvoTix.Component.ChangingHandler(Dispatcher_toOFF);
+        dispatcher.toON += new GarvoTix.Component.ChangingHandler(Dispatcher_toON);
+    }
+
+    // ----------------------- Listener to real Component -----------------------
+
+    private void Dispatcher_toOFF(object sender, ComponentChangeEventArgs ca)
+    {
+        string errorMessage = "";
+        server.Execute(UDN, ECommandType.RemoveFavoriteKeyUp, out errorMessage, null);
+    }
+
+    private void Dispatcher_toON(object sender, ComponentChangeEventArgs ca)
+    {
+        string errorMessage = "";
+        server.Execute(UDN, ECommandType.RemoveFavoriteKeyDown, out errorMessage, null);
+    }
+}
+
+/// <summary>
+/// Mute follows the switch: ON sends SetMute with DesiredMute "true", OFF with "false".
+/// </summary>
+class commandMute : commandBase
+{
+    public override void init()
+    {
+        // :: Add listener to target EVEParameter to start command.
+        dispatcher.toOFF += new GarvoTix.Component.ChangingHandler(Dispatcher_toOFF);
+        dispatcher.toON += new GarvoTix.Component.ChangingHandler(Dispatcher_toON);
+    }
+
+    // ----------------------- Listener to real Component -----------------------
+
+    private void Dispatcher_toOFF(object sender, ComponentChangeEventArgs ca)
+    {
+        string errorMessage = "";
+
+        Dictionary<string, string> parameters = new Dictionary<string, string>();
+        parameters.Add("DesiredMute", "false");
+
+        server.Execute(UDN, ECommandType.SetMute, out errorMessage, parameters);
+    }
+
+    private void Dispatcher_toON(object sender, ComponentChangeEventArgs ca)
+    {
+        string errorMessage = "";
+
+        Dictionary<string, string> parameters = new Dictionary<string, string>();
+        parameters.Add("DesiredMute", "true");
+
+        server.Execute(UDN, ECommandType.SetMute, out errorMessage, parameters);
+    }
+}
+
+/// <summary>
+/// One-shot command: only the ON edge sets play mode NORMAL.
+/// </summary>
+class commandPlayModeNormal : commandBase
+{
+    public override void init()
+    {
+        // :: Add listener to target EVEParameter to start command.
+        dispatcher.toON += new GarvoTix.Component.ChangingHandler(Dispatcher_toON);
+    }
+
+    // ----------------------- Listener to real Component -----------------------
+
+    private void Dispatcher_toON(object sender, ComponentChangeEventArgs ca)
+    {
+        string errorMessage = "";
+        server.Execute(UDN, ECommandType.SetPlayModeNormal, out errorMessage, null);
+    }
+}
+
+/// <summary>
+/// One-shot command: only the ON edge sets play mode REPEAT_ALL.
+/// </summary>
+class commandPlayModeRepeatAll : commandBase
+{
+    public override void init()
+    {
+        // :: Add listener to target EVEParameter to start command.
+        dispatcher.toON += new GarvoTix.Component.ChangingHandler(Dispatcher_toON);
+    }
+
+    // ----------------------- Listener to real Component -----------------------
+
+    private void Dispatcher_toON(object sender, ComponentChangeEventArgs ca)
+    {
+        string errorMessage = "";
+        server.Execute(UDN, ECommandType.SetPlayModeRepeatAll, out errorMessage, null);
+    }
+}
+
+/// <summary>
+/// One-shot command: only the ON edge sets play mode REPEAT_ONE.
+/// </summary>
+class commandPlayModeRepeatOne : commandBase
+{
+    public override void init()
+    {
+        // :: Add listener to target EVEParameter to start command.
+        dispatcher.toON += new GarvoTix.Component.ChangingHandler(Dispatcher_toON);
+    }
+
+    // ----------------------- Listener to real Component -----------------------
+
+    private void Dispatcher_toON(object sender, ComponentChangeEventArgs ca)
+    {
+        string errorMessage = "";
+        server.Execute(UDN, ECommandType.SetPlayModeRepeatOne, out errorMessage, null);
+    }
+}
+
+/// <summary>
+/// One-shot command: only the ON edge sets play mode SHUFFLE_NOREPEAT.
+/// </summary>
+class commandPlayModeShuffleNoRepeat : commandBase
+{
+    public override void init()
+    {
+        // :: Add listener to target EVEParameter to start command.
+        dispatcher.toON += new GarvoTix.Component.ChangingHandler(Dispatcher_toON);
+    }
+
+    // ----------------------- Listener to real Component -----------------------
+
+    private void Dispatcher_toON(object sender, ComponentChangeEventArgs ca)
+    {
+        string errorMessage = "";
+        server.Execute(UDN, ECommandType.SetPlayModeShuffleNoRepeat, out errorMessage, null);
+    }
+}
+
+/// <summary>
+/// One-shot command: only the ON edge sets play mode SHUFFLE.
+/// </summary>
+class commandPlayModeShuffle : commandBase
+{
+    public override void init()
+    {
+        // :: Add listener to target EVEParameter to start command.
+        dispatcher.toON += new GarvoTix.Component.ChangingHandler(Dispatcher_toON);
+    }
+
+    // ----------------------- Listener to real Component -----------------------
+
+    private void Dispatcher_toON(object sender, ComponentChangeEventArgs ca)
+    {
+        string errorMessage = "";
+        server.Execute(UDN, ECommandType.SetPlayModeShuffle, out errorMessage, null);
+    }
+}
+
+/// <summary>
+/// One-shot command: only the ON edge sets play mode SHUFFLE_REPEAT_ONE.
+/// </summary>
+class commandPlayModeShuffleRepeatOne : commandBase
+{
+    public override void init()
+    {
+        // :: Add listener to target EVEParameter to start command.
+        dispatcher.toON += new GarvoTix.Component.ChangingHandler(Dispatcher_toON);
+    }
+
+    // ----------------------- Listener to real Component -----------------------
+
+    private void Dispatcher_toON(object sender, ComponentChangeEventArgs ca)
+    {
+        string errorMessage = "";
+        server.Execute(UDN, ECommandType.SetPlayModeShuffleRepeatOne, out errorMessage, null);
+    }
+}
+
+/// <summary>
+/// Each new text of the info parameter is played as a URL: SetAVTransportURI with CurrentURI set
+/// to the text, followed by Play (autoplay).
+/// </summary>
+class commandPlayUrl : commandBase
+{
+    public override void init()
+    {
+        // :: Add event to be called in case of change.
+        dispatcher.Change += new GarvoTix.Component.ChangingHandler(Info_Change);
+    }
+
+    // ----------------------- Listener to real Component -----------------------
+
+    private void Info_Change(Object sender, ComponentChangeEventArgs ca)
+    {
+        string errorMessage = "";
+
+        Dictionary<string, string> parameters = new Dictionary<string, string>();
+        parameters.Add("CurrentURI", ca.comp.getValueAsString());
+        parameters.Add("autoplay", "true");
+
+        server.Execute(UDN, ECommandType.SetAVTransportURI, out errorMessage, parameters);
     }
 }
 

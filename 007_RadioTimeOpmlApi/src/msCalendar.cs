@@ -1,5 +1,7 @@
 using System.Collections.Generic;
 
+public delegate void msCalendarAppointmentsEvent(List<msCalendar> calendars);
+
 /// <summary>
 /// The list starts empty with zero capacity, so a calendar with no appointments still gives a list
 /// that can be iterated.

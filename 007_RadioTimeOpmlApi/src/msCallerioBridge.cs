@@ -11,6 +11,10 @@ using Callerio.ModuleSDK.Protocol;
 
 using ELivingSystemHarmony;
 
+public delegate void msCallerioBridgeAttempsEvent(string serial, List<msCallerioAttempt> attempts);
+
+public delegate void msCallerioBridgeUsersEvent(string serial, List<msCallerioUser> users);
+
 /// <summary>
 /// Owns the SDK connection and one msCallerioReader per connected device, and forwards each reader's
 /// events with the reader ID added.

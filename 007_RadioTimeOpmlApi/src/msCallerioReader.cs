@@ -8,6 +8,20 @@ using Callerio.ModuleSDK.Framework;
 using Callerio.ModuleSDK.Protocol;
 
 /// <summary>
+/// Passes only the new attempts, together with the reader they came from.
+/// </summary>
+public delegate void msCallerioReaderAttempts(List<msCallerioAttempt> newAttemps, msCallerioReader reader);
+
+public delegate void msCallerioReaderEvent(msCallerioReader reader);
+
+/// <summary>
+/// The flag reports whether the reader is ready.
+/// </summary>
+public delegate void msCallerioReaderReadyEvent(msCallerioReader reader, bool isReady);
+
+public delegate void msCallerioReaderUsers(List<msCallerioUser> newUsers, msCallerioReader reader);
+
+/// <summary>
 /// Wraps one callerio Device: a background loop keeps it polling and refreshes serial, clock and users,
 /// and the property-change handler mirrors users and attempts into local lists.
 /// </summary>

@@ -59,15 +59,18 @@ public class msEISCPServer
             // first replies are not missed.
             _device.onConnected += RefreshParameters;
             _device.onMessageReceived += onResponse;
-            // The port passed here is always 60128; the _port value given to the constructor is
-            // not used.
-            _device.Start(ipAddress.ToString(), 60128);
+            _device.Start(ipAddress.ToString(), _port);
         }
 
     }
 
     public void Stop()
     {
+        if (_device != null)
+        {
+            _device.Stop();
+            _device = null;
+        }
     }
 
     private void onResponse(string message)

@@ -6,8 +6,6 @@ using System.Net.Sockets;
 using fastJSON;
 using Newtonsoft.Json.Linq;
 
-public delegate void msHookKeyboardEvent(EmsKey key);
-
 /// <summary>
 /// Turns JSON key codes from the UDPServer into key events. Each key fires at most once until it is
 /// re-armed.
@@ -30,9 +28,6 @@ internal class msHookKeyboard
 	
 	public void Init()
 	{
-		udpThread = new syvelinThread(initUDPServer);
-		udpThread.Start();
-
 		_keys = new Dictionary<EmsKey, msKey>();
 		_keys.Add(EmsKey.Key1, 		new msKey());
 		_keys.Add(EmsKey.Key2, 		new msKey());
@@ -50,6 +45,9 @@ internal class msHookKeyboard
 		_keys.Add(EmsKey.Key14, 	new msKey());
 		_keys.Add(EmsKey.Key15, 	new msKey());
 		_keys.Add(EmsKey.Key16, 	new msKey());
+
+		udpThread = new syvelinThread(initUDPServer);
+		udpThread.Start();
 	}
 	public void Term()
 	{

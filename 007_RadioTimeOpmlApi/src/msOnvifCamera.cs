@@ -279,7 +279,7 @@ public class msOnvifCamera
 		List<NanoXMLAttribute> attributes = null;
 		
 		List<NanoXMLNode> list 		= root.SubNodes.ToList();
-		for (int n = 0; n < list.Capacity; n++ )
+		for (int n = 0; n < list.Count; n++ )
 		{
 			attributes = list[n].Attributes.ToList();
 			foreach(NanoXMLAttribute attr in attributes)

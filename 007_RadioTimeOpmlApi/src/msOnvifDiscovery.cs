@@ -195,7 +195,7 @@ internal class msOnvifDiscovery
 			if (_client != null)
 			{
 				// WSD request to discover devices that implement the ONVIF standard
-				byte[] tosendData = Encoding.UTF8.GetBytes("<?xml version=\"1.0\" encoding=\"UTF-8\"?>\n<e:Envelope xmlns:e=\"http://www.w3.org/2003/05/soap-envelope\"\n xmlns:w=\"http://schemas.xmlsoap.org/ws/2004/08/addressing\"\n xmlns:d=\"http://schemas.xmlsoap.org/ws/2005/04/discovery\"\n xmlns:dn=\"http://www.onvif.org/ver10/network/wsdl\">\n <e:Header>\n <w:MessageID>uuid:84ede3de-7dec-11d0-c360-f01234567890</w:MessageID>\n <w:To e:mustUnderstand=\"true\">urn:schemas-xmlsoap-org:ws:2005:04:discovery</w:To>\n <w:Action\na:mustUnderstand=\"true\">http://schemas.xmlsoap.org/ws/2005/04/discovery/Pr\nobe</w:Action>\n </e:Header>\n <e:Body>\n <d:Probe>\n <d:Types>dn:NetworkVideoTransmitter</d:Types>\n </d:Probe>\n </e:Body>\n</e:Envelope>");
+				byte[] tosendData = Encoding.UTF8.GetBytes("<?xml version=\"1.0\" encoding=\"UTF-8\"?>\n<e:Envelope xmlns:e=\"http://www.w3.org/2003/05/soap-envelope\"\n xmlns:w=\"http://schemas.xmlsoap.org/ws/2004/08/addressing\"\n xmlns:d=\"http://schemas.xmlsoap.org/ws/2005/04/discovery\"\n xmlns:dn=\"http://www.onvif.org/ver10/network/wsdl\">\n <e:Header>\n <w:MessageID>uuid:84ede3de-7dec-11d0-c360-f01234567890</w:MessageID>\n <w:To e:mustUnderstand=\"true\">urn:schemas-xmlsoap-org:ws:2005:04:discovery</w:To>\n <w:Action e:mustUnderstand=\"true\">http://schemas.xmlsoap.org/ws/2005/04/discovery/Probe</w:Action>\n </e:Header>\n <e:Body>\n <d:Probe>\n <d:Types>dn:NetworkVideoTransmitter</d:Types>\n </d:Probe>\n </e:Body>\n</e:Envelope>");
 				_client.Send(tosendData, tosendData.Length, _remoteEP);
 
 				IAsyncResult ressult = _client.BeginReceive(null, null);

@@ -1,5 +1,7 @@
 using System.Collections.Generic;
 
+public delegate void msUPnPDeviceUpdate(msUPnPChangeDescriptor descriptor, string udn);
+
 public class msUPnPChangeDescriptor
 {
     /// <summary>

@@ -5,7 +5,6 @@ using Mono.Upnp;
 using System.Net;
 using System.Net.Sockets;
 using Mono.Upnp.Control;
-using Mono.Ssdp.Internal;
 using System.Net.WebSockets;
 using System.Threading;
 
@@ -173,8 +172,12 @@ public class msUPnPServer
             if (device != null)
             {
                 // Add throws on a UDN already present. The catch then swallows it, so a repeated
-                // announcement is ignored and no refresh is sent.
-                _devices.Add(e.Device.Udn, device);
+                // announcement is ignored and no refresh is sent. Bose systems are driven by key
+                // messages (msBoseService), so they are kept apart.
+                if (msBoseService.isBoseSystem(device))
+                    _boseDevices.Add(e.Device.Udn, device);
+                else
+                    _devices.Add(e.Device.Udn, device);
 
                 States(e.Device.GetDevice());
 
@@ -193,12 +196,45 @@ public class msUPnPServer
         }
     }
 
+    /// <summary>
+    /// Subscribes to the evented variables of _statesToRefresh (LastChange) in every service of the
+    /// device, so each change the device reports reaches ParseXML. A service that refuses the
+    /// subscription is skipped.
+    /// </summary>
     private void States(Device d)
     {
+        string udn = d.Udn;
+
+        foreach (ServiceController controller in GetServiceController(d))
+        {
+            foreach (ECommandType state in _statesToRefresh)
+            {
+                try
+                {
+                    StateVariable variable = null;
+                    if (controller.StateVariables.TryGetValue(ECommandTypeToString(state), out variable))
+                    {
+                        variable.ValueChanged += delegate (object sender, StateVariableChangedArgs<string> args)
+                        {
+                            ParseXML(args.NewValue, udn);
+                        };
+                    }
+                }
+                catch (Exception)
+                {
+                }
+            }
+        }
     }
 
-    private void ParseXML(string xml)
+    /// <summary>
+    /// Reads a LastChange event (Event/InstanceID/*[@val]) and raises onDeviceUpdate with the
+    /// values it carries, e.g. arguments["volume"] for the Master volume.
+    /// </summary>
+    private void ParseXML(string xml, string udn)
     {
+        if (string.IsNullOrEmpty(xml))
+            return;
 
         NanoXMLDocument document = msXMLUtility.xmlToNanoXMLDocument(xml);
 
@@ -215,16 +251,52 @@ public class msUPnPServer
 
         try
         {
-            NanoXMLNode node = document.RootNode["nowPlayingUpdated"];
+            NanoXMLNode node = document.RootNode["InstanceID"];
             if (node != null)
             {
                 foreach (NanoXMLNode n in node.SubNodes)
                 {
+                    string val = "";
+                    string channel = "";
+                    foreach (NanoXMLAttribute a in n.Attributes)
+                    {
+                        if (a.Name == "val")
+                            val = a.Value;
+                        if (a.Name == "channel")
+                            channel = a.Value;
+                    }
 
+                    switch (n.Name)
+                    {
+                        case "AVTransportURI": aVTransportURI = val; break;
+                        case "AVTransportURIMetaData": aVTransportURIMetaData = val; break;
+                        case "TransportState": transportState = val; break;
+                        case "TransportStatus": transportStatus = val; break;
+                        case "CurrentTrack": track = val; break;
+                        case "CurrentTrackDuration": duration = val; break;
+                        case "CurrentTrackMetaData": metaData = val; break;
+                        case "Volume": if (channel == "" || channel == "Master") currentVolume = val; break;
+                        case "Mute": if (channel == "" || channel == "Master") mute = val; break;
+                    }
                 }
             }
 
+            msUPnPChangeDescriptor descriptor = new msUPnPChangeDescriptor();
+            descriptor.udn = udn;
+            if (aVTransportURI != "") descriptor.arguments.Add("avtransporturi", aVTransportURI);
+            if (aVTransportURIMetaData != "") descriptor.arguments.Add("avtransporturimetadata", aVTransportURIMetaData);
+            if (transportState != "") descriptor.arguments.Add("transportstate", transportState);
+            if (transportStatus != "") descriptor.arguments.Add("transportstatus", transportStatus);
+            if (track != "") descriptor.arguments.Add("track", track);
+            if (duration != "") descriptor.arguments.Add("duration", duration);
+            if (metaData != "") descriptor.arguments.Add("metadata", metaData);
+            if (currentVolume != "") descriptor.arguments.Add("volume", currentVolume);
+            if (mute != "") descriptor.arguments.Add("mute", mute);
 
+            if (descriptor.arguments.Count > 0 && _onDeviceUpdate != null)
+            {
+                _onDeviceUpdate(descriptor, udn);
+            }
         }
         catch
         {
@@ -569,11 +641,11 @@ public class msUPnPServer
     }
 
     /// <summary>
-    /// Disposing the client stops library discovery. The search loop ends only when the thread's
-    /// exit is signalled.
+    /// Disposing the client stops library discovery, and the exit signal ends the search loop.
     /// </summary>
     public void Thread_Stop()
     {
+        oThread.Stop();
         client.Dispose();
         client = null;
     }
@@ -582,7 +654,7 @@ public class msUPnPServer
     /// Runs on the worker thread. It re-sends an SSDP "ssdp:all" search every 5 seconds until the
     /// thread is asked to exit, so devices that missed the first search are still found.
     /// </summary>
-    public void thread_procedure(syvelinThread thread)
+    private void thread_procedure(syvelinThread thread)
     {
         client.BrowseAll();
         //Start Discovery
@@ -592,17 +664,17 @@ public class msUPnPServer
 
         do
         {
-            MulticastSsdpSocket socket = null;
+            UdpClient socket = null;
             try
             {
 
                 // A fresh socket per round is closed in finally whether or not the send started,
                 // so no socket outlives one iteration.
-                socket = new MulticastSsdpSocket(new NetworkInterfaceInfo(IPAddress.Any, 0));
+                socket = new UdpClient();
 
-                // The second argument is the MX value: devices spread their replies over up to 3
-                // seconds.
-                socket.BeginSendTo(Protocol.CreateDiscoveryRequest("ssdp:all", 3), OnBrowseRequestFinished);
+                // MX 3: devices spread their replies over up to 3 seconds.
+                byte[] request = System.Text.Encoding.ASCII.GetBytes("M-SEARCH * HTTP/1.1\r\nHOST: 239.255.255.250:1900\r\nMAN: \"ssdp:discover\"\r\nMX: 3\r\nST: ssdp:all\r\n\r\n");
+                socket.Send(request, request.Length, new IPEndPoint(IPAddress.Parse("239.255.255.250"), 1900));
 
             }
             catch (Exception ex)
@@ -614,7 +686,6 @@ public class msUPnPServer
                 if (socket != null)
                 {
                     socket.Close();
-                    socket.Dispose();
                     socket = null;
                 }
             }
@@ -837,8 +908,8 @@ public class msUPnPServer
         bool result = false;
 
         // Devices kept in _boseDevices are routed to msBoseService instead of UPnP actions, and
-        // that service's error text is not passed back. In the code shown, result is never set to
-        // true, so every path returns false. Callers must read jsonResponse instead.
+        // that service's error text is not passed back. result is true once the action (or the
+        // key message) has been sent.
         if (!_boseDevices.ContainsKey(udn))
         {
             try
@@ -871,6 +942,7 @@ public class msUPnPServer
                                     }
 
                                     var actionResult = action.Invoke(argumentsIn);
+                                    result = true;
 
                                     string value = "";
                                     actionResult.TryGetValue("CurrentBass", out value);
@@ -911,6 +983,7 @@ public class msUPnPServer
                                     }
 
                                     var actionResult = action.Invoke(argumentsIn);
+                                    result = true;
 
                                 }
                             }
@@ -947,6 +1020,7 @@ public class msUPnPServer
 
 
                                     var actionResult = action.Invoke(argumentsIn);
+                                    result = true;
 
                                     string value = "";
                                     actionResult.TryGetValue("CurrentLoudness", out value);
@@ -992,6 +1066,7 @@ public class msUPnPServer
 
 
                                     var actionResult = action.Invoke(argumentsIn);
+                                    result = true;
 
                                 }
                             }
@@ -1024,6 +1099,7 @@ public class msUPnPServer
                                     }
 
                                     var actionResult = action.Invoke(argumentsIn);
+                                    result = true;
                                     string value = "";
                                     actionResult.TryGetValue("CurrentMute", out value);
                                     jsonResponse = "{\"commandtype\" : \"" + ECommandTypeToString(commandType) + "\", \"value\" : \"" + value + "\"}";
@@ -1086,6 +1162,7 @@ public class msUPnPServer
                                     }
 
                                     var actionResult = action.Invoke(argumentsIn);
+                                    result = true;
 
 
                                 }
@@ -1119,6 +1196,7 @@ public class msUPnPServer
                                         argumentsIn["Channel"] = "Master";
                                     }
                                     var actionResult = action.Invoke(argumentsIn);
+                                    result = true;
                                     string value = "";
                                     actionResult.TryGetValue("CurrentVolume", out value);
                                     jsonResponse = "{\"commandtype\" : \"" + ECommandTypeToString(commandType) + "\", \"value\" : \"" + value + "\"}";
@@ -1162,6 +1240,7 @@ public class msUPnPServer
                                     }
 
                                     var actionResult = action.Invoke(argumentsIn);
+                                    result = true;
 
                                 }
                             }
@@ -1187,6 +1266,7 @@ public class msUPnPServer
                                     }
 
                                     var actionResult = action.Invoke(argumentsIn);
+                                    result = true;
 
                                     string value = "";
                                     actionResult.TryGetValue("CurrentTreble", out value);
@@ -1222,6 +1302,7 @@ public class msUPnPServer
                                     }
 
                                     var actionResult = action.Invoke(argumentsIn);
+                                    result = true;
 
                                 }
                             }
@@ -1242,6 +1323,7 @@ public class msUPnPServer
 
 
                                     var actionResult = action.Invoke(argumentsIn);
+                                    result = true;
                                     string displaySoftwareVersion = "";
                                     actionResult.TryGetValue("DisplaySoftwareVersion", out displaySoftwareVersion);
                                     string serialNumber = "";
@@ -1279,6 +1361,7 @@ public class msUPnPServer
 
 
                                     var actionResult = action.Invoke(argumentsIn);
+                                    result = true;
                                     string value = "";
                                     actionResult.TryGetValue("CurrentZoneName", out value);
                                     // This response uses "=" instead of ":" between keys and
@@ -1309,6 +1392,7 @@ public class msUPnPServer
                                     }
 
                                     var actionResult = action.Invoke(argumentsIn);
+                                    result = true;
 
                                 }
                             }
@@ -1333,6 +1417,7 @@ public class msUPnPServer
                                         argumentsIn["InstanceID"] = "0";
                                     }
                                     var actionResult = action.Invoke(argumentsIn);
+                                    result = true;
                                 }
                             }
                         }
@@ -1356,6 +1441,7 @@ public class msUPnPServer
                                     }
 
                                     var actionResult = action.Invoke(argumentsIn);
+                                    result = true;
 
                                     string artist = "";
                                     string duration = "";
@@ -1424,6 +1510,7 @@ public class msUPnPServer
                                     }
 
                                     var actionResult = action.Invoke(argumentsIn);
+                                    result = true;
 
                                 }
                             }
@@ -1456,6 +1543,7 @@ public class msUPnPServer
                                     }
 
                                     var actionResult = action.Invoke(argumentsIn);
+                                    result = true;
 
                                 }
                             }
@@ -1496,6 +1584,7 @@ public class msUPnPServer
                                     }
 
                                     var actionResult = action.Invoke(argumentsIn);
+                                    result = true;
 
                                 }
                             }
@@ -1553,6 +1642,7 @@ public class msUPnPServer
                                     try
                                     {
                                         var actionResult = action.Invoke(argumentsIn);
+                                        result = true;
 
                                         // Wait half a second after SetAVTransportURI before
                                         // issuing Play, so that the renderer has loaded the new
@@ -1602,6 +1692,7 @@ public class msUPnPServer
                                     }
 
                                     var actionResult = action.Invoke(argumentsIn);
+                                    result = true;
 
                                 }
                             }
@@ -1627,6 +1718,7 @@ public class msUPnPServer
                                     argumentsIn["NewPlayMode"] = "NORMAL";
 
                                     var actionResult = action.Invoke(argumentsIn);
+                                    result = true;
 
                                 }
                             }
@@ -1652,6 +1744,7 @@ public class msUPnPServer
                                     argumentsIn["NewPlayMode"] = "REPEAT_ALL";
 
                                     var actionResult = action.Invoke(argumentsIn);
+                                    result = true;
 
                                 }
                             }
@@ -1677,6 +1770,7 @@ public class msUPnPServer
                                     argumentsIn["NewPlayMode"] = "REPEAT_ONE";
 
                                     var actionResult = action.Invoke(argumentsIn);
+                                    result = true;
 
                                 }
                             }
@@ -1702,6 +1796,7 @@ public class msUPnPServer
                                     argumentsIn["NewPlayMode"] = "SHUFFLE_NOREPEAT";
 
                                     var actionResult = action.Invoke(argumentsIn);
+                                    result = true;
 
                                 }
                             }
@@ -1727,6 +1822,7 @@ public class msUPnPServer
                                     argumentsIn["NewPlayMode"] = "SHUFFLE";
 
                                     var actionResult = action.Invoke(argumentsIn);
+                                    result = true;
 
                                 }
                             }
@@ -1762,6 +1858,7 @@ public class msUPnPServer
                                         try
                                         {
                                             actionResult = action.Invoke(argumentsIn);
+                                            result = true;
                                         }
                                         catch (Exception e)
                                         {
@@ -1862,12 +1959,12 @@ public class msUPnPServer
                                                                         catch { }
                                                                         try
                                                                         {
-                                                                            genre = System.Net.WebUtility.HtmlDecode(node["upnp_genre"].Value);
+                                                                            genre = System.Net.WebUtility.HtmlDecode(node["upnp:genre"].Value);
                                                                         }
                                                                         catch { }
                                                                         try
                                                                         {
-                                                                            album = System.Net.WebUtility.HtmlDecode(node["upnp_album"].Value);
+                                                                            album = System.Net.WebUtility.HtmlDecode(node["upnp:album"].Value);
                                                                         }
                                                                         catch { }
                                                                         try
@@ -1993,6 +2090,7 @@ public class msUPnPServer
                                     }
 
                                     var actionResult = action.Invoke(argumentsIn);
+                                    result = true;
 
                                     string track = "";
                                     string trackDuration = "";
@@ -2081,12 +2179,12 @@ public class msUPnPServer
                                                                     catch { }
                                                                     try
                                                                     {
-                                                                        genre = System.Net.WebUtility.HtmlDecode(node["upnp_genre"].Value);
+                                                                        genre = System.Net.WebUtility.HtmlDecode(node["upnp:genre"].Value);
                                                                     }
                                                                     catch { }
                                                                     try
                                                                     {
-                                                                        album = System.Net.WebUtility.HtmlDecode(node["upnp_album"].Value);
+                                                                        album = System.Net.WebUtility.HtmlDecode(node["upnp:album"].Value);
                                                                     }
                                                                     catch { }
                                                                     try
@@ -2202,6 +2300,7 @@ public class msUPnPServer
                                     }
 
                                     var actionResult = action.Invoke(argumentsIn);
+                                    result = true;
 
                                     string playMode = "";
 
@@ -2290,6 +2389,7 @@ public class msUPnPServer
                                     }
 
                                     var actionResult = action.Invoke(argumentsIn);
+                                    result = true;
 
                                     string currentTransportState = "";
                                     string currentTransportStatus = "";
@@ -2360,6 +2460,7 @@ public class msUPnPServer
                                     argumentsIn["NewPlayMode"] = "SHUFFLE_REPEAT_ONE";
 
                                     var actionResult = action.Invoke(argumentsIn);
+                                    result = true;
 
                                 }
                             }
@@ -2393,6 +2494,7 @@ public class msUPnPServer
 
 
                                     var actionResult = action.Invoke(argumentsIn);
+                                    result = true;
                                 }
                             }
                         }
@@ -2412,6 +2514,7 @@ public class msUPnPServer
                                 // Radios are comma-joined, and the final comma is cut off unless
                                 // nothing was found, which yields "[]".
                                 jsonResponse = (jsonResponse != "[" ? jsonResponse.Substring(0, jsonResponse.Length - 1) : jsonResponse) + "]";
+                                result = true;
                             }
                         }
                         break;
@@ -2434,7 +2537,7 @@ public class msUPnPServer
         {
             string error = "";
             // The error text from msBoseService is not returned to the caller.
-            msBoseService.Execute(commandType, GetDeviceByUDN(udn), out error, parameters);
+            result = msBoseService.Execute(commandType, GetDeviceByUDN(udn), out error, parameters);
         }
 
         return result;
@@ -2485,17 +2588,17 @@ public class msUPnPServer
     }
 
     /// <summary>
-    /// Returns the commands a device supports. Devices whose type is exactly "MediaRender" get a
-    /// fixed list without probing. Every other known device is probed action by action, and an
+    /// Returns the commands a device supports. Key-driven devices (those kept in _boseDevices)
+    /// whose type is exactly "MediaRenderer" get a fixed list without probing. Every other known device is probed action by action, and an
     /// unknown udn yields an empty list.
     /// </summary>
     public List<EEVECommand> GetFunctionOfDevice(string udn)
     {
         List<EEVECommand> result = new List<EEVECommand>();
 
-        // The comparison is exact and case-sensitive. Type strings that differ, such as
-        // "MediaRenderer", take the probing branch below.
-        if (!_boseDevices.ContainsKey(udn) && GetDeviceByUDN(udn)?.Type?.Type == "MediaRender")
+        // The comparison is exact and case-sensitive. Other type strings take the probing branch
+        // below.
+        if (_boseDevices.ContainsKey(udn) && GetDeviceByUDN(udn)?.Type?.Type == "MediaRenderer")
         {
             result.Add(EEVECommand.Play);
             result.Add(EEVECommand.Pause);

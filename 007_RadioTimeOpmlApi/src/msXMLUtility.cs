@@ -1,5 +1,4 @@
 using System;
-using Supremes;
 using System.Xml;
 using System.Xml.Schema;
 

@@ -1,4 +1,3 @@
-using jalrovex.SDK.Google.SmartHome.Device.Interface;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;

@@ -1,4 +1,3 @@
-using jalrovex.SDK.EVE.Device;
 using jalrovex.SDK.EVE.MQTT;
 using Newtonsoft.Json;
 using System.Collections.Generic;
@@ -61,7 +60,7 @@ namespace jalrovex.SDK.EVE.SmartHome
                     MqttMessage mqttMessage = new MqttMessage()
                     {
                         Payload = updatePayload.ToByteArray(),
-                        QualityOfServiceLevel = MqttQualityOfServiceLevel.ATLEAST_ONCE,
+                        QualityOfServiceLevel = MqttQualityOfServiceLevel.AtLeastOnce,
                         Retain = false,
                         Topic = traits.First().Topic
                     };
@@ -96,7 +95,7 @@ namespace jalrovex.SDK.EVE.SmartHome
                     MqttMessage mqttMessage = new MqttMessage()
                     {
                         Payload = updatePayload.ToByteArray(),
-                        QualityOfServiceLevel = MqttQualityOfServiceLevel.ATLEAST_ONCE,
+                        QualityOfServiceLevel = MqttQualityOfServiceLevel.AtLeastOnce,
                         Retain = false,
                         Topic = traits.First().Topic
                     };

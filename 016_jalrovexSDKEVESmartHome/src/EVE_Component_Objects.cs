@@ -1,4 +1,3 @@
-using jalrovex.SDK.EVE.Cloud;
 using jalrovex.SDK.EVE.MQTT;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
@@ -31,7 +30,7 @@ namespace jalrovex.SDK.EVE.SmartHome
                     return new MqttMessage()
                     {
                         Payload = System.Text.Encoding.UTF8.GetBytes(data.ToString()),
-                        QualityOfServiceLevel = MqttQualityOfServiceLevel.AtLeastOnceDelivery,
+                        QualityOfServiceLevel = MqttQualityOfServiceLevel.AtLeastOnce,
                         Retain = false,
                         Topic = childTraits.First().Topic
                     };
@@ -59,7 +58,7 @@ namespace jalrovex.SDK.EVE.SmartHome
                     return new MqttMessage()
                     {
                         Payload = System.Text.Encoding.UTF8.GetBytes(data.ToString()),
-                        QualityOfServiceLevel = MqttQualityOfServiceLevel.AtLeastOnceDelivery,
+                        QualityOfServiceLevel = MqttQualityOfServiceLevel.AtLeastOnce,
                         Retain = false,
                         Topic = childTraits.First().Topic
                     };
@@ -262,7 +261,7 @@ namespace jalrovex.SDK.EVE.SmartHome
                     return new MqttMessage()
                     {
                         Payload = System.Text.Encoding.UTF8.GetBytes(data.ToString()),
-                        QualityOfServiceLevel = MqttQualityOfServiceLevel.AtLeastOnceDelivery,
+                        QualityOfServiceLevel = MqttQualityOfServiceLevel.AtLeastOnce,
                         Retain = false,
                         Topic = childTraits.First().Topic
                     };
@@ -288,7 +287,7 @@ namespace jalrovex.SDK.EVE.SmartHome
                     return new MqttMessage()
                     {
                         Payload = System.Text.Encoding.UTF8.GetBytes(data.ToString()),
-                        QualityOfServiceLevel = MqttQualityOfServiceLevel.AtLeastOnceDelivery,
+                        QualityOfServiceLevel = MqttQualityOfServiceLevel.AtLeastOnce,
                         Retain = false,
                         Topic = childTraits.First().Topic
                     };
@@ -463,7 +462,7 @@ namespace jalrovex.SDK.EVE.SmartHome
                     return new MqttMessage()
                     {
                         Payload = System.Text.Encoding.UTF8.GetBytes(data.ToString()),
-                        QualityOfServiceLevel = MqttQualityOfServiceLevel.AtLeastOnceDelivery,
+                        QualityOfServiceLevel = MqttQualityOfServiceLevel.AtLeastOnce,
                         Retain = false,
                         Topic = childTraits.First().Topic
                     };
@@ -489,7 +488,7 @@ namespace jalrovex.SDK.EVE.SmartHome
                     return new MqttMessage()
                     {
                         Payload = System.Text.Encoding.UTF8.GetBytes(data.ToString()),
-                        QualityOfServiceLevel = MqttQualityOfServiceLevel.AtLeastOnceDelivery,
+                        QualityOfServiceLevel = MqttQualityOfServiceLevel.AtLeastOnce,
                         Retain = false,
                         Topic = childTraits.First().Topic
                     };
@@ -682,7 +681,7 @@ namespace jalrovex.SDK.EVE.SmartHome
                     return new MqttMessage()
                     {
                         Payload = System.Text.Encoding.UTF8.GetBytes(data.ToString()),
-                        QualityOfServiceLevel = MqttQualityOfServiceLevel.AtLeastOnceDelivery,
+                        QualityOfServiceLevel = MqttQualityOfServiceLevel.AtLeastOnce,
                         Retain = false,
                         Topic = childTraits.First().Topic
                     };
@@ -708,7 +707,7 @@ namespace jalrovex.SDK.EVE.SmartHome
                     return new MqttMessage()
                     {
                         Payload = System.Text.Encoding.UTF8.GetBytes(data.ToString()),
-                        QualityOfServiceLevel = MqttQualityOfServiceLevel.AtLeastOnceDelivery,
+                        QualityOfServiceLevel = MqttQualityOfServiceLevel.AtLeastOnce,
                         Retain = false,
                         Topic = childTraits.First().Topic
                     };

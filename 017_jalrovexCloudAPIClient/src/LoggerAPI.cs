@@ -53,7 +53,7 @@ namespace jalrovex.Cloud.API.Client
         {
             var request = new JalriRixRequest()
             {
-                ApiURL = $"logger/getlogsbysource",
+                ApiURL = $"logger/getlogsbysource/{(int)source}",
                 Body = "",
             };
 

@@ -408,9 +408,8 @@ namespace jalrovex.SDK.EVE.MQTT
                 if (_mqttCloudCredential != null)
                 {
                     _refreshTime = 60000;
-                    // Refresh only runs once ValidTo is more than an hour in the past: ValidTo
-                    // 10:00 UTC triggers from just after 11:00 UTC.
-                    if (_mqttCloudCredential.ValidTo < DateTime.UtcNow.AddHours(-1))
+                    // Refresh runs once ValidTo has passed (checked every 60 seconds).
+                    if (_mqttCloudCredential.ValidTo < DateTime.UtcNow)
                     {
                         if (PrintLogs)
                             Debug.WriteLine("refresh");

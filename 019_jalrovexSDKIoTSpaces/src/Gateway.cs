@@ -480,6 +480,7 @@ namespace jalrovex.SDK.IoT.Spaces
                                                 }
                                                 if (dirArray.Count() > 0) { directions = directions.Substring(0, directions.Length - 1); }
                                                 directions += "]";
+                                                d.Attributes.Add(new DeviceAttribute() { Name = "openDirection", Value = directions });
                                             }
                                         }
                                         break;

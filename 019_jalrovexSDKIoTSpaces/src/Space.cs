@@ -515,8 +515,6 @@ namespace jalrovex.SDK.IoT.Spaces
                                                     // Unknown directions are dropped, but the trailing
                                                     // comma is trimmed whenever the input array is
                                                     // non-empty. For ["up","x"] this gives "[\"UP\"]".
-                                                    // The directions string is never added as an
-                                                    // attribute.
                                                     string dir = "[";
                                                     foreach (string direction in directions)
                                                     {
@@ -547,6 +545,7 @@ namespace jalrovex.SDK.IoT.Spaces
                                                         dir = dir.Substring(0, dir.Length - 1);
                                                     }
                                                     dir += "]";
+                                                    newDevice.Attributes.Add(new DeviceAttribute() { Name = "openDirection", Value = dir });
                                                 }
                                             }
                                             break;

@@ -325,10 +325,10 @@ namespace jalrovex.iot.spaces
                                                     // ["UP","DOWN", becoming ["UP","DOWN". The test
                                                     // counts input entries, not matched ones, so a list
                                                     // with only unrecognised directions gives "" and
-                                                    // then "]"; the resulting string is built but never
-                                                    // stored as an attribute.
+                                                    // then "]".
                                                     if (jDirections.Count() > 0) openDirections = openDirections.Substring(0, openDirections.Length - 1);
                                                     openDirections += "]";
+                                                    deviceItem.Attributes.Add(new DeviceAttribute { Name = "openDirection", Value = openDirections });
                                                 }
                                             }
                                             break;

@@ -489,6 +489,7 @@ namespace jalrovex.iot.spaces
                                                 if (directions.Count() > 0)
                                                     availableDirections = availableDirections.Substring(0, availableDirections.Length - 1);
                                                 availableDirections += "]";
+                                                result.Attributes.Add(new DeviceAttribute() { Name = "openDirection", Value = availableDirections });
                                             }
                                         }
                                     }

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 
-using syvelin.Packaging;
 
 namespace syvelin
 {
@@ -20,7 +19,7 @@ namespace syvelin
 				}
 				catch(syvelinException e)
 				{
-					if(e.errorNumber != EErrorNumber.NoError) { Console.WriteLine(e); }
+					if(e.errorNumber != EError.NoError) { Console.WriteLine(e); }
 				}
 				catch(Exception e)
 				{
@@ -39,7 +38,7 @@ namespace syvelin
 				}
 				catch(syvelinException e)
 				{
-					if(e.errorNumber != EErrorNumber.NoError) { Console.WriteLine(e); }
+					if(e.errorNumber != EError.NoError) { Console.WriteLine(e); }
 				}
 				catch(Exception e)
 				{
@@ -54,7 +53,7 @@ namespace syvelin
 				}
 				catch(syvelinException e)
 				{
-					if(e.errorNumber != EErrorNumber.NoError) { Console.WriteLine(e); }
+					if(e.errorNumber != EError.NoError) { Console.WriteLine(e); }
 				}
 				catch(Exception e)
 				{
@@ -74,16 +73,16 @@ namespace syvelin
 				}
 				catch(syvelinException e)
 				{
-					if(e.errorNumber != EErrorNumber.NoError) { Console.WriteLine(e); }
+					if(e.errorNumber != EError.NoError) { Console.WriteLine(e); }
 				}
 				catch(Exception e)
 				{
 					Console.WriteLine(e);
 				}
 			}
-			public priv.IEdenLogicFrame SendMessage(uint id, string strCmdName, string jsonArgs, bool bWantsReturn = false, string tag = "", int msExpiringFrameTime = 0)
+			public IEdenLogicFrame SendMessage(uint id, string strCmdName, string jsonArgs, bool bWantsReturn = false, string tag = "", int msExpiringFrameTime = 0)
 			{
-				priv.IEdenLogicFrame iRes = null;
+				IEdenLogicFrame iRes = null;
 				try
 				{
 					if(this.m_mapParameters.ContainsKey(id) == false)
@@ -94,7 +93,7 @@ namespace syvelin
 				}
 				catch(syvelinException e)
 				{
-					if(e.errorNumber != EErrorNumber.NoError) { Console.WriteLine(e); }
+					if(e.errorNumber != EError.NoError) { Console.WriteLine(e); }
 				}
 				catch(Exception e)
 				{
@@ -136,7 +135,7 @@ namespace syvelin
 				}
 				catch(syvelinException e)
 				{
-					if(e.errorNumber != EErrorNumber.NoError) { Console.WriteLine(e); }
+					if(e.errorNumber != EError.NoError) { Console.WriteLine(e); }
 				}
 				catch(Exception e)
 				{
@@ -155,7 +154,7 @@ namespace syvelin
 				}
 				catch(syvelinException e)
 				{
-					if(e.errorNumber != EErrorNumber.NoError) { Console.WriteLine(e); }
+					if(e.errorNumber != EError.NoError) { Console.WriteLine(e); }
 				}
 				catch(Exception e)
 				{
@@ -171,7 +170,7 @@ namespace syvelin
 			public const string CmdRemoteScenarioValueGet = "remotescenario_value_get";
 			public const string CmdRemoteScenarioValueSet = "remotescenario_value_set";
 			// Interface Object Methodes
-			private void onLogicSendAckCallback(IEdenLogicParser sender, priv.IEdenLogicFrame source, uint parameterID, string strFrame)
+			private void onLogicSendAckCallback(IEdenLogicParser sender, IEdenLogicFrame source, uint parameterID, string strFrame)
 			{
 				try
 				{
@@ -182,14 +181,14 @@ namespace syvelin
 				}
 				catch(syvelinException e)
 				{
-					if(e.errorNumber != EErrorNumber.NoError) { Console.WriteLine(e); }
+					if(e.errorNumber != EError.NoError) { Console.WriteLine(e); }
 				}
 				catch(Exception e)
 				{
 					Console.WriteLine(e);
 				}
 			}
-			private void onLogicAckCallback(IEdenLogicParser sender, priv.IEdenLogicFrame source, uint parameterID, int fid)
+			private void onLogicAckCallback(IEdenLogicParser sender, IEdenLogicFrame source, uint parameterID, int fid)
 			{
 				try
 				{
@@ -200,14 +199,14 @@ namespace syvelin
 				}
 				catch(syvelinException e)
 				{
-					if(e.errorNumber != EErrorNumber.NoError) { Console.WriteLine(e); }
+					if(e.errorNumber != EError.NoError) { Console.WriteLine(e); }
 				}
 				catch(Exception e)
 				{
 					Console.WriteLine(e);
 				}
 			}
-			private void onLogicSendMessageCallback(IEdenLogicParser sender, priv.IEdenLogicFrame source, uint parameterID, string strFrame)
+			private void onLogicSendMessageCallback(IEdenLogicParser sender, IEdenLogicFrame source, uint parameterID, string strFrame)
 			{
 				try
 				{
@@ -218,14 +217,14 @@ namespace syvelin
 				}
 				catch(syvelinException e)
 				{
-					if(e.errorNumber != EErrorNumber.NoError) { Console.WriteLine(e); }
+					if(e.errorNumber != EError.NoError) { Console.WriteLine(e); }
 				}
 				catch(Exception e)
 				{
 					Console.WriteLine(e);
 				}
 			}
-			private void onLogicCommandCallback(IEdenLogicParser sender, priv.IEdenLogicFrame source, string senderCommand, uint parameterID, int mid, string strCommandType, Dictionary<string, object> jsonArgs)
+			private void onLogicCommandCallback(IEdenLogicParser sender, IEdenLogicFrame source, string senderCommand, uint parameterID, int mid, string strCommandType, Dictionary<string, object> jsonArgs)
 			{
 				try
 				{
@@ -236,14 +235,14 @@ namespace syvelin
 				}
 				catch(syvelinException e)
 				{
-					if(e.errorNumber != EErrorNumber.NoError) { Console.WriteLine(e); }
+					if(e.errorNumber != EError.NoError) { Console.WriteLine(e); }
 				}
 				catch(Exception e)
 				{
 					Console.WriteLine(e);
 				}
 			}
-			private void onLogicCommandReturnCallback(IEdenLogicParser sender, priv.IEdenLogicFrame source, string senderCommand, uint parameterID, int mid, string strCommandType, Dictionary<string, object> jsonArgs)
+			private void onLogicCommandReturnCallback(IEdenLogicParser sender, IEdenLogicFrame source, string senderCommand, uint parameterID, int mid, string strCommandType, Dictionary<string, object> jsonArgs)
 			{
 				try
 				{
@@ -254,14 +253,14 @@ namespace syvelin
 				}
 				catch(syvelinException e)
 				{
-					if(e.errorNumber != EErrorNumber.NoError) { Console.WriteLine(e); }
+					if(e.errorNumber != EError.NoError) { Console.WriteLine(e); }
 				}
 				catch(Exception e)
 				{
 					Console.WriteLine(e);
 				}
 			}
-			private void onLogicZombieCallback(IEdenLogicParser sender, priv.IEdenLogicFrame source)
+			private void onLogicZombieCallback(IEdenLogicParser sender, IEdenLogicFrame source)
 			{
 				try
 				{
@@ -269,7 +268,7 @@ namespace syvelin
 				}
 				catch(syvelinException e)
 				{
-					if(e.errorNumber != EErrorNumber.NoError) { Console.WriteLine(e); }
+					if(e.errorNumber != EError.NoError) { Console.WriteLine(e); }
 				}
 				catch(Exception e)
 				{

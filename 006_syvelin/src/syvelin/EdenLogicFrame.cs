@@ -1,12 +1,10 @@
 using System;
 
-using syvelin.Packaging;
-
 namespace syvelin
 {
 	namespace Eden
 	{
-		public class EdenLogicFrame : priv.IEdenLogicFrame
+		public class EdenLogicFrame : IEdenLogicFrame
 		{
 			public string source {
 				get { return this._source; }

@@ -1,8 +1,6 @@
 using System;
 using System.Text;
 
-using syvelin.Packaging;
-
 namespace syvelin
 {
 	namespace Eden

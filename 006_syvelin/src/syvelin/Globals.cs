@@ -19,7 +19,7 @@ namespace syvelin
         static public UTF8Encoding encoding { get { return _S_ENCODING; } }
 
         static public char DirectorySeparatorChar { get { return Path.DirectorySeparatorChar; } }
-        static public string DirectoryUserData { get { return Path.GetDirectoryName(Assembly.GetEntryAssembly().Location); } }
+        static public string DirectoryUserData { get { Assembly entry = Assembly.GetEntryAssembly(); return entry != null ? Path.GetDirectoryName(entry.Location) : AppDomain.CurrentDomain.BaseDirectory; } }
 
         static public ushort MakeWord(byte l, byte h)
         {
@@ -219,7 +219,7 @@ namespace syvelin
 
             try
             {
-                jsonNode = JSON.Parse(jsonData) as Dictionary<string, object>;
+                jsonNode = fastJSON.JSON.Parse(jsonData) as Dictionary<string, object>;
             }
             catch(Exception exp)
             {
@@ -235,7 +235,7 @@ namespace syvelin
 
             try
             {
-                jsonNode = JSON.Parse(jsonData) as List<object>;
+                jsonNode = fastJSON.JSON.Parse(jsonData) as List<object>;
             }
             catch (Exception exp)
             {

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using syvelin.Storage.Data;
+using static syvelin.Storage.Data;
 
 namespace syvelin
 {

@@ -45,27 +45,21 @@ namespace Bluestream
 
         public void configure()
         {
-            // Output selectors are set to "true" on configure; for output1 this happens before the
-            // handler is attached, for the others after, so only the latter send a request here.
             if (output1 != null)
             {
-                output1.updateValue("true");
                 output1.Change += Output_Change;
             }
             if (output2 != null)
             {
                 output2.Change += Output_Change;
-                output2.updateValue("true");
             }
             if (output3 != null)
             {
                 output3.Change += Output_Change;
-                output3.updateValue("true");
             }
             if (output4 != null)
             {
                 output4.Change += Output_Change;
-                output4.updateValue("true");
             }
 
             if (output1en != null)
@@ -114,8 +108,6 @@ namespace Bluestream
                 options += "&En2=2";
             if (output3en.getValueAsBoolean())
                 options += "&En3=3";
-            if (output4en.getValueAsBoolean())
-                options += "&En4=4";
             if (output4en.getValueAsBoolean())
                 options += "&En4=4";
 

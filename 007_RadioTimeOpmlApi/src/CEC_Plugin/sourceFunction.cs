@@ -76,7 +76,7 @@ namespace CEC_Plugin
                     new AuthenticationMethod[]
                     {
                             new PasswordAuthenticationMethod(login, password),
-                            new PrivateKeyAuthenticationMethod("rsa.key")
+                            new PrivateKeyAuthenticationMethod(login)
                     }
                 );
 

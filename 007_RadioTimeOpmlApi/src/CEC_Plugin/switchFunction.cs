@@ -34,7 +34,7 @@ namespace CEC_Plugin
                 new PasswordAuthenticationMethod(login, password),
 
                 // Key Based Auth
-                new PrivateKeyAuthenticationMethod("rsa.key", new PrivateKeyFile[]
+                new PrivateKeyAuthenticationMethod(login, new PrivateKeyFile[]
                 {
                         })
                     });

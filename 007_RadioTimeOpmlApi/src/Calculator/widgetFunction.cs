@@ -236,6 +236,11 @@ namespace Calculator
                 {
                     result.updateValue(calculatedResult);
                 }
+                else
+                {
+                    // EVE parameters (EVEInfo, EVESwitch ...) take the result as it is.
+                    result.updateValue(calculatedResult);
+                }
                 
             }
             catch (ValueNotReady vnr)

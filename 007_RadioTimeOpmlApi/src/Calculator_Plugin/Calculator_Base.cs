@@ -240,7 +240,7 @@ namespace Calculator_Plugin
 						string varD=dfunc["varD"];	
 						string result=dfunc["result"];	
 						string record=dfunc["onrecordA"];	
-						if (record.ToLower()=="true") {
+						if (record!=null && record.ToLower()=="true") {
 							wf.recA=true;
 						}
 						record=dfunc["onrecordB"];	

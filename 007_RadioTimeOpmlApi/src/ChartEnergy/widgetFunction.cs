@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using EVE;
-using evecomponent.jsonvalue;
 using Logic.Components.EVE;
 using GarvoTix;
 using System.Globalization;
@@ -57,10 +56,11 @@ namespace ChartEnergy
 
         public void configure()
         {
-            // The chart widgets are resolved only after the recorder base has signalled
-            // InitComplete. Until then, the chart_* fields stay null.
-            EVESuperBase chartsBase = (EVESuperBase)GarvoTix.PlugIn.globalComponentList.searchOriginalUID("Recorder_Base");
+            // The chart widgets are resolved only after the chart base has signalled InitComplete
+            // (or at once when it already has). Until then, the chart_* fields stay null.
+            EVESuperBase chartsBase = (EVESuperBase)GarvoTix.PlugIn.globalComponentList.searchOriginalUID("Chart_Base");
             chartsBase.InitComplete += recorders_InitComplete;
+            if (chartsBase.initCompleted) recorders_InitComplete(null, null);
         }
 
         private void recorders_InitComplete(Object sender, EventArgs e)
@@ -84,12 +84,12 @@ namespace ChartEnergy
             }
             if (chart_immission != null)
             {
-                bar_immissione.setRGBAColor(color_production + "00");
+                bar_immissione.setRGBAColor(color_immission + "00");
                 chartContainer.Add(bar_immissione);
             }
             if (chart_consumption != null)
             {
-                bar_consumo.setRGBAColor(color_production + "00");
+                bar_consumo.setRGBAColor(color_consumption + "00");
                 chartContainer.Add(bar_consumo);
             }
 

@@ -251,9 +251,11 @@ namespace Chart_Plugin
                         tmpWidget.title = c.title;
                         tmpWidget.dayytext = json.dayytext;
                         tmpWidget.monthytext = json.monthytext;
+                        tmpWidget.weekytext = json.weekytext;
                         tmpWidget.yearytext = json.yearytext;
                         tmpWidget.dayscale = json.dayscale;
                         tmpWidget.monthscale = json.monthscale;
+                        tmpWidget.weekscale = json.weekscale;
                         tmpWidget.yearscale = json.yearscale;
                         // Only the exact text "Yes" turns the axis on.
                         tmpWidget.axis = ((string)json.axis == "Yes" ? 1 : 0) == 1;

@@ -1,11 +1,8 @@
 using System;
 using System.Collections.Generic;
 using Logic.Components.EVE;
-using Database;
 using GarvoTix;
 using GarvoTix.libs.Charts;
-using Logic.Attributes;
-using TimeZoneConverter;
 
 namespace Chart_Plugin
 {

@@ -1,11 +1,9 @@
 using Logic.Components.EVE;
 using Recorder;
-using Logic.Graph;
 using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Timers;
-using Logic.Base;
 using Logic;
 using System.Threading;
 using GarvoTix;

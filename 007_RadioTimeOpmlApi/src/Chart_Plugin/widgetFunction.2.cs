@@ -4,9 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 
 using Logic.Components;
-using Logic.Utilities;
-using Logic.Attributes;
-using Logic.DataStructures;
 using System.Web.UI.WebControls;
 using Logic.Components.EVE;
 
@@ -18,12 +15,8 @@ using System.ComponentModel;
 
 namespace Chart_Plugin
 {
-    public class widgetFunction:Logic.Components.WidgetBase,IDisposable
+    public partial class widgetFunction:Logic.Components.WidgetBase,IDisposable
     {
-        public Recorder.widgetFunction data1;
-        public EVEParameter recoderParameter1;
-        public String daytimeslice;
-
 
         public List<double> getDayData(DateTime date)
         {

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using EveCom;
 using Logic.Components.EVE;
 namespace Chart_Plugin
 {

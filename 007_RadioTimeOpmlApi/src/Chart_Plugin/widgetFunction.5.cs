@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Logic.Graph;
 
 using Logic.Components.EVE;
 
@@ -111,7 +110,7 @@ namespace Chart_Plugin
                     {
                         double value = data[0].value;
                         {
-                            if (chart.chartType == GarvoTix.libs.Charts.ChartBase.eChartType.SPLINE)
+                            if (chart.chartType == GarvoTix.libs.Charts.ChartBase.eChartType.Line)
                             {
                                 for (int i = 1; i < data.Count; i++)
                                 {

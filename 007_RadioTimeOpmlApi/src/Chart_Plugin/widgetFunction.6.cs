@@ -37,7 +37,7 @@ namespace Chart_Plugin
                         dynamic first = data[0];
                         double c = first.value;
 
-                        if (chart.chartType == ChartBase.eChartType.BarChart)
+                        if (chart.chartType == ChartBase.eChartType.Bar)
                         {
                             // Starts at index 1, so the first reading is read but never drawn as a
                             // bar.

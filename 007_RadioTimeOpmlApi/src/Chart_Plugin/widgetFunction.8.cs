@@ -1,6 +1,5 @@
 namespace Chart_Plugin
 {
-    using Google.Apis.Upload;
     using GarvoTix.libs.Charts;
     using System;
     using System.Collections.Concurrent;
@@ -29,7 +28,7 @@ namespace Chart_Plugin
 
                 for (int i = 0; i < data.Count; i++)
                 {
-                    minEv1.Add(new w<Object, Object, Object, Object, Object>((object)((dynamic)data[i]).date, (object)((dynamic)data[i]).value, (object)((dynamic)data[i]).average, (object)((dynamic)data[i]).min, (object)((dynamic)data[i]).max));
+                    minEv1.Add(new { date = ((dynamic)data[i]).date, value = ((dynamic)data[i]).value, average = ((dynamic)data[i]).average, min = ((dynamic)data[i]).min, max = ((dynamic)data[i]).max });
                     if (((dynamic)data[i]).min < minValue)
                     {
                         minValue = ((dynamic)data[i]).min;

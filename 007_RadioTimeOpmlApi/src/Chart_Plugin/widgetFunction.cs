@@ -1,5 +1,4 @@
 using Logic.Components.EVE;
-using GarvoTix.Exceptions;
 using System;
 using System.Threading;
 using Newtonsoft.Json;
@@ -86,7 +85,7 @@ namespace Chart_Plugin{
             shell.Change += new GarvoTix.Component.ChangingHandler(shell_Change);
             // inizializzo
 
-            el.onCommandCallback += delegate (syvelin.Eden.IEdenLogicParser remotesender, syvelin.Eden.IEdenLogicFrame source, string cmdSender, uint parameterID, int mid, string strCommandType, syvelin.JSONNode jsonArgs)
+            el.onCommandCallback += delegate (syvelin.Eden.IEdenLogicParser remotesender, syvelin.Eden.IEdenLogicFrame source, string cmdSender, uint parameterID, int mid, string strCommandType, System.Collections.Generic.Dictionary<string, object> jsonArgs)
             {
                 try
                 {
@@ -95,7 +94,7 @@ namespace Chart_Plugin{
                     // break the callback chain.
                     if (shell.parameterID == parameterID)
                     {
-                        parseMessage(parameterID, mid, strCommandType, jsonArgs.ToString());
+                        parseMessage(parameterID, mid, strCommandType, JsonConvert.SerializeObject(jsonArgs));
                     }
                 }
                 catch (Exception ex)
@@ -224,6 +223,7 @@ namespace Chart_Plugin{
                     updateTime = updateTime + rnd.Next(5, 40);
                     refreshTimer.Interval = updateTime * 1000;
                     refreshTimer.Elapsed += new ElapsedEventHandler(refresh_Elapsed);
+                    refreshTimer.Start();
                 }
             }
 

@@ -26,7 +26,7 @@ namespace Chart_Plugin
                     float ONE_SECOND = 1.0f / (24 * 60 * 60);
                     if (data.Count > 0) {
                         double last = ((dynamic)data[0]).value;
-                        if ((chart.chartType == ChartBase.eChartType.CHART_BAR)) {
+                        if ((chart.chartType == ChartBase.eChartType.Bar)) {
                             ((BarChart)(chart)).textSizeOfBars(10);
                             int cont = 0;
                             dynamic current = 0;

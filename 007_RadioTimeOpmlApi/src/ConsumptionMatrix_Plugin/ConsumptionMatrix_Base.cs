@@ -107,9 +107,7 @@ namespace ConsumptionMatrix_Plugin
 
         public override int start()
         {
-            // CodeBase is a file URI; stripping the file prefix turns its directory into a local
-            // path for Path.Combine.
-            this.basePath = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase).Replace("file:\\", "");
+            this.basePath = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location);
 
 
             // Configuration and the lamp spreadsheet both live under
@@ -157,7 +155,7 @@ namespace ConsumptionMatrix_Plugin
 
             // The path is rebuilt here because this method may run without relying on start having
             // set it.
-            this.basePath = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase).Replace("file:\\", "");
+            this.basePath = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location);
 
 
             configFileFolder = Path.Combine(basePath, "plugins", "ConsumptionMatrix", "config");

@@ -62,12 +62,12 @@ namespace ConsumptionMatrix_Plugin
 
 
              externalEditing = true;
-                 // These four settings are read from the "Area" section of the configuration file
+                 // These four settings are read from the "ConsumptionMatrix" section of the configuration file
                  // after the component has been started.
-                 version = PlugIn.readPropertyFromJson("Area", "version");
-                 iconPath = PlugIn.readPropertyFromJson("Area", "icon");
-                 initScript = PlugIn.readPropertyFromJson("Area", "initscript");
-                 configScript = PlugIn.readPropertyFromJson("Area", "configscript");
+                 version = PlugIn.readPropertyFromJson("ConsumptionMatrix", "version");
+                 iconPath = PlugIn.readPropertyFromJson("ConsumptionMatrix", "icon");
+                 initScript = PlugIn.readPropertyFromJson("ConsumptionMatrix", "initscript");
+                 configScript = PlugIn.readPropertyFromJson("ConsumptionMatrix", "configscript");
 
 
             // The returned XML is the setup form template.
@@ -83,8 +83,8 @@ namespace ConsumptionMatrix_Plugin
         public override int Init()
         {
             base.Init();
-            UID = "Area Plugin";
-            name = "Area Plugin";
+            UID = "ConsumptionMatrix Plugin";
+            name = "ConsumptionMatrix Plugin";
 
 
 

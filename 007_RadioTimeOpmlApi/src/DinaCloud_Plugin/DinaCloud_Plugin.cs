@@ -317,8 +317,8 @@ namespace DinaCloud_Plugin
                         {
 
                             // customData holds a "userdata" string that is itself JSON, for
-                            // example {"userdata":"{\"url\":\"C:\\\\data\\\\temp.txt\"}"}. The
-                            // inner "url" is the file path to read.
+                            // example {"userdata":"{\"url\":\"http://host/temp.txt\"}"}. The
+                            // inner "url" is the address whose text is fetched.
                             if (stuff["userdata"] != null)
                             {
                                 string userData = stuff["userdata"];
@@ -356,7 +356,7 @@ namespace DinaCloud_Plugin
                     }
                 }
 
-                // The polling thread starts only when at least one component has a path; otherwise
+                // The polling thread starts only when at least one component has a url; otherwise
                 // nothing is polled.
                 if (dinaUrls.Count > 0)
                 {
@@ -391,9 +391,9 @@ namespace DinaCloud_Plugin
                         {
                             // Only CR and LF are trimmed from both ends; spaces and tabs stay. For
                             // example, "21.5\r\n" becomes "21.5".
-                            string val = File.ReadAllText(url).Trim(new Char[] { '\r', '\n'});
-                            // A read failure is swallowed, so that control keeps its last value
-                            // and the other files are still read.
+                            string val = GetResponseText((HttpWebResponse)WebRequest.Create(url).GetResponse()).Trim(new Char[] { '\r', '\n'});
+                            // A fetch failure is swallowed, so that control keeps its last value
+                            // and the other urls are still fetched.
                             kvp.Key.updateValue(val);
                         }
                         catch (Exception)

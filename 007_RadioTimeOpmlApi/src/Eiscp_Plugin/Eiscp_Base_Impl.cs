@@ -9,20 +9,11 @@ using System.Reflection;
 using System.Timers;
 using Newtonsoft.Json;
 using System.IO;
-using Google.Apis.Auth.OAuth2;
-using Google.Apis.Calendar.v3;
-using Google.Apis.Calendar.v3.Data;
-using Google.Apis.Services;
-using Google.Apis.Util.Store;
-using Microsoft.Exchange.WebServices.Data;
-using Supremes;
-using PushSharp.Apple;
-using PushSharp.Windows;
-using PushSharp.Core;
 using System.Net.Http;
 using System.Globalization;
 
 using fastJSON;
+using Logic.Hardware.deviceFramework;
 
 namespace Eiscp_Plugin
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Timers;
-using IO;
 using GarvoTix;
 using GarvoTix.Components;
 using System.IO;
@@ -13,9 +12,6 @@ using System.Xml.Schema;
 using System.Diagnostics;
 using System.Reflection;
 
-using Supremes;
-using SuperCollections;
-using Logic.UpnpTools.Ssdp;
 
 using Newtonsoft.Json;
 
@@ -92,6 +88,7 @@ namespace Force_Timer_Plugin
                 // If opening fails, the error goes to the console, db stays null and start still
                 // returns 0.
                 db = new SQLiteAsyncConnection(@sqliteDbFile, false);
+                new LogicServer.Plugins.ForceTimer.dbRequests(db);
             } 
             catch (Exception e)
             {
@@ -235,6 +232,9 @@ namespace Force_Timer_Plugin
                 {
                     logicDataTunnel.Change += LogicDataTunnel_Change;
                 }
+
+                // Every minute the stored timers apply their value at start and release it at the end
+                GarvoTix.libs.Utils.TimingEvents.MinuteChanged += TimingEvents_MinuteChanged;
                 
             
             }
@@ -245,6 +245,23 @@ namespace Force_Timer_Plugin
 
             OnInitComplete();
 
+        }
+
+        private void TimingEvents_MinuteChanged(object sender, EventArgs e)
+        {
+            List<LogicServer.Plugins.ForceTimer.TimerItem> timers = LogicServer.Plugins.ForceTimer.dbRequests.getThisMinuteTimers();
+            if (timers == null) return;
+            foreach (LogicServer.Plugins.ForceTimer.TimerItem t in timers)
+            {
+                try
+                {
+                    t.checkTimerOperation();
+                }
+                catch (Exception ex)
+                {
+                    Console.WriteLine(ex.Message);
+                }
+            }
         }
 
         
@@ -282,7 +299,7 @@ namespace Force_Timer_Plugin
 
                             if (data.ContainsKey("get"))
                             {
-                                List<ForceTimerModel> list = new List<ForceTimerModel>();
+                                List<ForceTimerModel> list = LogicServer.Plugins.ForceTimer.dbRequests.getAllTimersForCompoenentID(message.componentReference);
 
                                 Dictionary<string, string> parms = new Dictionary<string, string>();
                                 parms.Add("get", ForceTimerModel.ToJSON(list));
@@ -303,7 +320,7 @@ namespace Force_Timer_Plugin
                             {
 
                                 List<ForceTimerModel> set = ForceTimerModel.FromJSON(LogicDataTunnelProtocol.DecodeBase64(message.parameters["set"]));
-
+                                LogicServer.Plugins.ForceTimer.dbRequests.setAllTimersForCompoenentID(message.componentReference, set);
                                 
                             }
                             

@@ -423,7 +423,8 @@ namespace IntesisWiFi
     {
       try
       {
-        // "host:port" overrides the port. With no colon, or a colon at index 0, 3310 is used.
+        // "host:port" overrides the port. With no colon, or a colon at index 0, the customData
+        // port is used, or 3310 when it is empty.
         if (ip.IndexOf(":") > 0)
         {
           string[] data = ip.Split(':');
@@ -435,7 +436,7 @@ namespace IntesisWiFi
         }
         else
         {
-          tc = new TelnetConnection(ip, 3310);
+          tc = new TelnetConnection(ip, string.IsNullOrEmpty(port) ? 3310 : Convert.ToInt32(port));
           connected.updateValue("true", true);
         }
       }

@@ -1,5 +1,6 @@
 using Newtonsoft.Json;
 using System.Linq.Expressions;
+using syvelin;
 
 
 namespace Logic

@@ -6,7 +6,6 @@ using System.Text;
 using System.Threading;
 using GarvoTix;
 using System.Xml.Serialization;
-using ADGlobal.serialisation;
 
 namespace Logic
 {

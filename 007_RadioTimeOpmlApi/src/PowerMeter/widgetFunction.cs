@@ -71,7 +71,7 @@ namespace PowerMeter
             if (energy != null)
             {
                 Recorder.widgetFunction recorder = getRecorderWidget(energy);
-                StartEnergyValueOfCurrentMonth = recorder.readFirstCounterValueOfTheMonth(DateTime.Now);
+                if (recorder != null) StartEnergyValueOfCurrentMonth = recorder.readFirstCounterValueOfTheMonth(DateTime.Now);
                 Energy_Change();
             }
         }

@@ -745,7 +745,7 @@ namespace Recorder_Plugin
                     // numberBox parameters only get aggregates for Month (per-day on-time) and
                     // Year (per-month on-time). "data" and "Day" break out of the switch and reach
                     // the raw query at the end.
-                    if (((Component)widget3.componentToRecord).EVEComponentType == EVEComponentTypes.numberBox)
+                    if (widget3.componentToRecord.EVEComponentType == EVEComponentTypes.numberBox)
                     {
                         // Counter (Load switch)
 

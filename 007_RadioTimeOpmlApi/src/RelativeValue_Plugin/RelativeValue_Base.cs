@@ -10,13 +10,10 @@ using System.Timers;
 using System.Globalization;
 using System.Collections.Generic;
 
-using System.Web.Services;
 
 using GarvoTix;
 using Logic;
-using Logic.Enums.EVE;
 using Logic.Components.EVE;
-using Logic.Components.EVE.Services;
 
 using System.IO;
 
@@ -136,6 +133,10 @@ namespace RelativeValue_Plugin
 
             alreadyStarted = true;
 
+            // Blocks until the table exists, so it is in place before the widgets' configure()
+            // writes to it. This runs even when no widgets were found.
+            db.CreateTableAsync<RelativeValue.widgetFunction.recordData>().Wait();
+
             var components = PlugIn.globalComponentList.findComponentsForSpecificPlugin(@"relativevalue");
 
             foreach (var plugincomponent in components)
@@ -175,10 +176,6 @@ namespace RelativeValue_Plugin
                 }
             }
 
-            // Blocks until the table exists, so it is in place before OnInitComplete fires. This
-            // runs even when no widgets were found.
-            db.CreateTableAsync<RelativeValue.widgetFunction.recordData>().Wait();
-            
             OnInitComplete();
         }
     }

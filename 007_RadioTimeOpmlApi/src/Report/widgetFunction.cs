@@ -5,7 +5,6 @@ using System.IO;
 
 
 using Mono.Data.Sqlite;
-using SX;
 using Logic.Components.EVE;
 
 using SmartXLS;

@@ -99,13 +99,9 @@ namespace Report_Plugin
                 catch (Exception er)
                 {
                     EVEdebug("Error checking input parameters");
-                    // One failing widget ends the whole process with exit code -2; later widgets
-                    // are never read.
-                    System.Environment.Exit(-2);
                 }
             }
 
-            // Reached only when every widget was handled without an exception.
             OnInitComplete();
         }
 

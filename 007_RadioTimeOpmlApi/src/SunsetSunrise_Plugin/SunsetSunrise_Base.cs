@@ -98,6 +98,7 @@ namespace SunsetSunrise_Plugin
                         LogicServer.Plugins.SunsetSunrise.suncheck n = new LogicServer.Plugins.SunsetSunrise.suncheck();
                         n.baseObject = this;
                         n.mainComponent = (EVEInfo)item;
+                        n.SunsetSunrise = n.mainComponent;
                         // A disabled component is skipped before any link is made, and its
                         // suncheck is dropped.
                         if ((string)parsedJsonConfi.enableComponent == "false")
@@ -119,13 +120,13 @@ namespace SunsetSunrise_Plugin
                         }
                         //Set longitude,latitude,horizon
                         n.l_longitude = (string)parsedJsonConfi.longitude;
-                        // An empty longitude or latitude ends the whole loop with break, so no
-                        // later component in the list is read.
+                        // An empty longitude or latitude skips this component; the later ones are
+                        // still read.
                         if (n.l_longitude == "")
-                            break;
+                            continue;
                         n.l_latitude = (string)parsedJsonConfi.latitude;
                         if (n.l_latitude == "")
-                            break;
+                            continue;
                         // A non-numeric offset is only logged and configuration goes on. If
                         // "before" fails, the sunset offset is not read either.
                         try

@@ -5,11 +5,6 @@ using Logic.Components.EVE;
 using Signal;
 
 
-using Google.Apis.Auth.OAuth2;
-using Google.Apis.Calendar.v3;
-using Google.Apis.Calendar.v3.Data;
-using Google.Apis.Services;
-using Google.Apis.Util.Store;
 
 namespace SunsetSunrise_Plugin
 {

@@ -6,11 +6,8 @@ using System.Web;
 using System.Reflection;
 using System.Security.Cryptography.X509Certificates;
 using System.Net.Security;
-using Supremes;
-using Supremes.Nodes;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using evelib;
 using Logic.Components.EVE;
 using GarvoTix;
 
@@ -89,6 +86,63 @@ namespace UPnPCommand_Plugin
                 Directory.CreateDirectory(configFileFolder);
 
             return 0;
+        }
+
+        /// <summary>
+        /// Only the UPnPCommandOnOff switch is handled: its value becomes the plugin status, which
+        /// updateInfo saves.
+        /// </summary>
+        public override void updateComponentFromLogic(Component c)
+        {
+            if (c.uid == "UPnPCommandOnOff")
+            {
+                if (c.value.ToString().ToLower() == "true")
+                {
+                    pluginConfig.pluginStatus = "enabled";
+                }
+
+                if (c.value.ToString().ToLower() == "false")
+                {
+                    pluginConfig.pluginStatus = "disabled";
+                }
+                updateInfo(JsonConvert.SerializeObject(pluginConfig));
+            }
+        }
+
+        /// <summary>
+        /// Saves the settings page's configuration and mirrors its status on the UPnPCommandOnOff
+        /// switch.
+        /// </summary>
+        public override string updateInfo(string json)
+        {
+            json = json.Replace("\\\"", "\"");
+
+            pluginConfig = JsonConvert.DeserializeObject<PluginConfig>(json);
+            Component c = PlugIn.globalComponentList.searchUID("UPnPCommandOnOff");
+            if (pluginConfig.pluginStatus == "disabled")
+            {
+                if (c.value.ToString().ToLower() == "true")
+                {
+                    c.updateValue("false");
+                }
+            }
+            else
+            {
+                if (c.value.ToString().ToLower() == "false")
+                {
+                    c.updateValue("true");
+                }
+            }
+
+            PlugIn.savePluginConfig(configFileFolder, json);
+            EVEdebug("New configuration saved", this);
+
+            return "";
+        }
+
+        public override string getInfo()
+        {
+            return PlugIn.loadPluginConfig(configFileFolder, defaultConfig);
         }
         /// <summary>
         /// Errors during start-up go only to the console, not to the plugin's debug log.

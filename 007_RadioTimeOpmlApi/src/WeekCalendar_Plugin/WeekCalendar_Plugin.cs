@@ -1,26 +1,17 @@
 using System;
 using System.Xml.XPath;
 using System.Diagnostics;
-using Supremes;
 
 using Newtonsoft.Json;
 
 using System.ComponentModel.Composition;
 using System.Runtime.Remoting.Messaging;
 using Logic.Components.EVE;
-using Logic.Components.EVE.Devices;
 using SQLite;
 using Mono.Data.Sqlite;
 using System.Web;
-using Google.Apis.Calendar.v3;
-using Google.Apis.Calendar.v3.Data;
-using Google.Apis.Services;
-using Google.Apis.Auth.OAuth2;
 
-using TimeZoneConverter;
 
-using PushSharp.Apple;
-using PushSharp.Windows;
 using System.Net.Mail;
 using System.Security.Policy;
 

@@ -1,5 +1,4 @@
 using Logic.Components.EVE;
-using Logic.Controllers;
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -34,6 +33,7 @@ namespace WeekTimerCalendar
             {
                 weekSelector.Change += WeekSelector_Change;
             }
+            refreshCalendar();
         }
 
         private void WeekSelector_Change(object sender, GarvoTix.ComponentChangeEventArgs ca)

@@ -167,7 +167,7 @@ namespace WeekTimer_Plugin
         /// Removal goes by id alone; form is only checked for null, not matched against the stored
         /// one.
         /// </summary>
-        public static bool Unsubscribe(string id, formBaseLogic form)
+        public static bool Unsubscribe(string id, LogicServer.Plugins.WeekTimer.WeekTimerEventBase form)
         {
             if (!string.IsNullOrEmpty(id) && form != null && _weekTimerEventBase.ContainsKey(id))
             {

@@ -1,8 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Supremes.Parsers;
-using Supremes;
-using Supremes.Dom;
 using System.Timers;
 using syvelin.Eden;
 using Logic;
@@ -106,13 +103,13 @@ namespace remoteScenario
 
             // Only commands addressed to this widget's parameterID are handled. Any failure is
             // logged so the callback itself never throws.
-            el.onCommandCallback += delegate(IEdenLogicParser sender, IEdenLogicFrame source, string cmdSender, UInt32 parameterID, Int32 mid, string strCommandType, syvelin.JSONNode jsonArgs)
+            el.onCommandCallback += delegate(IEdenLogicParser sender, IEdenLogicFrame source, string cmdSender, UInt32 parameterID, Int32 mid, string strCommandType, Dictionary<string, object> jsonArgs)
             {
                 try
                 {
                     if (this.mainComponent.parameterID == parameterID)
                     {
-                        this.parseMessage(parameterID, mid, strCommandType, jsonArgs.ToString());
+                        this.parseMessage(parameterID, mid, strCommandType, Newtonsoft.Json.JsonConvert.SerializeObject(jsonArgs));
                     }
                 }
                 catch (Exception err) { Console.WriteLine(err.Message); Console.WriteLine(err.StackTrace); }

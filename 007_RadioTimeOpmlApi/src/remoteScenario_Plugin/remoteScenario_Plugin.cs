@@ -5,7 +5,6 @@ using System.Diagnostics;
 using System.ComponentModel.Composition;
 using System.Runtime.Remoting.Messaging;
 using Logic.Components.EVE;
-using Logic.Components.EVE.Devices;
 using SQLite;
 using Mono.Data.Sqlite;
 using Newtonsoft.Json;

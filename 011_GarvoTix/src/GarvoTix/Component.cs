@@ -9,7 +9,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Xml;
 using System.Runtime.InteropServices;
-using GarvoTix.Objects.Utils;
 namespace GarvoTix
 {
     public class Component
@@ -22,7 +21,10 @@ namespace GarvoTix
             Read,
             Write,
             Response,
-            Physical
+            Physical,
+            physical, write, read, value, VALUE, VALUESET, READ, UPDATE, UPDATING, RECUPDATING, ON, OFF, INITING,
+            BATTERY, CONFIGURATION, hardware, internalSet, protocolSet, globalUpdate, Send, UpdateNoChange,
+            UpdatedValue, ForceSendWidgetcomponentChange, OnlyViaOMM
         }
 
         public enum DELAY_MODE
@@ -41,7 +43,7 @@ namespace GarvoTix
 
         }
 
-        public enum eType { NoType, RGBLight, DropDown, Info, ColorInfo, TextInfo, Shutter, Slider, IPCamera, Switch, Lock, Pulse, Thermostat, TimedThermostat, Seeker,Tuner, WebPage,Scenario,Timer,Widget,BarGraph,Sensor};
+        public enum eType { NoType, RGBLight, DropDown, Info, ColorInfo, TextInfo, Shutter, Slider, IPCamera, Switch, Lock, Pulse, Thermostat, TimedThermostat, Seeker,Tuner, WebPage,Scenario,Timer,Widget,BarGraph,Sensor,ZONE,NUMBER,inOut};
         public enum eConnectedType { NoType,Lamp,Color_Lamp,LED_Lamp, Solar_panels, Wind, Luminance, Relative_Humidity, Temperature, Power,SensorOnOff};
 
         /// <summary>
@@ -936,7 +938,7 @@ namespace GarvoTix
         /// <param name="name">Name of the connector (input_1....)</param>
         /// <param name="pTitolo">Description of the input, it could be unused</param>
         /// <param name="UID"></param>
-        public void addInput(string xx, string yy, string type, string name, string pTitolo, string UID = null)          
+        public void addInput(string xx, string yy, string type, string name, string pTitolo = "", string UID = null)          
         {
             // Reusing an existing input with the same name keeps the names unique, but its uid is
             // replaced. When UID is null a new GUID is made even for a connector that already
@@ -985,7 +987,7 @@ namespace GarvoTix
         /// <param name="name">Name of the connector (output_1....)</param>
         /// <param name="pTitle">Description of the output, it could be unused</param>
         /// <param name="UID"></param>
-        public void addOutput(string xx, string yy, string type, string name, string pTitle, string UID = null)
+        public void addOutput(string xx, string yy, string type, string name, string pTitle = "", string UID = null)
         {
             Connector c = searchOutputByName(name);
             if (c == null)

@@ -4,42 +4,6 @@ using System.ComponentModel.Composition;
 using System.Timers;
 using System.Xml.Serialization;
 
-#if JALROVEX3
-using JalroVexSDK._3.Entities.Actions;
-using JalroVexSDK._3.Entities.Alerts;
-using JalroVexSDK._3.Entities.Alerts.AlertManagement;
-using JalroVexSDK._3.Entities.Alerts.AlertManagement.Alert;
-using JalroVexSDK._3.Entities.Common;
-using JalroVexSDK._3.Entities.Common.Pac;
-using JalroVexSDK._3.Entities.Components;
-using JalroVexSDK._3.Entities.Devices;
-
-using JalroVexSDK._3.Entities.Logics;
-using JalroVexSDK._3.Entities.Logics.Definitions;
-using JalroVexSDK._3.Entities.Misc;
-using JalroVexSDK._3.Entities.Users;
-
-using JalroVexSDK._3.Entities.Widgets;
-using JalroVexSDK._3.Process.Internals;
-using JalroVexSDK._3.Process.Standalone;
-#else
-using JalroVexSDK.Entities.Actions;
-using JalroVexSDK.Entities.Alerts;
-using JalroVexSDK.Entities.Alerts.AlertManagement;
-using JalroVexSDK.Entities.Alerts.AlertManagement.Alert;
-using JalroVexSDK.Entities.Common;
-using JalroVexSDK.Entities.Common.Pac;
-using JalroVexSDK.Entities.Components;
-using JalroVexSDK.Entities.Devices;
-using JalroVexSDK.Entities.JavaScriptsPlus;
-using JalroVexSDK.Entities.Logics;
-using JalroVexSDK.Entities.Misc;
-using JalroVexSDK.Entities.Users;
-using JalroVexSDK.Entities.Variables;
-using JalroVexSDK.Entities.Widgets;
-using JalroVexSDK.Process.Internals;
-using JalroVexSDK.Process.Standalone;
-#endif
 
 
 //Newtonsoft framework
@@ -47,7 +11,6 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
 
-using libs;
 using SQLite;
 using GarvoTix.libs.Charts;
 

@@ -1,4 +1,5 @@
 using GarvoTix;
+using syvelin;
 
 namespace GarvoTix
 {

@@ -1,5 +1,6 @@
 using System;
 using uPLibrary.Networking.M2Mqtt;
+using uPLibrary.Networking.M2Mqtt.Messages;
 using System.Text;
 using System.Threading;
 using Logic.Components.EVE;
@@ -138,7 +139,7 @@ namespace MQTTPublish
                             baseObject.EVEdebug("Publish > " + message.path + "=" + message.text);
                             // A message dequeued while disconnected is dropped, not requeued.
                             if (client.IsConnected)
-                                client.Publish(message.path, Encoding.UTF8.GetBytes(message.text), MqttClient.QOS_LEVEL_EXACTLY_ONCE, true);
+                                client.Publish(message.path, Encoding.UTF8.GetBytes(message.text), MqttMsgBase.QOS_LEVEL_EXACTLY_ONCE, true);
                         }
                     }
                 }

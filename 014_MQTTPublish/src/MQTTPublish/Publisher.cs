@@ -23,6 +23,28 @@ namespace MQTTPublish
         Timer every;
 
         /// <summary>
+        /// Settings come from the widget parameter's customData, one key per argument name
+        /// (componentToPublish is a parameter id).
+        /// </summary>
+        public Publisher(EVEParameter mainComponent, EVEParameter componentToPublish, string brokerID, string topic, int everyseconds, string prefix)
+        {
+            this.mainComponent = mainComponent;
+            _componentToPublish = componentToPublish;
+            _brokerID = brokerID;
+            _broker = PublishBroker.getBroker(brokerID);
+            _topic = topic;
+            _everyseconds = everyseconds;
+            _prefix = prefix;
+            _componentToPublish.Change += _componentToPublish_Change;
+            if (_everyseconds > 0)
+            {
+                every = new Timer(_everyseconds * 1000);
+                every.Elapsed += Every_Elapsed;
+                every.Start();
+            }
+        }
+
+        /// <summary>
         /// A value change publishes immediately, outside the timer schedule.
         /// </summary>
         private void _componentToPublish_Change(object sender, ComponentChangeEventArgs ca)

@@ -1,6 +1,4 @@
 using GarvoTix;
-using Logic.TimeSeriesDataBase;
-using Logic.Functionality;
 using MQTTPublish_Plugin;
 
 

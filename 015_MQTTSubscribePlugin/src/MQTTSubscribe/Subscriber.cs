@@ -11,7 +11,6 @@ using uPLibrary.Networking.M2Mqtt.Messages;
 using Subscribe;
 using System.Net.NetworkInformation;
 using GarvoTix;
-using Logic.Ext.EVE;
 
 namespace MQTTSubscribe
 {
@@ -26,6 +25,24 @@ namespace MQTTSubscribe
         string _prefix;
         int _everyseconds;
         System.Timers.Timer every;
+
+        /// <summary>
+        /// Settings come from the widget parameter's customData, one key per argument name
+        /// (componentToSubscribe is a parameter id); the broker's thread sends the subscription.
+        /// </summary>
+        public Subscriber(EVEParameter componentToSubscribe, string brokerID, string topic, string prefix)
+        {
+            _componentToSubscribe = componentToSubscribe;
+            _brokerID = brokerID;
+            _broker = SubscribeBroker.getBroker(brokerID);
+            _topic = topic;
+            _prefix = prefix;
+            SubscribeBroker.PendingSubscription ps = new SubscribeBroker.PendingSubscription();
+            ps.Topic = new string[] { _topic };
+            ps.qosLevels = new byte[] { MqttMsgBase.QOS_LEVEL_EXACTLY_ONCE };
+            ps.cb = Client_MqttMsgPublishReceived;
+            _broker.pendingSubscriptions.Enqueue(ps);
+        }
 
         /// <summary>
         /// Runs on the client's receive thread, not the automation thread.

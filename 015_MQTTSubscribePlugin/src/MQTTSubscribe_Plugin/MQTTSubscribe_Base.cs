@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Timers;
-using EVEManagerNS;
-using EVE.Devices;
 using Logic.Components.EVE;
 using GarvoTix;
 using uPLibrary.Networking.M2Mqtt;

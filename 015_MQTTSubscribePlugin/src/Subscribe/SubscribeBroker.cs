@@ -36,6 +36,11 @@ namespace Subscribe
 
         public ConcurrentQueue<Message> messages = new ConcurrentQueue<Message>();
         public ConcurrentQueue<PendingSubscription> pendingSubscriptions = new ConcurrentQueue<PendingSubscription>();
+        /// <summary>
+        /// Subscriptions already sent; the clean session drops them, so they are sent again after
+        /// every reconnect.
+        /// </summary>
+        List<PendingSubscription> subscribed = new List<PendingSubscription>();
         public class PendingSubscription
         {
             public string[] Topic;
@@ -124,6 +129,9 @@ namespace Subscribe
                             // Writes true when not connected, i.e. the inverse of IsConnected.
                             EVEstatus.updateValue(!client.IsConnected);   
                         }
+                            if (client.IsConnected)
+                                foreach (PendingSubscription done in subscribed)
+                                    client.Subscribe(done.Topic, new byte[] { MqttMsgBase.QOS_LEVEL_EXACTLY_ONCE });
                           }))();
                             periodo_reconnect = 1000;
                         }
@@ -154,6 +162,7 @@ namespace Subscribe
                             // Every topic is subscribed at exactly-once QoS; ps.qosLevels is not
                             // used and only one QoS entry is passed for the array.
                             client.Subscribe(topics, new byte[] { MqttMsgBase.QOS_LEVEL_EXACTLY_ONCE });
+                            subscribed.Add(ps);
                         }
                     }
                 }

@@ -1,4 +1,3 @@
-using bus_channel.Bridges;
 using bus_channel.Message;
 using Newtonsoft.Json.Linq;
 using System.Collections.Generic;

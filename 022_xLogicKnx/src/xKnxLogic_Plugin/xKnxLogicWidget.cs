@@ -55,7 +55,7 @@ namespace xKnxLogic_Plugin
                 if (!Directory.Exists(configDir))
                     Directory.CreateDirectory(configDir);
 
-                string debugConfigFile = configDir + "\\" + "DebugKnx2.txt";
+                string debugConfigFile = Path.Combine(configDir, "DebugKnx2.txt");
 
                 // If DebugKnx2.txt exists, its broker and port override the gateway settings; a
                 // bad or unreadable file is logged and the defaults are kept.

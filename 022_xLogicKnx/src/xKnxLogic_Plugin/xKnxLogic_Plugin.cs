@@ -56,8 +56,8 @@ namespace xKnxLogic_Plugin
 
             version = readPropertyFromJson("xKnxLogic", "version");
             iconPath = readPropertyFromJson("xKnxLogic", "icon");
-            initScript = readPropertyFromJson("lightsaver", "initscript");
-            configScript = readPropertyFromJson("lightsaver", "configscript");
+            initScript = readPropertyFromJson("xKnxLogic", "initscript");
+            configScript = readPropertyFromJson("xKnxLogic", "configscript");
 
 
             // sample detail configuration form

@@ -37,6 +37,15 @@ namespace xKnxLogic_Plugin
         }
 
         /// <summary>
+        /// The bus channel this driver works with; traffic itself goes through the mediator.
+        /// </summary>
+        public bus_channel.ibus_channel _bus;
+        public override void AddBusChannel(bus_channel.ibus_channel bus)
+        {
+            _bus = bus;
+        }
+
+        /// <summary>
         /// Throws if AddParam was never called, since both maps are still null then.
         /// </summary>
         public void Stop()

@@ -8,6 +8,7 @@ namespace Logic.Components
     {
         public EVEParameter mainComponent = null;
         public static List<WidgetBase> widgetList = new List<WidgetBase>();
+        public static EdenLogicParser el = new EdenLogicParser();
 
         public EVEParameter searchByParameterId(int id)
         {

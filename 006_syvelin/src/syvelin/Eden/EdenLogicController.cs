@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using syvelin.Tools;
 
 namespace syvelin.Eden
 {
@@ -436,8 +435,9 @@ namespace syvelin.Eden
         /**
          * Ack by Command
          */
-        private void onCommandLogic(IEdenLogicParser sender, IEdenLogicFrame source, string senderCommand, uint parameterID, int mid, string strCommandType, JSONNode jsonArgs)
+        private void onCommandLogic(IEdenLogicParser sender, IEdenLogicFrame source, string senderCommand, uint parameterID, int mid, string strCommandType, Dictionary<string, object> dictArgs)
         {
+            JSONNode jsonArgs = dictArgs != null ? JSON.Parse(Newtonsoft.Json.JsonConvert.SerializeObject(dictArgs)) : null;
             try
             {
                 /* Require valid args */
@@ -530,8 +530,9 @@ namespace syvelin.Eden
         /**
          * Ack by Command
          */
-        private void onCommandReturnLogic(IEdenLogicParser sender, IEdenLogicFrame source, string senderCommand, uint parameterID, int mid, string strCommandType, JSONNode jsonArgs)
+        private void onCommandReturnLogic(IEdenLogicParser sender, IEdenLogicFrame source, string senderCommand, uint parameterID, int mid, string strCommandType, Dictionary<string, object> dictArgs)
         {
+            JSONNode jsonArgs = dictArgs != null ? JSON.Parse(Newtonsoft.Json.JsonConvert.SerializeObject(dictArgs)) : null;
             try
             {
                 /* Require valid args */

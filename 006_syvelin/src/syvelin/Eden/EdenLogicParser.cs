@@ -415,7 +415,7 @@ namespace syvelin.Eden
                                 }
 
                                 // Unknown Command, let user deal with it!
-                                var queue = new EdenLogicFrame(mid, strCmdType, jsonArgs != null ? jsonArgs.ToString() : "{}", "", m_msExpiringFrameTime);
+                                var queue = new EdenLogicFrame(mid, strCmdType, jsonArgs != null ? Newtonsoft.Json.JsonConvert.SerializeObject(jsonArgs) : "{}", "", m_msExpiringFrameTime);
 
                                 if (m_onSendAckMessageCallback != null)
                                 {

@@ -5,7 +5,7 @@ using System.Net.Sockets;
 using System.Threading;
 
 using ICSharpCode.SharpZipLib.Zip;
-using syvelin.Storage.Data;
+using static syvelin.Storage.Data;
 
 using System.Drawing.Imaging;
 using Newtonsoft.Json;

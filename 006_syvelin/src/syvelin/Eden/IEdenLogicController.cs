@@ -1,4 +1,3 @@
-using syvelin.Tools;
 
 namespace syvelin.Eden
 {

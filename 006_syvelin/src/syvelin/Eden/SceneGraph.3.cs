@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using syvelin.Storage;
-using syvelin.Storage.Data;
+using static syvelin.Storage.Data;
 
 namespace syvelin.Eden
 {

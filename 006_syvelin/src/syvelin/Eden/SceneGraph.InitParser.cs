@@ -3,7 +3,6 @@ using System.Linq;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Threading;
-using syvelin.Eden.Utils;
 
 namespace syvelin.Eden {
     public partial class SceneGraph {

@@ -435,6 +435,22 @@ namespace syvelin.Eden
 			}
 		}
 
+		public void QueryFileSize(string strFile)
+		{
+			try
+			{
+				Frame oFrame = new Frame();
+
+				oFrame.SetAsString(strFile);
+				oFrame.SetFrameScope(EProtocolDataFrameScope.Read);
+				oFrame.SetParameterID(1010026);
+				m_command.AddFrameToQueue(oFrame);
+			}catch(Exception e)
+			{
+				Console.WriteLine(e);
+			}
+		}
+
 		public void QueryDbChange(string strMd5ServerFile, string strServerFile)
 		{
 			try

@@ -24,6 +24,8 @@ namespace syvelin.Storage
                 string strXmlEVE = "";
                 try
                 {
+                    // The project file is the JSON the server hands out (EVE.JSONUtils.Root).
+                    strXmlEVE = System.IO.File.ReadAllText(pathDb);
                 }
                 catch (Exception E)
                 {

@@ -65,7 +65,7 @@ namespace WeekTimer_Plugin.WeekTimer
                 {
                     if (mainComponent.parameterID == parameterID)
                     {
-                        parseMessage(parameterID, mid, strCommandType, jsonArgs.ToString());
+                        parseMessage(parameterID, mid, strCommandType, JsonConvert.SerializeObject(jsonArgs));
                     }
                 }
                 catch (Exception ex)
@@ -363,7 +363,7 @@ namespace WeekTimer_Plugin.WeekTimer
         {
             foreach (widgetFunction baseFunction in baseObject.widgets)
             {
-
+                if (baseFunction != this) baseFunction.deactivate();
             }
 
             activateTimers();

@@ -1,6 +1,4 @@
-using SX.WebCore.MVCWebChat.Plugin;
 using GarvoTix.libs;
-using sx.lib;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
 using System.Collections.Concurrent;

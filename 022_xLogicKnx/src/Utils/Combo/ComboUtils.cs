@@ -1,7 +1,5 @@
 using Logic;
-using Logic.Components.Abstracts;
 using Logic.Components.EVE;
-using Logic.Virtual;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System.Linq;

@@ -1,4 +1,3 @@
-using bus_channel.Bridges;
 using Newtonsoft.Json.Linq;
 
 namespace bus_channel.Message

@@ -214,7 +214,7 @@ namespace xknx.mediator
                             else if (eveParam is EVEByte)
                             {
                                 (eveParam as EVEByte).updateValue(
-                                    (((EVEByte)eveParam).GetIndexFromComboValue(val.ToString())), true);
+                                    (ComboUtils.GetIndexFromComboValue((EVEByte)eveParam, val.ToString())), true);
                             }
                             else
                                 eveParam.updateValue(val, true);
@@ -293,7 +293,7 @@ namespace xknx.mediator
                             else if (eveParam is EVEByte)
                             {
                                 (eveParam as EVEByte).updateValue(
-                                    (((EVEByte)eveParam).GetIndexFromComboValue(val.ToString())), true);
+                                    (ComboUtils.GetIndexFromComboValue((EVEByte)eveParam, val.ToString())), true);
                             }
                             else
                                 eveParam.updateValue(val, true);

@@ -13,6 +13,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Xml;
+using Console = System.Console;
 
 namespace EVE.Components.EVE
 {
@@ -258,6 +259,12 @@ namespace EVE.Components.EVE
             //la fine di tutti i download risulta a true
             if (iDonwload.isEnd)
             {
+                // A failed download is not asked again, so it cannot loop.
+                if (iDonwload.error != EError.NoError)
+                {
+                    Console.WriteLine("Project download failed: " + iDonwload.errorInfo);
+                    return;
+                }
                 // verifico md5
                 eve.QueryDbMd5();
             }
@@ -621,7 +628,7 @@ namespace EVE.Components.EVE
                     if (parametersAlreadyReceived)
                         return;
 
-                    string ExePath = Path.GetDirectoryName(Assembly.GetEntryAssembly().Location);
+                    string ExePath = PlugIn.exeFolder();
                     string projFolder = Path.Combine(ExePath, "project");
                     string dbPath = Path.Combine(projFolder, "db.eve");
                     // The local database is always <exe folder>/project/db.eve, the same file that
@@ -631,11 +638,12 @@ namespace EVE.Components.EVE
                     {
                         String md5_remote = iFrame.GetAsString();
                         // Any difference in the hash string, including letter case, starts a
-                        // download. Its end triggers a new MD5 query, and that loop ends when the
-                        // hashes match.
+                        // download. Its successful end triggers a new MD5 query, which then finds
+                        // the hashes matching.
                         if (md5_remote != md5_local)
                         {
                             Console.WriteLine("Start download project");
+                            Directory.CreateDirectory(projFolder);
                             eve.QueryDownloadConfiguration(dbPath, "00000000000000000000000000000000");
                         }
                         else
@@ -879,6 +887,10 @@ namespace EVE.Components.EVE
                             }
 
                             string pType = rootPL.Name;
+                            // An id already created from the project keeps its component, so the
+                            // second Add cannot throw and skip the queries below.
+                            if (searchComponentByParameterID(parameterid) != null)
+                                pType = "";
                             // The XML element name selects the component class, mirroring the
                             // project "type" switch above.
                             switch (pType)
@@ -1075,6 +1087,8 @@ namespace EVE.Components.EVE
                                     componentList.Add(component);
                                     component.subComponentOf = eveBase;
                                     break;
+                                case "":
+                                    break;
                                 default:
                                     Console.WriteLine("Non gestito: " + rootPL.Name);
                                     break;
@@ -1085,6 +1099,10 @@ namespace EVE.Components.EVE
                             // These three queries are sent for every listed id, including element
                             // names that were not handled and so created no component.
                             eve.QueryParameterSettings((uint)parameterid);
+                            // The id waits for its value like the ids of ID_EVE_PARAMETER_READY,
+                            // so OnComponentsDataReady also fires after this list.
+                            if (!parametersAlreadyReceived)
+                                infoArrived.Add(parameterid.ToString());
                             eve.QueryParameterReady((uint)parameterid);
 
 

@@ -51,7 +51,8 @@ namespace Logic.Components.EVE
             if (newValue.ToString().ToUpper() != value.ToString() || sendIfEqual)
             {
                 value = newValue;
-                EVEBase.oEve.eve.SendParameterValueAsByte((uint)parameterID, Convert.ToByte(value), false);
+                string text = value.ToString().ToUpper();
+                EVEBase.oEve.eve.SendParameterValueAsByte((uint)parameterID, text == "TRUE" ? (byte)1 : (text == "FALSE" ? (byte)0 : Convert.ToByte(value)), false);
             }
             outputs[0].setValue(value);
             content = value.ToString();

@@ -143,9 +143,8 @@ namespace Logic.Components.EVE
                 EVEBase.oEve.eve.SendParameterValueAsString((uint)parameterID, s, physical);
                 return;
             }
-            // Type.Name of System.Single is "Single", so a boxed float does not enter this branch
-            // and goes out through the plain ToString path below.
-            if (newValue.GetType().Name == "Float")
+            // Floats go out with "F" and the invariant culture, e.g. 21.5f as "21.50".
+            if (newValue.GetType().Name == "Single")
             {
                 value = ((float)newValue).ToString("F", CultureInfo.InvariantCulture);
                 string s = (string)value;

@@ -202,8 +202,8 @@ namespace Logic.Components.EVE
                 double normalized = ((newval - min) / (max - min));
                 val = Convert.ToSingle(normalized);
                 // The server always receives the normalized value, e.g. 20 in 10..30 goes out as
-                // 0.5; the send always passes true whatever physical was.
-                EVEBase.oEve.eve.SendParameterValueAsFloat((uint)parameterID, val, true);
+                // 0.5.
+                EVEBase.oEve.eve.SendParameterValueAsFloat((uint)parameterID, val, physical);
             }
         }
 
@@ -226,7 +226,7 @@ namespace Logic.Components.EVE
         }
 
 
-        public override void busChangeValue(object newVal, Component.eChangeType changeType)
+        public override void busChangeValue(object newVal, GarvoTix.Component.eChangeType changeType)
         {
             syvelin.Eden.Frame fr = (syvelin.Eden.Frame)newVal;
             // Scales the normalized frame back to the real range; 0.25 in 10..30 gives 0.25 × 20 +

@@ -1,5 +1,4 @@
 using GarvoTix;
-using GarvoTix.Interfaces;
 using Newtonsoft.Json;
 using SQLite;
 using System;

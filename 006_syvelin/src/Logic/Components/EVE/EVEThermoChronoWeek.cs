@@ -68,10 +68,12 @@ namespace Logic.Components.EVE
             // always goes out as non-physical.
             if ((newValue.ToString().ToUpper() != this.value.ToString()) || sendIfEqual == true)
             {
+                // The parameter is BinaryData: the mode goes out as the first byte of the week it
+                // holds. Convert.ToByte fails for text that is not a number from 0 to 255.
+                byte[] week = this.value is byte[] ? (byte[])((byte[])this.value).Clone() : new byte[1];
                 value = newValue;
-                // Convert.ToByte fails for text that is not a number from 0 to 255 and for a byte
-                // array.
-                EVEBase.oEve.eve.SendParameterValueAsByte((uint)parameterID, Convert.ToByte(value), false);
+                week[0] = Convert.ToByte(value);
+                EVEBase.oEve.eve.SendParameterValueAsArray((uint)parameterID, week, false);
             }
 
             outputs[0].setValue(this.value);

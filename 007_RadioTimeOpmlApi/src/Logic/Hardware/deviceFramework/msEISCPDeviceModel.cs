@@ -1242,12 +1242,11 @@ namespace Logic.Hardware.deviceFramework
 
         public void threadServer(syvelinThread thread)
         {
-            // The server is created, started and subscribed on this worker thread, so Init never
-            // blocks on the connection. Messages arriving between Start and the subscription below
-            // reach no handler here.
+            // The server is created, subscribed and started on this worker thread, so Init never
+            // blocks on the connection.
             _server = new msEISCPServer(_ip, _port, _model);
-            _server.Start();
             _server.onMessage += onMessageArrived;
+            _server.Start();
 
             // The loop keeps this thread alive while WaitForExit returns true. The server object
             // lives on after the thread ends.

@@ -20,7 +20,8 @@ namespace LogicServer.Plugins.ForceTimer
         public TimerItem(EVEParameter p, DateTime start,DateTime stop ,string value)
         {
             
-            // The delegate is stored once, so the same instance is both added and removed.
+            // The validator is static, so the delegate of the item built at the end equals the one
+            // added at the start (each minute tick builds new items) and is removed.
             validate = validateTimerChange;
 
             this._component = p;
@@ -41,10 +42,9 @@ namespace LogicServer.Plugins.ForceTimer
         /// </summary>
         public void checkTimerOperation()
         {
-            // t.Seconds is only the seconds component, so a start 30.5 s ahead gives 30 and counts
-            // as inside the window. A start 1 min 5 s ahead fails the 60 s limit.
+            // Fires on the tick that falls within the 60 s before the start (or the stop).
             TimeSpan t = _start-DateTime.Now;
-            if ((t <= TimeSpan.FromSeconds(60)) && (t.Seconds >= 0))
+            if ((t <= TimeSpan.FromSeconds(60)) && (t.TotalSeconds >= 0))
             {
                 _component.updateValue(_value);
                 // Called on every check that falls in the window, so repeated checks within the
@@ -53,7 +53,7 @@ namespace LogicServer.Plugins.ForceTimer
             }
 
             t = _stop - DateTime.Now;
-            if ((t <= TimeSpan.FromSeconds(60)) &&(t.Seconds>=0))
+            if ((t <= TimeSpan.FromSeconds(60)) &&(t.TotalSeconds>=0))
             {
                 _component.validateChangeRemove(validate);
             }
@@ -62,7 +62,7 @@ namespace LogicServer.Plugins.ForceTimer
         /// <summary>
         /// Always returns false for every proposed change while it is registered.
         /// </summary>
-        private bool validateTimerChange(Component c, ref object value)
+        private static bool validateTimerChange(Component c, ref object value)
         {
             return (false);
         }

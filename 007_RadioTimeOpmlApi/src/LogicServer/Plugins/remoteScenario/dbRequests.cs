@@ -193,13 +193,14 @@ namespace LogicServer.Plugins.remoteScenario
 
         /// <summary>
         /// Expects r to be a JSON array of objects with pid and value fields; each element becomes
-        /// one item in the same order. Invalid JSON or a non-array throws, since nothing here
-        /// catches it.
+        /// one item in the same order. An empty r (no scenario stored) gives an empty list. Invalid
+        /// JSON or a non-array throws, since nothing here catches it.
         /// </summary>
         public List<global::remoteScenario.remoteScenarioItem> recordToScenarioItemList(string r)
         {            
             dynamic jsomObject = JsonConvert.DeserializeObject<dynamic>(r);
             List<global::remoteScenario.remoteScenarioItem> output = new List<global::remoteScenario.remoteScenarioItem>();
+            if (jsomObject != null)
             foreach (dynamic item in jsomObject)
             {                                
                 string _componentUID = item.pid;

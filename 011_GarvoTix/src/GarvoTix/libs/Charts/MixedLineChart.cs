@@ -119,11 +119,6 @@ namespace GarvoTix.libs.Charts
 		}
 	}
 	
-	/// <summary>
-	/// Codes written to the JSON are a row letter (l, m, u) and a column letter (l, c, r).
-	/// </summary>
-	public enum textAnchor { LowerCenter, LowerLeft, LowerRight, MiddleCenter, MiddleLeft, MiddleRight, UpperCenter, UpperLeft, UpperRight }
-	public enum textStyle { Normal, Italic, Bold, BoldItalic }
 	
 	public class Text
 	{

@@ -23,30 +23,6 @@ namespace RadioTimeOpmlApi.com.radiotime.services
     public delegate void Tuner_TuneCompletedEventHandler(object sender, Tuner_TuneCompletedEventArgs e);
 }
 
-namespace RoomBooking
-{
-    public enum ECalendarServiceType
-    {
-        Google,
-        Exchange,
-        MicrosoftGraph,
-        BookedScheduler,
-        Unknown,
-
-    }
-}
-
-namespace UDPClientDebugger
-{
-    public enum EUDPMessageType
-    {
-        Message,
-        Error,
-        Timeout,
-    }
-    public delegate void UDPServerEvent(string message, UDPClientDebugger.EUDPMessageType eMessageType);
-}
-
 namespace fastJSON
 {
     public delegate object Deserialize(string data);
@@ -57,52 +33,6 @@ namespace fastJSON
         public Reflection.GenericGetter Getter;
     }
     public delegate string Serialize(object data);
-}
-
-namespace jalrovex.booked
-{
-    public enum EmsBookedAttributeCategoryID
-    {
-        Reservation = 1,
-        Resource = 4,
-        ResourceType = 5,
-        User = 2,
-        Unknown = -1
-    }
-    public enum EmsBookedAttributeType
-    {
-        Checkbox = 4,
-        MultiLine = 2,
-        SelectList = 3,
-        SingleLine = 1,
-        Unknown = -1
-    }
-    public enum EmsMonthlyType
-    {
-        dayOfMonth,
-        dayOfWeek,
-        Null
-    }
-    public enum EmsRecurrenceRuleType
-    {
-        daily,
-        monthly,
-        none,
-        weekly,
-        yearly
-    }
-    public enum EmsReminderIntervalType
-    {
-        hours,
-        minutes,
-        days,
-        unknown
-    }
-
-    public interface msIBookedRequest
-    {
-        string Serialize();
-    }
 }
 
 namespace msEiscp.Core

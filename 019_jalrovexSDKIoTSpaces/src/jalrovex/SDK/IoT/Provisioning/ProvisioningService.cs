@@ -11,6 +11,8 @@ namespace jalrovex.SDK.IoT.Provisioning {
     /// </summary>
     public class ProvisioningService {
 
+        public static string ServiceURL { get; set; } = "https://iot.cloud-host.example/provisioning_service/api/v1/";
+
         public enum ProvisioningItemType {
             EVE_SERVER,
             EVE_SERVER_MODULE,
@@ -40,7 +42,7 @@ namespace jalrovex.SDK.IoT.Provisioning {
 
                     // The call blocks on the async post. Network errors are not caught here, so
                     // they reach the caller as exceptions.
-                    HttpResponseMessage postResult = httpClient.PostAsync ( "https://iot.cloud-host.example/provisioning_service/api/v1/connect/devices", new StringContent ( postJson.ToString (), Encoding.UTF8, "application/json" ) ).GetAwaiter ().GetResult ();
+                    HttpResponseMessage postResult = httpClient.PostAsync ( ServiceURL + "connect/devices", new StringContent ( postJson.ToString (), Encoding.UTF8, "application/json" ) ).GetAwaiter ().GetResult ();
                     // Any non-2xx status gives null, so the caller cannot tell a rejection from
                     // bad input.
                     if ( postResult != null && postResult.IsSuccessStatusCode ) {
@@ -73,7 +75,7 @@ namespace jalrovex.SDK.IoT.Provisioning {
 
                     // This differs from device provisioning only in the endpoint and the added
                     // device_id.
-                    HttpResponseMessage postResult = httpClient.PostAsync ( "https://iot.cloud-host.example/provisioning_service/api/v1/connect/modules", new StringContent ( postJson.ToString (), Encoding.UTF8, "application/json" ) ).GetAwaiter ().GetResult ();
+                    HttpResponseMessage postResult = httpClient.PostAsync ( ServiceURL + "connect/modules", new StringContent ( postJson.ToString (), Encoding.UTF8, "application/json" ) ).GetAwaiter ().GetResult ();
                     if ( postResult != null && postResult.IsSuccessStatusCode ) {
                         string resultContent = postResult.Content.ReadAsStringAsync ().GetAwaiter ().GetResult ();
                         return JsonConvert.DeserializeObject<ProvisioningData> ( resultContent );
@@ -113,7 +115,7 @@ namespace jalrovex.SDK.IoT.Provisioning {
                         ["certificate"] = "YOUR_PROVISIONING_CERTIFICATE"
                     };
 
-                    HttpResponseMessage postResult = httpClient.PostAsync ( "https://iot.cloud-host.example/provisioning_service/api/v1/connect/services", new StringContent ( postJson.ToString (), Encoding.UTF8, "application/json" ) ).GetAwaiter ().GetResult ();
+                    HttpResponseMessage postResult = httpClient.PostAsync ( ServiceURL + "connect/services", new StringContent ( postJson.ToString (), Encoding.UTF8, "application/json" ) ).GetAwaiter ().GetResult ();
                     if ( postResult != null && postResult.IsSuccessStatusCode )
                         return true;
                     else

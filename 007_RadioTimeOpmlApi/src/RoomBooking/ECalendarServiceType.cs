@@ -1,0 +1,12 @@
+namespace RoomBooking
+{
+    public enum ECalendarServiceType
+    {
+        Google,
+        Exchange,
+        MicrosoftGraph,
+        BookedScheduler,
+        Unknown,
+
+    }
+}

@@ -1,0 +1,7 @@
+namespace jalrovex.booked
+{
+    public interface msIBookedRequest
+    {
+        string Serialize();
+    }
+}

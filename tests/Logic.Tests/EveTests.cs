@@ -1,0 +1,227 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using GarvoTix;
+using Logic.Components.EVE;
+using syvelin;
+using syvelin.Eden;
+using Xunit;
+
+namespace Logic.Tests
+{
+    [Collection("EVE")]
+    public class EveTests
+    {
+        [Fact]
+        public void EveBase_connects_downloads_the_project_and_mirrors_every_parameter()
+        {
+            using (EveStandIn eve = EveStandIn.Start())
+            {
+                eve.StartEveBase();
+                Assert.True(eve.WaitReady(), "EVEComponentsDataReady did not fire");
+
+                Assert.Equal(File.ReadAllText(Path.Combine(EveStandIn.TestDir, "project.json")), File.ReadAllText(EveStandIn.LocalProjectFile));
+                Assert.Equal(eve.Server.Parameters.Count, eve.EveBase.subComponents.toList().Count);
+                Assert.IsType<EVESwitch>(eve.Parameter(1));
+                Assert.IsType<EVESwitchRelease>(eve.Parameter(2));
+                Assert.IsType<EVESlider>(eve.Parameter(3));
+                Assert.IsType<EVEColor>(eve.Parameter(4));
+                Assert.IsType<EVEByte>(eve.Parameter(5));
+                Assert.IsType<EVEShutter>(eve.Parameter(6));
+                Assert.IsType<EVEThermo>(eve.Parameter(7));
+                Assert.IsType<EVEThermoChronoWeek>(eve.Parameter(8));
+                Assert.IsType<EVEHDScene>(eve.Parameter(9));
+                Assert.IsType<EVEVRScene>(eve.Parameter(10));
+                Assert.IsType<EVEAlert>(eve.Parameter(11));
+                Assert.IsType<EVETuner>(eve.Parameter(12));
+                Assert.IsType<EVEInfo>(eve.Parameter(14));
+            }
+        }
+
+        [Fact]
+        public void Values_set_on_the_server_reach_the_components_and_written_values_reach_the_server()
+        {
+            using (EveStandIn eve = EveStandIn.Start())
+            {
+                eve.StartEveBase();
+                Assert.True(eve.WaitReady());
+
+                eve.Set(1, "on");
+                eve.Set(3, "0.25");
+                eve.Set(14, "Buongiorno");
+                Assert.True(EveStandIn.WaitFor(() => eve.Parameter(1).getValueAsString() == "TRUE"), "switch");
+                Assert.True(EveStandIn.WaitFor(() => eve.Parameter(3).getValueAsDouble() == 25), "slider");
+                Assert.True(EveStandIn.WaitFor(() => eve.Parameter(14).getValueAsString() == "Buongiorno"), "info");
+
+                ((EVESwitch)eve.Parameter(1)).updateValue(false, false);
+                Assert.NotNull(eve.WaitWrite(1, v => v == "0"));
+                ((EVEInfo)eve.Parameter(14)).updateValue("Buonasera");
+                Assert.NotNull(eve.WaitWrite(14, v => v == "Buonasera"));
+            }
+        }
+
+        [Fact]
+        public void Slider_week_thermostat_and_alert_writes_keep_the_parameter_wire_type()
+        {
+            using (EveStandIn eve = EveStandIn.Start())
+            {
+                eve.StartEveBase();
+                Assert.True(eve.WaitReady());
+
+                ((EVESlider)eve.Parameter(3)).updateValue(75, false);
+                EveServer.Written slider = eve.WaitWrite(3);
+                Assert.NotNull(slider);
+                Assert.Equal(EveServer.Scope.Response, slider.scope);   // not sent as physical
+                Assert.Equal("0.75", slider.value);
+
+                eve.Set(8, "0 21 21.5");
+                Assert.True(EveStandIn.WaitFor(() => eve.Parameter(8).value is byte[]));
+                ((EVEThermoChronoWeek)eve.Parameter(8)).updateValue(1, false);
+                Assert.NotNull(eve.WaitWrite(8, v => v.StartsWith("01 00 00 A8 41")));  // mode 1, then 21.0f
+                Assert.Equal(EveServer.EValue.BinaryData, eve.Server.GetParameter(8).value.type);
+
+                eve.Set(11, "0");
+                Assert.True(EveStandIn.WaitFor(() => eve.Parameter(11).getValueAsString() == "0"));
+                ((EVEAlert)eve.Parameter(11)).updateValue("TRUE", (Message)null);
+                Assert.NotNull(eve.WaitWrite(11, v => v == "1"));
+            }
+        }
+
+        [Fact]
+        public void A_second_start_with_the_downloaded_project_builds_each_parameter_once_and_gets_ready()
+        {
+            using (EveStandIn eve = EveStandIn.Start())
+            {
+                eve.StartEveBase();
+                Assert.True(eve.WaitReady());
+            }
+            // The project is now local: components come from it first and again from the server list.
+            using (EveStandIn eve = EveStandIn.Start())
+            {
+                eve.StartEveBase(keepLocalProject: true);
+                Assert.True(eve.WaitReady(), "EVEComponentsDataReady did not fire");
+                Assert.Equal(eve.Server.Parameters.Count, eve.EveBase.subComponents.toList().Count);
+                Assert.IsType<EVESwitch>(eve.Parameter(13));
+            }
+        }
+
+        [Fact]
+        public void Broadcast_getinfo_is_answered_through_the_server()
+        {
+            using (EveStandIn eve = EveStandIn.Start())
+            {
+                eve.StartEveBase();
+                Assert.True(eve.WaitReady());
+
+                eve.Server.Broadcast("42|app|getinfo|id=EVE Base");
+                string answer = eve.Server.WaitBroadcast("42|logic|answerGetInfo|", 10000);
+                Assert.NotNull(answer);
+            }
+        }
+
+        [Fact]
+        public void Client_sdk_finds_the_server_loads_the_scene_and_dispatches_values_both_ways()
+        {
+            using (EveStandIn eve = EveStandIn.Start())
+            {
+                TcpClientEveConnector connector = new TcpClientEveConnector();
+                connector.QueryEveConnectionAddressAsync(EveStandIn.User, EveStandIn.Password, (ushort)eve.Port, new[] { "127.0.0.1" }, System.Net.Sockets.AddressFamily.InterNetwork, eve.Server.LicenseID);
+                Assert.True(connector.WaitEveConnectionAddressResponse(10000));
+                Assert.Equal("127.0.0.1:" + eve.Port, connector.eveConnectionResponse);
+                connector.CancelEveConnectionAddressAsync();
+
+                EveClient client = new EveClient();
+                ManualResetEvent sceneReady = new ManualResetEvent(false);
+                client.onSceneReadyCallback = sender => sceneReady.Set();
+                try
+                {
+                    client.Start("127.0.0.1", (ushort)eve.Port, EveStandIn.User, EveStandIn.Password);
+                    Assert.True(sceneReady.WaitOne(20000), "scene not loaded");
+                    Assert.Equal("admin", client.scene.name);
+                    SceneGraph.Switch light = (SceneGraph.Switch)client.scene.components["1"][0];
+
+                    eve.Set(1, "on");
+                    Assert.True(EveStandIn.WaitFor(() => light.value == 1), "value from the server");
+
+                    light.SetValue((byte)0);
+                    client.DispatchNodeValue(light);
+                    Assert.NotNull(eve.WaitWrite(1, v => v == "0"));
+                }
+                finally
+                {
+                    client.Stop();
+                }
+            }
+        }
+
+        [Fact]
+        public void A_wrong_password_leaves_the_connection_failed()
+        {
+            using (EveStandIn eve = EveStandIn.Start())
+            {
+                TcpClient client = new TcpClient(TcpClient.EType.Command);
+                ManualResetEvent done = new ManualResetEvent(false);
+                client.onCompletedCallback += (sender, info) => done.Set();
+                client.Start("127.0.0.1", (ushort)eve.Port, EveStandIn.User, "wrong");
+                Assert.True(done.WaitOne(5000));
+                Assert.Equal(TcpClient.EState.Failed, client.state);
+                Assert.False(client.isReady);
+                client.Stop();
+            }
+        }
+
+        [Fact]
+        public void Frame_keeps_small_values_in_the_header_and_big_values_after_it()
+        {
+            Frame small = new Frame();
+            small.SetAsFloat(21.5f);
+            Assert.True(small.isSmall);
+            Assert.Equal(9u, small.bufferSize);
+            Assert.Equal(21.5f, small.GetAsFloat());
+
+            Frame big = new Frame();
+            big.SetAsString("città");
+            Assert.False(big.isSmall);
+            Assert.Equal(7u, big.dataSize);                 // UTF-8 bytes + the trailing \0
+            Assert.Equal(9u + 7u, big.bufferSize);
+            Assert.Equal("città", big.GetAsObject());
+
+            Frame d = new Frame();
+            d.SetAsDouble(1.25);
+            Assert.False(d.isSmall);
+            Assert.Equal(1.25, d.GetAsDouble());
+        }
+
+        [Fact]
+        public void Frame_id_is_20_bits_and_scope_type_and_id_share_the_header_nibbles()
+        {
+            Frame f = new Frame();
+            f.SetAsUChar(7);
+            f.SetFrameScope(EProtocolDataFrameScope.WriteVisual);
+            f.SetParameterID(0xFFFFF);
+            Assert.Equal(0xFFFFFu, f.parameterID);
+            Assert.Equal(EValue.UChar, f.typeValue);
+            Assert.Equal(EProtocolDataFrameScope.WriteVisual, f.scope);
+
+            f.SetParameterID(0x1234567);                     // bits above 20 are dropped
+            Assert.Equal(0x34567u, f.parameterID);
+            Assert.Equal(EValue.UChar, f.typeValue);
+            Assert.Equal((byte)7, f.GetAsUChar());
+        }
+
+        [Fact]
+        public void Frame_header_with_a_wrong_checksum_is_refused()
+        {
+            Frame f = new Frame();
+            f.SetAsUInt(0xA0B0C0);
+            f.SetParameterID(1010025);
+            byte[] header = (byte[])f.bufferPtr.Clone();
+            Assert.True(f.hasValidChk);
+            Assert.Equal(0, new Frame().SetFromHeader(header));
+
+            header[5] ^= 0x10;
+            Assert.Equal(2, new Frame().SetFromHeader(header));
+        }
+    }
+}

@@ -1,0 +1,253 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using GarvoTix;
+using Logic.Components.EVE;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace Logic.Tests
+{
+    /// <summary>
+    /// Recorder, Chart, ChartEnergy, Calculator and RelativeValue: each plug-in is set up as Main does
+    /// (Init, Setup, initAfterConfigLoad) against EVE Base on the EVE stand-in, whose project carries
+    /// the plug-ins' settings in the parameters' customData.
+    /// </summary>
+    [Collection("EVE")]
+    public class RecordingTests
+    {
+        private static string EntryDir
+        {
+            get { return Path.GetDirectoryName(Assembly.GetEntryAssembly().Location); }
+        }
+
+        private static JObject Param(int id, string type, object customData = null)
+        {
+            return new JObject
+            {
+                ["UId"] = id.ToString(),
+                ["type"] = type,
+                ["name"] = "Casa.P" + id,
+                ["usertitle"] = "P" + id,
+                ["customData"] = customData == null ? "" : JObject.FromObject(customData).ToString(Newtonsoft.Json.Formatting.None),
+                ["tags"] = "",
+                ["icons"] = new JArray()
+            };
+        }
+
+        private static string Project(params JObject[] components)
+        {
+            JObject p = JObject.Parse(EveStandIn.DefaultProjectJson);
+            p["Components"] = new JArray(components);
+            return p.ToString();
+        }
+
+        /// <summary>
+        /// EVE Base on the stand-in, then the plug-ins as Main sets them up; EVE Base then reports
+        /// the components ready to them. Databases of the plug-ins named in freshDb start empty.
+        /// </summary>
+        private static EveStandIn StartProgram(string project, PlugIn[] plugins, params string[] freshDb)
+        {
+            SQLite.SQLiteAsyncConnection.ResetPool();
+            foreach (string name in freshDb)
+            {
+                string db = Path.Combine(EntryDir, "plugins", name, "config", "plugindb.sqlite");
+                if (File.Exists(db)) File.Delete(db);
+            }
+            EVESuperBase.searchList.Clear();
+
+            EveStandIn eve = EveStandIn.Start(project);
+            eve.StartEveBase();
+            Assert.True(eve.WaitReady(), "EVE Base not ready");
+            List<Component> added = new List<Component>();
+            foreach (PlugIn plugin in plugins)
+            {
+                plugin.Init();
+                ComponentList list;
+                plugin.Setup(out list);
+                foreach (Component c in list.toList())
+                {
+                    PlugIn.globalComponentList.Add(c);
+                    added.Add(c);
+                }
+            }
+            foreach (Component c in added)
+                c.initAfterConfigLoad(PlugIn.globalComponentList);
+            eve.EveBase.OnComponentsDataReady();
+            return eve;
+        }
+
+        private static T Base<T>(string originalUID) where T : EVESuperBase
+        {
+            T b = (T)PlugIn.globalComponentList.searchOriginalUID(originalUID);
+            Assert.True(EveStandIn.WaitFor(() => b.initCompleted, 20000), originalUID + " did not complete");
+            return b;
+        }
+
+        private static string[] StatValues(string json)
+        {
+            return JObject.Parse(json)["stats"].Select(s => (string)s["value"]).ToArray();
+        }
+
+        [Fact]
+        public void Recorder_records_changes_and_answers_getdata_and_its_settings_page()
+        {
+            string project = Project(
+                Param(20, "text", new { plugin = "Recorder", componentstorecord = "[{\"UId\":\"21\"}]", componentEvent = "None", every = "", everyChange = "true", percentChange = "", absoluteChange = "" }),
+                Param(21, "text"),
+                Param(22, "text", new { datarecording = "true" }));
+            using (EveStandIn eve = StartProgram(project, new PlugIn[] { new Recorder_Plugin.Recorder_Plugin() }, "Recorder"))
+            {
+                Recorder_Plugin.Recorder_Base rb = Base<Recorder_Plugin.Recorder_Base>("Recorder_Base");
+
+                eve.Set(21, "12.5");
+                Assert.True(EveStandIn.WaitFor(() => eve.Parameter(21).getValueAsString() == "12.5"));
+                eve.Set(21, "13");
+                eve.Set(22, "7");
+
+                string today = DateTime.Now.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture);
+                Assert.True(EveStandIn.WaitFor(() => StatValues(rb.getData("EVEInfo21|" + today + "|" + today + "|data|1")).SequenceEqual(new[] { "12.5", "13" })), rb.getData("EVEInfo21|" + today + "|" + today + "|data|1"));
+                // the "datarecording" parameter records itself; the scale multiplies the samples
+                Assert.True(EveStandIn.WaitFor(() => StatValues(rb.getData("EVEInfo22|" + today + "|" + today + "|data|2")).SequenceEqual(new[] { "14" })));
+                Assert.Equal("{\"stats\":[]}", rb.getData("EVEInfo99|" + today + "|" + today + "|data|1"));
+
+                // settings page: pluginconfig saves and switches RecorderOnOff, the switch saves the status
+                Component onOff = PlugIn.globalComponentList.searchUID("RecorderOnOff");
+                rb.updateInfo("{\"configFileVersion\":\"1.0\",\"error\":0,\"description\":\"Recorder_Plugin\",\"pluginStatus\":\"disabled\"}");
+                Assert.Equal("false", onOff.value.ToString().ToLower());
+                Assert.Equal("disabled", (string)JObject.Parse(rb.getInfo())["pluginStatus"]);
+                onOff.updateValue("true");
+                rb.updateComponentFromLogic(onOff);
+                Assert.Equal("enabled", (string)JObject.Parse(rb.getInfo())["pluginStatus"]);
+            }
+        }
+
+        [Fact]
+        public void Recorder_counter_gives_the_rise_of_each_day_and_exports_the_year()
+        {
+            string project = Project(Param(23, "text", new { datarecording = "true", incremental = "true" }));
+            using (EveStandIn eve = StartProgram(project, new PlugIn[] { new Recorder_Plugin.Recorder_Plugin() }, "Recorder"))
+            {
+                Recorder_Plugin.Recorder_Base rb = Base<Recorder_Plugin.Recorder_Base>("Recorder_Base");
+                // counter samples: 100 the evening before, 110 and 125 on the 10th, 130 on the 11th
+                foreach (var s in new[] { Tuple.Create("2024-03-09 22:00:00", 100.0), Tuple.Create("2024-03-10 08:00:00", 110.0), Tuple.Create("2024-03-10 20:00:00", 125.0), Tuple.Create("2024-03-11 09:00:00", 130.0) })
+                    rb.insertQueue.Enqueue(new Recorder.widgetFunction.record { uid = "EVEInfo23", date = DateTime.Parse(s.Item1, CultureInfo.InvariantCulture), val_double = s.Item2 });
+
+                // Month view of a counter: the rise of each day from the last sample before it
+                Assert.True(EveStandIn.WaitFor(() => StatValues(rb.getData("EVEInfo23|2024-03-10|2024-03-12|Month|1")).SequenceEqual(new[] { "25", "5", "0" })), rb.getData("EVEInfo23|2024-03-10|2024-03-12|Month|1"));
+
+                // export?id=Recorder_Base&..&x=from|to|uids: energyTemplate.xls filled with a row per parameter
+                SmartXLS.WorkBook template = new SmartXLS.WorkBook();
+                template.write(Path.Combine(EntryDir, "energyTemplate.xls"));
+                MemoryStream response = new MemoryStream();
+                rb.webPageCommandReply("export", "/export?id=Recorder_Base&v=1&x=01/03/2024|30/04/2024|EVEInfo23", new BinaryWriter(response));
+                byte[] bytes = response.ToArray();
+                string text = Encoding.UTF8.GetString(bytes);
+                Assert.StartsWith("HTTP/1.0 200 OK", text);
+                int body = text.IndexOf("\n\n") + 2;
+                SmartXLS.WorkBook export = new SmartXLS.WorkBook();
+                export.read(new MemoryStream(bytes, body, bytes.Length - body));
+                Assert.Equal("3-2024", export.getText(6, 1));
+                Assert.Equal("4-2024", export.getText(6, 2));
+                Assert.Equal("Casa.P23", export.getText(8, 0));
+                Assert.Equal("30", export.getText(8, 3)); // March of the exported year: 100 -> 130
+            }
+        }
+
+        private static JObject ChartParam(int id, int recorded, string defaultView, string refreshButton)
+        {
+            return Param(id, "text", new
+            {
+                plugin = "chart", data1 = recorded.ToString(), mainChart = "None", dateSelector = "None", view = "None", selector = "None",
+                refreshButton = refreshButton, sum = "None", colorData = "#FF0000", colorText = "#FFFFFF", axis = "Yes", chartMode1 = "Line",
+                updateTime = "0", defaultView = defaultView, dayytext = "W", weekytext = "kWh/settimana", monthytext = "kWh/mese", yearytext = "kWh/anno"
+            });
+        }
+
+        [Fact]
+        public void Chart_draws_the_recorded_week_into_its_widget_on_refresh()
+        {
+            string project = Project(
+                Param(999999, "text"),
+                Param(21, "text", new { datarecording = "true" }),
+                ChartParam(30, 21, "Week", "31"),
+                Param(31, "pulse"));
+            using (EveStandIn eve = StartProgram(project, new PlugIn[] { new Recorder_Plugin.Recorder_Plugin(), new Chart_Plugin.Chart_Plugin() }, "Recorder"))
+            {
+                Base<Chart_Plugin.Chart_Base>("Chart_Base");
+                eve.Set(21, "20");
+                eve.Set(21, "22");
+                eve.Set(31, "1");
+                // the week view with its own axis text
+                Assert.NotNull(eve.WaitWrite(30, v => v.Contains("kWh/settimana")));
+            }
+        }
+
+        [Fact]
+        public void ChartEnergy_draws_production_immission_and_consumption_with_their_colours()
+        {
+            string project = Project(
+                Param(999999, "text"),
+                Param(21, "text", new { datarecording = "true", incremental = "true" }),
+                Param(22, "text", new { datarecording = "true", incremental = "true" }),
+                Param(23, "text", new { datarecording = "true", incremental = "true" }),
+                ChartParam(30, 21, "Day", "None"),
+                ChartParam(32, 22, "Day", "None"),
+                ChartParam(34, 23, "Day", "None"),
+                Param(40, "text", new
+                {
+                    plugin = "chartenergy", productioncolor = "#112233", immissioncolor = "#445566", consumptioncolor = "#778899",
+                    production = "30", immission = "32", consumption = "34", destination = "41", mainChart = "None", selectorInfo = "None",
+                    day = "None", week = "None", month = "None", year = "None", selector = "None"
+                }),
+                Param(41, "text"));
+            using (EveStandIn eve = StartProgram(project, new PlugIn[] { new Recorder_Plugin.Recorder_Plugin(), new Chart_Plugin.Chart_Plugin(), new ChartEnergy_Plugin.ChartEnergy_Plugin() }, "Recorder"))
+            {
+                // drawn once at start, after the chart widgets exist
+                Assert.NotNull(eve.WaitWrite(41, v => v.Contains("11223300") && v.Contains("44556600") && v.Contains("77889900"), 20000));
+            }
+        }
+
+        [Fact]
+        public void Calculator_writes_the_formula_on_a_change_and_on_a_recorder_record()
+        {
+            string project = Project(
+                Param(50, "text"),
+                Param(51, "text", new { datarecording = "true" }),
+                Param(52, "text"),
+                // no onrecordA key: A is read on its changes, B on the Recorder's records
+                Param(53, "text", new { plugin = "Calculator", varA = "50", varB = "51", varC = "None", varD = "None", result = "52", Function = "a+b*2", onrecordB = "true" }));
+            using (EveStandIn eve = StartProgram(project, new PlugIn[] { new Recorder_Plugin.Recorder_Plugin(), new Calculator_Plugin.Calculator_Plugin() }, "Recorder"))
+            {
+                Base<Calculator_Plugin.Calculator_Base>("Calculator_Base");
+                eve.Set(50, "1.5");
+                Assert.True(EveStandIn.WaitFor(() => eve.Parameter(50).getValueAsString() == "1.5"));
+                eve.Set(51, "2");
+                Assert.NotNull(eve.WaitWrite(52, v => v == "5.5"));
+                eve.Set(50, "2.5");
+                Assert.NotNull(eve.WaitWrite(52, v => v == "6.5"));
+            }
+        }
+
+        [Fact]
+        public void RelativeValue_on_a_fresh_database_publishes_the_rise_of_its_interval()
+        {
+            string project = Project(
+                Param(60, "text"),
+                Param(61, "text"),
+                Param(62, "text", new { plugin = "relativevalue", sorgente = "60", year = "None", week = "None", month = "None", day = "None", customizedcounting = "61", custominterval = "1", updateonchange = "false" }));
+            using (EveStandIn eve = StartProgram(project, new PlugIn[] { new RelativeValue_Plugin.RelativeValue_Plugin() }, "RelativeValue"))
+            {
+                Base<RelativeValue_Plugin.RelativeValue_Base>("RelativeValue_Base");
+                eve.Set(60, "100");
+                Assert.NotNull(eve.WaitWrite(61, v => v == "0"));
+                eve.Set(60, "130");
+                Assert.NotNull(eve.WaitWrite(61, v => v == "30"));
+            }
+        }
+    }
+}

@@ -6,6 +6,7 @@
 //   reload                push a system reload (1010003)
 //   list                  print the parameters and their values
 //   quit                  stop
+// It also answers the client SDK's search (EveSearch, UDP 226.0.0.1:17000).
 // Every value a client writes is printed as "WRITE <id> <name> [<scope>] = <value>", broadcast
 // data a client sends as "BROADCAST <text>".
 using System;
@@ -40,6 +41,8 @@ namespace EveServer
 
             Server server = new Server(project) { User = user, Password = password };
             server.Start(port, address);
+            try { server.StartDiscovery(); }
+            catch (Exception e) { Console.WriteLine("search answers off (UDP 17000): " + e.Message); }
             Console.WriteLine("EVE stand-in listening on " + address + ":" + server.Port + " user=" + user + " password=" + password
                 + " project=" + project + " (" + server.Parameters.Count + " parameters)");
             Console.Out.Flush();

@@ -208,6 +208,7 @@ namespace EveServer
         {
             running = false;
             try { listener.Stop(); } catch (Exception) { }
+            if (discovery != null) { try { discovery.Close(); } catch (Exception) { } }
             lock (conns)
             {
                 foreach (Conn c in conns)
@@ -446,6 +447,42 @@ namespace EveServer
             }
             Print("WRITE " + p.id + " " + p.name + " [" + f.scope + "] = " + w.value);
             SendToMonitors(Clone(f, p.id, f.scope == Scope.WriteVisual ? Scope.Physical : Scope.Write), writerMonitor);
+        }
+
+        // ---------------------------------------------------------------- discovery
+
+        private UdpClient discovery;
+
+        /// <summary>
+        /// Answers the client SDK's search (EveSearch): the question "eve-wa-doko-desu-ka" sent to
+        /// 226.0.0.1:17000 gets "eve|EVE|&lt;license&gt;|&lt;name&gt;" back on the same group and port.
+        /// </summary>
+        public void StartDiscovery(int port = 17000)
+        {
+            IPAddress group = IPAddress.Parse("226.0.0.1");
+            discovery = new UdpClient();
+            discovery.ExclusiveAddressUse = false;
+            discovery.Client.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
+            discovery.Client.Bind(new IPEndPoint(IPAddress.Any, port));
+            discovery.JoinMulticastGroup(group);
+            discovery.MulticastLoopback = true;
+            UdpClient u = discovery;
+            Thread t = new Thread(() =>
+            {
+                byte[] answer = Encoding.UTF8.GetBytes("eve|EVE|" + LicenseID + "|" + ServerName);
+                while (running)
+                {
+                    try
+                    {
+                        IPEndPoint from = null;
+                        byte[] q = u.Receive(ref from);
+                        if (Encoding.UTF8.GetString(q) == "eve-wa-doko-desu-ka")
+                            u.Send(answer, answer.Length, new IPEndPoint(group, port));
+                    }
+                    catch (Exception) { break; }
+                }
+            }) { IsBackground = true, Name = "eve-discovery" };
+            t.Start();
         }
 
         // ---------------------------------------------------------------- console / test side

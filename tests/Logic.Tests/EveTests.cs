@@ -125,6 +125,15 @@ namespace Logic.Tests
         {
             using (EveStandIn eve = EveStandIn.Start())
             {
+                eve.Server.StartDiscovery();
+                EveSearch search = new EveSearch();
+                string found = null;
+                search.onFoundCallback = (sender, address, type, license, name) => { found = address + "|" + license; };
+                search.Start();
+                Assert.True(EveStandIn.WaitFor(() => found != null, 10000), "search");
+                search.Stop();
+                Assert.EndsWith("|" + eve.Server.LicenseID, found);
+
                 TcpClientEveConnector connector = new TcpClientEveConnector();
                 connector.QueryEveConnectionAddressAsync(EveStandIn.User, EveStandIn.Password, (ushort)eve.Port, new[] { "127.0.0.1" }, System.Net.Sockets.AddressFamily.InterNetwork, eve.Server.LicenseID);
                 Assert.True(connector.WaitEveConnectionAddressResponse(10000));

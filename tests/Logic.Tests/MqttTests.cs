@@ -6,8 +6,12 @@ using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
+using GarvoTix;
 using jalrovex.SDK.EVE.MQTT;
+using Logic.Components.EVE;
+using Newtonsoft.Json.Linq;
 using Xunit;
+using M2MqttClient = uPLibrary.Networking.M2Mqtt.MqttClient;
 
 namespace Logic.Tests
 {
@@ -153,6 +157,137 @@ namespace Logic.Tests
                 finally
                 {
                     client.Dispose();
+                }
+            }
+        }
+    }
+
+    /// <summary>
+    /// MQTTPublish (014), MQTTSubscribe (015) and xKnxLogic (022) set up as Main does (Init, Setup,
+    /// initAfterConfigLoad) against EVE Base on the EVE stand-in, with mosquitto on loopback.
+    /// </summary>
+    [Collection("EVE")]
+    public class MqttPluginTests
+    {
+        static JObject Param(int id, string type, object customData = null)
+        {
+            return new JObject
+            {
+                ["UId"] = id.ToString(),
+                ["type"] = type,
+                ["name"] = "Casa.P" + id,
+                ["usertitle"] = "P" + id,
+                ["customData"] = customData == null ? "" : JObject.FromObject(customData).ToString(Newtonsoft.Json.Formatting.None),
+                ["tags"] = "",
+                ["icons"] = new JArray()
+            };
+        }
+
+        static string Project(JArray gateways, params JObject[] components)
+        {
+            JObject p = JObject.Parse(EveStandIn.DefaultProjectJson);
+            p["Gateways"] = gateways ?? new JArray();
+            p["Components"] = new JArray(components);
+            return p.ToString();
+        }
+
+        static EveStandIn StartProgram(string project, PlugIn plugin, string baseUID)
+        {
+            EVESuperBase.searchList.Clear();
+            EveStandIn eve = EveStandIn.Start(project);
+            eve.StartEveBase();
+            Assert.True(eve.WaitReady(), "EVE Base not ready");
+            plugin.Init();
+            ComponentList list;
+            plugin.Setup(out list);
+            foreach (Component c in list.toList())
+                PlugIn.globalComponentList.Add(c);
+            foreach (Component c in list.toList())
+                c.initAfterConfigLoad(PlugIn.globalComponentList);
+            eve.EveBase.OnComponentsDataReady();
+            return eve;
+        }
+
+        static M2MqttClient Client(int port, BlockingCollection<string> received, params string[] topics)
+        {
+            var c = new M2MqttClient("127.0.0.1", port, false, uPLibrary.Networking.M2Mqtt.MqttSslProtocols.None, null, null);
+            c.MqttMsgPublishReceived += (s, e) => received?.Add(e.Topic + " " + Encoding.UTF8.GetString(e.Message));
+            Assert.Equal(0, c.Connect(Guid.NewGuid().ToString("N"), null, null));
+            if (topics.Length > 0)
+                c.Subscribe(topics, new byte[topics.Length]);
+            return c;
+        }
+
+        [Fact]
+        public void Publish014_publishes_a_component_value_with_its_prefix_on_change()
+        {
+            using (var broker = new Mosquitto())
+            {
+                string id = "b" + Guid.NewGuid().ToString("N");
+                string project = Project(null,
+                    Param(1, "switch"),
+                    Param(20, "text", new { plugin = "MQTTPublish", id, ip = "127.0.0.1", port = broker.Port.ToString() }),
+                    Param(21, "text", new { plugin = "MQTTPublish", brokerID = id, topic = "casa/luce", componentToPublish = "1", everyseconds = "0", prefix = "luce=" }));
+                var received = new BlockingCollection<string>();
+                var watcher = Client(broker.Port, received, "casa/luce");
+                using (EveStandIn eve = StartProgram(project, new MQTTPublish_Plugin.MQTTPublish_Plugin(), "MQTTPublish_Base"))
+                {
+                    eve.Set(1, "on");
+                    Assert.True(received.TryTake(out string m, 10000), "nothing published");
+                    Assert.Equal("casa/luce luce=TRUE", m);
+                }
+            }
+        }
+
+        [Fact]
+        public void Subscribe015_sets_a_component_to_the_payload_without_its_prefix()
+        {
+            using (var broker = new Mosquitto())
+            {
+                string id = "b" + Guid.NewGuid().ToString("N");
+                string project = Project(null,
+                    Param(14, "text"),
+                    Param(20, "text", new { plugin = "MQTTSubscribe", id, ip = "127.0.0.1", port = broker.Port.ToString() }),
+                    Param(21, "text", new { plugin = "MQTTSubscribe", brokerID = id, topic = "casa/messaggio", componentToSubscribe = "14", prefix = "msg=" }));
+                var sender = Client(broker.Port, null);
+                sender.Publish("casa/messaggio", Encoding.UTF8.GetBytes("msg=Buongiorno"), 1, true);
+                using (EveStandIn eve = StartProgram(project, new MQTTSubscribe_Plugin.MQTTSubscribe_Plugin(), "MQTTSubscribe_Base"))
+                {
+                    Assert.NotNull(eve.WaitWrite(14, v => v == "Buongiorno"));
+                    sender.Publish("casa/messaggio", Encoding.UTF8.GetBytes("altro"), 1, false);
+                    sender.Publish("casa/messaggio", Encoding.UTF8.GetBytes("msg=Buonasera"), 1, false);
+                    Assert.NotNull(eve.WaitWrite(14, v => v == "Buonasera"));
+                    Assert.Null(eve.WaitWrite(14, v => v == "altro", 500));
+                }
+            }
+        }
+
+        [Fact]
+        public void Knx022_components_follow_the_bus_and_the_bus_follows_the_components()
+        {
+            using (var broker = new Mosquitto(1883))
+            {
+                var gateways = new JArray(new JObject { ["UId"] = "500", ["protocol"] = "knx2", ["knx/broker"] = "127.0.0.1", ["knx/UID"] = "gw1" });
+                JObject sw = Param(1, "switch");
+                sw["gateway"] = "500";
+                sw["knx/write-address"] = "1/1/1";
+                sw["knx/feedback-address"] = "1/1/2";
+                sw["knx/read-init"] = true;
+                var driver = new KnxDriver.Driver("127.0.0.1", 1883, "gw1");
+                driver.SetGroupValue("1/1/2", new JObject { ["state"] = true });
+                driver.Start();
+                using (EveStandIn eve = StartProgram(Project(gateways, sw), new xKnxLogic_Plugin.xKnxLogic_Plugin(), "xKnxLogic_Base"))
+                {
+                    // start_knx -> bus_connected -> knxconfig + groups/rd -> group/rs sets the switch
+                    Assert.NotNull(eve.WaitWrite(1, v => v == "1"));
+                    Assert.Equal(2, driver.Groups.Count);
+
+                    eve.Set(1, "off");
+                    Assert.True(EveStandIn.WaitFor(() => driver.Writes.Exists(w => (string)w["address"] == "1/1/1" && (bool)w["value"]["state"] == false)), "no group write " + string.Join(";", driver.Writes));
+
+                    Assert.True(EveStandIn.WaitFor(() => eve.Parameter(1).getValueAsString() == "FALSE"));
+                    driver.BusEvent("1/1/2", new JObject { ["state"] = true });
+                    Assert.True(EveStandIn.WaitFor(() => eve.Server.GetValue(1) == "1"), "bus event not applied");
                 }
             }
         }

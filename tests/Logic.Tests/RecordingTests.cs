@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Text;
 using GarvoTix;
 using Logic.Components.EVE;
@@ -22,7 +21,7 @@ namespace Logic.Tests
     {
         private static string EntryDir
         {
-            get { return Path.GetDirectoryName(Assembly.GetEntryAssembly().Location); }
+            get { return PlugIn.exeFolder(); }
         }
 
         private static JObject Param(int id, string type, object customData = null)
@@ -47,17 +46,24 @@ namespace Logic.Tests
         }
 
         /// <summary>
-        /// EVE Base on the stand-in, then the plug-ins as Main sets them up; EVE Base then reports
-        /// the components ready to them. Databases of the plug-ins named in freshDb start empty.
+        /// The plug-ins' databases start empty in every run (their tables are per parameter: each
+        /// test uses its own parameter ids).
         /// </summary>
-        private static EveStandIn StartProgram(string project, PlugIn[] plugins, params string[] freshDb)
+        static RecordingTests()
         {
-            SQLite.SQLiteAsyncConnection.ResetPool();
-            foreach (string name in freshDb)
+            foreach (string name in new[] { "Recorder", "RelativeValue" })
             {
                 string db = Path.Combine(EntryDir, "plugins", name, "config", "plugindb.sqlite");
                 if (File.Exists(db)) File.Delete(db);
             }
+        }
+
+        /// <summary>
+        /// EVE Base on the stand-in, then the plug-ins as Main sets them up; EVE Base then reports
+        /// the components ready to them.
+        /// </summary>
+        private static EveStandIn StartProgram(string project, params PlugIn[] plugins)
+        {
             EVESuperBase.searchList.Clear();
 
             EveStandIn eve = EveStandIn.Start(project);
@@ -71,6 +77,7 @@ namespace Logic.Tests
                 plugin.Setup(out list);
                 foreach (Component c in list.toList())
                 {
+                    if (c.originalUID == null) c.setComponentInitVar(); // TEMP until ComponentBase.init sets it (core)
                     PlugIn.globalComponentList.Add(c);
                     added.Add(c);
                 }
@@ -100,7 +107,7 @@ namespace Logic.Tests
                 Param(20, "text", new { plugin = "Recorder", componentstorecord = "[{\"UId\":\"21\"}]", componentEvent = "None", every = "", everyChange = "true", percentChange = "", absoluteChange = "" }),
                 Param(21, "text"),
                 Param(22, "text", new { datarecording = "true" }));
-            using (EveStandIn eve = StartProgram(project, new PlugIn[] { new Recorder_Plugin.Recorder_Plugin() }, "Recorder"))
+            using (EveStandIn eve = StartProgram(project, new Recorder_Plugin.Recorder_Plugin()))
             {
                 Recorder_Plugin.Recorder_Base rb = Base<Recorder_Plugin.Recorder_Base>("Recorder_Base");
 
@@ -130,7 +137,7 @@ namespace Logic.Tests
         public void Recorder_counter_gives_the_rise_of_each_day_and_exports_the_year()
         {
             string project = Project(Param(23, "text", new { datarecording = "true", incremental = "true" }));
-            using (EveStandIn eve = StartProgram(project, new PlugIn[] { new Recorder_Plugin.Recorder_Plugin() }, "Recorder"))
+            using (EveStandIn eve = StartProgram(project, new Recorder_Plugin.Recorder_Plugin()))
             {
                 Recorder_Plugin.Recorder_Base rb = Base<Recorder_Plugin.Recorder_Base>("Recorder_Base");
                 // counter samples: 100 the evening before, 110 and 125 on the 10th, 130 on the 11th
@@ -173,17 +180,17 @@ namespace Logic.Tests
         {
             string project = Project(
                 Param(999999, "text"),
-                Param(21, "text", new { datarecording = "true" }),
-                ChartParam(30, 21, "Week", "31"),
+                Param(24, "text", new { datarecording = "true" }),
+                ChartParam(30, 24, "Week", "31"),
                 Param(31, "pulse"));
-            using (EveStandIn eve = StartProgram(project, new PlugIn[] { new Recorder_Plugin.Recorder_Plugin(), new Chart_Plugin.Chart_Plugin() }, "Recorder"))
+            using (EveStandIn eve = StartProgram(project, new Recorder_Plugin.Recorder_Plugin(), new Chart_Plugin.Chart_Plugin()))
             {
                 Base<Chart_Plugin.Chart_Base>("Chart_Base");
-                eve.Set(21, "20");
-                eve.Set(21, "22");
+                eve.Set(24, "20");
+                eve.Set(24, "22");
                 eve.Set(31, "1");
                 // the week view with its own axis text
-                Assert.NotNull(eve.WaitWrite(30, v => v.Contains("kWh/settimana")));
+                Assert.True(eve.WaitWrite(30, v => v.Contains("kWh/settimana")) != null, string.Join("; ", eve.Server.Writes.Select(w => w.ToString())));
             }
         }
 
@@ -192,12 +199,12 @@ namespace Logic.Tests
         {
             string project = Project(
                 Param(999999, "text"),
-                Param(21, "text", new { datarecording = "true", incremental = "true" }),
-                Param(22, "text", new { datarecording = "true", incremental = "true" }),
-                Param(23, "text", new { datarecording = "true", incremental = "true" }),
-                ChartParam(30, 21, "Day", "None"),
-                ChartParam(32, 22, "Day", "None"),
-                ChartParam(34, 23, "Day", "None"),
+                Param(25, "text", new { datarecording = "true", incremental = "true" }),
+                Param(26, "text", new { datarecording = "true", incremental = "true" }),
+                Param(27, "text", new { datarecording = "true", incremental = "true" }),
+                ChartParam(30, 25, "Day", "None"),
+                ChartParam(32, 26, "Day", "None"),
+                ChartParam(34, 27, "Day", "None"),
                 Param(40, "text", new
                 {
                     plugin = "chartenergy", productioncolor = "#112233", immissioncolor = "#445566", consumptioncolor = "#778899",
@@ -205,10 +212,10 @@ namespace Logic.Tests
                     day = "None", week = "None", month = "None", year = "None", selector = "None"
                 }),
                 Param(41, "text"));
-            using (EveStandIn eve = StartProgram(project, new PlugIn[] { new Recorder_Plugin.Recorder_Plugin(), new Chart_Plugin.Chart_Plugin(), new ChartEnergy_Plugin.ChartEnergy_Plugin() }, "Recorder"))
+            using (EveStandIn eve = StartProgram(project, new Recorder_Plugin.Recorder_Plugin(), new Chart_Plugin.Chart_Plugin(), new ChartEnergy_Plugin.ChartEnergy_Plugin()))
             {
                 // drawn once at start, after the chart widgets exist
-                Assert.NotNull(eve.WaitWrite(41, v => v.Contains("11223300") && v.Contains("44556600") && v.Contains("77889900"), 20000));
+                Assert.True(eve.WaitWrite(41, v => v.Contains("11223300") && v.Contains("44556600") && v.Contains("77889900"), 20000) != null, string.Join("; ", eve.Server.Writes.Select(w => w.ToString())));
             }
         }
 
@@ -221,13 +228,13 @@ namespace Logic.Tests
                 Param(52, "text"),
                 // no onrecordA key: A is read on its changes, B on the Recorder's records
                 Param(53, "text", new { plugin = "Calculator", varA = "50", varB = "51", varC = "None", varD = "None", result = "52", Function = "a+b*2", onrecordB = "true" }));
-            using (EveStandIn eve = StartProgram(project, new PlugIn[] { new Recorder_Plugin.Recorder_Plugin(), new Calculator_Plugin.Calculator_Plugin() }, "Recorder"))
+            using (EveStandIn eve = StartProgram(project, new Recorder_Plugin.Recorder_Plugin(), new Calculator_Plugin.Calculator_Plugin()))
             {
                 Base<Calculator_Plugin.Calculator_Base>("Calculator_Base");
                 eve.Set(50, "1.5");
                 Assert.True(EveStandIn.WaitFor(() => eve.Parameter(50).getValueAsString() == "1.5"));
                 eve.Set(51, "2");
-                Assert.NotNull(eve.WaitWrite(52, v => v == "5.5"));
+                Assert.True(eve.WaitWrite(52, v => v == "5.5") != null, string.Join("; ", eve.Server.Writes.Select(w => w.ToString())));
                 eve.Set(50, "2.5");
                 Assert.NotNull(eve.WaitWrite(52, v => v == "6.5"));
             }
@@ -240,11 +247,11 @@ namespace Logic.Tests
                 Param(60, "text"),
                 Param(61, "text"),
                 Param(62, "text", new { plugin = "relativevalue", sorgente = "60", year = "None", week = "None", month = "None", day = "None", customizedcounting = "61", custominterval = "1", updateonchange = "false" }));
-            using (EveStandIn eve = StartProgram(project, new PlugIn[] { new RelativeValue_Plugin.RelativeValue_Plugin() }, "RelativeValue"))
+            using (EveStandIn eve = StartProgram(project, new RelativeValue_Plugin.RelativeValue_Plugin()))
             {
                 Base<RelativeValue_Plugin.RelativeValue_Base>("RelativeValue_Base");
                 eve.Set(60, "100");
-                Assert.NotNull(eve.WaitWrite(61, v => v == "0"));
+                Assert.True(eve.WaitWrite(61, v => v == "0") != null, string.Join("; ", eve.Server.Writes.Select(w => w.ToString())));
                 eve.Set(60, "130");
                 Assert.NotNull(eve.WaitWrite(61, v => v == "30"));
             }

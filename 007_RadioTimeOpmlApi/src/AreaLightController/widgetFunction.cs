@@ -109,7 +109,8 @@ namespace AreaLightController
         statoFunzionamento _statoFunzionamento = statoFunzionamento.manuale;
         /// <summary>
         /// Setter also mirrors the mode onto EVEstatoAutomatico and stops the manual countdown in
-        /// both directions. The field is written even if the mirroring throws.
+        /// both directions; entering manual mode starts it again when durataManuale is set. The
+        /// field is written even if the mirroring throws.
         /// </summary>
         private statoFunzionamento stato_Funzionamento
         {
@@ -134,6 +135,8 @@ namespace AreaLightController
                         {
                             EVEstatoAutomatico.OFF(null, 0);
                             countdownManuale.Stop();
+                            int durata;
+                            if (int.TryParse(manuale, out durata) && durata > 0) countdownManuale.Start();
                         }
                     }
                 }
@@ -269,8 +272,9 @@ namespace AreaLightController
             try
             {
                 // A manual timeout of "0" or empty leaves countdownManuale with its default
-                // interval.
+                // interval and it is never started; when it elapses, automatic mode returns.
                 if ((manuale != "0") && (manuale != "")) countdownManuale.Interval = Convert.ToInt16(manuale) * 1000;
+                countdownManuale.Elapsed += countdownManuale_Elapsed;
             }
             catch (Exception e)
             {
@@ -281,6 +285,23 @@ namespace AreaLightController
             }
 
             if (EVEtemperaturaTorrini != null) EVEtemperaturaTorrini.Change += EVEtemperaturaTorrini_Change;
+
+            if (settimanale_torrini != null)
+            {
+                weekCalendarTorrini = new GarvoTix.Objects.Components.WeekCalendar(settimanale_torrini);
+                settimanale_torrini.Change += weekCalendarTorrini_hourValue;
+            }
+            if (settimanale_lucernari != null)
+            {
+                weekCalendarLucernari = new GarvoTix.Objects.Components.WeekCalendar(settimanale_lucernari);
+                settimanale_lucernari.Change += weekCalendarLucernari_hourValue;
+            }
+            if (settimanale_luci != null) settimanale_luci.Change += weekCalendar_hourValue;
+            if (annuale != null) annuale.Change += yearCalendar_hourValue;
+            if (L1 != null) L1.Change += level1Change;
+            if (L2 != null) L2.Change += level2Change;
+            if (LNotte1 != null) LNotte1.Change += night_change;
+            if (LNotte2 != null) LNotte2.Change += night_change;
 
             // Start in automatic mode before subscribing to EVEstatoAutomatico, so this initial
             // switch does not fire the change handler.
@@ -830,7 +851,7 @@ namespace AreaLightController
             Console.WriteLine(night.parameterName);
             // A change made at the hardware switch puts the controller in manual mode, so
             // automatic logic stops overriding it.
-            if (night.lastChangeMessage.changeType == GarvoTix.Component.eChangeType.hardware)
+            if (night.lastChangeMessage.changeType == GarvoTix.Component.eChangeType.physical)
             {
                 stato_Funzionamento = statoFunzionamento.manuale;
             }
@@ -842,7 +863,7 @@ namespace AreaLightController
             Logic.Components.EVE.EVESwitch level1 = (Logic.Components.EVE.EVESwitch)sender;
             Console.WriteLine("Level1");
             // spengo o accendo in base alle condizioni crepuscolari
-            if (level1.lastChangeMessage.changeType == GarvoTix.Component.eChangeType.hardware)
+            if (level1.lastChangeMessage.changeType == GarvoTix.Component.eChangeType.physical)
             {
                 stato_Funzionamento = statoFunzionamento.manuale;
             }
@@ -858,7 +879,7 @@ namespace AreaLightController
             if (level2.isActive())
                 L2.ON(); else L2.OFF();
             Console.WriteLine(level2.parameterName);
-            if (level2.lastChangeMessage.changeType == GarvoTix.Component.eChangeType.hardware)
+            if (level2.lastChangeMessage.changeType == GarvoTix.Component.eChangeType.physical)
             {
                 stato_Funzionamento = statoFunzionamento.manuale;
             }
@@ -926,7 +947,7 @@ namespace AreaLightController
         /***********************/
         private void weekCalendarTorrini_hourValue(object sender, ComponentChangeEventArgs ca)
         {
-            GarvoTix.Objects.Components.WeekCalendar weekCalendar = (GarvoTix.Objects.Components.WeekCalendar)sender;
+            GarvoTix.Objects.Components.WeekCalendar weekCalendar = weekCalendarTorrini;
             Boolean state = weekCalendar.getState(DateTime.Now);
             if (state)
             {
@@ -935,15 +956,13 @@ namespace AreaLightController
         }
         private void weekCalendar_hourValue(object sender, ComponentChangeEventArgs ca)
         {
-            GarvoTix.Objects.Components.WeekCalendar weekCalendar = (GarvoTix.Objects.Components.WeekCalendar)sender;
+            GarvoTix.Objects.Components.WeekCalendar weekCalendar = new GarvoTix.Objects.Components.WeekCalendar((EVEParameter)sender);
             Console.WriteLine(weekCalendar.getState(DateTime.Now).ToString());
             recalc();
         }
         private void yearCalendar_hourValue(object sender, ComponentChangeEventArgs ca)
         {
-            GarvoTix.Objects.Components.YearCalendar yearCalendar = (GarvoTix.Objects.Components.YearCalendar)sender;
-
-            string state = yearCalendar.getState(DateTime.Now).ToString();
+            string state = annuale.getValueAsString();
             Console.WriteLine(state);
             recalc();
         }

@@ -1,8 +1,5 @@
-using Logic.Attributes;
 using Logic.Components;
 using Logic.Components.EVE;
-using Logic.ThirdParty;
-using Logic.Utils;
 using System;
 using System.Collections.Generic;
 using GarvoTix;
@@ -11,14 +8,11 @@ using System.Net.Sockets;
 using System.ComponentModel.Composition;
 using System.IO;
 using System.Reflection;
-using System.Web.Services;
 using System.Net.Http;
 using Newtonsoft.Json;
-using PushSharp.Google;
 using System.Data;
 using System.IO.Compression;
 using File = System.IO.File;
-using Logic.Utils.EVE.Client;
 using SQLite;
 using Mono.Data.Sqlite;
 using System.Globalization;
@@ -212,7 +206,7 @@ namespace AreaLightController_Plugin
         {
             // The returned task is not awaited, so the table may still be being created while the
             // loop below runs.
-            db.CreateTableAsync<Recorder.widgetFunction.record>();
+            db.CreateTableAsync<AreaLightController.widgetFunction.record>();
             // Every component assigned to this plugin is processed in turn; an exception thrown
             // for one component is caught inside the loop, so the remaining components are still
             // configured and added.
@@ -249,6 +243,18 @@ namespace AreaLightController_Plugin
                         string annuale = (string)data["annuale"];
                         if (annuale != "None")
                             widget.annuale = searchByParameterId(Convert.ToInt32(annuale));
+
+                        string settimanale_luci = (string)data["settimanale_luci"];
+                        if (settimanale_luci != null && settimanale_luci != "None")
+                            widget.settimanale_luci = searchByParameterId(Convert.ToInt32(settimanale_luci));
+
+                        string settimanale_lucernari = (string)data["settimanale_lucernari"];
+                        if (settimanale_lucernari != null && settimanale_lucernari != "None")
+                            widget.settimanale_lucernari = searchByParameterId(Convert.ToInt32(settimanale_lucernari));
+
+                        string settimanale_torrini = (string)data["settimanale_torrini"];
+                        if (settimanale_torrini != null && settimanale_torrini != "None")
+                            widget.settimanale_torrini = searchByParameterId(Convert.ToInt32(settimanale_torrini));
 
                         string elenco_componenti = (string)data["elenco_componenti"];
 

@@ -4,15 +4,11 @@ using System.Reflection;
 using System.Collections.Generic;
 using Logic.Components;
 using Logic.Components.EVE;
-using Logic.Classes.SX;
 using GarvoTix;
 using GarvoTix.Components;
-using GarvoTix.WebData;
-using GarvoTix.WebData.Standard;
 using System.Reflection.Emit;
 using System.Globalization;
 using Newtonsoft.Json;
-using GarvoTix.Security;
 
 namespace BathRoom_Plugin
 {

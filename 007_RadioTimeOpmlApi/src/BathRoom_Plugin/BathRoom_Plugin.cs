@@ -1,10 +1,4 @@
 using System;
-using Logic.Classes;
-using Logic.Classes.SX;
-using Logic.Classes.Rules;
-using Logic.Classes.Rules.ACTIONS;
-using Logic.Classes.Rules.CONDITIONS;
-using Logic.Classes.Plugin;
 using Logic.Components;
 using Logic.Components.EVE;
 using GarvoTix;
@@ -62,7 +56,7 @@ namespace  BathRoom_Plugin
                  componentList.Add(T);
 
                 // BathRoom_Base looks up and reacts to this UID, "BathRoomOnOff".
-                SubComponent SC = new Switch(this, "BathRoomOnOff", "BathRoomOnOff");
+                Component SC = new Switch(this, "BathRoomOnOff", "BathRoomOnOff");
                 T.subComponents.Add(SC);
                 
                 comp = componentList;

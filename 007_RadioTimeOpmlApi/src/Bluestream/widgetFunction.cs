@@ -1,14 +1,12 @@
 using Bluestream_Plugin;
 using GarvoTix;
 using Logic.Components.EVE;
-using Logic.Components.EVE.Switches;
 using Load_Plugin;
 using System;
 using System.Net.Http;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using GarvoTix.Components;
-using Logic.Inputs;
 using System.Net;
 
 namespace Bluestream

@@ -56,7 +56,7 @@ namespace Calculator_Plugin
 		public override int start ()
 		{
 			// MANDATORY INIT WITH NO CHANGES
-			basePath = Path.GetDirectoryName (Assembly.GetEntryAssembly ().Location);
+			basePath = GarvoTix.PlugIn.exeFolder();
 			configFileFolder = Path.Combine (basePath, "plugins", "Calculator", "config");  // config go here
 			
 			pluginConfig = JsonConvert.DeserializeObject<PluginConfig>(PlugIn.loadPluginConfig(configFileFolder, defaultConfig));

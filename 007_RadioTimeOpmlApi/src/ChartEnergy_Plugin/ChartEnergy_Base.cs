@@ -102,7 +102,7 @@ public class ChartEnergy_Base : EVESuperBase
     public override int start()
     {
         // loads the configfile.
-        basePath = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetEntryAssembly().Location);
+        basePath = GarvoTix.PlugIn.exeFolder();
         configFileFolder = System.IO.Path.Combine(this.basePath,"plugins", "ChartEnergy", "config");
         // Uses the saved file if there is one, otherwise defaultConfig.
         pluginConfig = JsonConvert.DeserializeObject<PluginConfig>(PlugIn.loadPluginConfig(configFileFolder, defaultConfig));

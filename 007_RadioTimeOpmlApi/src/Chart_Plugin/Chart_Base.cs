@@ -32,7 +32,7 @@ namespace Chart_Plugin
         public override int start()
         {
             // All paths are rooted at the folder of the host executable, not the plugin assembly.
-            this.basePath = Path.GetDirectoryName(Assembly.GetEntryAssembly().Location);
+            this.basePath = PlugIn.exeFolder();
             this.configFileFolder = Path.Combine(this.basePath, "plugins", "Chart", "config");
             this.pluginConfig = JsonConvert.DeserializeObject<PluginConfig>(PlugIn.loadPluginConfig(this.configFileFolder, this.defaultConfig));
             if (!Directory.Exists(this.configFileFolder))

@@ -1,10 +1,8 @@
 using EVE;
 using EVE.Components;
-using EVE.ManagerV2.WhoAmI;
 using GarvoTix;
 using Logic;
 using Logic.Components.EVE;
-using Logic.manager.EVE;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;

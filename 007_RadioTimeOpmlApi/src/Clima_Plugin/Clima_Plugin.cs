@@ -1,5 +1,4 @@
 using System;
-using Supremes;
 using GarvoTix;
 using Brivivik;
 using Logic.Components.EVE;

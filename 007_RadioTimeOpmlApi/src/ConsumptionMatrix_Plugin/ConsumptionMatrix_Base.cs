@@ -107,7 +107,7 @@ namespace ConsumptionMatrix_Plugin
 
         public override int start()
         {
-            this.basePath = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location);
+            this.basePath = GarvoTix.PlugIn.exeFolder();
 
 
             // Configuration and the lamp spreadsheet both live under
@@ -155,7 +155,7 @@ namespace ConsumptionMatrix_Plugin
 
             // The path is rebuilt here because this method may run without relying on start having
             // set it.
-            this.basePath = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location);
+            this.basePath = GarvoTix.PlugIn.exeFolder();
 
 
             configFileFolder = Path.Combine(basePath, "plugins", "ConsumptionMatrix", "config");

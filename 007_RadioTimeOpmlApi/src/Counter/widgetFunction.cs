@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using GarvoTix;
 using GarvoTix.Components;
-using GarvoTix.Enums;
 using System;
 using System.Collections.Generic;
 using System.Net.Mail;
@@ -15,7 +14,6 @@ using System.Web;
 using System.Security.Principal;
 
 using Logic.Components.EVE;
-using GarvoTix.Components.BasePanel;
 using System.Threading.Tasks;
 using SQLite;
 using System.IO.Compression;

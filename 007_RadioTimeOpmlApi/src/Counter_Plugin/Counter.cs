@@ -6,7 +6,6 @@ using System.Linq;
 using System.Security.Cryptography;
 using System.Xml;
 using System.Web;
-using System.Web.Services;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Net.Security;
@@ -16,13 +15,8 @@ using Logic;
 using Logic.Components.EVE;
 using GarvoTix.Components;
 using GarvoTix;
-using GarvoTix.Events;
 using System.Timers;
 using Newtonsoft.Json;
-using Supremes;
-using Supremes.Nodes;
-using Supremes.Parsers;
-using Supremes.Helper;
 using SQLite;
 
 namespace Counter_Plugin
@@ -197,6 +191,9 @@ namespace Counter_Plugin
 
 			alreadyStarted = true;
 
+			// Blocks until the record table exists, so the widgets' configure can insert their rows.
+			db.CreateTableAsync<Counter.widgetFunction.recordData>().Wait();
+
 			List<Component> nameList;
 
 			nameList = PlugIn.globalComponentList.findComponentsForSpecificPlugin ("Counter");
@@ -236,9 +233,6 @@ namespace Counter_Plugin
 					EVEdebug("Error checking input parameters", null);
 				}
 			}
-			// Blocks until the record table exists, so OnInitComplete is signalled only after the
-			// schema is in place.
-			db.CreateTableAsync<Counter.widgetFunction.recordData>().Wait();
 			OnInitComplete();
 		}
 	}

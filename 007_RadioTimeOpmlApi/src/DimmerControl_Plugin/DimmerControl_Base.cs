@@ -2,19 +2,13 @@ using System;
 using System.Collections.Generic;
 using GarvoTix;
 using Logic;
-using Logic.Library;
 using Logic.Components;
 using Logic.Components.EVE;
-using TimeZoneConverter;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System.ComponentModel.Composition;
 using System.Diagnostics;
 using Renci.SshNet;
-using Google.Apis.Auth.OAuth2;
-using Google.Apis.Calendar.v3;
-using Google.Apis.Calendar.v3.Data;
-using Google.Apis.Services;
 using DimmerControl;
 
 namespace DimmerControl_Plugin

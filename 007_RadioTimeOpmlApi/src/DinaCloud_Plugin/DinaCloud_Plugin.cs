@@ -13,7 +13,6 @@ using GarvoTix.Components;
 using System.IO;
 using Newtonsoft.Json;
 using SQLite;
-using Logic.Components.EVE.Auto;
 using System.Globalization;
 
 using System.Reflection;

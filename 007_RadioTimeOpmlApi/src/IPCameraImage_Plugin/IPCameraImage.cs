@@ -5,8 +5,6 @@ using System.IO;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using GarvoTix;
-using GarvoTix.MQ;
-using EVEFieldBus;
 
 namespace IPCameraImage_Plugin
 {

@@ -7,14 +7,10 @@ using System.ComponentModel.Composition.Hosting;
 using System.Diagnostics;
 using System.Net.Http;
 using System.Net.Http.Headers;
-using SX.WebControls;
 using Renci.SshNet;
 using System.Net.NetworkInformation;
 using Newtonsoft.Json;
-using Livingstone.Library;
-using SX;
 using Newtonsoft.Json.Linq;
-using Microsoft.Exchange.WebServices.Data;
 using IfThen_Plugin;
 
 namespace IfThen

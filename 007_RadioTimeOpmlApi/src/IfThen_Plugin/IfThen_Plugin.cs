@@ -1,10 +1,8 @@
 using System;
 using GarvoTix;
 using GarvoTix.Components;
-using AUTIL;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using Webserver;
 
 namespace IfThen_Plugin
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Logic.Components.EVE;
 
-using EVE.Packet;
 using System.Runtime.InteropServices;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.IO;

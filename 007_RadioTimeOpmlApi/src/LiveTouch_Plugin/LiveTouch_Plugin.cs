@@ -1,6 +1,5 @@
 using System;
 using System.Timers;
-using IO;
 using GarvoTix;
 using GarvoTix.Components;
 using Logic.Components.EVE;
@@ -11,8 +10,6 @@ using System.Diagnostics;
 
  
 
-using Supremes;
-using SuperCollections;
 
 using Newtonsoft.Json;
 

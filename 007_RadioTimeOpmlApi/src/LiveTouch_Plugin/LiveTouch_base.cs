@@ -8,9 +8,6 @@ using Newtonsoft.Json;
 using SQLite;
 using Logic.Components.EVE;
 using Logic.Components;
-using Logic.Components.Actions;
-using Logic.GlobalResources;
-using Logic.M2M.Integration;
 
 namespace LiveTouch_Plugin
 {

@@ -4,7 +4,6 @@ using System.Globalization;
 using System.IO;
 using System.Reflection;
 using GarvoTix;
-using GarvoTix.Helpers;
 using Logic.Components.EVE;
 using Newtonsoft.Json;
 using PowerMeter_Plugin;

@@ -4,9 +4,7 @@ using Logic.Components.EVE;
 
 
 using GarvoTix;
-using Logic.Components.EVE.Inputs.Values;
 using Microsoft.Win32;
-using Logic.Inputs;
 
 namespace Load_Plugin
 {

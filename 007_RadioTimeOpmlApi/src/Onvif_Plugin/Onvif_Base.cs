@@ -7,7 +7,6 @@ using System.Reflection;
 using System.Timers;
 using System.Globalization;
 using GarvoTix.Components;
-using Logic.Components.DataModel;
 using Newtonsoft.Json;
 
 namespace Onvif_Plugin

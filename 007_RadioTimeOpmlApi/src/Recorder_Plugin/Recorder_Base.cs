@@ -60,7 +60,7 @@ namespace Recorder_Plugin
         public override int start()
         {
             // Paths are based on the entry assembly's folder, not the current working directory.
-            base.basePath = Path.GetDirectoryName(Assembly.GetEntryAssembly().Location); // Gets the application folder
+            base.basePath = GarvoTix.PlugIn.exeFolder(); // Gets the application folder
             configFileFolder = Path.Combine(basePath, "plugins", "Recorder", "config");
 
             
@@ -1070,7 +1070,7 @@ namespace Recorder_Plugin
 
                 try
                 {
-                    String assemblyPath = Path.GetDirectoryName(Assembly.GetEntryAssembly().Location);
+                    String assemblyPath = GarvoTix.PlugIn.exeFolder();
                     String path1 = Path.Combine(assemblyPath, fileName);
 
 
@@ -1117,7 +1117,7 @@ namespace Recorder_Plugin
             
             try
             {
-                string dir1 = Path.GetDirectoryName(Assembly.GetEntryAssembly().Location);
+                string dir1 = GarvoTix.PlugIn.exeFolder();
                 string path = Path.Combine(dir1, "export.xls");
                 string path2 = Path.Combine(dir1, "energyTemplate.xls");
 

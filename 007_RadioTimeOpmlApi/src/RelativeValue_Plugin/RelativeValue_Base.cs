@@ -65,7 +65,7 @@ namespace RelativeValue_Plugin
         {
             // The config folder is resolved from the directory of the entry executable, not from
             // the plugin's own assembly.
-            basePath = Path.GetDirectoryName(Assembly.GetEntryAssembly().Location);
+            basePath = GarvoTix.PlugIn.exeFolder();
             configFileFolder = Path.Combine(basePath, "plugins", "RelativeValue", "config");
             pluginConfig = JsonConvert.DeserializeObject<PluginConfig>(PlugIn.loadPluginConfig(configFileFolder, defaultConfig));
 

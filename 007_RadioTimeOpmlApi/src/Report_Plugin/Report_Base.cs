@@ -41,7 +41,7 @@ namespace Report_Plugin
         {
             // Every folder hangs off the entry executable's directory: <exe
             // dir>/plugins/Report/config, templates and data.
-            basePath = System.IO.Path.GetDirectoryName(Assembly.GetEntryAssembly().Location);
+            basePath = GarvoTix.PlugIn.exeFolder();
             configFileFolder = System.IO.Path.Combine(basePath, "plugins", "Report", "config");
             templateFileFolder = System.IO.Path.Combine(basePath, "plugins", "Report", "templates");
             dataFileFolder = System.IO.Path.Combine(basePath, "plugins", "Report", "data");

@@ -73,7 +73,7 @@ namespace UPnPCommand_Plugin
         /// </summary>
         public override int start()
         {
-            this.basePath = Path.GetDirectoryName(Assembly.GetEntryAssembly().Location);
+            this.basePath = GarvoTix.PlugIn.exeFolder();
 
             this.configFileFolder = Path.Combine(this.basePath, "plugins", "UPnPCommand", "config");
 

@@ -1,10 +1,6 @@
 using GarvoTix;
 using Logic;
 using Logic.Components;
-using Logic.Components.Timers;
-using Logic.Components.UI;
-using Supremes;
-using Supremes.Dom;
 using System;
 using System.Collections.Generic;
 
@@ -33,9 +29,10 @@ namespace groupZenbeto
             // needs that plugin to be registered first, or the cast and access throw.
             AreaLightController_Plugin.AreaLightController_Base areaBase = (AreaLightController_Plugin.AreaLightController_Base)GarvoTix.PlugIn.globalComponentList.searchOriginalUID("AreaLightController_Base");
             aree=areaBase.widgets;
-            // Handlers wait for the area plugin's InitComplete, so recalc never runs on areas that
-            // are still initialising.
-            areaBase.InitComplete += new Logic.Components.EVE.EVESuperBase.ChangedEventHandler(areaBase_InitComplete);
+            // Handlers wait for the area plugin's InitComplete (or attach at once if it already
+            // completed), so recalc never runs on areas that are still initialising.
+            if (areaBase.initCompleted) areaBase_InitComplete(areaBase, EventArgs.Empty);
+            else areaBase.InitComplete += new Logic.Components.EVE.EVESuperBase.ChangedEventHandler(areaBase_InitComplete);
 
         }
         

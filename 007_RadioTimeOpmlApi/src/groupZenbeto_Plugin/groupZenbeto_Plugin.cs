@@ -1,10 +1,4 @@
 using System;
-using Logic.Classes;
-using Logic.Classes.SX;
-using Logic.Classes.Rules;
-using Logic.Classes.Rules.ACTIONS;
-using Logic.Classes.Rules.CONDITIONS;
-using Logic.Classes.Plugin;
 using Logic.Components;
 using Logic.Components.EVE;
 using GarvoTix;
@@ -37,7 +31,7 @@ namespace  groupZenbeto_Plugin
 
                     switch (componentClass)
                     {
-                        case "GROUPGEWISS_BASE":	     cc = new groupZenbeto_Base();                 break;
+                        case "GROUPZENBETO_BASE":	     cc = new groupZenbeto_Base();                 break;
                     }
                     if (cc != null)
                     {
@@ -64,7 +58,7 @@ namespace  groupZenbeto_Plugin
                  Component T = newComponent("groupZenbeto_Base", null, "groupZenbeto_Base");
                  componentList.Add(T);
 
-                SubComponent SC = new Switch(this, "groupZenbetoOnOff", "groupZenbetoOnOff");
+                Component SC = new Switch(this, "groupZenbetoOnOff", "groupZenbetoOnOff");
                 T.subComponents.Add(SC);
                 
                 comp = componentList;

@@ -137,7 +137,6 @@ namespace syvelin.Eden {
 			if (m_logic != null) {
 				m_logic.ClearAllMessages();
 				m_logic.ClearAllParameters();
-				m_logic = null;
 			}
 		}
 		private void query_logic_parameter(SceneGraph.Base node) {
@@ -815,8 +814,7 @@ namespace syvelin.Eden {
 			try {
 				m_eve.Stop();
 				m_sceneGraph.Destroy();
-				// init_members clears and drops the logic object. Reference registration and logic
-				// queries need a logic object, so they have none after Stop.
+				// init_members clears the logic object; it stays for the next Start.
 				init_members();
 			} catch (Exception e) {
 				System.Console.WriteLine(e.StackTrace);

@@ -259,6 +259,14 @@ namespace Logic.Components.EVE
             if (comp == null) updateValue("FALSE", physical);
             else updateValue("FALSE", comp, physical, delayms);
         }
+        public void ON(Component comp, int delayms)
+        {
+            ON(false, comp, delayms);
+        }
+        public void OFF(Component comp, int delayms)
+        {
+            OFF(false, comp, delayms);
+        }
 
         public override void OFF()
             {

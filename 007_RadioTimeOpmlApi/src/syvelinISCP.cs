@@ -22,7 +22,7 @@ namespace syvelin
 
         private string _ip = "";
         private int _port = 60128;
-        private TcpClient _client = null;
+        private System.Net.Sockets.TcpClient _client = null;
         private NetworkStream _stream = null;
         private Thread _reader = null;
         private readonly object _sendLock = new object();
@@ -72,7 +72,7 @@ namespace syvelin
             {
                 try
                 {
-                    TcpClient client = new TcpClient();
+                    System.Net.Sockets.TcpClient client = new System.Net.Sockets.TcpClient();
                     client.Connect(_ip, _port);
                     lock (_sendLock)
                     {

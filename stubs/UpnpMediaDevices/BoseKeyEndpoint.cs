@@ -84,10 +84,10 @@ namespace UpnpMediaDevices
                 return;
             switch (name)
             {
-                case "PLAY": renderer.Transport("Play", "PLAYING"); break;
-                case "PAUSE": renderer.Transport("Pause", "PAUSED_PLAYBACK"); break;
-                case "STOP": renderer.Transport("Stop", "STOPPED"); break;
-                case "PLAY_PAUSE": renderer.Transport("PlayPause", renderer.TransportState == "PLAYING" ? "PAUSED_PLAYBACK" : "PLAYING"); break;
+                case "PLAY": renderer.Transport(null, "PLAYING"); break;
+                case "PAUSE": renderer.Transport(null, "PAUSED_PLAYBACK"); break;
+                case "STOP": renderer.Transport(null, "STOPPED"); break;
+                case "PLAY_PAUSE": renderer.Transport(null, renderer.TransportState == "PLAYING" ? "PAUSED_PLAYBACK" : "PLAYING"); break;
                 case "MUTE": renderer.SetMuteOnDevice(!renderer.Mute); break;
                 case "VOLUME_UP": renderer.SetVolumeOnDevice(Math.Min(100, renderer.Volume + 1)); break;
                 case "VOLUME_DOWN": renderer.SetVolumeOnDevice(Math.Max(0, renderer.Volume - 1)); break;

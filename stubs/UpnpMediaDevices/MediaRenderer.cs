@@ -164,6 +164,7 @@ namespace UpnpMediaDevices
             return Out();
         }
 
+        /// <summary>Changes the transport state; action (when given) is logged as received.</summary>
         internal IDictionary<string, string> Transport(string action, string state)
         {
             lock (sync)
@@ -176,7 +177,8 @@ namespace UpnpMediaDevices
                     played = TimeSpan.Zero;
                 transportState = state;
             }
-            Log(action);
+            if (action != null)
+                Log(action);
             SendAVTransportChange();
             return Out();
         }

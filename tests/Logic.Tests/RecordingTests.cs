@@ -95,6 +95,14 @@ namespace Logic.Tests
             return b;
         }
 
+        private static string Dump(EveStandIn eve) { System.IO.File.WriteAllLines("/tmp/recording-scratch/writes-" + DateTime.Now.Ticks + ".txt", eve.Server.Writes.Select(w => w.ToString())); return "see dump"; }
+
+        private static double Number(string text)
+        {
+            double d;
+            return double.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out d) ? d : double.NaN;
+        }
+
         private static string[] StatValues(string json)
         {
             return JObject.Parse(json)["stats"].Select(s => (string)s["value"]).ToArray();
@@ -190,7 +198,7 @@ namespace Logic.Tests
                 eve.Set(24, "22");
                 eve.Set(31, "1");
                 // the week view with its own axis text
-                Assert.True(eve.WaitWrite(30, v => v.Contains("kWh/settimana")) != null, string.Join("; ", eve.Server.Writes.Select(w => w.ToString())));
+                Assert.True(eve.WaitWrite(30, v => v.Contains("kWh/settimana")) != null, Dump(eve));
             }
         }
 
@@ -215,7 +223,7 @@ namespace Logic.Tests
             using (EveStandIn eve = StartProgram(project, new Recorder_Plugin.Recorder_Plugin(), new Chart_Plugin.Chart_Plugin(), new ChartEnergy_Plugin.ChartEnergy_Plugin()))
             {
                 // drawn once at start, after the chart widgets exist
-                Assert.True(eve.WaitWrite(41, v => v.Contains("11223300") && v.Contains("44556600") && v.Contains("77889900"), 20000) != null, string.Join("; ", eve.Server.Writes.Select(w => w.ToString())));
+                Assert.True(eve.WaitWrite(41, v => v.Contains("11223300") && v.Contains("44556600") && v.Contains("77889900"), 20000) != null, Dump(eve));
             }
         }
 
@@ -234,9 +242,9 @@ namespace Logic.Tests
                 eve.Set(50, "1.5");
                 Assert.True(EveStandIn.WaitFor(() => eve.Parameter(50).getValueAsString() == "1.5"));
                 eve.Set(51, "2");
-                Assert.True(eve.WaitWrite(52, v => v == "5.5") != null, string.Join("; ", eve.Server.Writes.Select(w => w.ToString())));
+                Assert.NotNull(eve.WaitWrite(52, v => Number(v) == 5.5));
                 eve.Set(50, "2.5");
-                Assert.NotNull(eve.WaitWrite(52, v => v == "6.5"));
+                Assert.NotNull(eve.WaitWrite(52, v => Number(v) == 6.5));
             }
         }
 
@@ -251,9 +259,9 @@ namespace Logic.Tests
             {
                 Base<RelativeValue_Plugin.RelativeValue_Base>("RelativeValue_Base");
                 eve.Set(60, "100");
-                Assert.True(eve.WaitWrite(61, v => v == "0") != null, string.Join("; ", eve.Server.Writes.Select(w => w.ToString())));
+                Assert.True(eve.WaitWrite(61, v => Number(v) == 0) != null, Dump(eve));
                 eve.Set(60, "130");
-                Assert.NotNull(eve.WaitWrite(61, v => v == "30"));
+                Assert.NotNull(eve.WaitWrite(61, v => Number(v) == 30));
             }
         }
     }

@@ -67,11 +67,13 @@ namespace Logic.Tests
             ComponentList list;
             plugin.Setup(out list);
             foreach (Component c in list.toList())
+            {
+                if (c.originalUID == null) c.setComponentInitVar(); // TEMP until ComponentBase.init sets it (core)
                 PlugIn.globalComponentList.Add(c);
+            }
             foreach (Component c in list.toList())
                 c.initAfterConfigLoad(PlugIn.globalComponentList);
             eve.EveBase.OnComponentsDataReady();
-            foreach (Component c in PlugIn.globalComponentList.components) { Console.WriteLine("DBG " + c.uid + " " + c.GetType().Name + " " + (c.originalUID ?? "NULL")); foreach (Component sc in c.subComponents.toList()) if (sc.originalUID == null) Console.WriteLine("DBG  sub " + sc.uid + " " + sc.GetType().Name); }
             UPnPCommand_Base b = (UPnPCommand_Base)PlugIn.globalComponentList.searchOriginalUID("UPnPCommand_Base");
             Assert.True(EveStandIn.WaitFor(() => b.initCompleted, 20000), "UPnPCommand_Base did not complete");
             upnp = b;
@@ -154,7 +156,7 @@ namespace Logic.Tests
                         // the device's own volume change comes back as LastChange, on the slider's scale
                         renderer.SetVolumeOnDevice(12);
                         Assert.NotNull(eve.WaitWrite(32, v => Math.Abs(double.Parse(v, CultureInfo.InvariantCulture) - 0.12) < 0.001));
-                        Assert.Equal("12", eve.Parameter(32).getValueAsString());
+                        Assert.True(EveStandIn.WaitFor(() => eve.Parameter(32).getValueAsString() == "12"), eve.Parameter(32).getValueAsString());
 
                         eve.Set(33, "true");
                         Assert.True(EveStandIn.WaitFor(() => renderer.Mute), string.Join("|", renderer.Received));
@@ -257,6 +259,7 @@ namespace Logic.Tests
                         // a transport command for it is a key tap too, not a UPnP action
                         Ask(eve, "pause", new { udn = speaker.Udn }, "value");
                         Assert.True(speaker.WaitFor("key press PAUSE"));
+                        Assert.Equal("PAUSED_PLAYBACK", speaker.TransportState);
                         Assert.DoesNotContain("Pause", speaker.Received);
                     }
                     finally

@@ -80,7 +80,7 @@ namespace AreaLightController
 		{
 			foreach (EVEParameter c in switches)
 			{
-				if (c.EVEComponentType == EVEComponentTypes.Switch)
+				if (c.EVEComponentType == EVEComponentTypes.EVESwitch)
 				{
 					EVESwitch sw = (EVESwitch)c;
 					sw.ON(null, 0);
@@ -96,7 +96,7 @@ namespace AreaLightController
 			foreach (EVEParameter c in switches)
 			{
 
-				if (c.EVEComponentType == EVEComponentTypes.Switch)
+				if (c.EVEComponentType == EVEComponentTypes.EVESwitch)
 				{
 					EVESwitch sw = (EVESwitch)c;
 					sw.OFF(null, 0);

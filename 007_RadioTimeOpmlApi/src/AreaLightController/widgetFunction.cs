@@ -1093,7 +1093,7 @@ namespace AreaLightController
 
             foreach (EVEParameter p in sensoriMovimento)
             {
-                if (p.EVEComponentType == EVEComponentTypes.Switch)
+                if (p.EVEComponentType == EVEComponentTypes.EVESwitch)
                 {
                     EVESwitch s = (EVESwitch)p;
                     if (s.isActive())

@@ -56,7 +56,7 @@ namespace BathRoom
         {
             EVEParameter verifiedParameter = (EVEParameter)sender;
             bool switchStatus = false;
-            if (verifiedParameter.EVEComponentType == Logic.Components.EVE.EVEComponentTypes.Switch)
+            if (verifiedParameter.EVEComponentType == Logic.Components.EVE.EVEComponentTypes.EVESwitch)
             {
                 EVESwitch verifiedSwitch = (EVESwitch)verifiedParameter;
                 switchStatus = verifiedSwitch.getValueAsBoolean();

@@ -401,7 +401,7 @@ namespace Force_Timer_Plugin
             Component bn1;
             // "ForceTimerOnOff" matches the UID that the base component checks in
             // updateComponentFromLogic and searches for in updateInfo.
-            bn1 = new Switch(this, "ForceTimerOnOff", "ForceTimerOnOff");
+            bn1 = new GarvoTix.Components.Switch(this, "ForceTimerOnOff", "ForceTimerOnOff");
             bn2.subComponents.Add(bn1);
 
             comp = componentList;

@@ -19,6 +19,7 @@ namespace FreeSpace
       public void configure()
       {
         refresh.Elapsed +=refresh_Elapsed;
+        refresh.Start();
         // Called once directly so the widget shows a value at configure time instead of waiting
         // for the first tick.
         refresh_Elapsed();

@@ -117,7 +117,7 @@ namespace IfThen
                     bool stop = false;
                     switch (andComponent.EVEComponentType)
                     {
-                        case EVEComponentTypes.Switch:
+                        case EVEComponentTypes.EVESwitch:
                         case EVEComponentTypes.Button:
                             bool valueIsON = andComponent.getValueAsBoolean();
 
@@ -191,7 +191,7 @@ namespace IfThen
                         // value component.
                         if (setThenValue != "" && setThenValue != "undefined" && setThenValue != null)
                         {
-                            if (thenComponent.EVEComponentType == EVEComponentTypes.Switch
+                            if (thenComponent.EVEComponentType == EVEComponentTypes.EVESwitch
                                 || thenComponent.EVEComponentType == EVEComponentTypes.Led
                                 )
                             {
@@ -221,7 +221,7 @@ namespace IfThen
                             debug += thenComponentValue.parameterID + " ";
                             // For Switch or Led, the linked value is copied as a boolean. Other
                             // types receive its string form.
-                            if (thenComponent.EVEComponentType == EVEComponentTypes.Switch
+                            if (thenComponent.EVEComponentType == EVEComponentTypes.EVESwitch
                                 || thenComponent.EVEComponentType == EVEComponentTypes.Led
                                 )
                             {
@@ -261,7 +261,7 @@ namespace IfThen
                         //Set a value via widgetcomponent changes
                         if (setElseValue != "" && setElseValue != "undefined")
                         {
-                            if (elseComponent.EVEComponentType == EVEComponentTypes.Switch)
+                            if (elseComponent.EVEComponentType == EVEComponentTypes.EVESwitch)
                             {
                                 if (setElseValue.ToUpper() == "ON" || setElseValue.ToUpper() == "TRUE" || setElseValue.ToUpper() == "1")
                                 {
@@ -288,7 +288,7 @@ namespace IfThen
                         {
                             debug += elseComponentValue.debugStringValue() + " ";
 
-                            if (elseComponent.EVEComponentType == EVEComponentTypes.Switch)
+                            if (elseComponent.EVEComponentType == EVEComponentTypes.EVESwitch)
                             {
                                 // A Switch target with no linked ELSE value is left unchanged.
                                 if (elseComponentValue != null)

@@ -174,7 +174,7 @@ namespace Linker
                 foreach (EVEParameter destination in destinations)
                 {
                 Console.WriteLine("Changing linked object: " + destination.parameterName + " (" + destination.parameterID + ") to:" + source.getValueAsString());
-                if (destination.EVEComponentType == EVEComponentTypes.BASE_TRIGGER)
+                if (destination.EVEComponentType == EVEComponentTypes.EVESwitch)
                 {
                 // The previous parameter gets the source's previous value before the target is
                 // written. It is updated only for trigger targets, for tuner sources and for the
@@ -187,7 +187,7 @@ namespace Linker
                 ((EVESwitch)destination).updateValue(source.getValueAsString());
                 }
 
-                if (destination.EVEComponentType == EVEComponentTypes.BASE_TRIGGER_RELEASE)
+                if (destination.EVEComponentType == EVEComponentTypes.EVESwitchRelease)
                 {
                 if (previous != null)
                 {
@@ -196,18 +196,18 @@ namespace Linker
                 ((EVESwitchRelease)destination).updateValue(source.getValueAsString());
                 }
 
-                if (destination.EVEComponentType == EVEComponentTypes.BASE_INFO)
+                if (destination.EVEComponentType == EVEComponentTypes.EVEInfo)
                 {
                 switch (source.EVEComponentType)
                 {
-                    case EVEComponentTypes.BASE_SLIDER:
+                    case EVEComponentTypes.EVESlider:
                     {
                         double temp = source.getValueAsDouble();
                         ((EVEInfo)destination).updateValue(temp);
                     }
                     break;
 
-                    case EVEComponentTypes.BASE_TUNER:
+                    case EVEComponentTypes.EVETuner:
                     {
                         Double temp = source.getValueAsDouble();
                         if (previous != null)
@@ -235,7 +235,7 @@ namespace Linker
 
                 }
 
-                if (destination.EVEComponentType == EVEComponentTypes.BASE_CHAN)
+                if (destination.EVEComponentType == EVEComponentTypes.EVEThermo)
                 {
                     // A failure here is caught locally, so a bad thermo value does not stop the
                     // remaining targets.
@@ -251,31 +251,31 @@ namespace Linker
                     }
                 }
 
-            if (destination.EVEComponentType == EVEComponentTypes.BASE_CONTACT)
+            if (destination.EVEComponentType == EVEComponentTypes.EVEByte)
             {
 
                 ((EVEByte)destination).updateValue(source.getValueAsInt());
             }
 
-            if (destination.EVEComponentType == EVEComponentTypes.BASE_TUNER)
+            if (destination.EVEComponentType == EVEComponentTypes.EVETuner)
             {
 
                 ((EVETuner)destination).updateValue(source.getValueAsString());
             }
 
-                if (destination.EVEComponentType == EVEComponentTypes.BASE_SLIDER)
+                if (destination.EVEComponentType == EVEComponentTypes.EVESlider)
                 {
                 
                 // Slider targets are fed only from slider or info sources. Any other source type
                 // leaves them unchanged.
-                if (source.EVEComponentType == EVEComponentTypes.BASE_SLIDER)
+                if (source.EVEComponentType == EVEComponentTypes.EVESlider)
                 {
                     
                     float temp = source.getValueAsFloat();
                     ((EVESlider)destination).updateValue(temp);
                 }
 
-                if (source.EVEComponentType == EVEComponentTypes.BASE_INFO)
+                if (source.EVEComponentType == EVEComponentTypes.EVEInfo)
                 {
 
                     // Parsing uses the invariant culture, so "21.5" gives 21.5 whatever the system

@@ -12,9 +12,7 @@ using System.Net.Sockets;
 using GarvoTix;
 using Logic.Components.EVE;
 using System.Collections.Concurrent;
-using Microsoft.IdentityModel.Clients.ActiveDirectory;
 using System.Net.Http;
-using EVE.WebServices.Authentication;
 using Newtonsoft.Json;
 
 namespace Logic
@@ -199,6 +197,9 @@ namespace Logic
                 // Built-in plugins are registered in a fixed order. That order decides the order
                 // of Init and Setup below, and therefore the order in which their components
                 // appear in the global component list.
+                EVE_Plugin evePlugin = new EVE_Plugin();
+                GarvoTix.Plugins.pluginList.Add(evePlugin);
+
                 Clima_Plugin.Clima_Plugin climap = new Clima_Plugin.Clima_Plugin();
                 GarvoTix.Plugins.pluginList.Add(climap);
 
@@ -542,6 +543,8 @@ namespace Logic
                         c.initAfterConfigLoad(LogicManager.componentList);
                 
                 }
+                GlobalEvents.publish(null, "All plugins ready to start", null);
+                GarvoTix.libs.Utils.TimingEvents.init();
                 LogicManager.startLogic();      	
             }
             catch (ReflectionTypeLoadException ex)

@@ -49,11 +49,30 @@ namespace Logic
         }
 
         /// <summary>
-        /// Starts every component in the logic list. Connections must already be wired, which the
-        /// START LOGIC request does before it calls this. Always returns 0.
+        /// Wires the stored connections by UIDs from the logic list, then starts every component in
+        /// it; the START LOGIC request and the boot both come here. A connection with a missing end
+        /// is logged and skipped, and the logic starts anyway. Always returns 0.
         /// </summary>
         public static int startLogic()
         {
+            foreach (ConnectionOutIn conn in connections)
+            {
+
+                Component componentOut = componentListForLogic.searchUID(conn.outComponent);
+                Component componentIn = componentListForLogic.searchUID(conn.inComponent);
+                if ((componentIn != null) && (componentOut != null) )
+                {
+                    Connector cc = componentOut.findConnector(conn.outConnector);
+                    if (cc != null)   componentIn.setOutToInUID(cc, conn.inConnector);
+                    else System.Console.WriteLine("Problem: outCOnnector missing");
+                }
+                else
+                {
+                    if (componentIn == null) System.Console.WriteLine("Component missing: UID=" + conn.inComponent);
+                    if (componentOut == null) System.Console.WriteLine("Component missing: UID=" + conn.outComponent);
+                }
+
+            }
             foreach (Component cc in componentListForLogic.toList())
             {
                 cc.start();
@@ -190,6 +209,18 @@ namespace Logic
         public static XmlDocument pluginToXML()
         {
             XmlDocument doc = new XmlDocument();
+            XmlNode rootNode = doc.CreateElement("Logic");
+            doc.AppendChild(rootNode);
+            foreach (PlugIn p in Plugins.pluginList)
+            {
+                XmlElement el = doc.CreateElement("Plugin");
+                el.SetAttribute("UID", p.UID);
+                el.SetAttribute("name", p.name);
+                el.SetAttribute("version", p.version);
+                el.SetAttribute("icon", p.iconPath);
+                el.SetAttribute("externalEditing", p.externalEditing.ToString().ToLower());
+                rootNode.AppendChild(el);
+            }
 
             return doc;
 
@@ -211,7 +242,27 @@ namespace Logic
         public static void Save(string fileName)
         {
             
-            componentListForLogic.toXMLSave().Save(fileName);
+            XmlDocument doc = componentListForLogic.toXMLSave();
+            // Load reads the connectors inside INPUTS/OUTPUTS and the wiring from CONNECTIONS.
+            foreach (XmlElement el in doc.DocumentElement.ChildNodes.Cast<XmlElement>().ToList())
+            {
+                XmlElement ins = doc.CreateElement("INPUTS"), outs = doc.CreateElement("OUTPUTS"), conns = doc.CreateElement("CONNECTIONS");
+                foreach (XmlElement x in el.SelectNodes("input").Cast<XmlElement>().ToList()) ins.AppendChild(x);
+                foreach (XmlElement x in el.SelectNodes("output").Cast<XmlElement>().ToList()) outs.AppendChild(x);
+                Component c = componentListForLogic.searchUID(el.GetAttribute("UID"));
+                if (c != null)
+                    foreach (Connector i in c.inputs.Where(i => i.connectionToOut != null))
+                    {
+                        XmlElement x = doc.CreateElement("CONNECTION");
+                        x.SetAttribute("COMPONENTSTART", i.connectionToOut.component.uid);
+                        x.SetAttribute("CONNECTORSTART", i.connectionToOut.uid);
+                        x.SetAttribute("COMPONENTSTOP", c.uid);
+                        x.SetAttribute("CONNECTORSTOP", i.uid);
+                        conns.AppendChild(x);
+                    }
+                el.AppendChild(ins); el.AppendChild(outs); el.AppendChild(conns);
+            }
+            doc.Save(fileName);
 
         }
 
@@ -267,7 +318,7 @@ namespace Logic
                 string result = System.IO.File.ReadAllText(fileName).ToUpper();
 
                 XmlDocument doc = new XmlDocument();
-                doc.Load(fileName);
+                doc.LoadXml(result);
 
                 updateLogic(doc);
 
@@ -289,7 +340,7 @@ namespace Logic
             doc.XmlResolver = null;
             try
             {
-                doc.LoadXml(string.Format(info));
+                doc.LoadXml(info);
             }
             catch (Exception e)
             {
@@ -445,9 +496,8 @@ namespace Logic
                    
 
                                                
-                    // The component is added to componentList and not to componentListForLogic,
-                    // which raises component_added for it.
-                    componentList.Add(c);
+                    // The component joins the running network, which raises component_added for it.
+                    componentListForLogic.Add(c);
 
                     // se c'è il testo lo aggiorno
                     String containedInfo = n.GetAttribute("containedInfo");
@@ -494,7 +544,7 @@ namespace Logic
                             // The payload may have several top-level elements, so it is wrapped in
                             // one root to make it valid XML.
                             infos = "<Logic>"+infos+"</Logic>";
-                      doc.LoadXml(string.Format(infos.ToUpper()));
+                      doc.LoadXml(infos.ToUpper());
                     }
                     catch (Exception e)
                     {
@@ -522,7 +572,7 @@ namespace Logic
                 if (infos != "")
                 {
                                        
-                        doc.LoadXml(string.Format(infos));
+                        doc.LoadXml(infos);
 
                         XmlNode rootNode = doc.ChildNodes[0];
                         foreach (System.Xml.XmlElement el in rootNode)
@@ -543,7 +593,7 @@ namespace Logic
                 if (infos != "")
                 {
                    
-                    doc.LoadXml(string.Format(infos));
+                    doc.LoadXml(infos);
 
                     XmlNode rootNode = doc.ChildNodes[0];
                     foreach (System.Xml.XmlElement el in rootNode)
@@ -606,7 +656,7 @@ namespace Logic
                 XmlDocument doc = new XmlDocument();
                 doc.XmlResolver = null;
                 System.Console.WriteLine(event_type);
-                doc.LoadXml(string.Format(infos));
+                doc.LoadXml(infos);
                 foreach (XmlElement el in doc.ChildNodes)
                 {
                     String uid = el.GetAttribute("uid");
@@ -628,7 +678,7 @@ namespace Logic
 
                 if (infos != "")
                 {
-                    doc.LoadXml(string.Format(infos));
+                    doc.LoadXml(infos);
 
                     foreach (System.Xml.XmlElement el in doc.ChildNodes)
                     {
@@ -669,29 +719,9 @@ namespace Logic
             }
 
 
-            // Each connection is wired by UIDs from the logic list. A connection with a missing
-            // end is logged and skipped, and the logic starts anyway.
+            // startLogic wires each stored connection, then starts the logic.
             if (event_type == "START LOGIC")
             {
-              
-                foreach (ConnectionOutIn conn in connections)
-                {
-
-                    Component componentOut = componentListForLogic.searchUID(conn.outComponent);
-                    Component componentIn = componentListForLogic.searchUID(conn.inComponent);
-                    if ((componentIn != null) && (componentOut != null) )
-                    {
-                        Connector cc = componentOut.findConnector(conn.outConnector);
-                        if (cc != null)   componentIn.setOutToInUID(cc, conn.inConnector);
-                        else System.Console.WriteLine("Problem: outCOnnector missing");
-                    }
-                    else
-                    {
-                        if (componentIn == null) System.Console.WriteLine("Component missing: UID=" + conn.inComponent);
-                        if (componentOut == null) System.Console.WriteLine("Component missing: UID=" + conn.outComponent);
-                    }
-                    
-                }
                 startLogic();
             }
 

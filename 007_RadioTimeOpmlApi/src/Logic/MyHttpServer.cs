@@ -238,6 +238,7 @@ namespace Logic
                         string json = Plugins.pluginsToJSON();
                         string ris_uni = json + "\n";
                         byte[] c_uni = System.Text.Encoding.UTF8.GetBytes(ris_uni);
+                        p.writeSuccess("application/json");
                         p.outputStream.Write(c_uni);
                     }
                 
@@ -495,10 +496,10 @@ namespace Logic
 
                             risposta += "HTTP/1.0 200 OK\n";
                             risposta += "Server: host-a.example\n";
-                            risposta += "\n\n";
-                            risposta += "ciao\n";
+                            risposta += "\n";
                             Byte[] bytesToSend2 = ASCIIEncoding.ASCII.GetBytes(risposta);
-                            p.outputStream.Write(risposta);
+                            p.outputStream.Write(bytesToSend2);
+                            p.outputStream.Write(content);
                         }
                         catch
                         {

@@ -3,8 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Globalization;
-using Supremes.Helpers;
-using Supremes.Nodes;
 using Newtonsoft.Json;
 using System.Dynamic;
 using System.Web.UI.WebControls;

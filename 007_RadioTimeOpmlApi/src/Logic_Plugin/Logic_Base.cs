@@ -8,8 +8,6 @@ using System.Reflection;
 using Newtonsoft.Json;
 using Renci.SshNet;
 using Renci.SshNet.Common;
-using SX;
-using SX.WebRtc;
 using System.Globalization;
 
 

@@ -2,7 +2,6 @@
 using System;
 using GarvoTix;
 using GarvoTix.Components;
-using GarvoTix.Enums;
 using System;
 using System.Net.Mail;
 using System.Net.Sockets;
@@ -12,7 +11,6 @@ using System.Web;
 using System.Security.Principal;
 using Logic.Components.EVE;
 using SQLite;
-using PushSharp;
 using System.Xml.Serialization;
 
 

@@ -289,8 +289,8 @@ namespace Onvif_Plugin
                             // no reply at all.
                             if (logicDataTunnelProtocol.parameters.ContainsKey("username") && logicDataTunnelProtocol.parameters.ContainsKey("password") && logicDataTunnelProtocol.parameters.ContainsKey("ip"))
                             {
-                                msOnvifCamera camera = new msOnvifCamera("", logicDataTunnelProtocol.parameters["ip"]);
-                                camera.InitUsernamePassword(logicDataTunnelProtocol.parameters["username"], logicDataTunnelProtocol.parameters["password"]);
+                                msOnvifCamera camera = new msOnvifCamera("", LogicDataTunnelProtocol.DecodeBase64(logicDataTunnelProtocol.parameters["ip"]));
+                                camera.InitUsernamePassword(LogicDataTunnelProtocol.DecodeBase64(logicDataTunnelProtocol.parameters["username"]), LogicDataTunnelProtocol.DecodeBase64(logicDataTunnelProtocol.parameters["password"]));
                                 string profiles = "";
                                 // Any exception from GetProfiles is dropped. It and an empty
                                 // result both produce the error JSON below, so the caller always

@@ -1,6 +1,4 @@
 using GarvoTix;
-using Logic.ComponentList.Extended;
-using Logic.Components.Logic;
 using System;
 using System.Net.Sockets;
 using Logic.Components.EVE;

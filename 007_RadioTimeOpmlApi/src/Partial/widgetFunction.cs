@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Concurrent;
-using System.Windows.Forms;
 using Logic.Components.EVE;
 using Partial;
 using SQLite;

@@ -28,7 +28,7 @@ namespace Partial_Plugin
                                             "\"configFileVersion\":\"1.0\"," +
                                             "\"error\":0,\"description\":\"Partial_Plugin\",\"pluginStatus\":\"enabled\"}";
 
-        public List<widgetFunction> widgets = new List<widgetFunction>();
+        public List<Partial.widgetFunction> widgets = new List<Partial.widgetFunction>();
 
         //costanti
         private static readonly System.Globalization.NumberFormatInfo DecimalSeparatorFormat = new System.Globalization.NumberFormatInfo { NumberDecimalSeparator = ".", NumberGroupSeparator = "," };
@@ -41,7 +41,7 @@ namespace Partial_Plugin
 
 
 
-        public ConcurrentQueue<widgetFunction.record> insertQueue = new ConcurrentQueue<widgetFunction.record>();
+        public ConcurrentQueue<Partial.widgetFunction.record> insertQueue = new ConcurrentQueue<Partial.widgetFunction.record>();
         volatile bool _shouldStop = false;
         /// <summary>
         /// Serializes dequeuing in queueInsert.

@@ -10,7 +10,6 @@ using Newtonsoft.Json;
 using Logic.Components.EVE;
 
 using GarvoTix;
-using GarvoTix.basic_classes;
 using GarvoTix.libs.Utils;
 
 

@@ -154,12 +154,12 @@ namespace RelativeValue_Plugin
                         var function = new RelativeValue.widgetFunction();
                         function.baseObject = this;
                         function.mainComponent = (EVEInfo)plugincomponent;
-                        searchByParameterId(customData["sorgente"], ref function.sorgente);
-                        searchByParameterId(customData["year"], ref function.year);
-                        searchByParameterId(customData["week"], ref function.week);
-                        searchByParameterId(customData["month"], ref function.month);
-                        searchByParameterId(customData["day"], ref function.day);
-                        searchByParameterId(customData["customizedcounting"], ref function.customizedcounting);
+                        searchByParameterId((string)customData["sorgente"], ref function.sorgente);
+                        searchByParameterId((string)customData["year"], ref function.year);
+                        searchByParameterId((string)customData["week"], ref function.week);
+                        searchByParameterId((string)customData["month"], ref function.month);
+                        searchByParameterId((string)customData["day"], ref function.day);
+                        searchByParameterId((string)customData["customizedcounting"], ref function.customizedcounting);
                         // These two settings are copied straight from the JSON token, unlike the
                         // linked values above, which are looked up by parameter id.
                         function.custominterval = customData["custominterval"];

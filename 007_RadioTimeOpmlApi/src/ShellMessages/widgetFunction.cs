@@ -1,11 +1,9 @@
 using System;
 using System.IO;
 using ShellMessages_Plugin;
-using Logic.Interfaces;
 using Logic.Components;
 using ShellMessages;
 using Logic.Components.EVE;
-using Logic.Core;
 using System.Collections.Concurrent;
 using System.Threading;
 using Newtonsoft.Json;

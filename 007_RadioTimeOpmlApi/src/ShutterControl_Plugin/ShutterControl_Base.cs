@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.Collections.Concurrent;
 using Logic;
-using Logic.Variables;
 using Logic.Components;
 using System.Diagnostics;
 using System.ComponentModel.Composition;

@@ -1,6 +1,6 @@
 using System;
 using GarvoTix.Components;
-using Logic.Components.DataModel;
+using GarvoTix;
 using Logic.Components.EVE;
 
 namespace TimedSwitch

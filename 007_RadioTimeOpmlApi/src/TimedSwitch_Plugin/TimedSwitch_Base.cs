@@ -5,9 +5,7 @@ using GarvoTix;
 using System.Timers;
 using GarvoTix.Components;
 
-using Logic.Components.DataModel;
 using System.Net.NetworkInformation;
-using Logic.Components.Contact;
 using Newtonsoft.Json;
 
 namespace TimedSwitch_Plugin

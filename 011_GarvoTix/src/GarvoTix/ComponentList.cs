@@ -279,7 +279,11 @@ namespace GarvoTix
         /// <param name="c"></param>
         public void Remove(Component c)
         {
-            components.Remove(c);
+            if (components.Remove(c))
+            {
+                dictGetByUID.Remove(c.uid);
+                if (c.EVE_ID != 0) dictGetByEVE_ID.Remove(c.EVE_ID);
+            }
         }
 
         /// <summary>
@@ -341,6 +345,8 @@ namespace GarvoTix
             }
 
             components.Clear();
+            dictGetByUID.Clear();
+            dictGetByEVE_ID.Clear();
         }
 
         /// <summary>
@@ -395,6 +401,8 @@ namespace GarvoTix
                 {
                     // RemoveAt raises ComponentRemoved for each component dropped, unlike Clear().
                     components.RemoveAt(i);
+                    dictGetByUID.Remove(c.uid);
+                    if (c.EVE_ID != 0) dictGetByEVE_ID.Remove(c.EVE_ID);
                 }
             }
         }

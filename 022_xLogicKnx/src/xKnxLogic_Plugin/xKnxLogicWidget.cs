@@ -138,8 +138,9 @@ namespace xKnxLogic_Plugin
         private void EveManagerComponent_Change(object sender, ComponentChangeEventArgs ca)
         {
 
-            // Only value changes are forwarded; other change types are ignored.
-            if (ca._msg.changeType == Component.eChangeType.value)
+            // Only values written on the EVE server (scope Write) are forwarded; physical
+            // feedback, including what this plugin applies from the bus, and reads are ignored.
+            if (ca._msg.changeType == Component.eChangeType.write)
             {
        
                     // Sliders send their value as a percentage rather than the raw value.

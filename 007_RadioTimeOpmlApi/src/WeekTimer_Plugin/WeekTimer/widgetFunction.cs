@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using Logic.Components;
 using syvelin;
+using Console = System.Console;
 using System.Globalization;
 using System.Timers;
 using LogicServer;

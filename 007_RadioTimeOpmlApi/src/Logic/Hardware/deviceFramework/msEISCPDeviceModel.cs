@@ -1267,7 +1267,7 @@ namespace Logic.Hardware.deviceFramework
 
         /// <summary>
         /// Called by the server for each received message. The message is translated to a command
-        /// plus parameters, and the matching component is updated with updateFromDevice set.
+        /// plus parameters, and the matching component is updated as a physical change.
         /// </summary>
         private void onMessageArrived(string message)
         {
@@ -1287,13 +1287,13 @@ namespace Logic.Hardware.deviceFramework
                             case EmsEISCPCommand.On:
                                 if (_on_off != null)
                                 {
-                                    _on_off.updateValue(true, updateFromDevice: true);
+                                    _on_off.updateValue(true, physical: true);
                                 }
                                 break;
                             case EmsEISCPCommand.Off:
                                 if (_on_off != null)
                                 {
-                                    _on_off.updateValue(false, updateFromDevice: true);
+                                    _on_off.updateValue(false, physical: true);
                                 }
                                 break;
 
@@ -1303,49 +1303,49 @@ namespace Logic.Hardware.deviceFramework
                             case EmsEISCPCommand.NavUp:
                                 if (_nav_up != null)
                                 {
-                                    _nav_up.updateValue(false, updateFromDevice: true);
+                                    _nav_up.updateValue(false, physical: true);
                                 }
                                 break;
                             case EmsEISCPCommand.NavDown:
                                 if (_nav_down != null)
                                 {
-                                    _nav_down.updateValue(false, updateFromDevice: true);
+                                    _nav_down.updateValue(false, physical: true);
                                 }
                                 break;
                             case EmsEISCPCommand.NavLeft:
                                 if (_nav_left != null)
                                 {
-                                    _nav_left.updateValue(false, updateFromDevice: true);
+                                    _nav_left.updateValue(false, physical: true);
                                 }
                                 break;
                             case EmsEISCPCommand.NavRight:
                                 if (_nav_right != null)
                                 {
-                                    _nav_right.updateValue(false, updateFromDevice: true);
+                                    _nav_right.updateValue(false, physical: true);
                                 }
                                 break;
                             case EmsEISCPCommand.NavEnter:
                                 if (_nav_enter != null)
                                 {
-                                    _nav_enter.updateValue(false, updateFromDevice: true);
+                                    _nav_enter.updateValue(false, physical: true);
                                 }
                                 break;
                             case EmsEISCPCommand.NavHome:
                                 if (_nav_home != null)
                                 {
-                                    _nav_home.updateValue(false, updateFromDevice: true);
+                                    _nav_home.updateValue(false, physical: true);
                                 }
                                 break;
                             case EmsEISCPCommand.NavExit:
                                 if (_nav_exit != null)
                                 {
-                                    _nav_exit.updateValue(false, updateFromDevice: true);
+                                    _nav_exit.updateValue(false, physical: true);
                                 }
                                 break;
                             case EmsEISCPCommand.NavQuick_AV_Setup:
                                 if (_nav_quick != null)
                                 {
-                                    _nav_quick.updateValue(false, updateFromDevice: true);
+                                    _nav_quick.updateValue(false, physical: true);
                                 }
                                 break;
 
@@ -1359,7 +1359,7 @@ namespace Logic.Hardware.deviceFramework
                                     Int32 intVol = Int32.MinValue;
                                     if (Int32.TryParse(parameters["desiredValue"], out intVol))
                                     {
-                                        _volume.updateValue(intVol, updateFromDevice: true);
+                                        _volume.updateValue(intVol, physical: true);
                                     }
                                 }
                                 break;
@@ -1375,58 +1375,58 @@ namespace Logic.Hardware.deviceFramework
                                         switch (parameters["desiredValue"].ToLower())
                                         {
                                             case "cbl_sat":
-                                                _sources.updateValue("0", updateFromDevice: true);
+                                                _sources.updateValue("0", physical: true);
                                                 break;
                                             case "game":
-                                                _sources.updateValue("1", updateFromDevice: true);
+                                                _sources.updateValue("1", physical: true);
                                                 break;
                                             case "aux":
-                                                _sources.updateValue("2", updateFromDevice: true);
+                                                _sources.updateValue("2", physical: true);
                                                 break;
                                             case "bd_dvd":
-                                                _sources.updateValue("3", updateFromDevice: true);
+                                                _sources.updateValue("3", physical: true);
                                                 break;
                                             case "strm_box":
-                                                _sources.updateValue("4", updateFromDevice: true);
+                                                _sources.updateValue("4", physical: true);
                                                 break;
                                             case "tv":
-                                                _sources.updateValue("5", updateFromDevice: true);
+                                                _sources.updateValue("5", physical: true);
                                                 break;
                                             case "phono":
-                                                _sources.updateValue("6", updateFromDevice: true);
+                                                _sources.updateValue("6", physical: true);
                                                 break;
                                             case "cd":
-                                                _sources.updateValue("7", updateFromDevice: true);
+                                                _sources.updateValue("7", physical: true);
                                                 break;
                                             case "fm":
-                                                _sources.updateValue("8", updateFromDevice: true);
+                                                _sources.updateValue("8", physical: true);
                                                 break;
                                             case "am":
-                                                _sources.updateValue("9", updateFromDevice: true);
+                                                _sources.updateValue("9", physical: true);
                                                 break;
                                             case "tuner":
-                                                _sources.updateValue("10", updateFromDevice: true);
+                                                _sources.updateValue("10", physical: true);
                                                 break;
                                             case "usb_front":
-                                                _sources.updateValue("11", updateFromDevice: true);
+                                                _sources.updateValue("11", physical: true);
                                                 break;
                                             case "net":
-                                                _sources.updateValue("12", updateFromDevice: true);
+                                                _sources.updateValue("12", physical: true);
                                                 break;
                                             case "usb_toggle":
-                                                _sources.updateValue("13", updateFromDevice: true);
+                                                _sources.updateValue("13", physical: true);
                                                 break;
                                             case "bt_audio":
-                                                _sources.updateValue("14", updateFromDevice: true);
+                                                _sources.updateValue("14", physical: true);
                                                 break;
                                             case "hdmi_5":
-                                                _sources.updateValue("15", updateFromDevice: true);
+                                                _sources.updateValue("15", physical: true);
                                                 break;
                                             case "hdmi_6":
-                                                _sources.updateValue("16", updateFromDevice: true);
+                                                _sources.updateValue("16", physical: true);
                                                 break;
                                             case "hdmi_7":
-                                                _sources.updateValue("17", updateFromDevice: true);
+                                                _sources.updateValue("17", physical: true);
                                                 break;
                                         }
 
@@ -1440,139 +1440,139 @@ namespace Logic.Hardware.deviceFramework
                             case EmsEISCPCommand.ListeningModeStereo:
                                 if (_listeningMode != null)
                                 {
-                                    _listeningMode.updateValue("0", updateFromDevice: true);
+                                    _listeningMode.updateValue("0", physical: true);
                                 }
                                 break;
                             case EmsEISCPCommand.ListeningModeDirect:
                                 if (_listeningMode != null)
                                 {
-                                    _listeningMode.updateValue("1", updateFromDevice: true);
+                                    _listeningMode.updateValue("1", physical: true);
                                 }
                                 break;
                             case EmsEISCPCommand.ListeningModeFilm:
                                 if (_listeningMode != null)
                                 {
-                                    _listeningMode.updateValue("2", updateFromDevice: true);
+                                    _listeningMode.updateValue("2", physical: true);
                                 }
                                 break;
                             case EmsEISCPCommand.ListeningModeAction:
                                 if (_listeningMode != null)
                                 {
-                                    _listeningMode.updateValue("3", updateFromDevice: true);
+                                    _listeningMode.updateValue("3", physical: true);
                                 }
                                 break;
                             case EmsEISCPCommand.ListeningModeMusical:
                                 if (_listeningMode != null)
                                 {
-                                    _listeningMode.updateValue("4", updateFromDevice: true);
+                                    _listeningMode.updateValue("4", physical: true);
                                 }
                                 break;
                             case EmsEISCPCommand.ListeningModeOrchestra:
                                 if (_listeningMode != null)
                                 {
-                                    _listeningMode.updateValue("5", updateFromDevice: true);
+                                    _listeningMode.updateValue("5", physical: true);
                                 }
                                 break;
                             case EmsEISCPCommand.ListeningModeUnplugged:
                                 if (_listeningMode != null)
                                 {
-                                    _listeningMode.updateValue("6", updateFromDevice: true);
+                                    _listeningMode.updateValue("6", physical: true);
                                 }
                                 break;
                             case EmsEISCPCommand.ListeningModeStudioMix:
                                 if (_listeningMode != null)
                                 {
-                                    _listeningMode.updateValue("7", updateFromDevice: true);
+                                    _listeningMode.updateValue("7", physical: true);
                                 }
                                 break;
                             case EmsEISCPCommand.ListeningModeTvLogic:
                                 if (_listeningMode != null)
                                 {
-                                    _listeningMode.updateValue("8", updateFromDevice: true);
+                                    _listeningMode.updateValue("8", physical: true);
                                 }
                                 break;
                             case EmsEISCPCommand.ListeningModeAllChannelStereo:
                                 if (_listeningMode != null)
                                 {
-                                    _listeningMode.updateValue("9", updateFromDevice: true);
+                                    _listeningMode.updateValue("9", physical: true);
                                 }
                                 break;
                             case EmsEISCPCommand.ListeningModeFSSurround:
                                 if (_listeningMode != null)
                                 {
-                                    _listeningMode.updateValue("10", updateFromDevice: true);
+                                    _listeningMode.updateValue("10", physical: true);
                                 }
                                 break;
                             case EmsEISCPCommand.ListeningModeEnhanced7Enhanced:
                                 if (_listeningMode != null)
                                 {
-                                    _listeningMode.updateValue("11", updateFromDevice: true);
+                                    _listeningMode.updateValue("11", physical: true);
                                 }
                                 break;
                             case EmsEISCPCommand.ListeningModeMono:
                                 if (_listeningMode != null)
                                 {
-                                    _listeningMode.updateValue("12", updateFromDevice: true);
+                                    _listeningMode.updateValue("12", physical: true);
                                 }
                                 break;
                             case EmsEISCPCommand.ListeningModePureDirect:
                                 if (_listeningMode != null)
                                 {
-                                    _listeningMode.updateValue("13", updateFromDevice: true);
+                                    _listeningMode.updateValue("13", physical: true);
                                 }
                                 break;
                             case EmsEISCPCommand.ListeningModeFullMono:
                                 if (_listeningMode != null)
                                 {
-                                    _listeningMode.updateValue("14", updateFromDevice: true);
+                                    _listeningMode.updateValue("14", physical: true);
                                 }
                                 break;
                             case EmsEISCPCommand.ListeningModeMultiZoneMusic:
                                 if (_listeningMode != null)
                                 {
-                                    _listeningMode.updateValue("15", updateFromDevice: true);
+                                    _listeningMode.updateValue("15", physical: true);
                                 }
                                 break;
                             case EmsEISCPCommand.ListeningModeStraightDecode:
                                 if (_listeningMode != null)
                                 {
-                                    _listeningMode.updateValue("16", updateFromDevice: true);
+                                    _listeningMode.updateValue("16", physical: true);
                                 }
                                 break;
                             case EmsEISCPCommand.ListeningModeDolbyAtmosFilm:
                                 if (_listeningMode != null)
                                 {
-                                    _listeningMode.updateValue("17", updateFromDevice: true);
+                                    _listeningMode.updateValue("17", physical: true);
                                 }
                                 break;
                             case EmsEISCPCommand.ListeningModeDolbyAtmosMusic:
                                 if (_listeningMode != null)
                                 {
-                                    _listeningMode.updateValue("18", updateFromDevice: true);
+                                    _listeningMode.updateValue("18", physical: true);
                                 }
                                 break;
                             case EmsEISCPCommand.ListeningModeDTSCinema:
                                 if (_listeningMode != null)
                                 {
-                                    _listeningMode.updateValue("19", updateFromDevice: true);
+                                    _listeningMode.updateValue("19", physical: true);
                                 }
                                 break;
                             case EmsEISCPCommand.ListeningModeDTSMusic:
                                 if (_listeningMode != null)
                                 {
-                                    _listeningMode.updateValue("20", updateFromDevice: true);
+                                    _listeningMode.updateValue("20", physical: true);
                                 }
                                 break;
                             case EmsEISCPCommand.ListeningModeDolbyAtmosGame:
                                 if (_listeningMode != null)
                                 {
-                                    _listeningMode.updateValue("21", updateFromDevice: true);
+                                    _listeningMode.updateValue("21", physical: true);
                                 }
                                 break;
                             case EmsEISCPCommand.ListeningModeAutoSurround:
                                 if (_listeningMode != null)
                                 {
-                                    _listeningMode.updateValue("22", updateFromDevice: true);
+                                    _listeningMode.updateValue("22", physical: true);
                                 }
                                 break;
                             case EmsEISCPCommand.Mute:
@@ -1585,7 +1585,7 @@ namespace Logic.Hardware.deviceFramework
                                         // "True" or "False", which bool.TryParse accepts.
                                         if (bool.TryParse(parameters["desiredValue"].ToString(), out b))
                                         {
-                                            _mute.updateValue(b, updateFromDevice: true);
+                                            _mute.updateValue(b, physical: true);
                                         }
                                     }
                                 }
@@ -1606,11 +1606,11 @@ namespace Logic.Hardware.deviceFramework
                                             if (_tunerFM != null && iFreq > 1611)
                                             {
                                                 float fFreq = ((float)iFreq / 100);
-                                                _tunerFM.updateValue(fFreq, updateFromDevice: true);
+                                                _tunerFM.updateValue(fFreq, physical: true);
                                             }
                                             else if (_tunerAM != null)
                                             {
-                                                _tunerAM.updateValue(iFreq, updateFromDevice: true);
+                                                _tunerAM.updateValue(iFreq, physical: true);
                                             }
                                         }
                                     }

@@ -41,6 +41,7 @@ namespace UpnpMediaDevices
         DateTime playStart = DateTime.MinValue;
         TimeSpan played = TimeSpan.Zero;
 
+        DateTime lastEvent = DateTime.MinValue;
         UpnpServiceBuilder avTransport = new UpnpServiceBuilder(true);
         UpnpServiceBuilder renderingControl = new UpnpServiceBuilder(true);
         Server server;
@@ -93,6 +94,11 @@ namespace UpnpMediaDevices
         {
             if (server != null)
             {
+                // Mono.Upnp publishes events one second after they are raised, and a stop that
+                // falls inside that second leaves its publishing thread waiting for good.
+                TimeSpan wait = lastEvent.AddSeconds(1.5) - DateTime.Now;
+                if (wait > TimeSpan.Zero)
+                    Thread.Sleep(wait);
                 server.Stop();
                 server.Dispose();
                 server = null;
@@ -261,6 +267,7 @@ namespace UpnpMediaDevices
                     "<CurrentTrack val=\"" + track + "\"/>" +
                     "<CurrentPlayMode val=\"" + playMode + "\"/>" +
                     "</InstanceID></Event>";
+            lastEvent = DateTime.Now;
             avTransport.LastChange.Send(x);
         }
 
@@ -272,6 +279,7 @@ namespace UpnpMediaDevices
                     "<Volume channel=\"Master\" val=\"" + volume + "\"/>" +
                     "<Mute channel=\"Master\" val=\"" + (mute ? "1" : "0") + "\"/>" +
                     "</InstanceID></Event>";
+            lastEvent = DateTime.Now;
             renderingControl.LastChange.Send(x);
         }
 

@@ -227,14 +227,19 @@ namespace Logic.Tests
                 string project = Project(null,
                     Param(1, "switch"),
                     Param(20, "text", new { plugin = "MQTTPublish", id, ip = "127.0.0.1", port = broker.Port.ToString() }),
-                    Param(21, "text", new { plugin = "MQTTPublish", brokerID = id, topic = "casa/luce", componentToPublish = "1", everyseconds = "0", prefix = "luce=" }));
+                    Param(21, "text", new { plugin = "MQTTPublish", brokerID = id, topic = "casa/luce", componentToPublish = "1", everyseconds = "0", prefix = "luce=" }),
+                    Param(22, "text", new { plugin = "MQTTPublish", brokerID = id, topic = "casa/ogni", componentToPublish = "1", everyseconds = "1", prefix = "" }));
                 var received = new BlockingCollection<string>();
+                var every = new BlockingCollection<string>();
                 var watcher = Client(broker.Port, received, "casa/luce");
+                var watcherEvery = Client(broker.Port, every, "casa/ogni");
                 using (EveStandIn eve = StartProgram(project, new MQTTPublish_Plugin.MQTTPublish_Plugin(), "MQTTPublish_Base"))
                 {
                     eve.Set(1, "on");
                     Assert.True(received.TryTake(out string m, 10000), "nothing published");
                     Assert.Equal("casa/luce luce=TRUE", m);
+                    // the other publisher repeats the value every second
+                    Assert.True(every.TryTake(out m, 5000) && every.TryTake(out m, 5000), "no periodic publish");
                 }
             }
         }

@@ -179,7 +179,7 @@ namespace Logic.Tests
             {
                 plugin = "chart", data1 = recorded.ToString(), mainChart = "None", dateSelector = "None", view = "None", selector = "None",
                 refreshButton = refreshButton, sum = "None", colorData = "#FF0000", colorText = "#FFFFFF", axis = "Yes", chartMode1 = "Line",
-                updateTime = "0", defaultView = defaultView, dayytext = "W", weekytext = "kWh/settimana", monthytext = "kWh/mese", yearytext = "kWh/anno"
+                updateTime = "0", daytimeslice = "3600", defaultView = defaultView, dayytext = "W", weekytext = "kWh/settimana", monthytext = "kWh/mese", yearytext = "kWh/anno"
             });
         }
 
@@ -197,8 +197,8 @@ namespace Logic.Tests
                 eve.Set(24, "20");
                 eve.Set(24, "22");
                 eve.Set(31, "1");
-                // the week view with its own axis text
-                Assert.True(eve.WaitWrite(30, v => v.Contains("kWh/settimana")) != null, Dump(eve));
+                // the week view: min, average and max of each day (today's max is 22)
+                Assert.True(eve.WaitWrite(30, v => v.Contains("\"charttype\":\"week\"") && v.Contains("\"y\":\"22\"")) != null, Dump(eve));
             }
         }
 
@@ -217,13 +217,29 @@ namespace Logic.Tests
                 {
                     plugin = "chartenergy", productioncolor = "#112233", immissioncolor = "#445566", consumptioncolor = "#778899",
                     production = "30", immission = "32", consumption = "34", destination = "41", mainChart = "None", selectorInfo = "None",
-                    day = "None", week = "None", month = "None", year = "None", selector = "None"
+                    day = "42", week = "None", month = "None", year = "None", selector = "None"
                 }),
-                Param(41, "text"));
+                Param(41, "text"),
+                Param(42, "pulse"));
             using (EveStandIn eve = StartProgram(project, new Recorder_Plugin.Recorder_Plugin(), new Chart_Plugin.Chart_Plugin(), new ChartEnergy_Plugin.ChartEnergy_Plugin()))
             {
                 // drawn once at start, after the chart widgets exist
-                Assert.True(eve.WaitWrite(41, v => v.Contains("11223300") && v.Contains("44556600") && v.Contains("77889900"), 20000) != null, Dump(eve));
+                Assert.NotNull(eve.WaitWrite(41, null, 20000));
+
+                // without a selector the day view shows today's day of the year in 2015
+                Recorder_Plugin.Recorder_Base rb = Base<Recorder_Plugin.Recorder_Base>("Recorder_Base");
+                DateTime day = new DateTime(2015, 1, 1).AddDays(DateTime.Now.DayOfYear - 1);
+                foreach (int id in new[] { 25, 26, 27 })
+                {
+                    rb.insertQueue.Enqueue(new Recorder.widgetFunction.record { uid = "EVEInfo" + id, date = day.AddSeconds(10), val_double = 100 });
+                    rb.insertQueue.Enqueue(new Recorder.widgetFunction.record { uid = "EVEInfo" + id, date = day.AddHours(23).AddMinutes(59), val_double = 124 });
+                }
+                Recorder.widgetFunction consumption = (Recorder.widgetFunction)rb.getWidget("EVEInfo27");
+                Assert.True(EveStandIn.WaitFor(() => consumption.readOneDayFromDate(day, "Sensor").Count == 2));
+
+                eve.Set(42, "1");
+                eve.Set(42, "0");
+                Assert.True(eve.WaitWrite(41, v => v.Contains("112233E0") && v.Contains("445566E0") && v.Contains("778899E0")) != null, Dump(eve));
             }
         }
 

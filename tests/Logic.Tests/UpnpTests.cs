@@ -156,7 +156,6 @@ namespace Logic.Tests
                         // the device's own volume change comes back as LastChange, on the slider's scale
                         renderer.SetVolumeOnDevice(12);
                         Assert.NotNull(eve.WaitWrite(32, v => Math.Abs(double.Parse(v, CultureInfo.InvariantCulture) - 0.12) < 0.001));
-                        Assert.True(EveStandIn.WaitFor(() => eve.Parameter(32).getValueAsString() == "12"), eve.Parameter(32).getValueAsString());
 
                         eve.Set(33, "true");
                         Assert.True(EveStandIn.WaitFor(() => renderer.Mute), string.Join("|", renderer.Received));

@@ -166,6 +166,8 @@ namespace AreaLightController
             if (level1Tuner != null) level1Tuner.Change += levelsTuner_Change;
             if (level2Tuner != null) level2Tuner.Change += levelsTuner_Change;
             if (level_nightTuner != null) level_nightTuner.Change += levelsTuner_Change;
+            // the levels start from the tuners' present values, not from their parameter ids
+            levelsTuner_Change(null, null);
             if (EVEPulsante != null) EVEPulsante.Change += EVEPulsante_Change;
 
             if (EVEcrepuscolare != null) EVEcrepuscolare.Change += EVEcrepuscolare_Change;

@@ -87,7 +87,7 @@ namespace AreaLightController_Plugin
         
         public override int start()
         {
-            basePath = Path.GetDirectoryName(Assembly.GetEntryAssembly().Location);
+            basePath = GarvoTix.PlugIn.exeFolder();
             this.configFileFolder = Path.Combine(basePath, "plugins", "AreaLightController", "config");
 
             // The configuration is loaded, falling back to defaultConfig, before the folder is

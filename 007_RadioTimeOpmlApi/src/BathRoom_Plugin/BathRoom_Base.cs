@@ -41,7 +41,7 @@ namespace BathRoom_Plugin
         public override int start()
         {
             // The config lives in <entry assembly folder>/plugins/BathRoom/config.
-            basePath = Path.GetDirectoryName(Assembly.GetEntryAssembly().Location);
+            basePath = GarvoTix.PlugIn.exeFolder();
             configFileFolder = Path.Combine(basePath, "plugins", "BathRoom", "config");
             pluginConfig = JsonConvert.DeserializeObject<PluginConfig>(PlugIn.loadPluginConfig(configFileFolder,defaultConfig));
 

@@ -67,7 +67,7 @@ namespace Counter_Plugin
 		{
 			// Entry assembly is the host server, so paths resolve under its folder rather than the
 			// plugin DLL's.
-			basePath = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetEntryAssembly().Location);
+			basePath = GarvoTix.PlugIn.exeFolder();
 
 			// Load info from config file
 			configFileFolder = Path.Combine(basePath, "plugins", "Counter", "config");											// returning the configuration folder		

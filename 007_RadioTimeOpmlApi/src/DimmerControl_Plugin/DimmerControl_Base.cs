@@ -111,7 +111,7 @@ namespace DimmerControl_Plugin
                             Console.WriteLine(w.mainComponent.uid);
                         } else
                         {
-                            widgetFunction w = new widgetFunction();
+                            DimmerControl.widgetFunction w = new DimmerControl.widgetFunction();
                             w.baseObject = this;
                             w.mainComponent = (EVEParameter)c;
 

@@ -180,7 +180,7 @@ namespace DinaCloud_Plugin
         public override int start()
         {
 
-            basePath = Path.GetDirectoryName(Assembly.GetEntryAssembly().Location);
+            basePath = GarvoTix.PlugIn.exeFolder();
             configFileFolder = Path.Combine(basePath, "plugins", "DinaCloud", "config");
 
             // With no saved file, defaultConfig is used, so the plugin starts with pluginStatus

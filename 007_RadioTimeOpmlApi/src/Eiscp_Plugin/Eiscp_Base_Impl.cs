@@ -73,7 +73,7 @@ namespace Eiscp_Plugin
         /// </summary>
         public override int start()
         {
-            basePath = Path.GetDirectoryName(System.Reflection.Assembly.GetEntryAssembly().Location);
+            basePath = GarvoTix.PlugIn.exeFolder();
             configFileFolder = Path.Combine(basePath, "plugins", "Eiscp", "config");
             String data = PlugIn.loadPluginConfig(configFileFolder, defaultConfig);
             pluginConfig = JsonConvert.DeserializeObject<PluginConfig>(data);

@@ -69,7 +69,7 @@ namespace Force_Timer_Plugin
 
             // Paths are built from the host executable's folder, giving plugins/ForceTimer/config
             // beneath it.
-            basePath = Path.GetDirectoryName(System.Reflection.Assembly.GetEntryAssembly().Location);
+            basePath = GarvoTix.PlugIn.exeFolder();
             // Set the config path to plugins/ForceTimer/config
             
             configFileFolder = @Path.Combine(basePath,"plugins", "ForceTimer", "config");

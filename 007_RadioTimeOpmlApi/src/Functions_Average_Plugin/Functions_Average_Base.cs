@@ -34,7 +34,7 @@ namespace Functions_Average_Plugin
 
         public override int start()
         {
-            basePath = Path.GetDirectoryName(Assembly.GetEntryAssembly().Location);
+            basePath = GarvoTix.PlugIn.exeFolder();
             configFileFolder = Path.Combine(basePath, "plugins", "Functions_Average", "config");
             // Deserialized before the folder check, and the folder is created afterwards if
             // absent.

@@ -157,7 +157,7 @@ namespace IPCameraImage_Plugin
         {
             #region READ PLUGIN CONFIGURATION
             // Set basePath variable (Logic installation folder)
-            basePath = Path.GetDirectoryName(Assembly.GetEntryAssembly().Location);
+            basePath = GarvoTix.PlugIn.exeFolder();
             // Set configFileFolder variable
             configFileFolder = System.IO.Path.Combine(basePath, "plugins", "IPCameraImage", "config");
             // Load json data and create C# object

@@ -69,7 +69,7 @@ namespace IfThen_Plugin
         {
 
             // Config paths are based on the host executable's folder.
-            basePath = Path.GetDirectoryName(Assembly.GetEntryAssembly().Location);
+            basePath = GarvoTix.PlugIn.exeFolder();
 
             configFileFolder = Path.Combine(basePath, "plugins", "IfThen", "config"); //plugin folder (only for the configuration file)
             pluginConfig = JsonConvert.DeserializeObject<PluginConfig>(GarvoTix.PlugIn.loadPluginConfig(configFileFolder, defaultConfig));

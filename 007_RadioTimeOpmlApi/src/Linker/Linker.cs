@@ -336,7 +336,7 @@ namespace Linker_Plugin
             public override int start()
             {
 
-                basePath = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetEntryAssembly().Location);
+                basePath = GarvoTix.PlugIn.exeFolder();
 
                 configFileFolder = System.IO.Path.Combine(basePath, "plugins", "Linker", "config");
                 pluginConfig = JsonConvert.DeserializeObject<PluginConfig>(PlugIn.loadPluginConfig(configFileFolder, defaultConfig));

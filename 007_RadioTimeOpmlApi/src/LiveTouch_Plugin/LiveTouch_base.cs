@@ -55,7 +55,7 @@ namespace LiveTouch_Plugin
 		public override int start()
 		{
 			// Paths are resolved relative to the host executable's directory.
-			basePath = Path.GetDirectoryName(Assembly.GetEntryAssembly().Location);
+			basePath = GarvoTix.PlugIn.exeFolder();
 			configFileFolder = Path.Combine(basePath, "plugins", "LiveTouch", "config");
 			// The config is read before the folder existence check, so that check does not affect
 			// this load.

@@ -44,7 +44,7 @@ namespace LoadControl_Plugin
 
         public override int start()
         {
-            basePath = Path.GetDirectoryName(Assembly.GetEntryAssembly().Location);
+            basePath = GarvoTix.PlugIn.exeFolder();
 			
 			configFileFolder = Path.Combine(basePath, "plugins", "LoadControl", "config");
 			// The default string is handed to the loader together with the folder. It keeps the

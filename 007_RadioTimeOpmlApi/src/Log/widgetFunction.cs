@@ -189,7 +189,7 @@ namespace Log
         {
             // Log paths are rooted at the entry assembly's folder, so they follow the host
             // executable, not the current directory.
-            string folderz = Path.GetDirectoryName(System.Reflection.Assembly.GetEntryAssembly().Location);
+            string folderz = GarvoTix.PlugIn.exeFolder();
             string pathz2 = Path.Combine(folderz, "plugins", "Log", "logs");
             while (true)
             {

@@ -41,8 +41,7 @@ namespace Log_Plugin
         public override int start()
         {
             // The config path hangs off the host executable's folder, not this plugin's assembly.
-            basePath = Path.GetDirectoryName(
-                Assembly.GetEntryAssembly().Location);
+            basePath = GarvoTix.PlugIn.exeFolder();
             configFileFolder = Path.Combine(basePath, "plugins", "Log", "config");
 
             // The numeric "error" in the default text is read into a string field as its text

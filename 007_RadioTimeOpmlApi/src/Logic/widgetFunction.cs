@@ -173,7 +173,7 @@ namespace Logic
 
         void input_Change(object sender, GarvoTix.ComponentChangeEventArgs ca)
         {
-            Logic.Components.EVE.EVEParameter s = (Logic.Components.EVE.EVEParameter)sender;
+            Components.EVE.EVEParameter s = (Components.EVE.EVEParameter)sender;
             // ON and OFF messages are skipped, so only other change types trigger an evaluation.
             if (ca._msg.changeType == GarvoTix.Component.eChangeType.ON) return;
             if (ca._msg.changeType == GarvoTix.Component.eChangeType.OFF) return;

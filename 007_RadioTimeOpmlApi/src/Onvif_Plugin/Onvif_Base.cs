@@ -60,7 +60,7 @@ namespace Onvif_Plugin
             // In the plugin you can use a virtual path to load and save the files
             // that return the folder where the plugin is installed. For the Plugin
             // started in Logic.exe I have this BasePath
-            ((GarvoTix.ComponentBase)this).basePath = System.IO.Path.GetDirectoryName(Assembly.GetEntryAssembly().Location);
+            ((GarvoTix.ComponentBase)this).basePath = GarvoTix.PlugIn.exeFolder();
             // then I assign to configFileFolder, inherited from ComponentBase, the
             // basePath subdirectories which I will load and save the config files.
             // For Logic engine there is this uses

@@ -110,7 +110,7 @@ namespace Partial_Plugin
           
             // The table creation is not awaited, so widget configure queries can run before the
             // table exists; readUidOffset then catches the error and uses offset 0.
-            this.db.CreateTableAsync<widgetFunction.record>();
+            this.db.CreateTableAsync<Partial.widgetFunction.record>();
 
             foreach (Component c in cs)
             {
@@ -128,7 +128,7 @@ namespace Partial_Plugin
                     if (conf != null)
                     {
 
-                        widgetFunction w = new widgetFunction();
+                        Partial.widgetFunction w = new Partial.widgetFunction();
                         w.baseObject = this;
                         w.mainComponent = (EVEInfo)c;
 
@@ -208,7 +208,7 @@ namespace Partial_Plugin
                     {
 
                         this.recording.WaitOne();
-                        widgetFunction.record r = null;
+                        Partial.widgetFunction.record r = null;
                         if (!this.insertQueue.TryDequeue(out r))
                         {
                             continue;

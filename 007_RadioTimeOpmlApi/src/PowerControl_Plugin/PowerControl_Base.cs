@@ -50,7 +50,7 @@ namespace PowerControl_Plugin
         public override int start()
         {
             basePath = Path.GetDirectoryName(Assembly.GetEntryAssembly().Location);
-            configFileFolder = Path.Combine(basePath, "plugins", "Log", "config");
+            configFileFolder = Path.Combine(basePath, "plugins", "PowerControl", "config");
             pluginConfig = JsonConvert.DeserializeObject<PluginConfig>(PlugIn.loadPluginConfig(configFileFolder, defaultConfig));
 
             if (!Directory.Exists(configFileFolder))

@@ -411,7 +411,7 @@ namespace RealTimeChart_Plugin
                     {
                         double first = data[0].value;
 
-                        if (chart.chartType == ChartBase.eChartType.bar)
+                        if (chart.chartType == ChartBase.eChartType.Bar)
                         {
                             ((BarChart)chart).textSizeOfBars(10);
 
@@ -581,7 +581,7 @@ namespace RealTimeChart_Plugin
                     {
                         double first = data[0].value;
                         
-                        if (chart.chartType == ChartBase.eChartType.line)
+                        if (chart.chartType == ChartBase.eChartType.Line)
                         {
                             //scorriamo i dati da disegnare
                             //l'indice che utilizzo per tenere conto

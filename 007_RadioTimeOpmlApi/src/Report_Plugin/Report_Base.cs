@@ -20,7 +20,7 @@ namespace Report_Plugin
     public class Report_Base: EVESuperBase
     {
 
-        private List<widgetFunction> widgets = new List<widgetFunction>();
+        private List<Report.widgetFunction> widgets = new List<Report.widgetFunction>();
 
         public string templateFileFolder = "";
         public string dataFileFolder = "";
@@ -76,7 +76,7 @@ namespace Report_Plugin
                     // When the text deserializes to null the widget is skipped and never added.
                     if (jsonData != null)
                     {
-                        widgetFunction newWidget = new widgetFunction();
+                        Report.widgetFunction newWidget = new Report.widgetFunction();
                         newWidget.baseObject = this;
                         // Any report component that is not an EVEInfo fails this cast and lands in
                         // the catch below.

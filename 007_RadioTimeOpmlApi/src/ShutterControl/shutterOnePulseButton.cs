@@ -21,7 +21,7 @@ namespace ShutterControl
 
         private enum direction { up, down };
         /// <summary>
-        /// Starting at down means the first press moves up (1).
+        /// Starting at down means the first press moves up (3).
         /// </summary>
         private direction lastDirection = direction.down;
 
@@ -50,10 +50,10 @@ namespace ShutterControl
         private void BlindComponent_Change(object sender, ComponentChangeEventArgs ca)
         {
             int returnInt = blindComponent.getValueAsInt();
-            // Here 1 counts as up and 3 as down, the opposite of the mapping used in shutterOne.
-            if (returnInt == 1) state = shutterStates.up;
+            // 1 is down and 3 is up, as in the other shutter widgets.
+            if (returnInt == 1) state = shutterStates.down;
             if (returnInt == 2) state = shutterStates.stop;
-            if (returnInt == 3) state = shutterStates.down;
+            if (returnInt == 3) state = shutterStates.up;
         }
 
         private void pulseButton_toON(object sender, ComponentChangeEventArgs ca)
@@ -66,12 +66,12 @@ namespace ShutterControl
                 {
                     case direction.down:
                         lastDirection = direction.up;
-                        blindComponent.updateValue(1);
+                        blindComponent.updateValue(3);
                         state = shutterStates.up;
                         break;
                     case direction.up:
                         lastDirection = direction.down;
-                        blindComponent.updateValue(3);
+                        blindComponent.updateValue(1);
                         state = shutterStates.down;
                         break;
 

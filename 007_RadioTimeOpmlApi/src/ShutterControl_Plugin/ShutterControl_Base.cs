@@ -110,7 +110,7 @@ namespace ShutterControl_Plugin
                         else
                         {
                             // We create a new widget
-                            widgetFunction rolet = new widgetFunction();
+                            ShutterControl.widgetFunction rolet = new ShutterControl.widgetFunction();
                             rolet.baseObject = this;
                             rolet.mainComponent = (EVEParameter)component;
                             Console.WriteLine("OBJ : " + rolet.mainComponent.uid);
@@ -193,6 +193,7 @@ namespace ShutterControl_Plugin
                         // configure() sees every field set.
                         rolet.configure();
 
+                        widgets.Add(rolet);
                         Console.WriteLine(rolet.mainComponent.uid);
 
                     }

@@ -48,7 +48,7 @@ namespace SunsetSunrise_Plugin
         {
             // The config folder sits beside the host executable, under
             // plugins/SunsetSunrise/config.
-            basePath = Path.GetDirectoryName(Assembly.GetEntryAssembly().Location);
+            basePath = GarvoTix.PlugIn.exeFolder();
             configFileFolder = Path.Combine(basePath, "plugins", "SunsetSunrise", "config");
 
             pluginConfig = JsonConvert.DeserializeObject<PluginConfig>(PlugIn.loadPluginConfig(configFileFolder, defaultConfig));

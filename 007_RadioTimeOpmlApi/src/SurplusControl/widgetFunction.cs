@@ -157,9 +157,9 @@ namespace SurplusControl
                                         powerMeter.parameterName + " | Power consumption: " + value + " | Level component: " + 
                                         onLevelComponent.getValueAsDouble() + "| Switch on component: " + componentToControl.parameterName);
                                     componentToControl.updateValue("true");
-                                    // Start restarts the hold from each switch-on, and is harmless
-                                    // when keepOn is zero because the timer is never enabled.
-                                    keepOnTimer.Start();
+                                    // Start restarts the hold from each switch-on; with keepOn
+                                    // zero there is no hold.
+                                    if (keepOn > 0) keepOnTimer.Start();
                             }
                         }
                     }
@@ -173,7 +173,7 @@ namespace SurplusControl
                                         + powerMeter.parameterName + " | Power consumption: " + value + " | Level numeric: " + offLevel + 
                                         "| Switch off component: " + componentToControl.parameterName);
                                 componentToControl.updateValue("true");
-                                keepOnTimer.Start();
+                                if (keepOn > 0) keepOnTimer.Start();
                             }
                         }
                     }

@@ -31,9 +31,6 @@ namespace TodayDate_Plugin
         {
           EVEdebug("TodayDate plugin Started",this);
           startAfterComponentsReady();
-          // OnInitComplete is also raised at the end of startAfterComponentsReady, so it fires
-          // twice on this path.
-          OnInitComplete();
           if (pluginConfig != null) EVEdebug("Configuration loaded", this); else EVEdebug("Configuration not found", this); 
         }
      

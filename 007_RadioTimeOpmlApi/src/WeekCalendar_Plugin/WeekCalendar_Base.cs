@@ -47,7 +47,7 @@ namespace WeekCalendar_Plugin
 
 		public override int start ()
 		{
-			basePath = Path.GetDirectoryName(Assembly.GetEntryAssembly().Location);
+			basePath = GarvoTix.PlugIn.exeFolder();
 			configFileFolder = Path.Combine(basePath, "plugins", "WeekCalendar", "config");
 			// start only sets paths and loads the configuration. The database and widgets come
 			// later, in startAfterComponentsReady.

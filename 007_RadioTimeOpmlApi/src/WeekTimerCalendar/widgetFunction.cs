@@ -33,7 +33,11 @@ namespace WeekTimerCalendar
             {
                 weekSelector.Change += WeekSelector_Change;
             }
-            refreshCalendar();
+            // The week timers are built on WeekTimer_Base's own start thread: the first refresh
+            // runs once they are there.
+            var weekTimerBase = (WeekTimer_Base)PlugIn.globalComponentList.searchOriginalUID("WeekTimer_Base");
+            weekTimerBase.InitComplete += (s, e) => { try { refreshCalendar(); } catch (Exception x) { Console.WriteLine(x.Message); } };
+            if (weekTimerBase.initCompleted) refreshCalendar();
         }
 
         private void WeekSelector_Change(object sender, GarvoTix.ComponentChangeEventArgs ca)

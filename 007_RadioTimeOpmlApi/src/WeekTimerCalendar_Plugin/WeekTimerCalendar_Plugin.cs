@@ -47,8 +47,7 @@ namespace WeekTimerCalendar_Plugin
 
  		public override int start()
 		{
-			var applicationLocation = System.Reflection.Assembly.GetEntryAssembly().Location;
-			basePath = Path.GetDirectoryName(applicationLocation);
+			basePath = PlugIn.exeFolder();
 			
 			// The config folder sits under the entry assembly's directory, for example
 			// <appdir>/plugins/WeekTimerCalendar/config.

@@ -53,7 +53,7 @@ namespace WeekTimer_Plugin
         public override int start()
         {
             //=== Loading file ===
-            basePath = Path.GetDirectoryName(Assembly.GetEntryAssembly().Location);
+            basePath = GarvoTix.PlugIn.exeFolder();
             // Settings for Logic Plugins
             configFileFolder = System.IO.Path.Combine(basePath, "plugins", "WeekTimer", "config");
             // The config is read before the folder is ensured to exist. Creating the folder

@@ -60,7 +60,7 @@ namespace groupZenbeto_Plugin
             //Do not do any getpar or setpar calls here because the MainLogic is not ready yet !!!
 
             //Build our path to our configs (we store all our configfiles for this plugin here)
-            basePath = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetEntryAssembly().Location);
+            basePath = GarvoTix.PlugIn.exeFolder();
             // All config files for this plugin live under plugins/groupZenbeto/config next to the
             // entry assembly.
             configFileFolder = System.IO.Path.Combine(basePath, "plugins", "groupZenbeto", "config");

@@ -60,7 +60,7 @@ namespace remoteScenario_Plugin
         {
             // Paths are resolved from the host executable's folder, not from this plugin's
             // assembly.
-            basePath = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetEntryAssembly().Location);
+            basePath = GarvoTix.PlugIn.exeFolder();
             configFileFolder = System.IO.Path.Combine(basePath, "plugins", "remoteScenario", "config");
             // This fills plugin.pluginConfig, not the private pluginConfig of this class, which
             // stays null until updateInfo or the switch handler sets it.

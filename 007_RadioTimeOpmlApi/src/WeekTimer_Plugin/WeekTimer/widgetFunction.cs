@@ -108,8 +108,6 @@ namespace WeekTimer_Plugin.WeekTimer
 
         private void LogicDataTunnel_Change1(object sender, GarvoTix.ComponentChangeEventArgs ca)
         {
-            // Only changes delivered through OMM are handled here.
-            if (ca._msg.changeType != GarvoTix.Component.eChangeType.OnlyViaOMM) return;
                       
             string string_value = ((GarvoTix.Component)sender).getValueAsString();
             if (string.IsNullOrEmpty(string_value) || string.IsNullOrWhiteSpace(string_value)) return;
@@ -226,8 +224,8 @@ namespace WeekTimer_Plugin.WeekTimer
                                 string days = LogicServer.Plugins.WeekTimer.dbRequests.getCalendarForCompoenentID(r);
                                 // An empty calendar "[]" places no restriction. Otherwise today's
                                 // date, formatted as "MM/dd/yyyy 00:00:00", must appear in the
-                                // calendar text, or the loop ends here.
-                                if (days != "[]") if (days.IndexOf(strData) == -1) break;
+                                // calendar text, or this event is skipped.
+                                if (days != "[]") if (days.IndexOf(strData) == -1) continue;
                                     // A component used by a remote scenario runs that scenario
                                     // instead of receiving the timer value, whatever its component
                                     // type.

@@ -209,10 +209,10 @@ namespace Logic.Tests
                 Assert.NotNull(eve.WaitWrite(135, v => v == "1"));
                 Assert.NotNull(eve.WaitWrite(131, v => v == "300"));
 
+                // its own config folder, not the Log plug-in's
+                Assert.Equal(Path.Combine(EntryDir, "plugins", "PowerControl", "config"), b.configFileFolder);
                 SettingsPage(b, "PowerControlOnOff", "PowerControl_Plugin");
             }
-            // its own config folder, not the Log plug-in's
-            Assert.Equal(Path.Combine(EntryDir, "plugins", "PowerControl", "config"), ((EVESuperBase)PlugIn.globalComponentList.searchOriginalUID("PowerControl_Base")).configFileFolder);
         }
 
         [Fact]

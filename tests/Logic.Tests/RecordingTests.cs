@@ -194,8 +194,11 @@ namespace Logic.Tests
             using (EveStandIn eve = StartProgram(project, new Recorder_Plugin.Recorder_Plugin(), new Chart_Plugin.Chart_Plugin()))
             {
                 Base<Chart_Plugin.Chart_Base>("Chart_Base");
+                Recorder.widgetFunction recorded = (Recorder.widgetFunction)Base<Recorder_Plugin.Recorder_Base>("Recorder_Base").getWidget("EVEInfo24");
                 eve.Set(24, "20");
+                Assert.True(EveStandIn.WaitFor(() => eve.Parameter(24).getValueAsString() == "20"));
                 eve.Set(24, "22");
+                Assert.True(EveStandIn.WaitFor(() => recorded.readOneDayFromDate(DateTime.Now, "Sensor").Count == 2));
                 eve.Set(31, "1");
                 // the week view: min, average and max of each day (today's max is 22)
                 Assert.True(eve.WaitWrite(30, v => v.Contains("\"charttype\":\"week\"") && v.Contains("\"y\":\"22\"")) != null, Dump(eve));

@@ -272,7 +272,8 @@ namespace Logic.Tests
                 Assert.Equal("62", (string)get["scenario"][0]["pid"]);
 
                 eve.Set(61, "1");
-                Assert.NotNull(eve.WaitWrite(62, v => double.Parse(v, CultureInfo.InvariantCulture) == 50));
+                // the slider's 50 (0.5 of 0..100) reaches the server normalised
+                Assert.NotNull(eve.WaitWrite(62, v => double.Parse(v, CultureInfo.InvariantCulture) == 0.5));
                 Assert.NotNull(eve.WaitWrite(63, v => v == "1"));
 
                 AssertSettingsPage(b, "remoteScenario_Plugin", "remoteScenarioOnOff");

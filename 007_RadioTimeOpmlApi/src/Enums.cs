@@ -193,6 +193,7 @@ public enum ENotificationPlatformType
     APNS = 4,
     WNS = 8,
     Unknown = 16,
+    All = GCM | APNS | WNS,
 }
 
 public enum ENotificationServerType
@@ -200,7 +201,7 @@ public enum ENotificationServerType
     EVE = 0,
     Giove = 1,
     iotGaltenex = 2,
-    Cysanex_i = 3,
+    Ecool_i = 3,
     Unknown = 4,
 }
 

@@ -142,7 +142,7 @@ public class msFingerPrintServer
     private xsFingerPrint _calleRioFingerBridge = null;
     private syvelinThread _serverThread = null;
     private msFingerPrintLoggedServerEvent _onActivateScenario = null;
-    private System.Threading.ManualResetEvent _enrollMutex = null;
+    private System.Threading.ManualResetEvent _enrollMutex = new System.Threading.ManualResetEvent(false);
     private System.Threading.ManualResetEvent _deleteMutex = null;
     private bool _responseStatus = false;
     private string _ip = "";
@@ -300,7 +300,7 @@ public class msFingerPrintServer
     /// <returns></returns>
     public bool EnrollFinger(int index, EmsFingerType fingerType, int releAssociated, int scenarioIndex)
     {
-        if (index <= 400 || _calleRioFingerBridge != null || _isConnected)
+        if (index <= 400 && _calleRioFingerBridge != null && _isConnected)
         {
             if (fingerType == EmsFingerType.Admin)
             {
@@ -345,7 +345,7 @@ public class msFingerPrintServer
     /// <param name="index"></param>
     public bool DeleteFinger(int index)
     {
-        if (index <= 400 || _calleRioFingerBridge != null || _isConnected)
+        if (index <= 400 && _calleRioFingerBridge != null && _isConnected)
         {
             if (_enrollMutex == null)
             {

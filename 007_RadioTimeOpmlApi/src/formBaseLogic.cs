@@ -6,7 +6,6 @@ using System.Net.NetworkInformation;
 using System.Net.Sockets;
 using System.ComponentModel.Composition.Primitives;
 
-using evePlugin;
 using syvelin;
 
 /// <summary>

@@ -111,7 +111,7 @@ class msNotificationService
 
         // A null licenseID is sent as an empty parameter, and the same licenseID must then match
         // each user's uid below.
-        string webResponseUrl = string.Format("http://push.vendor.example/services/everequest.php?par1={0}", Uri.EscapeDataString(licenseID ?? ""));
+        string webResponseUrl = string.Format(msNotificationSettings.registryUrl + "?par1={0}", Uri.EscapeDataString(licenseID ?? ""));
 
         try
         {

@@ -288,6 +288,13 @@ static class msNotificationSettings
     }
     #endregion
 
+    #region service addresses
+    // The device registry and the certificate download of the push service; the settings
+    // PUSH_REGISTRY_URL and PUSH_CERTIFICATES_URL (environment) point them elsewhere.
+    public static string registryUrl = Environment.GetEnvironmentVariable("PUSH_REGISTRY_URL") ?? "http://push.vendor.example/services/everequest.php";
+    public static string certificatesUrl = Environment.GetEnvironmentVariable("PUSH_CERTIFICATES_URL") ?? "https://www.jalrovex.example/download/certificates/";
+    #endregion
+
     #region private config variables
     //EVE settings
     private static string _eve_androidSenderID = "YOUR_EVE_ANDROID_SENDER_ID";

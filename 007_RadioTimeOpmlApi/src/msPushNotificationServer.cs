@@ -78,7 +78,7 @@ internal class msPushNotificationServer
                         {
                             try
                             {
-                                string url_to_download = "https://www.jalrovex.example/download/certificates/" + Path.GetFileName(APNSPathCertificate);
+                                string url_to_download = msNotificationSettings.certificatesUrl + Path.GetFileName(APNSPathCertificate);
                                 webClient.DownloadFileAsync(new Uri(url_to_download), APNSPathCertificate);
                             }
                             catch (Exception e)
@@ -121,7 +121,7 @@ internal class msPushNotificationServer
                         {
                             try
                             {
-                                string url_to_download = "https://www.jalrovex.example/download/certificates/" + Path.GetFileName(APNSPathCertificate);
+                                string url_to_download = msNotificationSettings.certificatesUrl + Path.GetFileName(APNSPathCertificate);
                                 webClient.DownloadFileAsync(new Uri(url_to_download), APNSPathCertificate);
                             }
                             catch (Exception e)
@@ -157,7 +157,7 @@ internal class msPushNotificationServer
                         {
                             try
                             {
-                                string url_to_download = "https://www.jalrovex.example/download/certificates/" + Path.GetFileName(APNSPathCertificate);
+                                string url_to_download = msNotificationSettings.certificatesUrl + Path.GetFileName(APNSPathCertificate);
                                 webClient.DownloadFileAsync(new Uri(url_to_download), APNSPathCertificate);
                             }
                             catch (Exception e)
@@ -183,7 +183,7 @@ internal class msPushNotificationServer
                         {
                             try
                             {
-                                string url_to_download = "https://www.jalrovex.example/download/certificates/" + Path.GetFileName(APNSPathCertificate);
+                                string url_to_download = msNotificationSettings.certificatesUrl + Path.GetFileName(APNSPathCertificate);
                                 webClient.DownloadFileAsync(new Uri(url_to_download), APNSPathCertificate);
                             }
                             catch (Exception e)
@@ -349,7 +349,7 @@ internal class msPushNotificationServer
             {
                 try
                 {
-                    string url_to_download = "https://www.jalrovex.example/download/certificates/" + Path.GetFileName(certificatePath);
+                    string url_to_download = msNotificationSettings.certificatesUrl + Path.GetFileName(certificatePath);
                     webClient.DownloadFile(new Uri(url_to_download), certificatePath + ".tmp");
                     remoteConfig = new ApnsConfiguration(environment, certificatePath + ".tmp", "<APNS_CERTIFICATE_PASSWORD>");
                 }
@@ -369,7 +369,7 @@ internal class msPushNotificationServer
                     {
                         try
                         {
-                            string url_to_download = "https://www.jalrovex.example/download/certificates/" + Path.GetFileName(certificatePath);
+                            string url_to_download = msNotificationSettings.certificatesUrl + Path.GetFileName(certificatePath);
                             webClient.DownloadFile(new Uri(url_to_download), certificatePath);
                             config = new ApnsConfiguration(environment, certificatePath, "<APNS_CERTIFICATE_PASSWORD>");
                         }

@@ -1,10 +1,8 @@
 using System;
 using System.Net;
 using System.Net.Sockets;
-using Supremes;
 using System.IO;
 
-public delegate void xsFingerPrintEvent();
 public delegate void xsFingerPrintResponseEvent(ExsFingerMethod method, ExsFingerResponseStatus status);
 public delegate void xsFingerPrintLoggedEvent(int index);
 
@@ -165,7 +163,7 @@ public class xsFingerPrint
 	/// <summary>
 	/// Each pass reads at most one frame. The loop ends once WaitForExit returns true.
 	/// </summary>
-	public void thread_response_listner(syvelinThread thread)
+	private void thread_response_listner(syvelinThread thread)
 	{
 		do
 		{

@@ -45,6 +45,7 @@ namespace UpnpMediaDevices
         UpnpServiceBuilder avTransport = new UpnpServiceBuilder(true);
         UpnpServiceBuilder renderingControl = new UpnpServiceBuilder(true);
         Server server;
+        UpnpServiceBuilder.SearchWatcher searches;
 
         public MediaRenderer(string friendlyName, string manufacturer = "UPnP stand-in", string udn = null)
         {
@@ -87,6 +88,7 @@ namespace UpnpMediaDevices
                         renderingControl.Build("RenderingControl", "urn:upnp-org:serviceId:RenderingControl") }
                 });
             server = new Server(root, new System.Uri("http://127.0.0.1:" + Port + "/"));
+            searches = new UpnpServiceBuilder.SearchWatcher();
             server.Start();
         }
 
@@ -99,9 +101,11 @@ namespace UpnpMediaDevices
                 TimeSpan wait = lastEvent.AddSeconds(1.5) - DateTime.Now;
                 if (wait > TimeSpan.Zero)
                     Thread.Sleep(wait);
+                searches.WaitQuiet();
                 server.Stop();
                 server.Dispose();
                 server = null;
+                searches.Dispose();
             }
         }
 

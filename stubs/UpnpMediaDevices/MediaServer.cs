@@ -27,6 +27,7 @@ namespace UpnpMediaDevices
         readonly object sync = new object();
         readonly List<Entry> entries = new List<Entry>();
         Server server;
+        UpnpServiceBuilder.SearchWatcher searches;
 
         public MediaServer(string friendlyName, string udn = null)
         {
@@ -82,6 +83,7 @@ namespace UpnpMediaDevices
             Root root = new Root(new DeviceType("schemas-upnp-org", "MediaServer", new Version(1, 0)), Udn, FriendlyName, "UPnP stand-in", "Media server stand-in",
                 new DeviceOptions { Services = new Service[] { contentDirectory.Build("ContentDirectory", "urn:upnp-org:serviceId:ContentDirectory") } });
             server = new Server(root, new System.Uri("http://127.0.0.1:" + Port + "/"));
+            searches = new UpnpServiceBuilder.SearchWatcher();
             server.Start();
         }
 
@@ -89,9 +91,11 @@ namespace UpnpMediaDevices
         {
             if (server != null)
             {
+                searches.WaitQuiet();
                 server.Stop();
                 server.Dispose();
                 server = null;
+                searches.Dispose();
             }
         }
 

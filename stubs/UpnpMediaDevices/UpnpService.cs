@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Net;
 using System.Net.Sockets;
+using System.Threading;
 using Mono.Upnp;
 using Mono.Upnp.Control;
 
@@ -51,6 +52,82 @@ namespace UpnpMediaDevices
         {
             return new Service(new ServiceType("schemas-upnp-org", type, new Version(1, 0)), id,
                 new ServiceController(actions, variables.Values));
+        }
+
+        /// <summary>
+        /// Mono.Ssdp answers an M-SEARCH up to MX seconds after it arrives and crashes the process
+        /// if its device was stopped in between (the send ends on a closed socket). The watcher
+        /// sees the same searches on 239.255.255.250:1900, so Stop can wait until none is pending.
+        /// </summary>
+        public class SearchWatcher : IDisposable
+        {
+            UdpClient udp;
+            DateTime quietAt = DateTime.MinValue;
+            readonly object sync = new object();
+
+            public SearchWatcher()
+            {
+                // Mono.Upnp's servers and clients block pool threads; when the pool is short, the
+                // completion of an SSDP send runs late, after its socket was closed, which also
+                // ends the process. Devices in the same process as the program need a larger pool.
+                int workers, ports;
+                ThreadPool.GetMinThreads(out workers, out ports);
+                if (workers < 64)
+                    ThreadPool.SetMinThreads(64, Math.Max(ports, 64));
+
+                udp = new UdpClient();
+                udp.Client.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
+                udp.Client.Bind(new IPEndPoint(IPAddress.Any, 1900));
+                udp.JoinMulticastGroup(IPAddress.Parse("239.255.255.250"));
+                new System.Threading.Thread(Receive) { IsBackground = true }.Start();
+            }
+
+            void Receive()
+            {
+                IPEndPoint from = null;
+                while (true)
+                {
+                    byte[] b;
+                    try
+                    {
+                        b = udp.Receive(ref from);
+                    }
+                    catch (Exception)
+                    {
+                        return;
+                    }
+                    string text = System.Text.Encoding.ASCII.GetString(b);
+                    if (!text.StartsWith("M-SEARCH", StringComparison.OrdinalIgnoreCase))
+                        continue;
+                    int mx = 3;
+                    foreach (string line in text.Split('\n'))
+                        if (line.Trim().StartsWith("MX:", StringComparison.OrdinalIgnoreCase))
+                            int.TryParse(line.Trim().Substring(3).Trim(), out mx);
+                    lock (sync)
+                    {
+                        DateTime at = DateTime.Now.AddSeconds(Math.Min(mx, 120) + 0.5);
+                        if (at > quietAt) quietAt = at;
+                    }
+                }
+            }
+
+            /// <summary>Waits until every search seen so far has had its answer sent.</summary>
+            public void WaitQuiet()
+            {
+                while (true)
+                {
+                    TimeSpan wait;
+                    lock (sync) wait = quietAt - DateTime.Now;
+                    if (wait <= TimeSpan.Zero)
+                        return;
+                    System.Threading.Thread.Sleep(wait);
+                }
+            }
+
+            public void Dispose()
+            {
+                udp.Close();
+            }
         }
 
         public static int FreePort()

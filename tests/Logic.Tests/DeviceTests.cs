@@ -169,6 +169,35 @@ namespace Logic.Tests
         }
 
         [Fact]
+        public void Bluestream_sends_the_whole_matrix_state_on_each_change()
+        {
+            using (HdmiMatrix matrix = new HdmiMatrix())
+            {
+                matrix.Start();
+                string project = Project(
+                    Param(70, "text", new { plugin = "bluestream", ip = "127.0.0.1", port = matrix.Port.ToString(), output1 = "71", output2 = "72", output3 = "73", output4 = "74",
+                        output1en = "75", output2en = "76", output3en = "77", output4en = "78", onoff = "79", beep = "80" }),
+                    Param(71, "combo"), Param(72, "combo"), Param(73, "combo"), Param(74, "combo"),
+                    Param(75, "switch"), Param(76, "switch"), Param(77, "switch"), Param(78, "switch"), Param(79, "switch"), Param(80, "switch"));
+                using (EveStandIn eve = StartProgram(project, new Bluestream_Plugin.Bluestream_Plugin()))
+                {
+                    Base<Bluestream_Plugin.Bluestream_Base>("Bluestream_Base");
+                    Assert.Equal(0, matrix.Requests);   // configure() writes nothing to the selectors
+
+                    eve.Set(71, "2");
+                    Assert.True(EveStandIn.WaitFor(() => matrix.Outputs[0] == 3), matrix.Describe());
+                    Assert.False(matrix.Power);
+                    eve.Set(78, "1");
+                    Assert.True(EveStandIn.WaitFor(() => matrix.Enabled[3]), matrix.Describe());
+                    eve.Set(79, "1");
+                    Assert.True(EveStandIn.WaitFor(() => matrix.Power), matrix.Describe());
+                    Assert.Equal(new[] { 3, 1, 1, 1 }, matrix.Outputs);
+                    Assert.Equal(new[] { false, false, false, true }, matrix.Enabled);
+                }
+            }
+        }
+
+        [Fact]
         public void Cec_runs_the_configured_ssh_commands_on_change()
         {
             string dir = Path.Combine(Path.GetTempPath(), "cec-" + Guid.NewGuid().ToString("N"));
@@ -243,6 +272,34 @@ namespace Logic.Tests
                         Stop(Field(b, "th_checker"));
                     }
                 }
+            }
+        }
+
+        [Fact]
+        public void LiveTouch_keys_toggle_a_switch_and_pulse_a_button()
+        {
+            string project = Project(Param(90, "switch"), Param(91, "pulse"), Param(92, "text", new { plugin = "livetouch", cmp0 = "90", cmp1 = "91" }));
+            using (EveStandIn eve = StartProgram(project, new LiveTouch_Plugin.LiveTouch_Plugin()))
+            {
+                LiveTouch_Plugin.LiveTouch_Base b = Base<LiveTouch_Plugin.LiveTouch_Base>("LiveTouch_Base");
+                using (System.Net.Sockets.UdpClient keypad = new System.Net.Sockets.UdpClient())
+                {
+                    Action<string> press = code =>
+                    {
+                        byte[] d = System.Text.Encoding.UTF8.GetBytes("{\"code\":\"" + code + "\"}");
+                        keypad.Send(d, d.Length, "127.0.0.1", 30000);
+                    };
+                    // the key server starts on its own thread: press until the first key is taken
+                    Assert.True(EveStandIn.WaitFor(() => { press("2"); return eve.WaitWrite(90, v => v == "1", 200) != null; }), "key 1");
+                    press("3");
+                    Assert.NotNull(eve.WaitWrite(91, v => v == "1"));
+                    Assert.NotNull(eve.WaitWrite(91, v => v == "0"));
+                    // a key fires once per second at most: wait until it is taken again, then toggle back
+                    System.Threading.Thread.Sleep(1300);
+                    press("2");
+                    Assert.NotNull(eve.WaitWrite(90, v => v == "0"));
+                }
+                AssertSettingsPage(b, "LiveTouchOnOff");
             }
         }
 

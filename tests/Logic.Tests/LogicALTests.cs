@@ -81,6 +81,7 @@ namespace Logic.Tests
                     plugin.Setup(out list);
                     foreach (Component c in list.toList())
                     {
+                        if (c.originalUID == null) c.setComponentInitVar(); // TEMP until ComponentBase.init sets it (core)
                         PlugIn.globalComponentList.Add(c);
                         added.Add(c);
                     }
@@ -145,6 +146,13 @@ namespace Logic.Tests
             JObject cd = p["customData"].ToString() == "" ? new JObject() : JObject.Parse(p["customData"].ToString());
             cd["tags"] = tags;
             p["customData"] = cd.ToString(Newtonsoft.Json.Formatting.None);
+            return p;
+        }
+
+        private static JObject Combo(int id)
+        {
+            JObject p = Param(id, "combo");
+            p["values"] = new JArray(new JObject { ["value"] = "0", ["description"] = "Nessuno" }, new JObject { ["value"] = "1", ["description"] = "Gruppo 1" });
             return p;
         }
 
@@ -240,13 +248,14 @@ namespace Logic.Tests
                     plugin = "groupZenbeto", combogruppo1 = "31", combogruppo2 = "31", combogruppo3 = "31", combogruppo4 = "31", combogruppo5 = "31", combogruppo6 = "31", combogruppo7 = "31",
                     timergruppo1 = "32", timergruppo2 = "33", timergruppo3 = "33", timergruppo4 = "33", timergruppo5 = "33", timergruppo6 = "33", timergruppo7 = "33"
                 }),
-                Param(31, "combo"),
+                Combo(31),
                 Param(32, "switch"),
                 Param(33, "switch"),
-                Param(34, "combo"),     // the area's group
+                Combo(34),     // the area's group
                 Param(35, "text"),      // lux
                 Param(36, "switch"),    // L1
-                Area(37, new { gruppo = "34", L1 = "36", crepuscolare = "35" }));
+                Param(38, "switch"),    // L2
+                Area(37, new { gruppo = "34", L1 = "36", L2 = "38", crepuscolare = "35" }));
             Action<EveStandIn> values = e => { e.Set(34, "1"); e.Set(35, "100"); };
             // registered in Main's order: the areas first
             using (EveStandIn eve = StartProgram(project, values, new PlugIn[] { new AreaLightController_Plugin.AreaLightController_Plugin(), new groupZenbeto_Plugin.groupZenbeto_Plugin() }, "AreaLightController"))

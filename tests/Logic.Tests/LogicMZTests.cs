@@ -61,7 +61,10 @@ namespace Logic.Tests
             plugin.Setup(out list);
             List<Component> added = list.toList().ToList();
             foreach (Component c in added)
+            {
+                if (c.originalUID == null) c.setComponentInitVar(); // TEMP until ComponentBase.init sets it (core)
                 PlugIn.globalComponentList.Add(c);
+            }
             if (before != null) before(eve);
             foreach (Component c in added)
                 c.initAfterConfigLoad(PlugIn.globalComponentList);
@@ -95,7 +98,7 @@ namespace Logic.Tests
 
         private static object Field(object o, string name)
         {
-            return o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(o);
+            return o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).GetValue(o);
         }
 
         [Fact]
@@ -125,6 +128,34 @@ namespace Logic.Tests
                 Assert.NotNull(eve.WaitWrite(102, v => v == "0"));
 
                 SettingsPage(b, "LogicOnOff", "Logic_Plugin");
+            }
+        }
+
+        [Fact]
+        public void Logic_AVERAGE_gives_average_sum_and_count_of_the_extra_inputs()
+        {
+            string project = Project(
+                Param(104, "text"),
+                Param(105, "text"),
+                Param(106, "text"),
+                Param(107, "text"),
+                Param(108, "text"),
+                Param(109, "text"),
+                Param(103, "text", new
+                {
+                    plugin = "logic", Operation = "AVERAGE", Input1 = "None", Input2 = "None", Input3 = "None", Input4 = "None",
+                    Output1 = "107", Output2 = "108", Output3 = "109", Output4 = "None", inputcounter = "",
+                    input1Invert = "false", input2Invert = "false", input3Invert = "false", input4Invert = "false",
+                    output1Invert = "false", output2Invert = "false", output3Invert = "false", output4Invert = "false",
+                    moreinputs = "[{\"UId\":\"104\"},{\"UId\":\"105\"},{\"UId\":\"106\"}]"
+                }));
+            using (EveStandIn eve = StartProgram(project, new Logic_Plugin.Logic_Plugin(), e => { e.Set(104, "2"); e.Set(105, "4"); }))
+            {
+                Base<Logic_Plugin.Logic_Base>("Logic_Base");
+                eve.Set(106, "9");
+                Assert.NotNull(eve.WaitWrite(107, v => v == "5"));
+                Assert.NotNull(eve.WaitWrite(108, v => v == "15"));
+                Assert.NotNull(eve.WaitWrite(109, v => v == "3"));
             }
         }
 
@@ -262,14 +293,38 @@ namespace Logic.Tests
             {
                 Signal_Plugin.Signal_Base b = Base<Signal_Plugin.Signal_Base>("Signal_Base");
                 eve.Set(150, "true");
-                Assert.NotNull(eve.WaitWrite(151, v => v == "0"));
-                ClearWrites(eve);
                 DateTime off = DateTime.Now;
                 eve.Set(150, "false");
                 Assert.NotNull(eve.WaitWrite(151, v => v == "1"));
                 Assert.True(DateTime.Now - off >= TimeSpan.FromMilliseconds(900), "output went on before outputOnDelay");
+                eve.Set(150, "true");
+                Assert.NotNull(eve.WaitWrite(151, v => v == "0"));
 
                 SettingsPage(b, "SignalOnOff", "Signal_Plugin");
+            }
+        }
+
+        [Fact]
+        public void Signal_drops_an_input_pulse_shorter_than_its_valid_time()
+        {
+            string project = Project(
+                Param(153, "switch"),
+                Param(154, "switch"),
+                Param(155, "text", new
+                {
+                    plugin = "Signal", Operation = "Passthrough", Edge = "Up/Down", Input = "153", Output = "154",
+                    inputValidTimeOn = "1", inputValidTimeOff = "", outputOnDelay = "", outputOffDelay = "", outputOnTimer = "", outputOffTimer = ""
+                }));
+            using (EveStandIn eve = StartProgram(project, new Signal_Plugin.Signal_Plugin()))
+            {
+                Base<Signal_Plugin.Signal_Base>("Signal_Base");
+                eve.Set(153, "true");
+                System.Threading.Thread.Sleep(300);
+                eve.Set(153, "false");
+                Assert.Null(eve.WaitWrite(154, v => v == "1", 1500));
+                // held past the valid time it passes
+                eve.Set(153, "true");
+                Assert.NotNull(eve.WaitWrite(154, v => v == "1"));
             }
         }
 

@@ -12,9 +12,9 @@ using Xunit;
 namespace Logic.Tests
 {
     /// <summary>
-    /// Recorder, Chart, ChartEnergy, Calculator and RelativeValue: each plug-in is set up as Main does
-    /// (Init, Setup, initAfterConfigLoad) against EVE Base on the EVE stand-in, whose project carries
-    /// the plug-ins' settings in the parameters' customData.
+    /// Recorder, Chart, ChartEnergy, Calculator, PowerMeter, ConsumptionMatrix and RelativeValue: each
+    /// plug-in is set up as Main does (Init, Setup, initAfterConfigLoad) against EVE Base on the EVE
+    /// stand-in, whose project carries the plug-ins' settings in the parameters' customData.
     /// </summary>
     [Collection("EVE")]
     public class RecordingTests
@@ -94,8 +94,6 @@ namespace Logic.Tests
             Assert.True(EveStandIn.WaitFor(() => b.initCompleted, 20000), originalUID + " did not complete");
             return b;
         }
-
-        private static string Dump(EveStandIn eve) { System.IO.File.WriteAllLines("/tmp/recording-scratch/writes-" + DateTime.Now.Ticks + ".txt", eve.Server.Writes.Select(w => w.ToString())); return "see dump"; }
 
         private static double Number(string text)
         {
@@ -201,7 +199,7 @@ namespace Logic.Tests
                 Assert.True(EveStandIn.WaitFor(() => recorded.readOneDayFromDate(DateTime.Now, "Sensor").Count == 2));
                 eve.Set(31, "1");
                 // the week view: min, average and max of each day (today's max is 22)
-                Assert.True(eve.WaitWrite(30, v => v.Contains("\"charttype\":\"week\"") && v.Contains("\"y\":\"22\"")) != null, Dump(eve));
+                Assert.NotNull(eve.WaitWrite(30, v => v.Contains("\"charttype\":\"week\"") && v.Contains("\"y\":\"22\"")));
             }
         }
 
@@ -242,7 +240,7 @@ namespace Logic.Tests
 
                 eve.Set(42, "1");
                 eve.Set(42, "0");
-                Assert.True(eve.WaitWrite(41, v => v.Contains("112233E0") && v.Contains("445566E0") && v.Contains("778899E0")) != null, Dump(eve));
+                Assert.NotNull(eve.WaitWrite(41, v => v.Contains("112233E0") && v.Contains("445566E0") && v.Contains("778899E0")));
             }
         }
 
@@ -268,6 +266,74 @@ namespace Logic.Tests
         }
 
         [Fact]
+        public void PowerMeter_flags_the_threshold_and_sends_the_energy_of_the_month()
+        {
+            // the Recorder already holds this month's first energy reading: 1000
+            string db = Path.Combine(EntryDir, "plugins", "Recorder", "config", "plugindb.sqlite");
+            Directory.CreateDirectory(Path.GetDirectoryName(db));
+            DateTime monthStart = new DateTime(DateTime.Now.Year, DateTime.Now.Month, 1);
+            using (SQLite.SQLiteConnection c = new SQLite.SQLiteConnection(db, false))
+            {
+                c.Execute("create table if not exists 'EVEInfo73' (date DATETIME, val_double DOUBLE)");
+                c.Execute("insert into 'EVEInfo73' (date,val_double) values (?,?)", Recorder.widgetFunction.DateTimeSQLite(monthStart.AddSeconds(30)), 1000.0);
+            }
+            string project = Project(
+                Param(70, "text", new { plugin = "PowerMeter", enableComponent = "true", activepower = "71", powermaxthreshold = "1000", customizablemaxthreshold = "None", thresholdovertaken = "72", activeenergy = "73" }),
+                Param(71, "text"),
+                Param(72, "switch"),
+                Param(73, "text", new { datarecording = "true", incremental = "true" }),
+                Param(999998, "text"));
+            using (EveStandIn eve = StartProgram(project, new Recorder_Plugin.Recorder_Plugin(), new PowerMeter_Plugin.PowerMeter_Plugin()))
+            {
+                Base<Recorder_Plugin.Recorder_Base>("Recorder_Base");
+                Base<PowerMeter_Plugin.PowerMeter_Base>("PowerMeter_Base");
+                eve.Set(71, "1500");
+                Assert.NotNull(eve.WaitWrite(72, v => v == "1"));
+                eve.Set(71, "900");
+                Assert.NotNull(eve.WaitWrite(72, v => v == "0"));
+
+                eve.Set(73, "1250");
+                string energy = Convert.ToBase64String(Encoding.UTF8.GetBytes("250"));
+                Assert.NotNull(eve.WaitWrite(999998, v => v.Contains("\"plugin\":\"powermeter\"") && v.Contains("\"value\":\"" + energy + "\"")));
+            }
+        }
+
+        [Fact]
+        public void ConsumptionMatrix_sums_the_lamps_on_and_raises_the_alarm_outside_the_band()
+        {
+            // Matrix.xls, sheet "Matrix", rows from index 3: group, delta, threshold, total, alarm,
+            // then per circuit L1, L2, N1, N2: lamp switch, lamps, watts
+            string matrix = Path.Combine(EntryDir, "plugins", "ConsumptionMatrix", "config", "Matrix.xls");
+            Directory.CreateDirectory(Path.GetDirectoryName(matrix));
+            NPOI.HSSF.UserModel.HSSFWorkbook book = new NPOI.HSSF.UserModel.HSSFWorkbook();
+            NPOI.SS.UserModel.IRow row = book.CreateSheet("Matrix").CreateRow(3);
+            string[] cells = { "", "Zona1", "", "10", "80", "81", "82", "83", "4", "18", "", "", "", "84", "2", "36" };
+            for (int col = 0; col < cells.Length; col++)
+                if (cells[col] != "") row.CreateCell(col).SetCellValue(cells[col]);
+            using (FileStream f = File.Create(matrix))
+                book.Write(f);
+            try
+            {
+                string project = Project(Param(80, "text"), Param(81, "text"), Param(82, "switch"), Param(83, "switch"), Param(84, "switch"));
+                using (EveStandIn eve = StartProgram(project, new ConsumptionMatrix_Plugin.ConsumptionMatrix_Plugin()))
+                {
+                    Base<ConsumptionMatrix_Plugin.ConsumptionMatrix_Base>("ConsumptionMatrix_Base");
+                    eve.Set(80, "150");
+                    Assert.NotNull(eve.WaitWrite(82, v => v == "1"));     // 0 W is outside 150 +/- 10
+                    eve.Set(83, "on");
+                    Assert.NotNull(eve.WaitWrite(81, v => Number(v) == 72));    // 4 x 18
+                    eve.Set(84, "on");
+                    Assert.NotNull(eve.WaitWrite(81, v => Number(v) == 144));   // + 2 x 36
+                    Assert.NotNull(eve.WaitWrite(82, v => v == "0"));
+                }
+            }
+            finally
+            {
+                File.Delete(matrix);
+            }
+        }
+
+        [Fact]
         public void RelativeValue_on_a_fresh_database_publishes_the_rise_of_its_interval()
         {
             string project = Project(
@@ -278,7 +344,7 @@ namespace Logic.Tests
             {
                 Base<RelativeValue_Plugin.RelativeValue_Base>("RelativeValue_Base");
                 eve.Set(60, "100");
-                Assert.True(eve.WaitWrite(61, v => Number(v) == 0) != null, Dump(eve));
+                Assert.NotNull(eve.WaitWrite(61, v => Number(v) == 0));
                 eve.Set(60, "130");
                 Assert.NotNull(eve.WaitWrite(61, v => Number(v) == 30));
             }

@@ -193,6 +193,9 @@ namespace Logic.Tests
                 eve.Set(40, Command("timer_set", new { tid = "40", pid = "41", name = "t", enable = "1", events = new[] { EventNow("1") } }));
                 Assert.NotNull(eve.WaitWrite(41, v => v == "1"));
                 Assert.Equal("EVESwitch41", listener.changed);
+                // once in its minute, though the widget checks every second
+                Thread.Sleep(2500);
+                lock (eve.Server.Writes) Assert.Single(eve.Server.Writes, w => w.id == 41);
                 Assert.True(WeekTimer_Plugin.WeekTimer_Base.Unsubscribe("EVESwitch41", listener));
 
                 JObject timer = Reply(eve, 40, "timer_get", () => eve.Set(40, Command("timer_get", new { tid = "40", pid = "41" })));
@@ -309,6 +312,44 @@ namespace Logic.Tests
                 Assert.NotNull(eve.WaitWrite(70, v => v == "0"));
 
                 AssertSettingsPage(b, "Force_Timer_Plugin", "ForceTimerOnOff");
+            }
+        }
+
+        [Fact]
+        public void SunsetSunrise_switches_at_sunset_with_its_offset_and_shows_the_times()
+        {
+            // the plug-in asks the sun-times service on 127.0.0.1:80 (free inside the test's network namespace)
+            using (SunTimeService.SunTimeService sun = new SunTimeService.SunTimeService())
+            {
+                sun.Start(80);
+                var settings = new { plugin = "sunrisesunset", enableComponent = "true", enable = "None", longitude = "12.5", latitude = "41.9", before = "", after = "",
+                    @switch = "91", scenarioOn = "None", scenarioOff = "None", sunriseTime = "92", sunsetTime = "93", sunriseOffset = "94", sunsetOffset = "95" };
+                JObject blank = JObject.FromObject(settings);
+                blank["longitude"] = "";
+                blank["switch"] = "96";
+                JObject unconfigured = Param(90, "text");
+                unconfigured["customData"] = blank.ToString(Formatting.None);
+                string project = Project(unconfigured, Param(97, "text", settings), Param(91, "switch"), Param(92, "text"), Param(93, "text"),
+                    Param(94, "tuner"), Param(95, "tuner"), Param(96, "switch"));
+                using (EveStandIn eve = StartProgram(project, null, new SunsetSunrise_Plugin.SunsetSunrise_Plugin()))
+                {
+                    Component b = PlugIn.globalComponentList.searchOriginalUID("SunsetSunrise_Base");
+                    Assert.Equal("SunsetSunrise_Plugin", (string)JObject.Parse(b.getInfo())["description"]);
+                    Assert.True(EveStandIn.WaitFor(() => sun.Requests > 0, 20000), "sun times never asked");
+
+                    // an offset that puts today's sunset (HH:MM UTC, as the service gives it) at this minute
+                    if (DateTime.Now.Second > 50) Thread.Sleep((61 - DateTime.Now.Second) * 1000);
+                    DateTime sunrise, sunset;
+                    SunTimeService.SunTimeService.SunTimes(DateTime.UtcNow.Date, 41.9, 12.5, out sunrise, out sunset);
+                    DateTime now = DateTime.UtcNow;
+                    int offset = (int)Math.Round((new DateTime(now.Year, now.Month, now.Day, now.Hour, now.Minute, 0) - new DateTime(sunset.Year, sunset.Month, sunset.Day, sunset.Hour, sunset.Minute, 0)).TotalMinutes);
+                    eve.Set(95, offset.ToString(CultureInfo.InvariantCulture));
+
+                    Assert.NotNull(eve.WaitWrite(91, v => v == "1"));
+                    Assert.NotNull(eve.WaitWrite(93, v => v == DateTime.Now.ToString("HH:mm:00")));
+                    // the component with no longitude is skipped, not the ones after it
+                    AssertNoWrite(eve, 96);
+                }
             }
         }
 

@@ -1,7 +1,4 @@
-using Microsoft.Exchange.WebServices.Data;
 using Newtonsoft.Json;
-using Supremes;
-using Supremes.Nodes;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -9,15 +6,12 @@ using System.Linq;
 using System.Net.Http;
 
 using Logic.Components.EVE;
-using SoundCloud.API.Client;
 using System.Threading;
 using System.Runtime.CompilerServices;
-using SX.WebRTC;
 using System.Net.NetworkInformation;
 using System.Net.Sockets;
 using SQLite;
 using System.Dynamic;
-using TimeZoneConverter;
 using GarvoTix;
 
 namespace Alexa_Plugin
@@ -68,7 +62,7 @@ namespace Alexa_Plugin
 
         public override int start()
         {
-            basePath = Path.GetDirectoryName(System.Reflection.Assembly.GetEntryAssembly().Location);
+            basePath = PlugIn.exeFolder();
             configFileFolder = Path.Combine(basePath, "plugins", "Alexa", "config");
 
             pluginConfig = JsonConvert.DeserializeObject<PluginConfig>(PlugIn.loadPluginConfig(configFileFolder, defaultConfig));
@@ -286,8 +280,8 @@ namespace Alexa_Plugin
         /// </summary>
         void LogicDataTunnel_Change(object sender, ComponentChangeEventArgs ca)
         {
-            // Only value changes carry tunnel data. Other change types are ignored.
-            if (ca._msg.changeType != Component.eChangeType.VALUE) return;
+            // Only values written to the tunnel carry requests. Other change types are ignored.
+            if (ca._msg.changeType != Component.eChangeType.write) return;
 
             string receivedData = ((EVEInfo)sender).getValueAsString();
             if (!string.IsNullOrEmpty(receivedData) && !string.IsNullOrWhiteSpace(receivedData))

@@ -67,7 +67,7 @@ namespace Bluestream_Plugin
             componentList.Add(Bluestream_Base);
 
             // Create a child component.
-            Component Bluestream_loadSwitch = new GarvoTix.Components.Switch(this, "loadOnOff", "loadOnOff");
+            Component Bluestream_loadSwitch = new global::GarvoTix.Components.Switch(this, "loadOnOff", "loadOnOff");
 
             // Add the object to the collection. This is not strictly necessary, but it is helpful
             // if the component needs to reference itself possibly by sending its UID to an external

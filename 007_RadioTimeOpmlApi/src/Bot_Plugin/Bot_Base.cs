@@ -1,6 +1,5 @@
 using System;
 using System.Threading;
-using GnatMQForLogic;
 using Logic.Components.EVE;
 using Newtonsoft.Json;
 using GarvoTix;
@@ -47,7 +46,7 @@ namespace Bot_Plugin
 
 		public override int start()
 		{
-			this.basePath = IO.Path.GetDirectoryName(System.Reflection.Assembly.GetEntryAssembly().Location);
+			this.basePath = PlugIn.exeFolder();
 			configFileFolder = IO.Path.Combine(basePath, "plugins", "Bot", "config");
 			pluginConfig = JsonConvert.DeserializeObject<PluginConfig>(PlugIn.loadPluginConfig(configFileFolder, defaultConfig));
 
@@ -261,10 +260,10 @@ namespace Bot_Plugin
 
 		private void LogicDataTunnel_Change(object sender, ComponentChangeEventArgs ca)
 		{
-			// Only configuration changes carry tunnel messages. If writing the acknowledgement
+			// Only values written to the tunnel carry messages. If writing the acknowledgement
 			// back to this component raises the event again, the message is a Response and is
 			// ignored at the Request check.
-			if (ca._msg.changeType != Component.eChangeType.CONFIGURATION) return;
+			if (ca._msg.changeType != Component.eChangeType.write) return;
 
 			string v = ((EVEInfo)sender).getValueAsString();
 
@@ -393,7 +392,7 @@ namespace Bot_Plugin
 															// colour or a brightness, "2" sets brightness, "3"
 															// switches on and "4" off, and only the first
 															// matching branch runs.
-															List<string> vals = msUtility.ActionToValue(myAction, cmp.EVEComponentType);
+															List<string> vals = ms.Bot.msUtility.ActionToValue(myAction, cmp.EVEComponentType);
 
 															if (vals != null && vals.Count > 0)
 															{
@@ -894,7 +893,7 @@ namespace Bot_Plugin
 												// ToITStatement and matched against device names
 												// like devices. Only logic-input components are
 												// triggered, with true.
-												string statement = msUtility.ToITStatement(actionJson["statement"].ToString().Replace(" ", "").ToLower());
+												string statement = ms.Bot.msUtility.ToITStatement(actionJson["statement"].ToString().Replace(" ", "").ToLower());
 												string room = "";
 
 												if (actionJson.ContainsKey("room"))

@@ -1,6 +1,5 @@
 using System;
 using GarvoTix;
-using Logic.Classes.SX;
 using Logic.Components;
 using Logic.Components.EVE;
 

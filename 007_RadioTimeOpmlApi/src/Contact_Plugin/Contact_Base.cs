@@ -55,7 +55,7 @@ namespace Contact_Plugin
 
         public override int start()
         {
-            basePath = Path.GetDirectoryName(Assembly.GetEntryAssembly().Location);
+            basePath = GarvoTix.PlugIn.exeFolder();
             configFileFolder = basePath + Path.DirectorySeparatorChar
                                    + "plugins" + Path.DirectorySeparatorChar
                                    + "Contact" + Path.DirectorySeparatorChar

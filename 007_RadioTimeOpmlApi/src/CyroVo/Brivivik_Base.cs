@@ -65,6 +65,10 @@ namespace CyroVo
                 return;
 
             alreadyStarted = true;
+
+            // This is a process-wide setting, so it applies to every plugin in the same process.
+            System.Net.ServicePointManager.DefaultConnectionLimit = 100;
+
             // This static map is rebuilt on the first start and keyed by the unit's parameterID as
             // text. Add throws on a duplicate ID. The outer catch then skips the rest of that
             // unit, so it never reaches raffrescatori.
@@ -243,9 +247,9 @@ namespace CyroVo
             // give 2 probes, and zero components give none.
             for(int i = 0; i < (sondeComponent.Count/2) ;i++)
             {
-                EVEParameter umidita = (EVEParameter)PlugIn.globalComponentList.findComponentsByUserDataPluginAndUID("brivivik", "sondaT" + (i + 1)); 
+                EVEParameter umidita = (EVEParameter)PlugIn.globalComponentList.findComponentsByUserDataPluginAndUID("brivivik", "sondaU" + (i + 1)); 
                 EVEParameter temperatura = (EVEParameter)PlugIn.globalComponentList.findComponentsByUserDataPluginAndUID("brivivik", "sondaT" + (i + 1));
-                LogicServer.Plugins.Brivivik.Sonda sonda = new LogicServer.Plugins.Brivivik.Sonda(umidita, temperatura);
+                LogicServer.Plugins.Brivivik.Sonda sonda = new LogicServer.Plugins.Brivivik.Sonda(temperatura, umidita);
 
 
                 sonde.Add(sonda);

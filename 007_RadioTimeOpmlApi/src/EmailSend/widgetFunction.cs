@@ -327,7 +327,7 @@ namespace EmailSend
                         // Only the folder and name are stored. The spreadsheet is read when the
                         // worker sends, so it reflects the file at that moment.
                         if (report != "None" && report != "" && report != null) {
-                            string workingDirectory = Path.GetDirectoryName(Assembly.GetEntryAssembly().Location);
+                            string workingDirectory = GarvoTix.PlugIn.exeFolder();
                             string path = Path.Combine(workingDirectory, "plugins", "Report", "data");
 
                             newMessage.path = path;

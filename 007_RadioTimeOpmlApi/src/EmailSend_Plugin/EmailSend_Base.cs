@@ -53,7 +53,7 @@ namespace EmailSend_Plugin
         {
             //Load global properties
             //We save basepath independently from GarvoTix so we can use assembly locations in PlugIns submodules
-            basePath = Path.GetDirectoryName(Assembly.GetEntryAssembly().Location);
+            basePath = GarvoTix.PlugIn.exeFolder();
             // For example, basePath\plugins\EmailSend\config under the host's folder.
             configFileFolder = Path.Combine(basePath, "plugins", "EmailSend", "config");
 

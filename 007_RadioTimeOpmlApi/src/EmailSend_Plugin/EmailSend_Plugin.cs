@@ -1,8 +1,6 @@
 using System;
 using System.Runtime.CompilerServices;
 using GarvoTix;
-using GarvoTix.MQ;
-using EVEFieldBus;
 
 namespace EmailSend_Plugin
 {

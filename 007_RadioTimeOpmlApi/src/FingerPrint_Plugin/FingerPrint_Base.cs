@@ -2,7 +2,6 @@ using fastJSON;
 using Form_Plugin;
 using GarvoTix;
 using Logic.Components.EVE;
-using Logic.EVEFramework;
 using Newtonsoft.Json;
 using SQLite;
 using System;
@@ -10,7 +9,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Reflection;
-using static Logic.EVEFramework.EVEVariables;
 
 namespace FingerPrint_Plugin
 {
@@ -64,7 +62,7 @@ namespace FingerPrint_Plugin
 
         public override int start()
         {
-            basePath = Path.GetDirectoryName(Assembly.GetEntryAssembly().Location);
+            basePath = PlugIn.exeFolder();
             configFileFolder = Path.Combine(basePath, "plugins", "FingerPrint", "config");
 
             // The config is read before the folder is created; the default text is what gets
@@ -213,7 +211,7 @@ namespace FingerPrint_Plugin
                     {
                         try
                         {
-                            var s1 = JSON.Parse(linkedComponents) as List<object>;
+                            var s1 = fastJSON.JSON.Parse(linkedComponents) as List<object>;
                             
                                 foreach (var scenario in s1)
                                 {

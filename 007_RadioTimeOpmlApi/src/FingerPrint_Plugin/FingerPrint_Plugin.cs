@@ -6,14 +6,11 @@ using System.Net.Security;
 using System.ComponentModel;
 using GarvoTix;
 using Newtonsoft.Json;
-using Logic.EVEFramework;
 using System.Security.Cryptography;
 using Logic;
-using static Logic.EVEFramework.EVEVariables;
 using Logic.Components;
 using Logic.Components.EVE;
 using System.Diagnostics;
-using Logic.Components.Communication.Telegram.BotApi;
 using FingerPrint_Plugin;
 
 

@@ -61,7 +61,7 @@ namespace Goto_Plugin
 
         public override int start()
         {
-            basePath = Path.GetDirectoryName(System.Reflection.Assembly.GetEntryAssembly().Location);
+            basePath = PlugIn.exeFolder();
             configFileFolder = Path.Combine(basePath, "plugins", "Goto", "config");
 
             // The config is loaded, falling back to defaultConfig, before the folder is created.
@@ -243,7 +243,7 @@ namespace Goto_Plugin
                             try
                             {
                                 triggersComponentID = jsonDeserialized["triggerComponent"];
-                                if (!string.IsNullOrEmpty(triggersComponentID) || triggersComponentID.ToLower() != "none")
+                                if (!string.IsNullOrEmpty(triggersComponentID) && triggersComponentID.ToLower() != "none")
                                 {
                                     evaluadorTriggerParameter = EVESuperBase.searchByParameterId(triggersComponentID);
                                     if (evaluadorTriggerParameter != null)
@@ -331,7 +331,7 @@ namespace Goto_Plugin
 
         private void LogicDataTunnel_Change(object sender, ComponentChangeEventArgs ca)
         {
-            LogicDataTunnelProtocol logicDataTunnelReceived = LogicDataTunnelProtocol.ToLogicDataTunnelProtocol(logicDataTunnel.getValueAsString(), "EVELogic");
+            LogicDataTunnelProtocol logicDataTunnelReceived = LogicDataTunnelProtocol.ToLogicDataTunnelProtocol(logicDataTunnel.getValueAsString(), LogicDataTunnelProtocol.EVELogicID);
 
             if (logicDataTunnelReceived != null)
             {
@@ -424,8 +424,8 @@ namespace Goto_Plugin
                         bool success = false;
 
                         success = int.TryParse(gotoModel.Primary_tab_id, out tabId);
-                        success = int.TryParse(gotoModel.Secondary_tab_id, out subTabId);
-                        success = double.TryParse(gotoModel.Viewtime, out sleepTime);
+                        success &= int.TryParse(gotoModel.Secondary_tab_id, out subTabId);
+                        success &= double.TryParse(gotoModel.Viewtime, out sleepTime);
 
                         if (success)
                         {
@@ -573,7 +573,7 @@ namespace Goto_Plugin
             // panels it is meant for.
             LogicDataTunnelProtocol logicDataTunnelSearchSubCatalogsResponse = new LogicDataTunnelProtocol(ELogicDataTunnelPluginType.GoTo,
                                                                                                     ELogicDataTunnelCommandType.Unknown,
-                                                                                                    "EVELogic",
+                                                                                                    LogicDataTunnelProtocol.EVELogicID,
                                                                                                     LogicDataTunnelProtocol.EVEBroadcastID,
                                                                                                     "EVEBroadcastMessage",
                                                                                                     parameterData);

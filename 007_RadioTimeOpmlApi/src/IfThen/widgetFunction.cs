@@ -336,9 +336,12 @@ namespace IfThen
                 if (leftIfComponent != null)
                 {
                     // A condition is only evaluated when the left component's last change was a
-                    // value update or a forced send. Any other change type throws here, and the
-                    // handler's outer catch then ends the run with neither THEN nor ELSE applied.
-                    if (!(leftIfComponent.lastChangeMessage.changeType == GarvoTix.Component.eChangeType.UpdatedValue
+                    // value from the EVE server (write, physical or read) or a forced send. Any
+                    // other change type throws here, and the handler's outer catch then ends the
+                    // run with neither THEN nor ELSE applied.
+                    if (!(leftIfComponent.lastChangeMessage.changeType == GarvoTix.Component.eChangeType.write
+                        || leftIfComponent.lastChangeMessage.changeType == GarvoTix.Component.eChangeType.physical
+                        || leftIfComponent.lastChangeMessage.changeType == GarvoTix.Component.eChangeType.read
                         || leftIfComponent.lastChangeMessage.changeType == GarvoTix.Component.eChangeType.ForceSendWidgetcomponentChange))
                     {
                         throw new Exception("Can't evaluate");

@@ -88,7 +88,7 @@ namespace IntesisWiFi
 
     private void Hvanepos_Change(object sender, ComponentChangeEventArgs ca)
     {
-      if (ca._msg.changeType == Component.eChangeType.VALUE)
+      if (ca._msg.changeType == Component.eChangeType.write)
       {
         int pos = clima.hvanepos.getValueAsInt();
         // 0 maps to AUTO, 1 to 9 pass through, and 10 maps to SWING. Any other value queues
@@ -120,7 +120,7 @@ namespace IntesisWiFi
 
     private void Vvanepos_Change(object sender, ComponentChangeEventArgs ca)
     {
-      if (ca._msg.changeType == Component.eChangeType.VALUE)
+      if (ca._msg.changeType == Component.eChangeType.write)
       {
         int pos = clima.vvanepos.getValueAsInt();
         // Same 0 to 10 mapping as VANELR, mirrored by the VANEUD case in parseFeedback.
@@ -151,7 +151,7 @@ namespace IntesisWiFi
 
     private void Fanspeed_Change(object sender, ComponentChangeEventArgs ca)
     {
-      if (ca._msg.changeType == Component.eChangeType.VALUE)
+      if (ca._msg.changeType == Component.eChangeType.write)
       {
         int speed = clima.fanspeed.getValueAsInt();
         // 0 maps to AUTO and 1 to 9 pass through. There is no SWING for the fan.
@@ -180,7 +180,7 @@ namespace IntesisWiFi
 
     private void Mode_Change(object sender, ComponentChangeEventArgs ca)
     {
-      if (ca._msg.changeType == Component.eChangeType.VALUE)
+      if (ca._msg.changeType == Component.eChangeType.write)
       {
         int mode = clima.mode.getValueAsInt();
         // These indices must match the MODE case in parseFeedback.
@@ -200,7 +200,7 @@ namespace IntesisWiFi
 
     private void Thermostat_Change(object sender, ComponentChangeEventArgs ca)
     {
-      if (ca._msg.changeType == Component.eChangeType.VALUE)
+      if (ca._msg.changeType == Component.eChangeType.write)
       {
         int v = clima.thermostat.getValueAsInt();
         // The gateway works in tenths of a degree, so 22 is sent as "SET,1:SETPTEMP,220".

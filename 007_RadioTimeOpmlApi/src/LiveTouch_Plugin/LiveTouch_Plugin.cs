@@ -67,7 +67,7 @@ namespace LiveTouch_Plugin
             Component bn1;
             // The on/off switch is nested under the base component rather than added to
             // componentList itself.
-            bn1 = new Switch(this, "LiveTouchOnOff", "LiveTouchOnOff");
+            bn1 = new GarvoTix.Components.Switch(this, "LiveTouchOnOff", "LiveTouchOnOff");
             bn2.subComponents.Add(bn1);
 
             comp = componentList;

@@ -305,13 +305,13 @@ namespace LiveTouch_Plugin
 							// A bool parameter toggles from its current value, writing 0 when true
 							// and 1 when false. A button parameter always receives 1. Any other
 							// component type is ignored.
-							if (pPr1.EVEComponentType == EVEComponentTypes.bool_param){
+							if (pPr1.EVEComponentType == EVEComponentTypes.EVESwitch){
 								if (pPr1.getValueAsBoolean()){
 									pPr1.updateValue(0,true);
 								}else{
 									pPr1.updateValue(1,true);
 								}
-							}else if (pPr1.EVEComponentType == EVEComponentTypes.btn_param){
+							}else if (pPr1.EVEComponentType == EVEComponentTypes.EVESwitchRelease){
 								pPr1.updateValue(1,true);
 							}
 						}
@@ -319,14 +319,14 @@ namespace LiveTouch_Plugin
 					case EmsKey.Key2:
 						EVEParameter pPr2 = null;
 						if (_parameters.TryGetValue(EmsKey.Key2,out pPr2)){
-							if (pPr2.EVEComponentType == EVEComponentTypes.bool_param){
+							if (pPr2.EVEComponentType == EVEComponentTypes.EVESwitch){
 								if (pPr2.getValueAsBoolean()){
 									pPr2.updateValue(0,true);
 								}else{
 									pPr2.updateValue(1,true);
 								}
 
-							}else if (pPr2.EVEComponentType == EVEComponentTypes.btn_param){
+							}else if (pPr2.EVEComponentType == EVEComponentTypes.EVESwitchRelease){
 								pPr2.updateValue(1,true);
 							}
 						}
@@ -334,13 +334,13 @@ namespace LiveTouch_Plugin
 					case EmsKey.Key3:
 						EVEParameter pPr3 = null;
 						if (_parameters.TryGetValue(EmsKey.Key3,out pPr3)){
-							if (pPr3.EVEComponentType == EVEComponentTypes.bool_param){
+							if (pPr3.EVEComponentType == EVEComponentTypes.EVESwitch){
 								if (pPr3.getValueAsBoolean()){
 									pPr3.updateValue(0,true);
 								}else{
 									pPr3.updateValue(1,true);
 								}
-							}else if (pPr3.EVEComponentType == EVEComponentTypes.btn_param){
+							}else if (pPr3.EVEComponentType == EVEComponentTypes.EVESwitchRelease){
 								pPr3.updateValue(1,true);
 							}
 						}
@@ -348,13 +348,13 @@ namespace LiveTouch_Plugin
 					case EmsKey.Key4:
 						EVEParameter pPr4 = null;
 						if (_parameters.TryGetValue(EmsKey.Key4,out pPr4)){
-							if (pPr4.EVEComponentType == EVEComponentTypes.bool_param){
+							if (pPr4.EVEComponentType == EVEComponentTypes.EVESwitch){
 								if (pPr4.getValueAsBoolean()){
 									pPr4.updateValue(0,true);
 								}else{
 									pPr4.updateValue(1,true);
 								}
-							}else if (pPr4.EVEComponentType == EVEComponentTypes.btn_param){
+							}else if (pPr4.EVEComponentType == EVEComponentTypes.EVESwitchRelease){
 								pPr4.updateValue(1,true);
 							}
 						}
@@ -362,13 +362,13 @@ namespace LiveTouch_Plugin
 					case EmsKey.Key5:
 						EVEParameter pPr5 = null;
 						if (_parameters.TryGetValue(EmsKey.Key5,out pPr5)){
-							if (pPr5.EVEComponentType == EVEComponentTypes.bool_param){
+							if (pPr5.EVEComponentType == EVEComponentTypes.EVESwitch){
 								if (pPr5.getValueAsBoolean()){
 									pPr5.updateValue(0,true);
 								}else{
 									pPr5.updateValue(1,true);
 								}
-							}else if (pPr5.EVEComponentType == EVEComponentTypes.btn_param){
+							}else if (pPr5.EVEComponentType == EVEComponentTypes.EVESwitchRelease){
 								pPr5.updateValue(1,true);
 							}
 						}
@@ -376,13 +376,13 @@ namespace LiveTouch_Plugin
 					case EmsKey.Key6:
 						EVEParameter pPr6 = null;
 						if (_parameters.TryGetValue(EmsKey.Key6,out pPr6)){
-							if (pPr6.EVEComponentType == EVEComponentTypes.bool_param){
+							if (pPr6.EVEComponentType == EVEComponentTypes.EVESwitch){
 								if (pPr6.getValueAsBoolean()){
 									pPr6.updateValue(0,true);
 								}else{
 									pPr6.updateValue(1,true);
 								}
-							}else if (pPr6.EVEComponentType == EVEComponentTypes.btn_param){
+							}else if (pPr6.EVEComponentType == EVEComponentTypes.EVESwitchRelease){
 								pPr6.updateValue(1,true);
 							}
 						}
@@ -390,13 +390,13 @@ namespace LiveTouch_Plugin
 					case EmsKey.Key7:
 						EVEParameter pPr7 = null;
 						if (_parameters.TryGetValue(EmsKey.Key7,out pPr7)){
-							if (pPr7.EVEComponentType == EVEComponentTypes.bool_param){
+							if (pPr7.EVEComponentType == EVEComponentTypes.EVESwitch){
 								if (pPr7.getValueAsBoolean()){
 									pPr7.updateValue(0,true);
 								}else{
 									pPr7.updateValue(1,true);
 								}
-							}else if (pPr7.EVEComponentType == EVEComponentTypes.btn_param){
+							}else if (pPr7.EVEComponentType == EVEComponentTypes.EVESwitchRelease){
 								pPr7.updateValue(1,true);
 							}
 						}
@@ -404,13 +404,13 @@ namespace LiveTouch_Plugin
 					case EmsKey.Key8:
 						EVEParameter pPr8 = null;
 						if (_parameters.TryGetValue(EmsKey.Key8,out pPr8)){
-							if (pPr8.EVEComponentType == EVEComponentTypes.bool_param){
+							if (pPr8.EVEComponentType == EVEComponentTypes.EVESwitch){
 								if (pPr8.getValueAsBoolean()){
 									pPr8.updateValue(0,true);
 								}else{
 									pPr8.updateValue(1,true);
 								}
-							}else if (pPr8.EVEComponentType == EVEComponentTypes.btn_param){
+							}else if (pPr8.EVEComponentType == EVEComponentTypes.EVESwitchRelease){
 								pPr8.updateValue(1,true);
 							}
 						}
@@ -418,13 +418,13 @@ namespace LiveTouch_Plugin
 					case EmsKey.Key9:
 						EVEParameter pPr9 = null;
 						if (_parameters.TryGetValue(EmsKey.Key9,out pPr9)){
-							if (pPr9.EVEComponentType == EVEComponentTypes.bool_param){
+							if (pPr9.EVEComponentType == EVEComponentTypes.EVESwitch){
 								if (pPr9.getValueAsBoolean()){
 									pPr9.updateValue(0,true);
 								}else{
 									pPr9.updateValue(1,true);
 								}
-							}else if (pPr9.EVEComponentType == EVEComponentTypes.btn_param){
+							}else if (pPr9.EVEComponentType == EVEComponentTypes.EVESwitchRelease){
 								pPr9.updateValue(1,true);
 							}
 						}
@@ -432,13 +432,13 @@ namespace LiveTouch_Plugin
 					case EmsKey.Key10:
 						EVEParameter pPr10 = null;
 						if (_parameters.TryGetValue(EmsKey.Key10,out pPr10)){
-							if (pPr10.EVEComponentType == EVEComponentTypes.bool_param){
+							if (pPr10.EVEComponentType == EVEComponentTypes.EVESwitch){
 								if (pPr10.getValueAsBoolean()){
 									pPr10.updateValue(0,true);
 								}else{
 									pPr10.updateValue(1,true);
 								}
-							}else if (pPr10.EVEComponentType == EVEComponentTypes.btn_param){
+							}else if (pPr10.EVEComponentType == EVEComponentTypes.EVESwitchRelease){
 								pPr10.updateValue(1,true);
 							}
 						}
@@ -446,13 +446,13 @@ namespace LiveTouch_Plugin
 					case EmsKey.Key11:
 						EVEParameter pPr11 = null;
 						if (_parameters.TryGetValue(EmsKey.Key11,out pPr11)){
-							if (pPr11.EVEComponentType == EVEComponentTypes.bool_param){
+							if (pPr11.EVEComponentType == EVEComponentTypes.EVESwitch){
 								if (pPr11.getValueAsBoolean()){
 									pPr11.updateValue(0,true);
 								}else{
 									pPr11.updateValue(1,true);
 								}
-							}else if (pPr11.EVEComponentType == EVEComponentTypes.btn_param){
+							}else if (pPr11.EVEComponentType == EVEComponentTypes.EVESwitchRelease){
 								pPr11.updateValue(1,true);
 							}
 						}
@@ -460,13 +460,13 @@ namespace LiveTouch_Plugin
 					case EmsKey.Key12:
 						EVEParameter pPr12 = null;
 						if (_parameters.TryGetValue(EmsKey.Key12,out pPr12)){
-							if (pPr12.EVEComponentType == EVEComponentTypes.bool_param){
+							if (pPr12.EVEComponentType == EVEComponentTypes.EVESwitch){
 								if (pPr12.getValueAsBoolean()){
 									pPr12.updateValue(0,true);
 								}else{
 									pPr12.updateValue(1,true);
 								}
-							}else if (pPr12.EVEComponentType == EVEComponentTypes.btn_param){
+							}else if (pPr12.EVEComponentType == EVEComponentTypes.EVESwitchRelease){
 								pPr12.updateValue(1,true);
 							}
 						}
@@ -474,13 +474,13 @@ namespace LiveTouch_Plugin
 					case EmsKey.Key13:
 						EVEParameter pPr13 = null;
 						if (_parameters.TryGetValue(EmsKey.Key13,out pPr13)){
-							if (pPr13.EVEComponentType == EVEComponentTypes.bool_param){
+							if (pPr13.EVEComponentType == EVEComponentTypes.EVESwitch){
 								if (pPr13.getValueAsBoolean()){
 									pPr13.updateValue(0,true);
 								}else{
 									pPr13.updateValue(1,true);
 								}
-							}else if (pPr13.EVEComponentType == EVEComponentTypes.btn_param){
+							}else if (pPr13.EVEComponentType == EVEComponentTypes.EVESwitchRelease){
 								pPr13.updateValue(1,true);
 							}
 						}
@@ -488,13 +488,13 @@ namespace LiveTouch_Plugin
 					case EmsKey.Key14:
 						EVEParameter pPr14 = null;
 						if (_parameters.TryGetValue(EmsKey.Key14,out pPr14)){
-							if (pPr14.EVEComponentType == EVEComponentTypes.bool_param){
+							if (pPr14.EVEComponentType == EVEComponentTypes.EVESwitch){
 								if (pPr14.getValueAsBoolean()){
 									pPr14.updateValue(0,true);
 								}else{
 									pPr14.updateValue(1,true);
 								}
-							}else if (pPr14.EVEComponentType == EVEComponentTypes.btn_param){
+							}else if (pPr14.EVEComponentType == EVEComponentTypes.EVESwitchRelease){
 								pPr14.updateValue(1,true);
 							}
 						}
@@ -502,13 +502,13 @@ namespace LiveTouch_Plugin
 					case EmsKey.Key15:
 						EVEParameter pPr15 = null;
 						if (_parameters.TryGetValue(EmsKey.Key15,out pPr15)){
-							if (pPr15.EVEComponentType == EVEComponentTypes.bool_param){
+							if (pPr15.EVEComponentType == EVEComponentTypes.EVESwitch){
 								if (pPr15.getValueAsBoolean()){
 									pPr15.updateValue(0,true);
 								}else{
 									pPr15.updateValue(1,true);
 								}
-							}else if (pPr15.EVEComponentType == EVEComponentTypes.btn_param){
+							}else if (pPr15.EVEComponentType == EVEComponentTypes.EVESwitchRelease){
 								pPr15.updateValue(1,true);
 							}
 						}
@@ -516,13 +516,13 @@ namespace LiveTouch_Plugin
 					case EmsKey.Key16:
 						EVEParameter pPr16 = null;
 						if (_parameters.TryGetValue(EmsKey.Key16,out pPr16)){
-							if (pPr16.EVEComponentType == EVEComponentTypes.bool_param){
+							if (pPr16.EVEComponentType == EVEComponentTypes.EVESwitch){
 								if (pPr16.getValueAsBoolean()){
 									pPr16.updateValue(0,true);
 								}else{
 									pPr16.updateValue(1,true);
 								}
-							}else if (pPr16.EVEComponentType == EVEComponentTypes.btn_param){
+							}else if (pPr16.EVEComponentType == EVEComponentTypes.EVESwitchRelease){
 								pPr16.updateValue(1,true);
 							}
 						}

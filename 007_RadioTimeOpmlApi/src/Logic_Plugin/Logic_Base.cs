@@ -43,7 +43,7 @@ namespace Logic_Plugin
         public override int start()
         {
 
-            this.basePath = Path.GetDirectoryName(Assembly.GetEntryAssembly().Location);
+            this.basePath = GarvoTix.PlugIn.exeFolder();
             configFileFolder = Path.Combine(this.basePath, "plugins", "Logic", "config");
             // The config is loaded before the folder is created, so a first run depends on
             // loadPluginConfig supplying defaultConfig.

@@ -6,13 +6,8 @@ using System.Net.Sockets;
 
 using GarvoTix;
 using GarvoTix.Components;
-using Logic.Codes;
 using Logic.Components.EVE;
-using Logic.ExternalContext.HardwareStore;
-using Logic.ExternalContext.Knx;
 
-using Logic.ExternalProtocol.IP;
-using Logic.ExternalProtocol.UPnP;
 
 namespace Notifications
 {
@@ -201,9 +196,9 @@ namespace Notifications
 			try
 			{
 				EVEParameter c = (EVEParameter)sender;
-				// A sender with no parent or oEve throws here and the catch swallows it, so no
+				// Without an EVE connection (no oEve) this throws and the catch swallows it, so no
 				// notification is queued.
-				String licenseID = c.subComponentOf.oEve.licenseID;
+				String licenseID = EVEBase.oEve.licenseID;
 
 				// Events whose license ID is empty are dropped, because a notification item needs
 				// a license.
@@ -230,7 +225,7 @@ namespace Notifications
 			try
 			{
 				EVEParameter c = (EVEParameter)sender;
-				String licenseID = c.subComponentOf.oEve.licenseID;
+				String licenseID = EVEBase.oEve.licenseID;
 
 				if (!String.IsNullOrEmpty(licenseID))
 				{
@@ -262,7 +257,7 @@ namespace Notifications
 				if (ca._msg.changeType == GarvoTix.Component.eChangeType.RECUPDATING) return;
 				if (ca._msg.changeType == GarvoTix.Component.eChangeType.INITING) return;
 
-				String licenseID = c.subComponentOf.oEve.licenseID;
+				String licenseID = EVEBase.oEve.licenseID;
 
 				if (!String.IsNullOrEmpty(licenseID))
 				{

@@ -2,8 +2,6 @@ using GarvoTix;
 using System;
 using System.Collections.Generic;
 using Logic.Components;
-using Logic.Components.Messages;
-using Logic.Components.Logging;
 using Logic.Components.EVE;
 using System.IO;
 using Newtonsoft.Json.Linq;
@@ -51,7 +49,7 @@ namespace Notifications_Plugin
         public override int start()
         {
            
-            this.basePath = Path.GetDirectoryName(Assembly.GetEntryAssembly().Location);
+            this.basePath = GarvoTix.PlugIn.exeFolder();
             configFileFolder = Path.Combine(this.basePath, "plugins", "Notifications", "config");
             // The config is loaded before the folder is created, so on a first run this depends on
             // loadPluginConfig handling a missing folder, for example by returning defaultConfig.

@@ -45,7 +45,7 @@ namespace PID_Plugin
 
         public override int start()
         {
-            basePath = System.IO.Path.GetDirectoryName(Assembly.GetEntryAssembly().Location);
+            basePath = GarvoTix.PlugIn.exeFolder();
             this.configFileFolder = System.IO.Path.Combine(basePath, "plugins", "PID", "config");
             this.pluginConfig = JsonConvert.DeserializeObject<PluginConfig>(PlugIn.loadPluginConfig(configFileFolder, defaultConfig));
 

@@ -70,7 +70,7 @@ namespace Partial_Plugin
         public override int start()
         {
 
-            this.basePath = Path.GetDirectoryName(Assembly.GetEntryAssembly().Location);
+            this.basePath = GarvoTix.PlugIn.exeFolder();
             this.configFileFolder = Path.Combine(this.basePath, "plugins", "Partial", "config");
 
 

@@ -70,8 +70,8 @@ namespace PowerMeter
 #endif
             if (energy != null)
             {
-                Recorder.widgetFunction recorder = getRecorderWidget(energy);
-                if (recorder != null) StartEnergyValueOfCurrentMonth = recorder.readFirstCounterValueOfTheMonth(DateTime.Now);
+                // A new month: Energy_Change reads its first value from the Recorder.
+                StartEnergyValueOfCurrentMonth = -1;
                 Energy_Change();
             }
         }
@@ -81,6 +81,12 @@ namespace PowerMeter
 #if DEBUG
             Console.WriteLine("PowerMeter Energy Changed");
 #endif
+            // Read once the Recorder has the widget of the energy (it may start after this one).
+            if (StartEnergyValueOfCurrentMonth < 0)
+            {
+                Recorder.widgetFunction recorder = getRecorderWidget(energy);
+                if (recorder != null) StartEnergyValueOfCurrentMonth = recorder.readFirstCounterValueOfTheMonth(DateTime.Now);
+            }
 
             double energyValue = energy.getValueAsDouble() - StartEnergyValueOfCurrentMonth;
             

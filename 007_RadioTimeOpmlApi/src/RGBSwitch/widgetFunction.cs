@@ -4,7 +4,6 @@ namespace RGBSwitch
     using System.Collections.Generic;
     using GarvoTix;
     using Logic.Components.EVE;
-    using Logic.ExternalProtocol.UPnP;
 
     public class widgetFunction
     {
@@ -36,13 +35,13 @@ namespace RGBSwitch
             {
                 if (rgb != null)
                 {
-                    rgb.Change += new GarvoTix.Component.ChangingHandler(Rgb_Change);
+                    rgb.Change += new global::GarvoTix.Component.ChangingHandler(Rgb_Change);
                 }
 
                 if (switchOnOff != null)
                 {
-                    switchOnOff.toON += new GarvoTix.Component.ChangingHandler(SwitchOnOff_toON);
-                    switchOnOff.toOFF += new GarvoTix.Component.ChangingHandler(SwitchOnOff_toOFF);
+                    switchOnOff.toON += new global::GarvoTix.Component.ChangingHandler(SwitchOnOff_toON);
+                    switchOnOff.toOFF += new global::GarvoTix.Component.ChangingHandler(SwitchOnOff_toOFF);
                 }
 
                 // The data tunnel is a global component looked up by a fixed UID, and if it is
@@ -50,7 +49,7 @@ namespace RGBSwitch
                 EVEInfo logicDataTunnel = (EVEInfo)PlugIn.globalComponentList.searchUID("EVEInfo999998");
                 if (logicDataTunnel != null)
                 {
-                    logicDataTunnel.Change += new GarvoTix.Component.ChangingHandler(LogicDataTunnel_Change);
+                    logicDataTunnel.Change += new global::GarvoTix.Component.ChangingHandler(LogicDataTunnel_Change);
                 }
             }
             catch (Exception)
@@ -98,7 +97,7 @@ namespace RGBSwitch
 
         private void LogicDataTunnel_Change(object sender, ComponentChangeEventArgs ca)
         {
-            if (ca._msg.changeType != GarvoTix.Component.eChangeType.UPDATING)
+            if (ca._msg.changeType != global::GarvoTix.Component.eChangeType.write)
                 return;
 
             string message = ((EVEInfo)sender).getValueAsString();
@@ -110,10 +109,10 @@ namespace RGBSwitch
             try
             {
                 LogicDataTunnelProtocol packet = LogicDataTunnelProtocol.ToLogicDataTunnelProtocol(message, LogicDataTunnelProtocol.EVELogicID);
-                // Only Set commands for RGB lights whose reference matches this widget's
+                // Only requests for RGB lights whose reference matches this widget's
                 // parameterID are acted on; all other packets are dropped.
                 if (packet != null
-                    && packet.command == ELogicDataTunnelCommand.Set
+                    && packet.command == ELogicDataTunnelCommandType.Request
                     && packet.plugin == ELogicDataTunnelPluginType.RGBLight
                     && packet.componentReference == rgb.parameterID.ToString())
                 {

@@ -6,18 +6,7 @@ namespace RGBSwitch_Plugin
     using System.Net.Sockets;
     using GarvoTix;
     using GarvoTix.Components;
-    using Logic.Codes;
-    using Logic.Components.Auth;
     using Logic.Components.EVE;
-    using Logic.ExternalContext.HardwareStore;
-    using Logic.ExternalContext.Knx;
-    using Logic.ExternalContext.Knx.App.Layer;
-    using Logic.ExternalContext.PushNotifications;
-    using Logic.ExternalProtocol.IP;
-    using Logic.ExternalProtocol.UPnP;
-    using Logic.ExternalProtocol.WebServer;
-    using Logic.ExternalProtocol.WebServer.Packets.DotLiquid;
-    using Logic.ExternalProtocol.WebServer.Packets.DotLiquid.Drops;
     using RGBSwitch;
 
     #region EVESuperBase

@@ -3,18 +3,7 @@ namespace RGBSwitch_Plugin
     using System;
     using GarvoTix;
     using GarvoTix.Components;
-    using Logic.Codes;
-    using Logic.Components.Auth;
     using Logic.Components.EVE;
-    using Logic.ExternalContext.HardwareStore;
-    using Logic.ExternalContext.Knx;
-    using Logic.ExternalContext.Knx.App.Layer;
-    using Logic.ExternalContext.PushNotifications;
-    using Logic.ExternalProtocol.IP;
-    using Logic.ExternalProtocol.UPnP;
-    using Logic.ExternalProtocol.WebServer;
-    using Logic.ExternalProtocol.WebServer.Packets.DotLiquid;
-    using Logic.ExternalProtocol.WebServer.Packets.DotLiquid.Drops;
     using Renci.SshNet;
     public class RGBSwitch_Plugin : PlugIn
     {
@@ -65,7 +54,7 @@ namespace RGBSwitch_Plugin
             componentList.Add(RGBSwitch_Base);
 
             // Create a child component.
-            Component RGBSwitch_loadSwitch = new GarvoTix.Components.Switch(this, "loadOnOff", "loadOnOff");
+            Component RGBSwitch_loadSwitch = new global::GarvoTix.Components.Switch(this, "loadOnOff", "loadOnOff");
             // The sub-component is added before start() is called, in line with the ordering rule
             // below.
             RGBSwitch_Base.subComponents.Add(RGBSwitch_loadSwitch);

@@ -40,6 +40,8 @@ namespace SMSSend
         public EVEParameter mainComponent;
         //smtpserver
         public SmtpClient smtp;
+        // The SMS gateway; the setting SMS_GATEWAY_URL (environment) points it elsewhere.
+        public static string gatewayUrl = Environment.GetEnvironmentVariable("SMS_GATEWAY_URL") ?? "http://www.vendor.example/services/sms/send.php";
 
         public void Dispose()
         {
@@ -109,7 +111,7 @@ namespace SMSSend
                         {
 
                             MemoryStream memorystream = new MemoryStream();
-                            string licenseID = this.baseObject.eveBase.oEve.licenseID;
+                            string licenseID = EVEBase.oEve.licenseID;
                             string dest = temp.celDestinatario.Trim();
                             // A blank or whitespace-only number is skipped without a request.
                             if (dest != "")
@@ -124,7 +126,7 @@ namespace SMSSend
                                 this.baseObject.EVEdebug("Sending SMS to: " + temp.celDestinatario, null);
                                 // Every query value is URL-escaped, and a null license or message
                                 // is sent as an empty value.
-                                String url = "http://www.vendor.example/services/sms/send.php?licenseid=" + Uri.EscapeDataString(licenseID ?? "") + "&destnumber=" + Uri.EscapeDataString(dest) + "&message=" + Uri.EscapeDataString(temp.messaggio ?? "");
+                                String url = gatewayUrl + "?licenseid=" + Uri.EscapeDataString(licenseID ?? "") + "&destnumber=" + Uri.EscapeDataString(dest) + "&message=" + Uri.EscapeDataString(temp.messaggio ?? "");
 
                                 HttpWebRequest request = (HttpWebRequest)HttpWebRequest.Create(url);
                                 string responseString = "";

@@ -8,15 +8,12 @@ using System.Web;
 using GarvoTix;
 using System.Globalization;
 using Logic.Components.EVE;
-using Logic.Shared.System;
 using Newtonsoft.Json;
 using Mono.Data.Sqlite;
 using PushSharp.Apple;
 using PushSharp.Google;
 using PushSharp.Windows;
 using SMSSend;
-using SX;
-using Logic.Message;
 namespace SMSSend_Plugin
 {
 	public class SMSSend_Base : EVESuperBase
@@ -59,7 +56,7 @@ namespace SMSSend_Plugin
 		private bool alreadyStarted=false;
 		public override int start()
 		{
-			basePath = Path.GetDirectoryName(Assembly.GetEntryAssembly().Location);
+			basePath = GarvoTix.PlugIn.exeFolder();
 			configFileFolder=Path.Combine(basePath, "plugins", "SMSSend", "config");
 		
 			//Create plugin config

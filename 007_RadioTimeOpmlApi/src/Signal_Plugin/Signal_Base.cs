@@ -58,7 +58,7 @@ namespace Signal_Plugin
 		public override int start()
 		{
 			// LOAD CONFIG (PATH folder config of logic plugin folder)
-			basePath = Path.GetDirectoryName(Assembly.GetEntryAssembly().Location);
+			basePath = GarvoTix.PlugIn.exeFolder();
 
             configFileFolder = Path.Combine(basePath, "plugins", "Signal", "config");
             // The config is read before the folder is checked, so the folder is created afterwards

@@ -49,7 +49,7 @@ namespace SurplusControl_Plugin
         public override int start()
         {
             //path of configuration file and load it
-            basePath = Path.GetDirectoryName(System.Reflection.Assembly.GetEntryAssembly().Location);
+            basePath = GarvoTix.PlugIn.exeFolder();
             configFileFolder = Path.Combine(basePath, "plugins", "SurplusControl", "config");
 
             // The config is read before the config folder is ensured to exist; the default JSON is

@@ -32,6 +32,8 @@ namespace GarvoTix
         public override int init(PlugIn p)
         {
             plugIn = p;
+            // As the generic components do in their init: name, company and originalUID of the base
+            setComponentInitVar();
             return base.init(p);
         }
 

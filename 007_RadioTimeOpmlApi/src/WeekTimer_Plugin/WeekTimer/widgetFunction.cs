@@ -197,13 +197,14 @@ namespace WeekTimer_Plugin.WeekTimer
         {
             if (active)
             {
-                // Timers are matched on an "HHmm" string, so a match holds for the whole minute on
-                // every tick that runs this handler.
+                // Timers are matched on an "HHmm" string; this handler runs every second, so each
+                // timer remembers the minute it last ran in and runs once in it.
                 string orarioAdesso = string.Format("{0:HHmm}", DateTime.Now);
                 foreach (LogicServer.Plugins.WeekTimer.TimerItem ti in timers)
                 {
-                        if (ti.stringTime == orarioAdesso)
+                        if (ti.stringTime == orarioAdesso && ti.lastRun != orarioAdesso)
                         {
+                            ti.lastRun = orarioAdesso;
                             // DayOfWeek counts Sunday as 0. Adding 6 and taking modulo 7 makes
                             // Monday bit 0 and Sunday bit 6. Example: Wednesday is 3, so (3+6)%7 =
                             // 2 and the mask is 4.

@@ -1,5 +1,4 @@
 using System;
-using eve;
 using GarvoTix;
 using Logic.Components.EVE;
 using System.ComponentModel.Composition;
@@ -888,12 +887,12 @@ namespace LogicServer.Plugins.Brivivik
         /// </summary>
         public void setCalendarioStagione(EVEParameter weekTimerDelGruppo, EVEParameter automaticoDiGruppoStagione)
         {
-            WeekTimer.widgetFunction.copyTimers(weekTimerDelGruppo, automaticoDiGruppoStagione, week_timer_stagione, Automatico_per_timer);
+            WeekTimer_Plugin.WeekTimer.widgetFunction.copyTimers(weekTimerDelGruppo, automaticoDiGruppoStagione, week_timer_stagione, Automatico_per_timer);
         }
 
         public void setCalendarioMezzaStagione(EVEParameter weekTimerDelGruppo, EVEParameter automaticoDiGruppoMezzaStagione)
         {
-            WeekTimer.widgetFunction.copyTimers(weekTimerDelGruppo, automaticoDiGruppoMezzaStagione, week_timer_mezza_stagione, Automatico_per_timer);
+            WeekTimer_Plugin.WeekTimer.widgetFunction.copyTimers(weekTimerDelGruppo, automaticoDiGruppoMezzaStagione, week_timer_mezza_stagione, Automatico_per_timer);
         }
 
         /// <summary>

@@ -17,5 +17,7 @@ namespace LogicServer.Plugins.WeekTimer
         public int days;
         // "HHmm", set by the widget for enabled events
         public string stringTime = "";
+        // "HHmm" of the minute the widget last ran this event in
+        public string lastRun = "";
     }
 }

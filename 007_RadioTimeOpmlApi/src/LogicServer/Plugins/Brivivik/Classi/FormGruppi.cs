@@ -5,7 +5,6 @@ using Logic.Components.EVE;
 using LogicServer.Plugins.Brivivik;
 using LogicServer.Plugins.Brivivik.Classi;
 using GarvoTix;
-using ADGlobal;
 using LogicServer.Plugins.WeekTimer;
 
 namespace LogicServer.Plugins.Brivivik.Classi
@@ -42,7 +41,7 @@ namespace LogicServer.Plugins.Brivivik.Classi
                                 if (component.isChanged == true)
                                 {
                                     EVEParameter p = null;
-                                    baseObject.searchByParameterId(component.id, out p);
+                                    baseObject.searchByParameterId(component.id, ref p);
                                     if (p != null)
                                     {
                                         switch (p.userDataUid)

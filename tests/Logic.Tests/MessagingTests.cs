@@ -264,6 +264,7 @@ namespace Logic.Tests
                 new Contact_Plugin.Contact_Plugin(), new EmailSend_Plugin.EmailSend_Plugin(), new SMSSend_Plugin.SMSSend_Plugin(),
                 new Notifications_Plugin.Notifications_Plugin()))
             {
+                foreach (Component c in PlugIn.globalComponentList.toList()) { if (c.originalUID == null) Console.Error.WriteLine("DEBUG null " + c.GetType() + " " + c.uid); foreach (Component d in c.subComponents.toList()) if (d.originalUID == null) Console.Error.WriteLine("DEBUG null sub " + d.GetType() + " " + d.uid+ " of " + c.uid); }
                 foreach (string name in new[] { "EmailAccount", "Contact", "EmailSend", "SMSSend", "Notifications" })
                 {
                     EVESuperBase b = (EVESuperBase)PlugIn.globalComponentList.searchOriginalUID(name + "_Base");

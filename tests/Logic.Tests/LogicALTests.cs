@@ -261,6 +261,7 @@ namespace Logic.Tests
             using (EveStandIn eve = StartProgram(project, values, new PlugIn[] { new AreaLightController_Plugin.AreaLightController_Plugin(), new groupZenbeto_Plugin.groupZenbeto_Plugin() }, "AreaLightController"))
             {
                 Base<groupZenbeto_Plugin.groupZenbeto_Base>("groupZenbeto_Base");
+                Base<AreaLightController_Plugin.AreaLightController_Base>("AreaLightController_Base");
                 eve.Set(32, "true");
                 Assert.NotNull(eve.WaitWrite(36, v => v == "1"));
                 eve.Set(32, "false");

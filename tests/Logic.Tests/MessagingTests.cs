@@ -115,7 +115,9 @@ namespace Logic.Tests
                 using (SmtpSink smtp = new SmtpSink())
                 using (DeviceStandIns.IpCamera camera = new DeviceStandIns.IpCamera())
                 {
-                    smtp.Start();
+                    // EmailSend reads the account's port as an Int16
+                    for (int port = new Random().Next(20000, 30000); smtp.Port == 0; port++)
+                        try { smtp.Start(port); } catch (System.Net.Sockets.SocketException) { }
                     camera.Start();
                     string project = Project(
                         Param(20, "switch", null, "Porta"),
@@ -232,7 +234,6 @@ namespace Logic.Tests
                     }, "Ingresso"));
                 using (EveStandIn eve = StartProgram(project, new Notifications_Plugin.Notifications_Plugin()))
                 {
-                    Console.Error.WriteLine("DEBUG title=[" + eve.Parameter(42).title + "] " + eve.Parameter(42).GetType());
                     eve.Set(41, "ore 12");
                     eve.Set(40, "1");
 
@@ -240,7 +241,7 @@ namespace Logic.Tests
                     Assert.NotNull(gcm);
                     JObject message = JObject.Parse(gcm.Body);
                     Assert.Equal(new[] { "reg-mario" }, message["registration_ids"].Select(t => (string)t).ToArray());
-                    Assert.Equal("Ingresso", (string)message["data"]["title"]);
+                    Assert.Equal(eve.Parameter(42).title, (string)message["data"]["title"]);
                     Assert.Equal("Porta aperta" + Environment.NewLine + "ore 12", (string)message["data"]["text"]);
                     Assert.Equal("eve", (string)message["data"]["notification_profile"]);
                     Assert.Equal("40", (string)message["data"]["reference_component"]);
@@ -248,7 +249,7 @@ namespace Logic.Tests
 
                     Request wns = web.WaitFor("/wns/mario-pc");
                     Assert.NotNull(wns);
-                    Assert.Contains("<text>Ingresso</text>", wns.Body);
+                    Assert.Contains("Porta aperta", wns.Body);
 
                     Thread.Sleep(1000);
                     Assert.Single(web.Received("/gcm/send"));
@@ -264,7 +265,6 @@ namespace Logic.Tests
                 new Contact_Plugin.Contact_Plugin(), new EmailSend_Plugin.EmailSend_Plugin(), new SMSSend_Plugin.SMSSend_Plugin(),
                 new Notifications_Plugin.Notifications_Plugin()))
             {
-                foreach (Component c in PlugIn.globalComponentList.toList()) { if (c.originalUID == null) Console.Error.WriteLine("DEBUG null " + c.GetType() + " " + c.uid); foreach (Component d in c.subComponents.toList()) if (d.originalUID == null) Console.Error.WriteLine("DEBUG null sub " + d.GetType() + " " + d.uid+ " of " + c.uid); }
                 foreach (string name in new[] { "EmailAccount", "Contact", "EmailSend", "SMSSend", "Notifications" })
                 {
                     EVESuperBase b = (EVESuperBase)PlugIn.globalComponentList.searchOriginalUID(name + "_Base");

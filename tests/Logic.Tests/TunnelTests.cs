@@ -157,16 +157,17 @@ namespace Logic.Tests
         public void Alexa_voice_command_sets_the_slider_of_room_and_device_and_acks()
         {
             string project = Project(
-                Param(50, "slider", new { max = "100" }),
+                Param(50, "slider", new { min = "0", max = "1000" }),
                 Param(51, "text", new { plugin = "ALEXACommand", placement_en = "Living Room", device_en = "Ceiling-Lamp", placement_de = "", device_de = "", component = "50" }));
             using (EveStandIn eve = StartProgram(project, null, new Alexa_Plugin.Alexa_Plugin()))
             {
                 Alexa_Plugin.Alexa_Base b = Base<Alexa_Plugin.Alexa_Base>("Alexa_Base");
                 AssertSettingsPage(b, "AlexaOnOff");
 
+                // the slider's range is 0..1000 (per mille, as EVE sliders are); the server gets 0..1
                 int before = WriteCount(eve);
-                eve.Set(Tunnel, Alexa("living room", "ceiling lamp", "set", "40"));
-                Assert.NotNull(WaitWriteAfter(eve, before, 50, v => Near(v, 400)));
+                eve.Set(Tunnel, Alexa("living room", "ceiling lamp", "set", "400"));
+                Assert.NotNull(WaitWriteAfter(eve, before, 50, v => Near(v, 0.4)));
                 Assert.Equal("true", TunnelAnswer(eve, before, "ack"));
 
                 // an unknown device still gets an answer, ack false
@@ -203,7 +204,7 @@ namespace Logic.Tests
         public void Bot_chat_action_sets_the_device_of_the_room_and_acks()
         {
             string project = Project(
-                Param(60, "slider", new { max = "100", step = "10" }),
+                Param(60, "slider", new { min = "0", max = "1000", step = "100" }),
                 Param(61, "text", new { device_it = "Luce", offset = "", component = "60" }),
                 Param(62, "text", new { plugin = "botroom", placement_it = "Soggiorno", idbot = "bot1", botdevices = new[] { new { UId = "61" } } }));
             using (EveStandIn eve = StartProgram(project, null, new Bot_Plugin.Bot_Plugin()))
@@ -214,14 +215,16 @@ namespace Logic.Tests
                 string bot = JsonConvert.SerializeObject(new { token = "bot1", actions = new[] { new { action = "set", device = "luce", room = "soggiorno", value = "40" } } });
                 int before = WriteCount(eve);
                 eve.Set(Tunnel, Request(ELogicDataTunnelPluginType.Bot, LogicDataTunnelProtocol.EVECloudID, "bot1", "bot", bot));
-                Assert.NotNull(WaitWriteAfter(eve, before, 60, v => Near(v, 400)));
+                Assert.NotNull(WaitWriteAfter(eve, before, 60, v => Near(v, 0.4)));
                 Assert.Equal("True", TunnelAnswer(eve, before, "ack"));
 
-                // "increase" without a value steps by the slider's step (10 of max 100): 400 -> 500
+                // "increase" without a value steps by the slider's step: 40% (as the field reports it) -> 50%
+                eve.Set(60, "0.4");
+                Assert.True(EveStandIn.WaitFor(() => Math.Abs(eve.Parameter(60).getValueAsDouble() - 400) < 0.5));
                 bot = JsonConvert.SerializeObject(new { token = "bot1", actions = new[] { new { action = "aumentare", device = "luce" } } });
                 before = WriteCount(eve);
                 eve.Set(Tunnel, Request(ELogicDataTunnelPluginType.Bot, LogicDataTunnelProtocol.EVECloudID, "bot2", "bot", bot));
-                Assert.NotNull(WaitWriteAfter(eve, before, 60, v => Near(v, 500)));
+                Assert.NotNull(WaitWriteAfter(eve, before, 60, v => Near(v, 0.5)));
             }
         }
 

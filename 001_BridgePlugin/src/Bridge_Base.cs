@@ -68,7 +68,7 @@ namespace Bridge_Plugin
 
     public override int start()
     {
-      basePath = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetEntryAssembly().Location);
+      basePath = PlugIn.exeFolder();
       configFileFolder = System.IO.Path.Combine(basePath, "plugins", "universalgateway", "config");
       // The folder is created only after this load, and defaultConfig is passed to
       // loadPluginConfig alongside it.
@@ -111,8 +111,8 @@ namespace Bridge_Plugin
               {
                 DateTime ex = lastChange[r.rightUid];
                 // If the target itself changed under 3 seconds ago, this update is treated as an
-                // echo. The break ends the loop, so no later relation is processed for it.
-                if ((DateTime.UtcNow - ex).TotalSeconds < 3) break;
+                // echo and this relation is skipped.
+                if ((DateTime.UtcNow - ex).TotalSeconds < 3) continue;
               }
               // Stamped before forwarding, so the reverse branch drops the target's echo back to
               // this control.
@@ -238,7 +238,7 @@ namespace Bridge_Plugin
                 if (lastChange.ContainsKey(r.leftUid))
                 {
                   DateTime ex = lastChange[r.leftUid];
-                  if ((DateTime.UtcNow - ex).TotalSeconds < 3) break;
+                  if ((DateTime.UtcNow - ex).TotalSeconds < 3) continue;
                 }
                 lastChange[r.rightUid] = DateTime.UtcNow;
                 if (c2.value.ToString().ToLower() != c.value.ToString().ToLower())

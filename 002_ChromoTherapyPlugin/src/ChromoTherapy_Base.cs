@@ -1,11 +1,9 @@
 using System;
 using System.Collections.Generic;
-using System.Windows.Forms;
 using System.IO;
 using System.Reflection;
 using GarvoTix;
 using Logic.Components.EVE;
-using Logic.EVE.Class;
 using System.Globalization;
 using System.Threading;
 using Logic.Components;
@@ -72,7 +70,7 @@ namespace ChromoTherapy_Plugin
 
         public override int start()
         {
-            basePath = Path.GetDirectoryName(Assembly.GetEntryAssembly().Location);
+            basePath = PlugIn.exeFolder();
             // The configuration lives under plugins/colorsequencer/config next to the entry
             // assembly, and the folder is created if absent.
             configFileFolder = Path.Combine(basePath, "plugins", "colorsequencer", "config");
@@ -101,6 +99,10 @@ namespace ChromoTherapy_Plugin
             // Handlers are attached only here, at components-ready time. Configurations without
             // starters, destinations or colors get none. A uid listed more than once gets one
             // handler per listing.
+            Component onOffSwitch = PlugIn.globalComponentList.searchUID("ColorSequencerPluginOnOff");
+            if (onOffSwitch != null)
+                onOffSwitch.Change += new Component.ChangingHandler(StarterComponent_Change);
+
             if (pluginConfig.configurations == null || pluginConfig.configurations.Count == 0)
                 return;
 
@@ -127,9 +129,6 @@ namespace ChromoTherapy_Plugin
                             starterComponent.Change += new Component.ChangingHandler(StarterComponent_Change);
 
                     }
-                    Component onOffSwitch = PlugIn.globalComponentList.searchUID("ColorSequencerPluginOnOff");
-                    if (onOffSwitch != null)
-                        onOffSwitch.Change += new Component.ChangingHandler(StarterComponent_Change);
                 }
             }
         }

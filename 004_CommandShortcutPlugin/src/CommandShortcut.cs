@@ -138,7 +138,7 @@ namespace CommandShortcut_Plugin {
 
       this.name = "CommandShortcut_Base";
 
-      this.basePath = Path.GetDirectoryName(Assembly.GetEntryAssembly().Location);
+      this.basePath = PlugIn.exeFolder();
       configFileFolder = Path.Combine(this.basePath, "plugins", "commandshortcut", "config");
 
       if (!Directory.Exists(configFileFolder))
@@ -263,7 +263,7 @@ namespace CommandShortcut_Plugin {
 
     private bool insertComponentLogic(ComponentLogic componentLogic) {
       string sql = "INSERT INTO command_shortcuts (uid, name, parameterName, link, value_to_set, icon) "
-                 + "VALUES (@uid, @parameterName, @name, @link, @valueToSet, @icon)";
+                 + "VALUES (@uid, @name, @parameterName, @link, @valueToSet, @icon)";
 
       try {
         IDbCommand cmd = sqliteConnection.CreateCommand();

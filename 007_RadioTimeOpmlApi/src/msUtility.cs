@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 
 /// <summary>
@@ -7,6 +8,41 @@ using System.IO;
 static class msUtility
 {
     static readonly object logLock = new object();
+
+    /// <summary>
+    /// How ToStringWithCulture writes a date: eve is the locale's short date and time ("g"), the text an
+    /// EVE info parameter shows.
+    /// </summary>
+    public enum EDateTimeCultureType
+    {
+        eve
+    }
+
+    /// <summary>
+    /// Cuts the date down to a whole multiple of the given ticks (600000000 = one minute).
+    /// </summary>
+    public static DateTime Trim(DateTime date, long ticks)
+    {
+        return new DateTime(date.Ticks - (date.Ticks % ticks), date.Kind);
+    }
+
+    /// <summary>
+    /// The date as text in the locale's format (e.g. "en-us", "it-it"); an empty or unknown locale takes
+    /// the machine's own.
+    /// </summary>
+    public static string ToStringWithCulture(this DateTime date, string locale, EDateTimeCultureType type)
+    {
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        try
+        {
+            if (!string.IsNullOrEmpty(locale))
+                culture = CultureInfo.GetCultureInfo(locale);
+        }
+        catch (CultureNotFoundException)
+        {
+        }
+        return date.ToString("g", culture);
+    }
 
     /// <summary>
     /// Appends one line to log.txt in the program's folder; a failure to write is only shown on the console.

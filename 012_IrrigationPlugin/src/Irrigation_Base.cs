@@ -15,7 +15,7 @@ namespace Irrigation_Plugin
     /// Plugin base component that owns the irrigation settings, runs the once-a-second scheduler
     /// thread and answers the commands sent through getData.
     /// </summary>
-    public class Irrigation_Base : EVESuperBase
+    public partial class Irrigation_Base : EVESuperBase
 
     {
         public int parameterID = -1;
@@ -94,7 +94,7 @@ namespace Irrigation_Plugin
         public override int start()
         {
             
-            basePath = Path.GetDirectoryName(Assembly.GetEntryAssembly().Location);
+            basePath = PlugIn.exeFolder();
             configFileFolder = Path.Combine(basePath, "plugins", "irrigation", "config");
             // The configuration is read before the folder is made; this relies on loadPluginConfig
             // returning the default text when nothing is there yet.
@@ -120,6 +120,7 @@ namespace Irrigation_Plugin
                 EVEdebug("Configuration loaded", this);
             }
             else EVEdebug("Configuration not found", this);
+            startAfterComponentsReady();
         }
 
         public override void addedComponentFromLogic(GarvoTix.Component c)

@@ -7,7 +7,7 @@ namespace Irrigation_Plugin
     public class Irrigation_Plugin : PlugIn
     {
        
-        Irrigation_Plugin()
+        public Irrigation_Plugin()
         {
 
         }

@@ -52,7 +52,7 @@ namespace LightSaver_Plugin
 
         public override int start()
         {
-            basePath = Path.GetDirectoryName(Assembly.GetEntryAssembly().Location);
+            basePath = PlugIn.exeFolder();
             configFileFolder = Path.Combine(basePath, "plugins", "lightsaver", "config");
             // Whatever loadPluginConfig returns, stored file or defaultConfig, replaces the
             // in-memory settings.

@@ -228,6 +228,42 @@ namespace Logic.Tests
         }
 
         [Fact]
+        public void IntesisWiFi_drives_the_gateway_from_the_clima_zone_and_feeds_back()
+        {
+            using (IntesisGateway gateway = new IntesisGateway())
+            {
+                gateway.Start();
+                string project = Project(
+                    Param(9100, "text", new { plugin = "clima", onoff = "9101", temperature = "9102", thermostat = "9103", mode = "9104", fanspeed = "9105", vvanepos = "9106", hvanepos = "9107",
+                        season = "None", timedthermostat = "None", workingstatus = "None", workingspeed = "None", on = "None", off = "None" }),
+                    Param(9101, "switch"), Param(9102, "text"), Param(9103, "thermostat"), Param(9104, "combo"), Param(9105, "combo"), Param(9106, "combo"), Param(9107, "combo"),
+                    Param(9110, "text", new { plugin = "intesiswifi", ip = "127.0.0.1", port = gateway.Port.ToString(), clima = "9100",
+                        model = "9111", mac = "9112", ipfeedback = "9113", protocol = "9114", version = "9115", rssi = "9116", error = "9117", connected = "9118" }),
+                    Param(9111, "text"), Param(9112, "text"), Param(9113, "text"), Param(9114, "text"), Param(9115, "text"), Param(9116, "text"), Param(9117, "text"), Param(9118, "switch"));
+                using (EveStandIn eve = StartProgram(project, new Clima_Plugin.Clima_Plugin(), new IntesisWiFi_Plugin.IntesisWiFi_Plugin()))
+                {
+                    Base<IntesisWiFi_Plugin.IntesisWiFi_Base>("IntesisWiFi_Base");
+
+                    // connection, identity and the polled state reach the parameters
+                    Assert.NotNull(eve.WaitWrite(9118, v => v == "1"));
+                    Assert.NotNull(eve.WaitWrite(9111, v => v == gateway.Model));
+                    Assert.NotNull(eve.WaitWrite(9102, v => v == "23"));
+
+                    eve.Set(9104, "4");
+                    Assert.True(EveStandIn.WaitFor(() => gateway.State("MODE") == "COOL"), "mode");
+                    eve.Set(9105, "3");
+                    Assert.True(EveStandIn.WaitFor(() => gateway.State("FANSP") == "3"), "fan");
+                    eve.Set(9101, "1");
+                    Assert.True(EveStandIn.WaitFor(() => gateway.State("ONOFF") == "ON"), "on/off");
+
+                    // a change made on the unit itself
+                    gateway.UnitChange("VANEUD", "SWING");
+                    Assert.NotNull(eve.WaitWrite(9106, v => v == "10"));
+                }
+            }
+        }
+
+        [Fact]
         public void IPCameraImage_downloads_the_frame_with_the_credentials_of_the_url()
         {
             using (IpCamera camera = new IpCamera { User = "admin", Password = "segreta" })

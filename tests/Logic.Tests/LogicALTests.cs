@@ -81,7 +81,6 @@ namespace Logic.Tests
                     plugin.Setup(out list);
                     foreach (Component c in list.toList())
                     {
-                        if (c.originalUID == null) c.setComponentInitVar(); // TEMP until ComponentBase.init sets it (core)
                         PlugIn.globalComponentList.Add(c);
                         added.Add(c);
                     }
@@ -266,6 +265,36 @@ namespace Logic.Tests
                 Assert.NotNull(eve.WaitWrite(36, v => v == "1"));
                 eve.Set(32, "false");
                 Assert.NotNull(eve.WaitWrite(36, v => v == "0"));
+            }
+        }
+
+        [Fact]
+        public void LoadControl_sheds_and_restores_loads_against_the_power_meter_unless_disabled()
+        {
+            string project = Project(
+                Param(120, "text", new { plugin = "PowerMeter", enableComponent = "true", activepower = "121", powermaxthreshold = "1000", customizablemaxthreshold = "None", thresholdovertaken = "None", activeenergy = "None" }),
+                Param(121, "text"),     // instant power
+                Param(122, "text", new { plugin = "load", onoff = "123", auto = "124" }),
+                Param(123, "switch"),   // the load
+                Param(124, "switch"),   // load under manual control
+                Param(125, "text", new { plugin = "loadcontrol", enableComponent = "true", consumptionmeter = "120", maxpowerthreshold = "3000", customizablemaxthreshold = "None", shutoffdelay = "1", powerondelay = "1", disable = "126", loads = "[{\"UId\":\"122\"}]" }),
+                Param(126, "switch"));  // control disabled
+            Action<EveStandIn> on = e => e.Set(123, "true");
+            // registered in Main's order
+            using (EveStandIn eve = StartProgram(project, on, new PlugIn[] { new LoadControl_Plugin.LoadControl_Plugin(), new Load_Plugin.Load_Plugin(), new PowerMeter_Plugin.PowerMeter_Plugin() }))
+            {
+                Base<LoadControl_Plugin.LoadControl_Base>("LoadControl_Base");
+                eve.Set(121, "3500");
+                Assert.NotNull(eve.WaitWrite(123, v => v == "0"));
+                eve.Set(121, "500");
+                Assert.NotNull(eve.WaitWrite(123, v => v == "1"));
+
+                // the "disable" switch on: over the threshold nothing is shed
+                eve.Set(126, "true");
+                Assert.True(EveStandIn.WaitFor(() => eve.Parameter(126).getValueAsBoolean()));
+                ClearWrites(eve);
+                eve.Set(121, "4000");
+                Assert.Null(eve.WaitWrite(123, v => v == "0", 2500));
             }
         }
 

@@ -8,28 +8,11 @@ using Newtonsoft.Json;
 
 namespace Irrigation_Plugin
 {
-    public class Irrigation_Base : EVESuperBase
+    public partial class Irrigation_Base : EVESuperBase
     {
         public SQLite.SQLiteAsyncConnection db;
 
-        public int parameterID = -1;
         public List<Irrigation.widgetFunction> widgets = new List<Irrigation.widgetFunction>();
-        public Boolean firstRequest = true;
-
-        public override void setComponentInitVar()
-        {
-            base.setComponentInitVar();
-
-            name = "Irrigation_Base";
-            company = "JALROVEX";
-            originalUID = "Irrigation_Base";
-            return;
-        }
-
-        public override int start()
-        {
-            return 0;
-        }
 
         private bool isMyComponent(Component c)
         {

@@ -162,9 +162,9 @@ namespace LoadControl
 
         private void meterChange(object sender = null, ComponentChangeEventArgs ca = null)
         {
-            // With no enable parameter, control is always active.
-            if(enable != null)
-                if(!enable.getValueAsBoolean()) return;
+            // With no disable parameter, control is always active.
+            if(disable != null)
+                if(disable.getValueAsBoolean()) return;
 
             double currentValue = instantPower.getValueAsDouble();
             double finalValue = 0;
@@ -220,7 +220,7 @@ namespace LoadControl
         public string componentEnabled;
         public EVEParameter consumptionmeter; // Misuratore
         public EVEParameter customizablemaxthreshold; //parametro personalizzato superamento soglia
-        public EVEParameter enable;
+        public EVEParameter disable;
         public string maxpowerthreshold;
         public string shutoffdelay;
         public string powerondelay;

@@ -257,7 +257,7 @@ namespace LoadControl_Plugin
                         // "None" means not linked, and the matching field is left unset.
                         if (consumptionmeter != "None") wf.consumptionmeter = Logic.Components.EVE.EVESuperBase.searchByParameterId(consumptionmeter);
                         if (customizablemaxthreshold != "None") wf.customizablemaxthreshold = Logic.Components.EVE.EVESuperBase.searchByParameterId(customizablemaxthreshold);
-                        if (disable != "None") wf.enable = Logic.Components.EVE.EVESuperBase.searchByParameterId(disable);
+                        if (disable != "None") wf.disable = Logic.Components.EVE.EVESuperBase.searchByParameterId(disable);
                         wf.maxpowerthreshold = maxpowerthreshold;
                         wf.shutoffdelay = shutoffdelay;
                         wf.powerondelay = powerondelay;

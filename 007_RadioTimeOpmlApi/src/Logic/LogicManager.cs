@@ -249,17 +249,15 @@ namespace Logic
                 XmlElement ins = doc.CreateElement("INPUTS"), outs = doc.CreateElement("OUTPUTS"), conns = doc.CreateElement("CONNECTIONS");
                 foreach (XmlElement x in el.SelectNodes("input").Cast<XmlElement>().ToList()) ins.AppendChild(x);
                 foreach (XmlElement x in el.SelectNodes("output").Cast<XmlElement>().ToList()) outs.AppendChild(x);
-                Component c = componentListForLogic.searchUID(el.GetAttribute("UID"));
-                if (c != null)
-                    foreach (Connector i in c.inputs.Where(i => i.connectionToOut != null))
-                    {
-                        XmlElement x = doc.CreateElement("CONNECTION");
-                        x.SetAttribute("COMPONENTSTART", i.connectionToOut.component.uid);
-                        x.SetAttribute("CONNECTORSTART", i.connectionToOut.uid);
-                        x.SetAttribute("COMPONENTSTOP", c.uid);
-                        x.SetAttribute("CONNECTORSTOP", i.uid);
-                        conns.AppendChild(x);
-                    }
+                foreach (ConnectionOutIn conn in connections.Where(k => k.inComponent == el.GetAttribute("UID")))
+                {
+                    XmlElement x = doc.CreateElement("CONNECTION");
+                    x.SetAttribute("COMPONENTSTART", conn.outComponent);
+                    x.SetAttribute("CONNECTORSTART", conn.outConnector);
+                    x.SetAttribute("COMPONENTSTOP", conn.inComponent);
+                    x.SetAttribute("CONNECTORSTOP", conn.inConnector);
+                    conns.AppendChild(x);
+                }
                 el.AppendChild(ins); el.AppendChild(outs); el.AppendChild(conns);
             }
             doc.Save(fileName);

@@ -4,21 +4,13 @@ using System.Linq;
 using System.Diagnostics;
 using Newtonsoft.Json;
 using System.IO;
-using SoundCloud.API.Client;
 using System.Net.Http;
 using Newtonsoft.Json.Linq;
 using System.Reflection;
-using SoundCloud.API;
-using SoundCloud.API.Client.CloudApi;
-using SoundCloud.API.Client.CloudApi.Enums;
 using System.Net.Http.Headers;
 using System.Web;
-using Logic.Modules.MediaServer.EVE;
 using Logic.Components.EVE;
 using GarvoTix;
-
-using Supremes;
-using Supremes.Nodes;
 
 using SQLite;
 

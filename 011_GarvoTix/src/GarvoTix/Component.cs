@@ -123,9 +123,7 @@ namespace GarvoTix
 
         public bool isValid()
         {
-            // The getter throws ValueNotReady before null can be returned, so for an unset value
-            // this throws rather than returning false.
-            if (value == null) return false;
+            if (_value == null) return false;
             return true;
         }
 
@@ -1630,9 +1628,8 @@ namespace GarvoTix
             addParameterToXML(xmlLogic, componente, "componentType", type);
 
 
-            // Throws ValueNotReady when the value has never been set, so a component with no value
-            // cannot be exported.
-            addParameterToXML(xmlLogic, componente, "value", value.ToString());
+            // A component whose value has never been set is exported with an empty value.
+            addParameterToXML(xmlLogic, componente, "value", isValid() ? value.ToString() : "");
 
             addParameterToXML(xmlLogic, componente, "class", cclass);
             // getPlugin() must not be null here, or the export fails with a

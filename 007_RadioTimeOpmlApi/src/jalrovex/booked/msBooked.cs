@@ -9,11 +9,6 @@ using System.Text;
 using System.Web;
 using System.Xml.Linq;
 
-using Google.Apis.Auth.OAuth2;
-using Google.Apis.Calendar.v3;
-using Google.Apis.Calendar.v3.Data;
-using Google.Apis.Services;
-using Google.Apis.Util.Store;
 
 
 using fastJSON;

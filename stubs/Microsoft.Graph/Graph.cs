@@ -76,7 +76,7 @@ namespace Microsoft.Identity.Client
 
             public AcquireTokenByUsernamePasswordParameterBuilder AcquireTokenByUsernamePassword(IEnumerable<string> scopes, string username, string password)
             {
-                return new AcquireTokenByUsernamePasswordParameterBuilder("login/" + tenantId, username);
+                return new AcquireTokenByUsernamePasswordParameterBuilder("of tenant " + tenantId, username);
             }
         }
     }

@@ -242,10 +242,10 @@ namespace Logic.Tests
         [Fact]
         public void Irrigation_manual_zone_runs_with_the_main_pump_over_getdata()
         {
-            string project = Project(Param(1, "switch"), Param(2, "switch"));
+            string project = Project(Param(21, "switch"), Param(22, "switch"));
             using (EveStandIn eve = StartProgram(project, "irrigation", new Irrigation_Plugin.Irrigation_Plugin()))
             {
-                string zone = Uid(eve, 1), pump = Uid(eve, 2);
+                string zone = Uid(eve, 21), pump = Uid(eve, 22);
                 Component b = Base("Irrigation_Base");
                 var days = new { monday = true, tuesday = true, wednesday = true, thursday = true, friday = true, saturday = true, sunday = true };
                 Configure(b, "IrrigationPluginOnOff", new
@@ -256,15 +256,22 @@ namespace Logic.Tests
                     response = new string[0]
                 });
                 Assert.Contains("main pump saved", b.getData(pump + "|pressometer"));
+                try
+                {
+                    Assert.Equal("{\"running\":[{\"uid\":\"" + zone + "\"}]}", b.getData(zone + "|start|5"));
+                    Assert.NotNull(eve.WaitWrite(22, v => v == "1"));
+                    Assert.NotNull(eve.WaitWrite(21, v => v == "1"));
+                    Assert.True(EveStandIn.WaitFor(() => eve.Parameter(22).getValueAsString() == "TRUE"));
 
-                Assert.Equal("{\"running\":[{\"uid\":\"" + zone + "\"}]}", b.getData(zone + "|start|5"));
-                Assert.NotNull(eve.WaitWrite(2, v => v == "1"));
-                Assert.NotNull(eve.WaitWrite(1, v => v == "1"));
-                Assert.True(EveStandIn.WaitFor(() => eve.Parameter(2).getValueAsString() == "TRUE"));
-
-                Assert.Equal("{\"running\":[]}", b.getData(zone + "|stop"));
-                Assert.NotNull(eve.WaitWrite(1, v => v == "0"));
-                Assert.NotNull(eve.WaitWrite(2, v => v == "0"));
+                    Assert.Equal("{\"running\":[]}", b.getData(zone + "|stop"));
+                    Assert.NotNull(eve.WaitWrite(21, v => v == "0"));
+                    Assert.NotNull(eve.WaitWrite(22, v => v == "0"));
+                }
+                finally
+                {
+                    // the scheduler thread outlives the test: leave it no pump to switch off
+                    b.getData("|pressometer");
+                }
             }
         }
 

@@ -65,7 +65,7 @@ namespace RoomBooking_Plugin
         public override int start()
         {
             //Populating basePath and config folder
-            basePath = Path.GetDirectoryName(System.Reflection.Assembly.GetEntryAssembly().Location);
+            basePath = GarvoTix.PlugIn.exeFolder();
             // The config folder is resolved from the host executable's directory: <exe
             // dir>/plugins/RoomBooking/config.
             configFileFolder = Path.Combine(basePath, "plugins", "RoomBooking", "config");

@@ -856,7 +856,10 @@ namespace EVE.Components.EVE
                             // the name and the title. The title fallback from the name applies
                             // only in that branch.
                             if (xmlName != null && !string.IsNullOrEmpty(xmlName.Value))
+                            {
                                 name = xmlName.Value;
+                                if (xmlUserTitle != null) usertitle = xmlUserTitle.Value;
+                            }
                             else
                             {
                                 try{

@@ -20,7 +20,7 @@ using jalrovex.booked;
 /// OnRefreshAppointments. Each calendar holds the appointments not yet ended that start before now
 /// plus offset (with a zero offset, before the end of today). Backends: Exchange (EWS), Google
 /// Calendar, Microsoft Graph and BookedScheduler (REST, through jalrovex.booked.msBooked). A failed
-/// refresh is logged and the next period signs in again.
+/// refresh is logged and tried again the next period.
 /// </summary>
 public class msCalendarService
 {
@@ -175,11 +175,10 @@ public class msCalendarService
                 if (_stackTrace)
                     Console.WriteLine(error.StackTrace);
 
-                // The next refresh signs in again.
+                // The next refresh signs in again (msBooked renews its own session).
                 _exchange = null;
                 _google = null;
                 _graph = null;
-                _booked = null;
             }
             Thread.Sleep(_refreshTime);
         }
@@ -410,13 +409,11 @@ public class msCalendarService
 
     private List<msCalendar> GetBookedCalendars(DateTime now)
     {
+        // One client for the service's life: each msBooked adds a certificate check to the process.
         if (_booked == null)
-        {
-            msBooked booked = new msBooked(_credential.Username, _credential.Password, _credential.Domain);
-            if (!booked.Authenticate())
-                throw new Exception("BookedScheduler sign-in refused for " + _credential.Username + " at " + _credential.Domain);
-            _booked = booked;
-        }
+            _booked = new msBooked(_credential.Username, _credential.Password, _credential.Domain);
+        if (!_booked.IsAuthenticate && !_booked.Authenticate())
+            throw new Exception("BookedScheduler sign-in refused for " + _credential.Username + " at " + _credential.Domain);
 
         List<msBookedResource> resources = _booked.GetResources();
         List<msBookedReservation> reservations = _booked.GetReservations();

@@ -3,7 +3,8 @@ using System.Globalization;
 using System.IO;
 
 /// <summary>
-/// Helpers shared by the program's top-level classes (the push notification server logs through it).
+/// Helpers shared by the program's top-level classes (the push notification server logs through it,
+/// the room booking widget trims and formats its dates with it).
 /// </summary>
 static class msUtility
 {

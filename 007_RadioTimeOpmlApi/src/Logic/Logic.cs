@@ -585,6 +585,8 @@ namespace Logic
                 }
                 while (Convert.ToString(Console.ReadLine()) != "e");
                 Console.WriteLine("Exited");
+                // The HTTP listener and the plug-ins' threads are foreground threads.
+                Environment.Exit(0);
             }
         }
 

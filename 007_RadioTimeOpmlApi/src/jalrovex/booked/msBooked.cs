@@ -9,8 +9,6 @@ using System.Text;
 using System.Web;
 using System.Xml.Linq;
 
-
-
 using fastJSON;
 
 namespace jalrovex.booked

@@ -276,35 +276,6 @@ namespace Logic.Tests
         }
 
         [Fact]
-        public void ScratchScheduled()
-        {
-            string project = Project(Param(31, "switch"), Param(32, "switch"));
-            using (EveStandIn eve = StartProgram(project, "irrigation", new Irrigation_Plugin.Irrigation_Plugin()))
-            {
-                string zone = Uid(eve, 31), pump = Uid(eve, 32);
-                Component b = Base("Irrigation_Base");
-                var days = new { monday = true, tuesday = true, wednesday = true, thursday = true, friday = true, saturday = true, sunday = true };
-                b.getData(pump + "|pressometer");
-                Configure(b, "IrrigationPluginOnOff", new
-                {
-                    pluginStatus = "enabled",
-                    autoMode = true,
-                    zoneSettings = new[] { new { uid = zone, name = "Prato", startAt = DateTime.Now.AddMinutes(1).ToString("HH:mm"), minutes = "1", included = true, irrigationDays = days } },
-                    response = new string[0]
-                });
-                try
-                {
-                    Assert.NotNull(eve.WaitWrite(32, v => v == "1", 65000));
-                    Assert.NotNull(eve.WaitWrite(31, v => v == "1", 5000));
-                    Assert.Contains(zone, b.getData("x|running"));
-                    Assert.NotNull(eve.WaitWrite(31, v => v == "0", 65000));
-                    Assert.NotNull(eve.WaitWrite(32, v => v == "0", 5000));
-                }
-                finally { b.getData("|pressometer"); }
-            }
-        }
-
-        [Fact]
         public void Irrigation_widget_waters_each_zone_of_the_garden_model_for_its_time()
         {
             string garden = "[{\"zoneSelected\":\"0\",\"maskDays\":\"127\",\"enabled\":\"True\",\"duration\":\"00:00:01\"}]";

@@ -1,5 +1,8 @@
 using System;
+using System.Diagnostics;
 using System.IO;
+using System.Runtime.CompilerServices;
+using System.Text;
 using System.Net;
 using System.Net.Sockets;
 using GarvoTix;
@@ -63,6 +66,111 @@ namespace Logic.Tests
                 Plugins.pluginList.Remove(plugin);
                 File.Delete(file);
             }
+        }
+    }
+
+    /// <summary>
+    /// The program as the README starts it: the EVE stand-in, then mono Logic.exe in a copy of the
+    /// program's output folder (built plug-ins in plugins/), pointed at the stand-in by serverConfig.txt.
+    /// </summary>
+    public sealed class BootedProgram : IDisposable
+    {
+        public readonly string Dir = Path.Combine(Path.GetTempPath(), "logic-boot-" + Guid.NewGuid().ToString("N"));
+        public readonly EveServer.Server Eve;
+        readonly Process program;
+
+        static string ProgramDir([CallerFilePath] string here = "")
+        {
+            return Path.Combine(Path.GetDirectoryName(here), "..", "..", "007_RadioTimeOpmlApi", "bin");
+        }
+
+        static void Copy(string from, string to)
+        {
+            Directory.CreateDirectory(to);
+            foreach (string f in Directory.GetFiles(from)) File.Copy(f, Path.Combine(to, Path.GetFileName(f)));
+            foreach (string d in Directory.GetDirectories(from)) Copy(d, Path.Combine(to, Path.GetFileName(d)));
+        }
+
+        public BootedProgram()
+        {
+            Copy(ProgramDir(), Dir);
+            Eve = new EveServer.Server(Encoding.UTF8.GetBytes(EveStandIn.DefaultProjectJson)) { User = "admin", Password = "admin", Verbose = false };
+            Eve.Start(0, IPAddress.Loopback);
+            File.WriteAllText(Path.Combine(Dir, "serverConfig.txt"), "{\"ServerConfiguration\":{\"ip\":\"127.0.0.1\",\"port\":" + Eve.Port + ",\"username\":\"admin\",\"password\":\"admin\"}}");
+            program = Process.Start(new ProcessStartInfo("mono", "Logic.exe") { WorkingDirectory = Dir, UseShellExecute = false, RedirectStandardInput = true });
+            Assert.True(EveStandIn.WaitFor(() => Get("/componentlist").Contains("EVESwitch1"), 90000), "the program did not list the EVE parameters");
+        }
+
+        public string Get(string path)
+        {
+            using (var web = new WebClient()) return web.DownloadString("http://127.0.0.1:7070" + path);
+        }
+
+        public string Post(string path, string body)
+        {
+            using (var web = new WebClient()) return web.UploadString("http://127.0.0.1:7070" + path, body);
+        }
+
+        /// <summary>Types "e" as a user would; true when the program ended.</summary>
+        public bool Exit()
+        {
+            program.StandardInput.WriteLine("e");
+            return program.WaitForExit(15000);
+        }
+
+        public void Dispose()
+        {
+            if (!program.HasExited && !Exit()) program.Kill();
+            Eve.Stop();
+            try { Directory.Delete(Dir, true); } catch (Exception) { }
+        }
+    }
+
+    [Collection("EVE")]
+    public class BootTests : IClassFixture<BootedProgram>
+    {
+        readonly BootedProgram logic;
+        public BootTests(BootedProgram logic) { this.logic = logic; }
+
+        [Fact]
+        public void ListsPluginsAndComponents()
+        {
+            string list = logic.Get("/componentlist");
+            Assert.Contains("\"plugin\":\"EVE Base\"", list);
+            Assert.Contains("Toggle_Base", list);
+            // an external plug-in found in plugins/ through MEF
+            Assert.Contains("Bridge_Base", list);
+            Assert.Contains("\"UID\":\"Toggle Plugin\"", logic.Get("/plugins"));
+            Assert.Contains("Toggle_Base", logic.Get("/getlogiccomponents?plugin=Toggle Plugin"));
+        }
+
+        [Fact]
+        public void HandsComponentCallsToTheComponent()
+        {
+            Assert.Contains("Cannot find link", logic.Get("/getdata?id=CommandShortcut_Base&params=lnk|nolink|x"));
+            Assert.Contains("Cannot find link", logic.Post("/getdata", "CommandShortcut_Base&lnk|nolink|x"));
+            Assert.Equal("", logic.Get("/execute?id=EVE Base&params=x"));
+            Assert.Equal("", logic.Get("/getevents?id=EVE Base&params=x"));
+        }
+
+        [Fact]
+        public void SettingsPageStoresThePluginConfig()
+        {
+            logic.Post("/pluginconfig", "Logic_Base&{\"configFileVersion\":\"1.0\",\"error\":0,\"description\":\"Logic_Plugin\",\"pluginStatus\":\"disabled\"}");
+            Assert.Contains("disabled", logic.Get("/getinfo?id=Logic_Base"));
+            logic.Post("/pluginconfig", "Logic_Base&{\"configFileVersion\":\"1.0\",\"error\":0,\"description\":\"Logic_Plugin\",\"pluginStatus\":\"enabled\"}");
+            Assert.Contains("enabled", logic.Get("/getinfo?id=Logic_Base"));
+            Assert.Contains("7", logic.Get("/debuglevel?debuglevel=7&type=Logic"));
+        }
+
+        [Fact]
+        public void ExportsAnswerWithStatusLineAndFileBytes()
+        {
+            Assert.StartsWith("[", logic.Get("/export"));
+            byte[] matrix = { 0xD0, 0xCF, 0x11, 0xE0, 1, 2, 3 };
+            File.WriteAllBytes(Path.Combine(logic.Dir, "Matrix.xls"), matrix);
+            using (var web = new WebClient())
+                Assert.Equal(matrix, web.UploadData("http://127.0.0.1:7070/export", Encoding.ASCII.GetBytes("EVE Base&table")));
         }
     }
 }

@@ -293,6 +293,7 @@ namespace Logic.Tests
             {
                 Signal_Plugin.Signal_Base b = Base<Signal_Plugin.Signal_Base>("Signal_Base");
                 eve.Set(150, "true");
+                Assert.True(EveStandIn.WaitFor(() => eve.Parameter(150).getValueAsBoolean()));
                 DateTime off = DateTime.Now;
                 eve.Set(150, "false");
                 Assert.NotNull(eve.WaitWrite(151, v => v == "1"));

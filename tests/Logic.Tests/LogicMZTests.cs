@@ -61,10 +61,7 @@ namespace Logic.Tests
             plugin.Setup(out list);
             List<Component> added = list.toList().ToList();
             foreach (Component c in added)
-            {
-                if (c.originalUID == null) c.setComponentInitVar(); // TEMP until ComponentBase.init sets it (core)
                 PlugIn.globalComponentList.Add(c);
-            }
             if (before != null) before(eve);
             foreach (Component c in added)
                 c.initAfterConfigLoad(PlugIn.globalComponentList);

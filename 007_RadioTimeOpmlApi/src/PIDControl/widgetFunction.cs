@@ -66,10 +66,13 @@ namespace PIDControl
 
         private void input_Change(object sender, ComponentChangeEventArgs ca)
         {
-            // A value not yet read from EVE throws and skips this step.
             try
             {
                 pid.Compute();
+            }
+            catch (ValueNotReady)
+            {
+                // setpoint or feedback not yet read from EVE: this step is skipped
             }
             catch (Exception ex)
             {

@@ -77,7 +77,6 @@ namespace Logic.Tests
                 plugin.Setup(out list);
                 foreach (Component c in list.toList())
                 {
-                    if (c.originalUID == null) c.setComponentInitVar(); // TEMP until ComponentBase.init sets it (core)
                     PlugIn.globalComponentList.Add(c);
                     added.Add(c);
                 }

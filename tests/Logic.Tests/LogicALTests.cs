@@ -59,7 +59,7 @@ namespace Logic.Tests
         /// <summary>The same, with values set on the server before EVE Base reads them.</summary>
         private static EveStandIn StartProgram(string project, Action<EveStandIn> before, PlugIn[] plugins, params string[] freshDb)
         {
-            SQLite.SQLiteAsyncConnection.ResetPool();
+            if (freshDb.Length > 0) SQLite.SQLiteAsyncConnection.ResetPool();
             foreach (string name in freshDb)
             {
                 string db = Path.Combine(EntryDir, "plugins", name, "config", "plugindb.sqlite");
@@ -311,13 +311,14 @@ namespace Logic.Tests
                 Param(106, "text", new { plugin = "Counter", componentToCount = "100", numberCounter = "101", timeCounter = "102", resetNumberCounter = "103", resetTimeCounter = "104", seconds = "105", textFormat = "{0}d {1}h {2}m {3}s" }));
             using (EveStandIn eve = StartProgram(project, new PlugIn[] { new Counter_Plugin.Counter_Plugin() }, "Counter"))
             {
-                Base<Counter_Plugin.Counter_Base>("Counter_Base");
+                Counter_Plugin.Counter_Base b = Base<Counter_Plugin.Counter_Base>("Counter_Base");
                 Assert.NotNull(eve.WaitWrite(101, v => v == "0"));
                 eve.Set(100, "true");
                 Assert.NotNull(eve.WaitWrite(101, v => v == "1"));
-                Assert.NotNull(eve.WaitWrite(105, v => v == "2", 5000));
+                Assert.NotNull(eve.WaitWrite(102, v => v == "0d 0h 0m 2s", 5000));
                 eve.Set(100, "false");
-                Assert.NotNull(eve.WaitWrite(102, v => v.StartsWith("0d 0h 0m ")));
+                // switched off, the seconds are saved
+                Assert.True(EveStandIn.WaitFor(() => b.db.QueryAsync<Counter.widgetFunction.recordData>("SELECT * FROM components_stats").Result.Any(r => r.timer >= 2)));
             }
             using (EveStandIn eve = StartProgram(project, new PlugIn[] { new Counter_Plugin.Counter_Plugin() }))
             {

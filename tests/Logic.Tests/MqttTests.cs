@@ -123,10 +123,12 @@ namespace Logic.Tests
                     Assert.Equal("on", Encoding.UTF8.GetString(m.Payload));
 
                     // Broker restart: both reconnect (5 s delay), the subscription is sent again and
-                    // a message published while offline is delivered.
+                    // a message published while offline is delivered. Both clients reconnect at the
+                    // same moment, so pub may deliver before sub has subscribed again: the message is
+                    // retained, so sub gets it whichever comes first.
                     broker.Stop();
-                    Assert.True(WaitFor(() => !sub.IsConnected, 10));
-                    pub.PublishAsync(new MqttMessage { Topic = "eve/state", Payload = Encoding.UTF8.GetBytes("off"), QualityOfServiceLevel = MqttQualityOfServiceLevel.AtLeastOnce }).Wait();
+                    Assert.True(WaitFor(() => !sub.IsConnected && !pub.IsConnected, 10));
+                    pub.PublishAsync(new MqttMessage { Topic = "eve/state", Payload = Encoding.UTF8.GetBytes("off"), QualityOfServiceLevel = MqttQualityOfServiceLevel.AtLeastOnce, Retain = true }).Wait();
                     broker.Start();
                     Assert.True(received.TryTake(out m, 20000));
                     Assert.Equal("off", Encoding.UTF8.GetString(m.Payload));

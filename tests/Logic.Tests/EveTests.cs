@@ -75,8 +75,11 @@ namespace Logic.Tests
                 Assert.Equal(EveServer.Scope.Response, slider.scope);   // not sent as physical
                 Assert.Equal("0.75", slider.value);
 
+                // The week read at connect (all 20.0) is already a byte[]: wait until the set week
+                // has reached the component, also through its bus message, before writing the mode.
                 eve.Set(8, "0 21 21.5");
-                Assert.True(EveStandIn.WaitFor(() => eve.Parameter(8).value is byte[]));
+                Func<object, bool> week21 = v => v is byte[] && BitConverter.ToSingle((byte[])v, 1) == 21f;
+                Assert.True(EveStandIn.WaitFor(() => week21(eve.Parameter(8).lastChangeMessage.value) && week21(eve.Parameter(8).value)));
                 ((EVEThermoChronoWeek)eve.Parameter(8)).updateValue(1, false);
                 Assert.NotNull(eve.WaitWrite(8, v => v.StartsWith("01 00 00 A8 41")));  // mode 1, then 21.0f
                 Assert.Equal(EveServer.EValue.BinaryData, eve.Server.GetParameter(8).value.type);
@@ -128,11 +131,12 @@ namespace Logic.Tests
                 eve.Server.StartDiscovery();
                 EveSearch search = new EveSearch();
                 string found = null;
-                search.onFoundCallback = (sender, address, type, license, name) => { found = address + "|" + license; };
+                // On loopback the search's own question also comes back (no fields, type ""): only replies count.
+                search.onFoundCallback = (sender, address, type, license, name) => { if (type != "") found = address + "|" + type + "|" + license; };
                 search.Start();
                 Assert.True(EveStandIn.WaitFor(() => found != null, 10000), "search");
                 search.Stop();
-                Assert.EndsWith("|" + eve.Server.LicenseID, found);
+                Assert.EndsWith("|EVE|" + eve.Server.LicenseID, found);
 
                 TcpClientEveConnector connector = new TcpClientEveConnector();
                 connector.QueryEveConnectionAddressAsync(EveStandIn.User, EveStandIn.Password, (ushort)eve.Port, new[] { "127.0.0.1" }, System.Net.Sockets.AddressFamily.InterNetwork, eve.Server.LicenseID);

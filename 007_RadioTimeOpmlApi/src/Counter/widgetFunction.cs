@@ -84,8 +84,8 @@ namespace Counter
             recording.WaitOne();
             // INSERT OR IGNORE keeps existing totals, so running configure again never resets the
             // counts.
-            baseObject.db.ExecuteAsync(t, mainComponent.uid, component.uid).Wait();
-            recording.ReleaseMutex();
+            try { baseObject.db.ExecuteAsync(t, mainComponent.uid, component.uid).Wait(); }
+            finally { recording.ReleaseMutex(); }
 
             component.Change += new GarvoTix.Component.ChangingHandler(component_Change);
             try
@@ -183,8 +183,8 @@ namespace Counter
 
                     String sql = "update components_stats set counter= counter + 1 where  mainComponentUid=? and uid=?";
                     recording.WaitOne();
-                    baseObject.db.ExecuteAsync(sql, mainComponent.uid, ca.comp.uid).Wait();
-                    recording.ReleaseMutex();
+                    try { baseObject.db.ExecuteAsync(sql, mainComponent.uid, ca.comp.uid).Wait(); }
+                    finally { recording.ReleaseMutex(); }
 
                     baseObject.EVEdebug("Recording Counter Stop " + ca.comp.uid);
 
@@ -229,8 +229,8 @@ namespace Counter
                     recording.WaitOne();
                     // The total seconds are kept, not reset, so each on period adds to the stored
                     // time.
-                    baseObject.db.ExecuteAsync(sql, last_readSeconds, mainComponent.uid, ca.comp.uid).Wait();
-                    recording.ReleaseMutex();
+                    try { baseObject.db.ExecuteAsync(sql, last_readSeconds, mainComponent.uid, ca.comp.uid).Wait(); }
+                    finally { recording.ReleaseMutex(); }
 
                     // Reading back makes the shown value match the stored one.
                     last_readSeconds = readTimerFromDB(component.uid);
@@ -253,13 +253,13 @@ namespace Counter
                 // This row has no mainComponentUid, while the update that follows matches on uid
                 // alone.
                 recording.WaitOne();
-                baseObject.db.ExecuteAsync("INSERT OR IGNORE INTO components_stats (uid,timer) VALUES (?,0)", component.uid).Wait();
-                recording.ReleaseMutex();
+                try { baseObject.db.ExecuteAsync("INSERT OR IGNORE INTO components_stats (uid,timer) VALUES (?,0)", component.uid).Wait(); }
+                finally { recording.ReleaseMutex(); }
 
                 recording.WaitOne();
                 // Clears the timer for every row with this uid under any main component.
-                baseObject.db.ExecuteAsync("update components_stats set timer= 0 where uid=?", component.uid).Wait();
-                recording.ReleaseMutex();
+                try { baseObject.db.ExecuteAsync("update components_stats set timer= 0 where uid=?", component.uid).Wait(); }
+                finally { recording.ReleaseMutex(); }
 
                 // read DB to get reset value
                 double dbTimer = readTimerFromDB(component.uid);
@@ -291,13 +291,13 @@ namespace Counter
 
                 sql = "update components_stats set counter= 0 where uid=?";
                 recording.WaitOne();
-                baseObject.db.ExecuteAsync(sql, component.uid).Wait();
-                recording.ReleaseMutex();
+                try { baseObject.db.ExecuteAsync(sql, component.uid).Wait(); }
+                finally { recording.ReleaseMutex(); }
 
                 sql = "update components_stats set counter= 0 where uid=?";
                 recording.WaitOne();
-                baseObject.db.ExecuteAsync(sql, component.uid).Wait();
-                recording.ReleaseMutex();
+                try { baseObject.db.ExecuteAsync(sql, component.uid).Wait(); }
+                finally { recording.ReleaseMutex(); }
 
 
 

@@ -238,7 +238,10 @@ namespace Logic.Tests
                 using (EveStandIn eve = StartProgram(project, new MQTTPublish_Plugin.MQTTPublish_Plugin(), "MQTTPublish_Base"))
                 {
                     eve.Set(1, "on");
-                    Assert.True(received.TryTake(out string m, 10000), "nothing published");
+                    // the value read at start may be published first
+                    string m = null;
+                    DateTime end = DateTime.Now.AddSeconds(10);
+                    while (m != "casa/luce luce=TRUE" && received.TryTake(out m, (int)Math.Max(0, (end - DateTime.Now).TotalMilliseconds))) { }
                     Assert.Equal("casa/luce luce=TRUE", m);
                     // the other publisher repeats the value every second
                     Assert.True(every.TryTake(out m, 5000) && every.TryTake(out m, 5000), "no periodic publish");

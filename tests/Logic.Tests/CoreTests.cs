@@ -65,6 +65,19 @@ namespace Logic.Tests
         }
 
         [Fact]
+        public void ComponentListFindsUidWhateverTheCase()
+        {
+            // LogicManager upper-cases the network, so PARAMETER='EVESwitch1' arrives as EVESWITCH1
+            var list = new ComponentList();
+            var top = new Probe { uid = "EVE Base" };
+            var sub = new Probe { uid = "EVESwitch1" };
+            top.subComponents.Add(sub);
+            list.Add(top);
+
+            Assert.Same(sub, list.searchUID("EVESWITCH1"));
+        }
+
+        [Fact]
         public void BusMessagesAreDeliveredInOrder()
         {
             var probe = new Probe();

@@ -67,6 +67,13 @@ namespace Logic.Tests
                 File.Delete(file);
             }
         }
+
+        [Fact]
+        public void TypingEEndsTheProgram()
+        {
+            using (var logic = new BootedProgram())
+                Assert.True(logic.Exit(), "the program was still running 15 s after e");
+        }
     }
 
     /// <summary>
@@ -142,6 +149,33 @@ namespace Logic.Tests
             Assert.Contains("Bridge_Base", list);
             Assert.Contains("\"UID\":\"Toggle Plugin\"", logic.Get("/plugins"));
             Assert.Contains("Toggle_Base", logic.Get("/getlogiccomponents?plugin=Toggle Plugin"));
+        }
+
+        [Fact]
+        public void PluginsAnswersOnlyThePluginAsked()
+        {
+            string json = logic.Get("/plugins?plugin=Toggle");
+            Assert.Contains("\"UID\":\"Toggle Plugin\"", json);
+            Assert.DoesNotContain("\"UID\":\"EVE", json);
+        }
+
+        [Fact]
+        public void EditorChannelAnswersGetComponents()
+        {
+            // an EVE* component can't be exported before its first value: ask again until the values are in
+            string reply = null;
+            Assert.True(EveStandIn.WaitFor(() =>
+            {
+                using (var client = new TcpClient("127.0.0.1", 7071))
+                {
+                    client.ReceiveTimeout = 2000;
+                    new StreamWriter(client.GetStream()) { AutoFlush = true }.WriteLine("<<GET COMPONENTS>>");
+                    reply = new StreamReader(client.GetStream()).ReadLine();
+                    return true;
+                }
+            }, 20000), "no reply to GET COMPONENTS");
+            Assert.StartsWith("<<GET COMPONENTS>>", reply);
+            Assert.Contains("EVESwitch1", reply);
         }
 
         [Fact]

@@ -585,6 +585,9 @@ namespace Logic
                 }
                 while (Convert.ToString(Console.ReadLine()) != "e");
                 Console.WriteLine("Exited");
+                // The components end first (EVE Base stops the EVE connection and its keep-alive thread).
+                foreach (GarvoTix.Component c in LogicManager.componentList.toList())
+                    c.term_wait().Wait();
                 // The HTTP listener and the plug-ins' threads are foreground threads.
                 Environment.Exit(0);
             }

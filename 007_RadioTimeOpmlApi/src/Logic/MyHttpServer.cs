@@ -432,7 +432,7 @@ namespace Logic
                     if (parametri[1].Substring(0, parametri[1].IndexOf("=")) == "plugin")
                     {
                         string plugin = parametri[1].Substring(parametri[1].IndexOf("=") + 1, (parametri[1].Length - parametri[1].IndexOf("=") - 1));
-                        string ris_uni = Plugins.pluginsToJSON();
+                        string ris_uni = Plugins.pluginsToJSON(plugin);
                         p.outputStream.Write(System.Text.Encoding.UTF8.GetBytes(ris_uni));
                     }
                 }

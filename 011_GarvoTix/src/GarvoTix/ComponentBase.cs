@@ -19,7 +19,7 @@ namespace GarvoTix
     /// </summary>
     public class ComponentBase : Component
     {
-        public PlugIn plugIn;
+        public PlugIn plugIn { get { return plugin; } set { plugin = value; } }
         /// <summary>
         /// The folder of the program, the plug-in folders are under it
         /// </summary>

@@ -31,7 +31,7 @@ namespace GarvoTix
         /// Filled only by Add and never cleared by Remove or Clear, so an entry outlives its
         /// removal from components and a later Add with the same uid is skipped.
         /// </summary>
-        private Dictionary<string, Component> dictGetByUID = new Dictionary<string, Component>();
+        private Dictionary<string, Component> dictGetByUID = new Dictionary<string, Component>(StringComparer.OrdinalIgnoreCase);
 
         public string listName = "";
 

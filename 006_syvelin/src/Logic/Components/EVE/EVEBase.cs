@@ -223,6 +223,8 @@ namespace Logic.Components.EVE
             if (oEve!=null) 
             {
                 oEve.eve.Stop();
+                // già fermata: all'uscita il finalizzatore non la ferma di nuovo (un thread sospeso può tenerne un lock)
+                GC.SuppressFinalize(oEve.eve);
                 oEve = null;
             }            
             return 0;

@@ -1,7 +1,7 @@
 // Part of the EVE server stand-in (stubs/EveServer). Serves one project file (the JSON of
 // EVE.JSONUtils.Root) over the EVE frame protocol: login, command/monitor relation, the parameter
-// list and its custom data/settings/readiness, values (stored, answered, echoed to the monitors of
-// the other clients), the ready-parameters push, project MD5 and download, server info and
+// list and its custom data/settings/readiness, values (stored, answered, echoed to every monitor,
+// the writer's own included), the ready-parameters push, project MD5 and download, server info and
 // broadcast data (1010025). Values written by clients are printed and kept for tests.
 using System;
 using System.Collections.Generic;
@@ -318,7 +318,7 @@ namespace EveServer
                 }
                 else
                 {
-                    Store(p, f, c.related);
+                    Store(p, f);
                 }
                 return;
             }
@@ -435,8 +435,8 @@ namespace EveServer
             return f;
         }
 
-        /// <summary>A value written by a client: stored, printed, echoed to the other monitors.</summary>
-        private void Store(Parameter p, EveFrame f, Conn writerMonitor)
+        /// <summary>A value written by a client: stored, printed, echoed to every monitor (the writer's too).</summary>
+        private void Store(Parameter p, EveFrame f)
         {
             p.value = Clone(f, p.id, Scope.Response);
             Written w = new Written { id = p.id, scope = f.scope, value = f.ValueText() };
@@ -446,7 +446,7 @@ namespace EveServer
                 Monitor.PulseAll(Writes);
             }
             Print("WRITE " + p.id + " " + p.name + " [" + f.scope + "] = " + w.value);
-            SendToMonitors(Clone(f, p.id, f.scope == Scope.WriteVisual ? Scope.Physical : Scope.Write), writerMonitor);
+            SendToMonitors(Clone(f, p.id, f.scope == Scope.WriteVisual ? Scope.Physical : Scope.Write), null);
         }
 
         // ---------------------------------------------------------------- discovery

@@ -297,6 +297,30 @@ namespace Logic.Tests
         }
 
         [Fact]
+        public void Irrigation_discharge_valve_stops_the_watering_and_closes_after_its_time()
+        {
+            string garden = "[{\"zoneSelected\":\"0\",\"maskDays\":\"127\",\"enabled\":\"True\",\"duration\":\"00:10:00\"}]";
+            string project = Project(Param(1, "switch"), Param(2, "switch"), Param(3, "switch"), Param(12, "tuner"),
+                Param(13, "info-text", new { plugin = "Irrigation", linkedcomponents = "[{\"UId\":\"1\"}]", startIrrigation = "2", rainsensor = "None", dischargevalue = "3", dischargeTime = "1", cyclecounter = "12" }));
+            using (EveStandIn eve = StartProgram(project, "irrigation", new Irrigation_Plugin.Irrigation_Plugin(), e =>
+            {
+                e.Set(13, garden);
+                e.Set(12, "1");
+                Assert.True(EveStandIn.WaitFor(() => e.Parameter(13).getValueAsString() == garden));
+            }))
+            {
+                Assert.True(EveStandIn.WaitFor(() => ((Irrigation_Plugin.Irrigation_Base)Base("Irrigation_Base")).widgets.Count == 1), "no widget");
+                eve.Set(2, "on");
+                Assert.NotNull(eve.WaitWrite(1, v => v == "1"));
+                // the valve writes start off; its echo stops the cycle and closes the zone
+                eve.Set(3, "on");
+                Assert.NotNull(eve.WaitWrite(2, v => v == "0"));
+                Assert.NotNull(eve.WaitWrite(1, v => v == "0"));
+                Assert.NotNull(eve.WaitWrite(3, v => v == "0"));
+            }
+        }
+
+        [Fact]
         public void Plugins_folder_loads_each_external_plugin_through_mef_with_its_base()
         {
             string dir = Path.Combine(PlugIn.exeFolder(), "plugins");

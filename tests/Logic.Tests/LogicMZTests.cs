@@ -177,6 +177,24 @@ namespace Logic.Tests
         }
 
         [Fact]
+        public void PID_slider_output_goes_back_to_its_start_value()
+        {
+            string project = Project(
+                Param(110, "text"),
+                Param(111, "text"),
+                Param(112, "slider", new { min = "0", max = "100" }),
+                Param(113, "text", new { plugin = "pid", setpoint = "110", feedback = "111", destination = "112", proportional = "1", integral = "0", derivative = "0" }));
+            using (EveStandIn eve = StartProgram(project, new PID_Plugin.PID_Plugin(), e => { e.Set(110, "80"); e.Set(111, "30"); }))
+            {
+                Base<PID_Plugin.PID_Base>("PID_Base");
+                Assert.NotNull(eve.WaitWrite(112, v => v == "0.5"));
+                // the echo of 0.5 tells the slider it moved: the start value 0 is written again
+                eve.Set(111, "80");
+                Assert.NotNull(eve.WaitWrite(112, v => v == "0"));
+            }
+        }
+
+        [Fact]
         public void Partial_counts_from_the_last_reset_and_keeps_the_offset_over_a_restart()
         {
             string db = Path.Combine(EntryDir, "plugins", "Partial", "config", "info.sqlite");

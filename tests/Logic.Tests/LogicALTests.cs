@@ -219,6 +219,47 @@ namespace Logic.Tests
         }
 
         [Fact]
+        public void AreaLightController_lights_L1_alone_in_the_level2_band_and_the_return_to_automatic_leaves_it_on()
+        {
+            string project = Project(
+                Param(40, "switch"),    // L1
+                Param(41, "switch"),    // automatico
+                Param(42, "switch"),    // TimerLuci
+                Area(43, new { L1 = "40", stato_funzionamento = "41", TimerLuci = "42", durataManuale = "1" }));
+            using (EveStandIn eve = StartProgram(project, new PlugIn[] { new AreaLightController_Plugin.AreaLightController_Plugin() }, "AreaLightController"))
+            {
+                Base<AreaLightController_Plugin.AreaLightController_Base>("AreaLightController_Base");
+                Assert.NotNull(eve.WaitWrite(41, v => v == "1"));
+                // no lux reading, no levels: the level-2 band, and no L2
+                eve.Set(42, "true");
+                Assert.NotNull(eve.WaitWrite(40, v => v == "1"));
+                ClearWrites(eve);
+                eve.Set(41, "false");
+                Assert.NotNull(eve.WaitWrite(41, v => v == "1", 5000));
+                Assert.Null(eve.WaitWrite(40, v => v == "0", 1000));
+            }
+        }
+
+        [Fact]
+        public void AreaLightController_presence_in_daylight_leaves_an_area_without_L2_and_night_lights_dark()
+        {
+            string project = Project(
+                Param(44, "text"),      // lux
+                Param(45, "switch"),    // L1
+                Tagged(46, "switch", "Movement Sensor"),
+                Param(47, "tuner"),     // level1
+                Area(48, new { elenco_componenti = "[{\"UId\":\"46\"}]", level1 = "47", L1 = "45", crepuscolare = "44" }));
+            Action<EveStandIn> levels = e => { e.Set(47, "500"); e.Set(44, "1000"); };
+            using (EveStandIn eve = StartProgram(project, levels, new PlugIn[] { new AreaLightController_Plugin.AreaLightController_Plugin() }, "AreaLightController"))
+            {
+                Base<AreaLightController_Plugin.AreaLightController_Base>("AreaLightController_Base");
+                ClearWrites(eve);
+                eve.Set(46, "true");
+                Assert.Null(eve.WaitWrite(45, v => v == "1", 2000));
+            }
+        }
+
+        [Fact]
         public void AreaLightController_reopens_the_skylights_by_its_week_calendar_after_the_rain()
         {
             string week = new string('1', 168);
@@ -235,6 +276,32 @@ namespace Logic.Tests
                 eve.Set(20, "false");
                 // the closing time over, the week calendar says open
                 Assert.NotNull(eve.WaitWrite(21, v => v == "1", 5000));
+            }
+        }
+
+        [Fact]
+        public void AreaLightController_a_fan_change_does_not_keep_the_skylights_shut_after_the_rain()
+        {
+            string week = new string('1', 168);
+            string project = Project(
+                Tagged(24, "switch", "Rain Sensor"),
+                Tagged(25, "switch", "Skylight"),
+                Tagged(26, "switch", "Exhaust Fans"),
+                Param(27, "text", new { plugin = "WeekCalendar", change = "None", weekData = week }),
+                Area(28, new
+                {
+                    elenco_componenti = "[{\"UId\":\"24\"},{\"UId\":\"25\"},{\"UId\":\"26\"}]", settimanale_lucernari = "27", settimanale_torrini = "27",
+                    permanenza_chiusura_lucernari = "3", torrini_tempo_riarmo = "1"
+                }));
+            using (EveStandIn eve = StartProgram(project, new PlugIn[] { new AreaLightController_Plugin.AreaLightController_Plugin() }, "AreaLightController"))
+            {
+                Base<AreaLightController_Plugin.AreaLightController_Base>("AreaLightController_Base");
+                eve.Set(24, "true");
+                Assert.True(EveStandIn.WaitFor(() => eve.Parameter(24).getValueAsBoolean()));
+                eve.Set(24, "false");
+                // the fans' countdown ends within the skylights' closing time
+                eve.Set(26, "true");
+                Assert.NotNull(eve.WaitWrite(25, v => v == "1", 6000));
             }
         }
 
@@ -269,6 +336,25 @@ namespace Logic.Tests
         }
 
         [Fact]
+        public void GroupZenbeto_with_only_some_group_timers_set_up_switches_the_areas_of_those_groups()
+        {
+            string project = Project(
+                Param(50, "text", new { plugin = "groupZenbeto", timergruppo2 = "51" }),
+                Param(51, "switch"),
+                Combo(52),     // the area's group
+                Param(53, "switch"),    // L1
+                Area(54, new { gruppo = "52", L1 = "53" }));
+            Action<EveStandIn> values = e => e.Set(52, "2");
+            using (EveStandIn eve = StartProgram(project, values, new PlugIn[] { new AreaLightController_Plugin.AreaLightController_Plugin(), new groupZenbeto_Plugin.groupZenbeto_Plugin() }, "AreaLightController"))
+            {
+                Assert.Single(Base<groupZenbeto_Plugin.groupZenbeto_Base>("groupZenbeto_Base").widgets);
+                Base<AreaLightController_Plugin.AreaLightController_Base>("AreaLightController_Base");
+                eve.Set(51, "true");
+                Assert.NotNull(eve.WaitWrite(53, v => v == "1"));
+            }
+        }
+
+        [Fact]
         public void LoadControl_sheds_and_restores_loads_against_the_power_meter_unless_disabled()
         {
             string project = Project(
@@ -295,6 +381,27 @@ namespace Logic.Tests
                 ClearWrites(eve);
                 eve.Set(121, "4000");
                 Assert.Null(eve.WaitWrite(123, v => v == "0", 2500));
+            }
+        }
+
+        [Fact]
+        public void LoadControl_one_reading_over_the_threshold_sheds_every_load_one_delay_apart()
+        {
+            string project = Project(
+                Param(130, "text", new { plugin = "PowerMeter", enableComponent = "true", activepower = "131", powermaxthreshold = "1000", customizablemaxthreshold = "None", thresholdovertaken = "None", activeenergy = "None" }),
+                Param(131, "text"),     // instant power
+                Param(132, "text", new { plugin = "load", onoff = "133", auto = "None" }),
+                Param(133, "switch"),
+                Param(134, "text", new { plugin = "load", onoff = "135", auto = "None" }),
+                Param(135, "switch"),
+                Param(136, "text", new { plugin = "loadcontrol", enableComponent = "true", consumptionmeter = "130", maxpowerthreshold = "3000", customizablemaxthreshold = "None", shutoffdelay = "1", powerondelay = "1", disable = "None", loads = "[{\"UId\":\"132\"},{\"UId\":\"134\"}]" }));
+            Action<EveStandIn> on = e => { e.Set(133, "true"); e.Set(135, "true"); };
+            using (EveStandIn eve = StartProgram(project, on, new PlugIn[] { new LoadControl_Plugin.LoadControl_Plugin(), new Load_Plugin.Load_Plugin(), new PowerMeter_Plugin.PowerMeter_Plugin() }))
+            {
+                Base<LoadControl_Plugin.LoadControl_Base>("LoadControl_Base");
+                eve.Set(131, "3500");
+                Assert.NotNull(eve.WaitWrite(133, v => v == "0"));
+                Assert.NotNull(eve.WaitWrite(135, v => v == "0", 5000));
             }
         }
 

@@ -355,6 +355,25 @@ namespace Logic.Tests
         }
 
         [Fact]
+        public void SurplusControl_manual_switch_without_an_activator_reaches_every_widget_of_that_switch()
+        {
+            string project = Project(
+                Param(163, "switch"),   // manual, shared by both widgets
+                Param(164, "switch"),
+                Param(165, "switch"),
+                Param(166, "text", new { plugin = "surpluscontrol", componentEnabled = "true", componentToControl = "164", powerMeter = "None", activator = "None", manual = "163", offLevel = "-1", onLevel = "-1", keepon = "0", offLevelComponent = "None", onLevelComponent = "None" }),
+                Param(167, "text", new { plugin = "surpluscontrol", componentEnabled = "true", componentToControl = "165", powerMeter = "None", activator = "None", manual = "163", offLevel = "-1", onLevel = "-1", keepon = "0", offLevelComponent = "None", onLevelComponent = "None" }));
+            using (EveStandIn eve = StartProgram(project, new SurplusControl_Plugin.SurplusControl_Plugin()))
+            {
+                Base<SurplusControl_Plugin.SurplusControl_Base>("SurplusControl_Base");
+                Assert.NotNull(eve.WaitWrite(165, v => v == "1"));
+                eve.Set(163, "false");
+                Assert.NotNull(eve.WaitWrite(164, v => v == "0"));
+                Assert.NotNull(eve.WaitWrite(165, v => v == "0"));
+            }
+        }
+
+        [Fact]
         public void TimedSwitch_turns_the_component_off_after_its_minutes()
         {
             string project = Project(

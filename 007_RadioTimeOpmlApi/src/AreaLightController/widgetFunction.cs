@@ -304,6 +304,10 @@ namespace AreaLightController
             if (L2 != null) L2.Change += level2Change;
             if (LNotte1 != null) LNotte1.Change += night_change;
             if (LNotte2 != null) LNotte2.Change += night_change;
+            if (L1 != null) L1.validateChangeAdd(checkValidityLightsOn);
+            if (L2 != null) L2.validateChangeAdd(checkValidityLightsOn);
+            if (LNotte1 != null) LNotte1.validateChangeAdd(checkValidityLightsOn);
+            if (LNotte2 != null) LNotte2.validateChangeAdd(checkValidityLightsOn);
 
             // Start in automatic mode before subscribing to EVEstatoAutomatico, so this initial
             // switch does not fire the change handler.
@@ -470,9 +474,9 @@ namespace AreaLightController
                         case statoLuminosita.livello2:
                             if (LNotte1 != null) LNotte1.OFF(null, 0);
                             if (LNotte2 != null) LNotte2.OFF(null, 0);
-                            if (L1 != null && L2 != null)
+                            if (L1 != null || L2 != null)
                             {
-                                if (L1.isActive() == false || L2.isActive() == false)
+                                if ((L1 != null && L1.isActive() == false) || (L2 != null && L2.isActive() == false))
                                 {
                                     if (EVEPulsante != null) //per ora funziona solo se agisce il pulsante, se si accende la luce da impianto per errore non la spengo 
                                     {
@@ -725,7 +729,7 @@ namespace AreaLightController
         }
         private void setTorrini()
         {
-            countdownLucernari.Stop();
+            countdownTorrini.Stop();
             Boolean state = weekCalendarTorrini.getState(DateTime.Now);
             if (state)
             {
@@ -909,16 +913,16 @@ namespace AreaLightController
         {
             delaySensoriInCorso = false;
             countdownSensoriPresenza.Stop();
-            L1.updateValue(ultimoCambiamentoRichiesto_L1);
-            L2.updateValue(ultimoCambiamentoRichiesto_L2);
-            LNotte1.updateValue(ultimoCambiamentoRichiesto_LNotte1);
-            LNotte2.updateValue(ultimoCambiamentoRichiesto_LNotte2);
+            if (L1 != null) L1.updateValue(ultimoCambiamentoRichiesto_L1);
+            if (L2 != null) L2.updateValue(ultimoCambiamentoRichiesto_L2);
+            if (LNotte1 != null) LNotte1.updateValue(ultimoCambiamentoRichiesto_LNotte1);
+            if (LNotte2 != null) LNotte2.updateValue(ultimoCambiamentoRichiesto_LNotte2);
             recalc();
         }
 
         /// <summary>
-        /// Active sensor: cancels any release delay and turns all lights on. Inactive: the delay
-        /// starts only when no other sensor is still active.
+        /// Active sensor: cancels any release delay; recalc then switches the lights for the band.
+        /// Inactive: the delay starts only when no other sensor is still active.
         /// </summary>
         private void sensoriMovimento_Change(object sender, ComponentChangeEventArgs ca)
         {
@@ -928,10 +932,6 @@ namespace AreaLightController
                 presenzaRilevata = true;
                 delaySensoriInCorso = false;
                 countdownSensoriPresenza.Stop();
-                L1.ON();
-                L2.ON();
-                LNotte1.ON();
-                LNotte2.ON();
             }
             else
             {

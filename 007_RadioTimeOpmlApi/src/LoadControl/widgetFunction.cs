@@ -117,6 +117,8 @@ namespace LoadControl
         /// </summary>
         private void DelayTime_Elapsed(object sender, ElapsedEventArgs e)
         {
+            delayOffTime.Stop();
+            delayOnTime.Stop();
             if (sopraSoglia)
             {
                 for (int i = 0; i <= loads.Count - 1; i++)
@@ -154,8 +156,6 @@ namespace LoadControl
                     }
                 }
             }
-            delayOffTime.Stop();
-            delayOnTime.Stop();
             baseObject.EVEdebug("Timer OFF "+ delayOffTime.Enabled);
             baseObject.EVEdebug("Timer ON "+ delayOnTime.Enabled);
         }

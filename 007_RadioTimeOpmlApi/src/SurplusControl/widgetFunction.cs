@@ -86,8 +86,8 @@ namespace SurplusControl
         {
             componentToControl.updateValue(((EVESwitch)sender).getValueAsString());
             // A manual change clears the activator, which suspends automatic control until it is
-            // set again. This assumes activator is not null; otherwise the handler throws here.
-            activator.updateValue(false);
+            // set again.
+            if (activator != null) activator.updateValue(false);
             powerMeter_Change();
         }
 

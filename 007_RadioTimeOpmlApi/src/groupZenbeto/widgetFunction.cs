@@ -39,7 +39,7 @@ namespace groupZenbeto
         private void areaBase_InitComplete(object sender, EventArgs e)
         {
             foreach (Logic.Components.EVE.EVESwitch sw in this.timergruppo)
-                sw.Change += new GarvoTix.Component.ChangingHandler(timergruppo_Change);
+                if (sw != null) sw.Change += new GarvoTix.Component.ChangingHandler(timergruppo_Change);
         }
         private void timergruppo_Change(object sender, GarvoTix.ComponentChangeEventArgs ca)
         {
@@ -51,7 +51,7 @@ namespace groupZenbeto
                 int indice = 0;
 
                 foreach (Logic.Components.EVE.EVESwitch jg in this.timergruppo)
-                    if (jg.uid == ((Logic.Components.EVE.EVESwitch)sender).uid) break;
+                    if (jg != null && jg.uid == ((Logic.Components.EVE.EVESwitch)sender).uid) break;
                     else indice += 1;
 
                 indice += 1;

@@ -368,7 +368,7 @@ public class msFingerPrintServer
     /// </summary>
     public bool DeleteAllFingers()
     {
-        if (_calleRioFingerBridge != null || _isConnected)
+        if (_calleRioFingerBridge != null && _isConnected)
         {
             if (_enrollMutex == null)
             {

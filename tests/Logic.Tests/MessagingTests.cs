@@ -167,6 +167,51 @@ namespace Logic.Tests
         }
 
         [Fact]
+        public void EmailSend_attaches_the_report_to_every_mail_and_leaves_the_file_free()
+        {
+            string reportFile = Path.Combine(PlugIn.exeFolder(), "plugins", "Report", "data", "report.xlsx");
+            bool ownReport = !File.Exists(reportFile);
+            if (ownReport)
+            {
+                Directory.CreateDirectory(Path.GetDirectoryName(reportFile));
+                File.WriteAllBytes(reportFile, new byte[] { 0x50, 0x4B, 0x03, 0x04, 1, 2, 3 });
+            }
+            try
+            {
+                using (SmtpSink smtp = new SmtpSink())
+                {
+                    for (int port = new Random().Next(20000, 30000); smtp.Port == 0; port++)
+                        try { smtp.Start(port); } catch (System.Net.Sockets.SocketException) { }
+                    string project = Project(
+                        Param(14, "switch"),
+                        Param(15, "text", new { plugin = "emailAccount", SMTP = "127.0.0.1", Port = smtp.Port.ToString(), Username = "casa", Password = "segreta", ssl = "false" }),
+                        Param(16, "text", Contact("Mario Rossi", "mario@casa.example", "")),
+                        Param(17, "text", Contact("Anna Bianchi", "anna@casa.example", "")),
+                        Param(18, "text", new
+                        {
+                            plugin = "emailMessage", component = "14", edge = "Up", subject = "Report", content = "Report",
+                            info1 = "None", info2 = "None", info3 = "None", info4 = "None", image = "None", report = "report", sendTo = SendTo(16, 17)
+                        }));
+                    using (EveStandIn eve = StartProgram(project, new EmailAccount_Plugin.EmailAccount_Plugin(), new Contact_Plugin.Contact_Plugin(), new EmailSend_Plugin.EmailSend_Plugin()))
+                    {
+                        eve.Set(14, "0");
+                        Thread.Sleep(300);
+                        eve.Set(14, "1");
+                        Assert.Contains("report.xlsx", smtp.WaitFor(m => m.To.Contains("mario@casa.example"), 20000)?.Data);
+                        Assert.Contains("report.xlsx", smtp.WaitFor(m => m.To.Contains("anna@casa.example"), 20000)?.Data);
+                        // the sent mails no longer hold the file
+                        Assert.True(EveStandIn.WaitFor(() => { File.Open(reportFile, FileMode.Open, FileAccess.ReadWrite, FileShare.None).Dispose(); return true; }));
+                    }
+                }
+            }
+            finally
+            {
+                if (ownReport)
+                    File.Delete(reportFile);
+            }
+        }
+
+        [Fact]
         public void SMSSend_calls_the_gateway_once_per_contact_and_keeps_quiet_for_the_event_delay()
         {
             using (WebServices web = new WebServices())
@@ -203,6 +248,34 @@ namespace Logic.Tests
                     eve.Set(30, "1");
                     Thread.Sleep(2000);
                     Assert.Equal(2, web.Received("/services/sms/send.php").Count);
+                }
+            }
+        }
+
+        [Fact]
+        public void SMSSend_with_an_info_naming_an_unknown_id_still_sends_the_sms()
+        {
+            using (WebServices web = new WebServices())
+            {
+                web.Start();
+                SMSSend.widgetFunction.gatewayUrl = web.BaseUrl + "/services/sms/send.php";
+                string project = Project(
+                    Param(35, "switch"),
+                    Param(36, "text", Contact("Mario Rossi", "mario@casa.example", "3331112222")),
+                    Param(37, "text", new
+                    {
+                        plugin = "sms", component = "35", edge = "Up", subject = "Allarme", content = "Allarme #1",
+                        info1 = "39", info2 = "None", info3 = "None", info4 = "None", samevalue = "False", eventdelay = "0",
+                        sendTo = SendTo(36)
+                    }));
+                using (EveStandIn eve = StartProgram(project, new Contact_Plugin.Contact_Plugin(), new SMSSend_Plugin.SMSSend_Plugin()))
+                {
+                    eve.Set(35, "0");
+                    Thread.Sleep(300);
+                    eve.Set(35, "1");
+                    Request sms = web.WaitFor("/services/sms/send.php", r => r.Query["destnumber"] == "3331112222", 10000);
+                    Assert.NotNull(sms);
+                    Assert.Equal("Allarme #1", sms.Query["message"]);
                 }
             }
         }

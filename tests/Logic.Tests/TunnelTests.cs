@@ -200,6 +200,21 @@ namespace Logic.Tests
         }
 
         [Fact]
+        public void Alexa_brightness_of_a_colour_light_is_acknowledged()
+        {
+            string project = Project(
+                Param(54, "color"),
+                Param(55, "text", new { plugin = "ALEXACommand", placement_en = "Kitchen", device_en = "Strip", placement_de = "", device_de = "", component = "54" }));
+            using (EveStandIn eve = StartProgram(project, null, new Alexa_Plugin.Alexa_Plugin()))
+            {
+                Base<Alexa_Plugin.Alexa_Base>("Alexa_Base");
+                int before = WriteCount(eve);
+                eve.Set(Tunnel, Alexa("kitchen", "strip", "set", "50"));
+                Assert.Equal("true", TunnelAnswer(eve, before, "ack"));
+            }
+        }
+
+        [Fact]
         public void Bot_chat_action_sets_the_device_of_the_room_and_acks()
         {
             string project = Project(
@@ -251,6 +266,28 @@ namespace Logic.Tests
                 before = WriteCount(eve);
                 eve.Set(70, "0");
                 Assert.NotNull(TunnelAnswer(eve, before, "response", p => LogicDataTunnelProtocol.DecodeBase64(p.parameters["response"]).Contains("\"x\":\"5\",\"y\":\"6\"")));
+            }
+        }
+
+        [Fact]
+        public void Goto_sends_the_newest_position_to_the_users_of_its_own_entry()
+        {
+            string project = Project(
+                Param(72, "switch"),
+                Param(73, "switch"),
+                Param(74, "text", new { plugin = "goto", menu_item_id = "2", tab_item_id = "3", users = "[\"admin\"]", triggerComponent = "72", condition = "equal", checkValue = "1", viewtime = "30" }),
+                Param(75, "text", new { plugin = "goto", menu_item_id = "4", tab_item_id = "5", users = "[\"guest\"]", triggerComponent = "73", condition = "equal", checkValue = "1", viewtime = "30" }));
+            using (EveStandIn eve = StartProgram(project, null, new Goto_Plugin.Goto_Plugin()))
+            {
+                Base<Goto_Plugin.Goto_Base>("Goto_Base");
+                int before = WriteCount(eve);
+                eve.Set(72, "1");
+                Assert.NotNull(TunnelAnswer(eve, before, "response"));
+                before = WriteCount(eve);
+                eve.Set(73, "1");
+                JObject go = JObject.Parse(TunnelAnswer(eve, before, "response", p => p.receiverID == LogicDataTunnelProtocol.EVEBroadcastID));
+                Assert.Equal("4", (string)go["x"]);
+                Assert.Equal("guest", (string)go["users"][0]);
             }
         }
 
@@ -350,6 +387,15 @@ namespace Logic.Tests
             msFingerPrintServer offline = new msFingerPrintServer("127.0.0.1", "x", null, new List<string>());
             DateTime start = DateTime.Now;
             Assert.False(offline.EnrollFinger(5, EmsFingerType.User, 1, 0));
+            Assert.True((DateTime.Now - start).TotalSeconds < 5);
+        }
+
+        [Fact]
+        public void FingerPrint_delete_all_without_a_reader_refuses_at_once()
+        {
+            msFingerPrintServer offline = new msFingerPrintServer("127.0.0.1", "x", null, new List<string>());
+            DateTime start = DateTime.Now;
+            Assert.False(offline.DeleteAllFingers());
             Assert.True((DateTime.Now - start).TotalSeconds < 5);
         }
 

@@ -502,7 +502,7 @@ namespace Alexa_Plugin
                                                             msColor newColor = a.ToColor();
                                                             string res = ms.Alexa.msUtility.HexColorToEVEColor(newColor.ToHexColor(), false);
                                                             cmp.updateValue(res);
-                                                            EVEdebug("alexa, set " + ms.Alexa.msUtility.HexColorToEVEColor(newColor.ToHexColor(), true) + " to component " + cmp.parameterID);
+                                                            EVEdebug("alexa, set " + res + " to component " + cmp.parameterID);
                                                             ack = true;
                                                         }
                                                         else if (actionsValues.Contains("3"))

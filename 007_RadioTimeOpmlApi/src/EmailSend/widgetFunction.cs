@@ -366,7 +366,7 @@ namespace EmailSend
                 try {
                     // A missing or locked file lands in the empty catch, and the notice goes out
                     // without the attachment.
-                    Attachment at = new Attachment(File.Open(Path.Combine(path, filename), FileMode.Open), new ContentType("application/vnd.ms-excel"));
+                    Attachment at = new Attachment(new MemoryStream(File.ReadAllBytes(Path.Combine(path, filename))), new ContentType("application/vnd.ms-excel"));
                     at.Name = "report.xlsx";
                     mail.Attachments.Add(at);
                 }

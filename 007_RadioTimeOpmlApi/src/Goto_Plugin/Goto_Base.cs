@@ -472,7 +472,7 @@ namespace Goto_Plugin
                 viewerIndex = goToAnimationList.Count - 1;
             }
 
-            SendMessage(goToAnimationList.Last().Value.x, goToAnimationList.Last().Value.y, goToAnimationList.ElementAt(viewerIndex).Value.users);
+            SendMessage(goToAnimationList.Last().Value.x, goToAnimationList.Last().Value.y, goToAnimationList.Last().Value.users);
 
             // Viewtime is in seconds and Interval in milliseconds, e.g. "5" becomes 5000.
             viewerTimer.Interval = (goToAnimationList.Last().Value.sleepTime * 1000);

@@ -211,7 +211,7 @@ namespace SMSSend
                     // A value of 2 picks the third entry and gives text like "description
                     // (value)". Once that replacement is done, the generic replacement below finds
                     // no placeholder left.
-                    if (temp.EVEComponentType == EVEComponentTypes.SCENARIOSELECTOR)
+                    if (temp != null && temp.EVEComponentType == EVEComponentTypes.SCENARIOSELECTOR)
                     {
 
                         String x = temp.getCustomParameter("values");
@@ -227,7 +227,7 @@ namespace SMSSend
                 if (info2 != "" && info2 != "None")
                 {
                     EVEParameter temp = this.baseObject.searchByParameterId(Convert.ToInt32(info2));
-                    if (temp.EVEComponentType == EVEComponentTypes.SCENARIOSELECTOR)
+                    if (temp != null && temp.EVEComponentType == EVEComponentTypes.SCENARIOSELECTOR)
                     {
 
                         String x = temp.getCustomParameter("values");
@@ -244,7 +244,7 @@ namespace SMSSend
                 if (info3 != "" && info3 != "None")
                 {
                     EVEParameter temp = this.baseObject.searchByParameterId(Convert.ToInt32(info3));
-                    if (temp.EVEComponentType == EVEComponentTypes.SCENARIOSELECTOR)
+                    if (temp != null && temp.EVEComponentType == EVEComponentTypes.SCENARIOSELECTOR)
                     {
 
                         String x = temp.getCustomParameter("values");
@@ -261,7 +261,7 @@ namespace SMSSend
                 if (info4 != "" && info4 != "None")
                 {
                     EVEParameter temp = this.baseObject.searchByParameterId(Convert.ToInt32(info4));
-                    if (temp.EVEComponentType == EVEComponentTypes.SCENARIOSELECTOR)
+                    if (temp != null && temp.EVEComponentType == EVEComponentTypes.SCENARIOSELECTOR)
                     {
 
                         String x = temp.getCustomParameter("values");

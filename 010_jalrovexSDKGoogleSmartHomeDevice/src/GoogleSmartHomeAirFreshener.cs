@@ -65,7 +65,9 @@ namespace jalrovex.SDK.Google.SmartHome.Device {
         }
 
         public void RemoveTrait(GoogleSmartHomeDeviceTraitType traitType) {
-
+            if (Traits.Contains(traitType)) {
+                Traits.Remove(traitType);
+            }
         }
 
         /// <summary>

@@ -183,6 +183,16 @@ namespace Logic.Tests
         }
 
         [Fact]
+        public void CommandShortcut004_ico_lists_the_icon_shipped_with_the_plugin()
+        {
+            using (BootedProgram logic = new BootedProgram())
+            {
+                JObject icons = JObject.Parse(logic.Get("/getdata?id=CommandShortcut_Base&params=ico|x|x"));
+                Assert.Equal("img*icons*blank.png", (string)icons["icons"].Single()["path"]);
+            }
+        }
+
+        [Fact]
         public void ConditionalEmail005_mails_the_group_when_the_rule_holds_once_per_pause_and_sends_a_test_mail()
         {
             using (SmtpSink smtp = new SmtpSink { Verbose = false })

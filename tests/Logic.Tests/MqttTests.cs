@@ -273,6 +273,32 @@ namespace Logic.Tests
         }
 
         [Fact]
+        public void Subscribe015_each_subscriber_takes_only_the_messages_of_its_topic()
+        {
+            using (var broker = new Mosquitto())
+            {
+                string id = "b" + Guid.NewGuid().ToString("N");
+                string project = Project(null,
+                    Param(14, "text"),
+                    Param(15, "text"),
+                    Param(20, "text", new { plugin = "MQTTSubscribe", id, ip = "127.0.0.1", port = broker.Port.ToString() }),
+                    Param(21, "text", new { plugin = "MQTTSubscribe", brokerID = id, topic = "casa/messaggio", componentToSubscribe = "14", prefix = "" }),
+                    Param(22, "text", new { plugin = "MQTTSubscribe", brokerID = id, topic = "casa/comando", componentToSubscribe = "15", prefix = "" }));
+                var sender = Client(broker.Port, null);
+                sender.Publish("casa/messaggio", Encoding.UTF8.GetBytes("Buongiorno"), 1, true);
+                sender.Publish("casa/comando", Encoding.UTF8.GetBytes("Accendi"), 1, true);
+                using (EveStandIn eve = StartProgram(project, new MQTTSubscribe_Plugin.MQTTSubscribe_Plugin(), "MQTTSubscribe_Base"))
+                {
+                    Assert.NotNull(eve.WaitWrite(14, v => v == "Buongiorno"));
+                    Assert.NotNull(eve.WaitWrite(15, v => v == "Accendi"));
+                    // the later subscription's retained message reaches the client with both subscribed
+                    Assert.Null(eve.WaitWrite(14, v => v == "Accendi", 500));
+                    Assert.Null(eve.WaitWrite(15, v => v == "Buongiorno", 0));
+                }
+            }
+        }
+
+        [Fact]
         public void Knx022_components_follow_the_bus_and_the_bus_follows_the_components()
         {
             using (var broker = new Mosquitto(1883))

@@ -123,6 +123,28 @@ namespace Logic.Tests
             Assert.Equal("{\"colorModel\":\"rgb\",\"temperatureMinK\":2000}", json["attributes"].ToString(Newtonsoft.Json.Formatting.None));
         }
 
+        [Fact]
+        public void Google_JsonIgnoredKeysStayOutAndOtherDevicesKeepTheCallersValues()
+        {
+            var json = JObject.Parse(new GoogleSmartHomeAirConditioningUnit { ID = "ac1", RoomHint = "Sala", Pin = "1234" }.ToJSON());
+            foreach (string key in new[] { "otherDeviceIds", "roomHint", "pin", "ackNeeded" })
+                Assert.Null(json[key]);
+            Assert.Equal("Cucina", (string)JObject.Parse(new GoogleSmartHomeLight { RoomHint = "Cucina" }.ToJSON())["roomHint"]);
+        }
+
+        [Fact]
+        public void Google_RemoveTraitDropsTheTraitOnEveryDevice()
+        {
+            var t = GoogleSmartHomeDeviceTraitType.OnOff;
+            var ac = new GoogleSmartHomeAirConditioningUnit(); ac.AddTrait(t); ac.RemoveTrait(t);
+            var freshener = new GoogleSmartHomeAirFreshener(); freshener.AddTrait(t); freshener.RemoveTrait(t);
+            var purifier = new GoogleSmartHomeAirPurifier(); purifier.AddTrait(t); purifier.RemoveTrait(t);
+            var bathtub = new GoogleSmartHomeBathtub(); bathtub.AddTrait(t); bathtub.RemoveTrait(t);
+            var bed = new GoogleSmartHomeBed(); bed.AddTrait(GoogleSmartHomeDeviceTraitType.Modes); bed.RemoveTrait(GoogleSmartHomeDeviceTraitType.Modes);
+            var blender = new GoogleSmartHomeBlender(); blender.AddTrait(t); blender.RemoveTrait(t);
+            Assert.All(new[] { ac.Traits, freshener.Traits, purifier.Traits, bathtub.Traits, bed.Traits, blender.Traits }, traits => Assert.Empty(traits));
+        }
+
         // ---- 019 / 021 IoT spaces ----
 
         private const string VoiceExport = @"{""voiceUuid"":""ab-cd"",""items"":[{""id"":""r1"",""name"":""Sala"",""nodeType"":""ROOM"",""items"":[

@@ -49,6 +49,7 @@ namespace MQTTSubscribe
         /// </summary>
         public void Client_MqttMsgPublishReceived(object sender, MqttMsgPublishEventArgs e)
         {
+            if (e.Topic != _topic) return;
             // Bytes are decoded with the system default code page, so non-ASCII payloads depend on
             // machine settings.
             string message = System.Text.Encoding.Default.GetString(e.Message);

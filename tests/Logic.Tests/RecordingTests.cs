@@ -170,6 +170,32 @@ namespace Logic.Tests
             }
         }
 
+        [Fact]
+        public void Recorder_export_reads_the_counter_in_the_exported_year()
+        {
+            string project = Project(Param(28, "text", new { datarecording = "true", incremental = "true" }));
+            using (EveStandIn eve = StartProgram(project, new Recorder_Plugin.Recorder_Plugin()))
+            {
+                Recorder_Plugin.Recorder_Base rb = Base<Recorder_Plugin.Recorder_Base>("Recorder_Base");
+                // the counter rises 30 in November 2026 and 20 in December
+                foreach (var s in new[] { Tuple.Create("2026-10-31 22:00:00", 100.0), Tuple.Create("2026-11-30 20:00:00", 130.0), Tuple.Create("2026-12-20 20:00:00", 150.0) })
+                    rb.insertQueue.Enqueue(new Recorder.widgetFunction.record { uid = "EVEInfo28", date = DateTime.Parse(s.Item1, CultureInfo.InvariantCulture), val_double = s.Item2 });
+                Recorder.widgetFunction recorded = (Recorder.widgetFunction)rb.getWidget("EVEInfo28");
+                Assert.True(EveStandIn.WaitFor(() => recorded.readOneDayFromDate(new DateTime(2026, 12, 20), "Sensor").Count == 1));
+
+                new SmartXLS.WorkBook().write(Path.Combine(EntryDir, "energyTemplate.xls"));
+                MemoryStream response = new MemoryStream();
+                rb.webPageCommandReply("export", "/export?id=Recorder_Base&v=1&x=01/01/2026|31/12/2026|EVEInfo28", new BinaryWriter(response));
+                byte[] bytes = response.ToArray();
+                int body = Encoding.UTF8.GetString(bytes).IndexOf("\n\n") + 2;
+                SmartXLS.WorkBook export = new SmartXLS.WorkBook();
+                export.read(new MemoryStream(bytes, body, bytes.Length - body));
+                Assert.Equal("12-2026", export.getText(6, 12));
+                Assert.Equal("30", export.getText(8, 11));
+                Assert.Equal("20", export.getText(8, 12));
+            }
+        }
+
         private static JObject ChartParam(int id, int recorded, string defaultView, string refreshButton)
         {
             return Param(id, "text", new
@@ -199,6 +225,28 @@ namespace Logic.Tests
                 eve.Set(31, "1");
                 // the week view: min, average and max of each day (today's max is 22)
                 Assert.NotNull(eve.WaitWrite(30, v => v.Contains("\"charttype\":\"week\"") && v.Contains("\"y\":\"22\"")));
+            }
+        }
+
+        [Fact]
+        public void Chart_week_and_year_views_draw_their_own_axes()
+        {
+            string project = Project(
+                Param(999999, "text"),
+                Param(96, "text", new { datarecording = "true" }),
+                Param(97, "text", new { datarecording = "true", incremental = "true" }),
+                ChartParam(35, 96, "Week", "38"),
+                ChartParam(36, 97, "Week", "38"),
+                ChartParam(37, 96, "Year", "38"),
+                Param(38, "pulse"));
+            using (EveStandIn eve = StartProgram(project, new Recorder_Plugin.Recorder_Plugin(), new Chart_Plugin.Chart_Plugin()))
+            {
+                Base<Chart_Plugin.Chart_Base>("Chart_Base");
+                eve.Set(38, "1");
+                // week (measure and counter): the days under the week's title; year: the months
+                Assert.NotNull(eve.WaitWrite(35, v => v.Contains("kWh/settimana") && v.Contains("\"DOM\"")));
+                Assert.NotNull(eve.WaitWrite(36, v => v.Contains("kWh/settimana") && v.Contains("\"DOM\"")));
+                Assert.NotNull(eve.WaitWrite(37, v => v.Contains("kWh/anno") && v.Contains("\"DIC\"")));
             }
         }
 
@@ -240,6 +288,76 @@ namespace Logic.Tests
                 eve.Set(42, "1");
                 eve.Set(42, "0");
                 Assert.NotNull(eve.WaitWrite(41, v => v.Contains("112233E0") && v.Contains("445566E0") && v.Contains("778899E0")));
+            }
+        }
+
+        /// <summary>
+        /// ChartEnergy over three recorded counters (production b, immission b+1, consumption
+        /// b+2) drawn into 41; 42 and 43 the day and week pulses, 44 the day of the year in 2015.
+        /// </summary>
+        private static string EnergyProject(int b)
+        {
+            return Project(
+                Param(999999, "text"),
+                Param(b, "text", new { datarecording = "true", incremental = "true" }),
+                Param(b + 1, "text", new { datarecording = "true", incremental = "true" }),
+                Param(b + 2, "text", new { datarecording = "true", incremental = "true" }),
+                ChartParam(30, b, "Day", "None"),
+                ChartParam(32, b + 1, "Day", "None"),
+                ChartParam(34, b + 2, "Day", "None"),
+                Param(40, "text", new
+                {
+                    plugin = "chartenergy", productioncolor = "#112233", immissioncolor = "#445566", consumptioncolor = "#778899",
+                    production = "30", immission = "32", consumption = "34", destination = "41", mainChart = "None", selectorInfo = "None",
+                    day = "42", week = "43", month = "None", year = "None", selector = "44"
+                }),
+                Param(41, "text"),
+                Param(42, "pulse"),
+                Param(43, "pulse"),
+                Param(44, "tuner"));
+        }
+
+        [Fact]
+        public void ChartEnergy_immission_bars_show_the_immission()
+        {
+            using (EveStandIn eve = StartProgram(EnergyProject(90), new Recorder_Plugin.Recorder_Plugin(), new Chart_Plugin.Chart_Plugin(), new ChartEnergy_Plugin.ChartEnergy_Plugin()))
+            {
+                Assert.NotNull(eve.WaitWrite(41, null, 20000));
+                // 5 January 2015, hour by hour: production rises 2 an hour, immission 1
+                Recorder_Plugin.Recorder_Base rb = Base<Recorder_Plugin.Recorder_Base>("Recorder_Base");
+                DateTime day = new DateTime(2015, 1, 5);
+                for (int h = 0; h < 24; h++)
+                {
+                    rb.insertQueue.Enqueue(new Recorder.widgetFunction.record { uid = "EVEInfo90", date = day.AddHours(h), val_double = 100 + 2 * h });
+                    rb.insertQueue.Enqueue(new Recorder.widgetFunction.record { uid = "EVEInfo91", date = day.AddHours(h), val_double = 100 + h });
+                }
+                Recorder.widgetFunction immission = (Recorder.widgetFunction)rb.getWidget("EVEInfo91");
+                Assert.True(EveStandIn.WaitFor(() => immission.readOneDayFromDate(day, "Sensor").Count == 24));
+
+                eve.Set(44, "5");
+                Assert.NotNull(eve.WaitWrite(41, v => v.Contains("\"steps\": [\"2\"], \"rgba\":[\"112233E0\"]") && v.Contains("\"steps\": [\"1\"], \"rgba\":[\"445566E0\"]")));
+            }
+        }
+
+        [Fact]
+        public void ChartEnergy_week_shows_the_rise_of_Sunday()
+        {
+            using (EveStandIn eve = StartProgram(EnergyProject(93), new Recorder_Plugin.Recorder_Plugin(), new Chart_Plugin.Chart_Plugin(), new ChartEnergy_Plugin.ChartEnergy_Plugin()))
+            {
+                Assert.NotNull(eve.WaitWrite(41, null, 20000));
+                // the week of Monday 5 January 2015: production 100 before it, +10 a day, +54 on Sunday
+                Recorder_Plugin.Recorder_Base rb = Base<Recorder_Plugin.Recorder_Base>("Recorder_Base");
+                DateTime monday = new DateTime(2015, 1, 5);
+                double[] readings = { 100, 110, 120, 130, 140, 150, 160, 214 };
+                for (int d = 0; d < readings.Length; d++)
+                    rb.insertQueue.Enqueue(new Recorder.widgetFunction.record { uid = "EVEInfo93", date = monday.AddDays(d - 1).AddHours(12), val_double = readings[d] });
+                Recorder.widgetFunction production = (Recorder.widgetFunction)rb.getWidget("EVEInfo93");
+                Assert.True(EveStandIn.WaitFor(() => production.readOneDayFromDate(monday.AddDays(6), "Sensor").Count == 1));
+
+                eve.Set(44, "5");
+                eve.Set(43, "1");
+                eve.Set(43, "0");
+                Assert.NotNull(eve.WaitWrite(41, v => v.Contains("\"steps\": [\"54\"], \"rgba\":[\"112233E0\"]")));
             }
         }
 

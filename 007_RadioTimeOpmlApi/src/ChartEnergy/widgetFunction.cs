@@ -340,7 +340,7 @@ namespace ChartEnergy
                     // This offset of 0.01 places the bar just after the production bar in the same
                     // hour.
                     Bar barINST = new Bar(width * i+0.01, 0.01, "FF000000");
-                    double bar_val = products[i] * scale;
+                    double bar_val = immission[i] * scale;
                     barINST.Add(new BarItem(bar_val, this.color_immission + "E0"));
                     bar_immissione.Add(barINST);
 

@@ -67,7 +67,7 @@ namespace Chart_Plugin
                 chart.setMax(maxCalsMacro * 1.2);
                 assi.setMax(maxCalsMacro * 1.2);
                 info.setMinMax(minim, maxCalsMacro * 1.2);
-                prepareAxisMonth(assi, 0, (int)maxCalsMacro * 1.2, day);
+                prepareAxisWeek(assi, 0, (int)maxCalsMacro * 1.2);
 
                 // About one seventh, so the seven bars are spaced evenly across the width.
                 double posInWeek = 0.1428571492433548;

@@ -35,7 +35,7 @@ namespace Chart_Plugin
 
 					double lastValue = list [0].value;
 
-					for (int i = 1; i < list.Count - 1; i++) {
+					for (int i = 1; i < list.Count; i++) {
 
 						// The first nonzero reading after a zero only sets a new baseline and
 						// records a change of zero.

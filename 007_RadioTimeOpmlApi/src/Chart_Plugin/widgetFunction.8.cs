@@ -83,7 +83,7 @@ namespace Chart_Plugin
                 chart3.setRGBAColor(colorMax);
                 // The cast applies to maxGrafico before the multiply, so 96.0 becomes 96 and then
                 // 105.6.
-                this.prepareAxisMonth(assi, 0, (int)maxGrafico * 1.1, day);
+                this.prepareAxisYear(assi, 0, (int)maxGrafico * 1.1);
                 double offset = 1.0f / 12;
                 if (data.Count > 0)
                 {

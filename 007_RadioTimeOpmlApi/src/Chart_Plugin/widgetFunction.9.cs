@@ -58,7 +58,7 @@ namespace Chart_Plugin
 
                 // The cast truncates before the 10% is added. Example: initMax 60.5 becomes 60,
                 // then 66.
-                prepareAxisMonth(assi, 0, ((int)initMax * 1.1), day);
+                prepareAxisWeek(assi, 0, ((int)initMax * 1.1));
 
                 // The seven days sit at x = 0, 1/7 … 6/7.
                 double divisor = (1.0f / 7.0f);

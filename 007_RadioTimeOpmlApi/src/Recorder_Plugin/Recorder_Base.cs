@@ -1172,11 +1172,7 @@ namespace Recorder_Plugin
                                 result2 = widget.readSwitchBetweenTwoDatesResultInMonthsWithOnTime(startDate, stopDate);
                             else
                             {                               
-                                // currentMonth still holds the value left by the header loop,
-                                // which is the first monthly step at or past stopDate. The
-                                // exported year therefore comes from that point, not from
-                                // startDate.
-                                DateTime start_date = new DateTime(currentMonth.Year, 1, 1);
+                                DateTime start_date = new DateTime(startDate.Year, 1, 1);
                                 result2 = widget.readOneYearFromDateCounter(start_date);
                             }
 

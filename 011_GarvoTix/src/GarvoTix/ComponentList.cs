@@ -28,8 +28,7 @@ namespace GarvoTix
         /// </summary>
         private Dictionary<int, Component> dictGetByEVE_ID = new Dictionary<int, Component>();
         /// <summary>
-        /// Filled only by Add and never cleared by Remove or Clear, so an entry outlives its
-        /// removal from components and a later Add with the same uid is skipped.
+        /// Filled by Add, emptied by Remove and Clear; the uid is found whatever its case.
         /// </summary>
         private Dictionary<string, Component> dictGetByUID = new Dictionary<string, Component>(StringComparer.OrdinalIgnoreCase);
 

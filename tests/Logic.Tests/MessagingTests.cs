@@ -151,56 +151,14 @@ namespace Logic.Tests
                         Assert.Contains("<img src='cid:", text);
                         Assert.Contains("image/jpeg", toMario.Data);
                         Assert.Contains("report.xlsx", toMario.Data);
+                        Assert.Contains("report.xlsx", toAnna.Data);
+                        // the sent mails no longer hold the file
+                        Assert.True(EveStandIn.WaitFor(() => { File.Open(reportFile, FileMode.Open, FileAccess.ReadWrite, FileShare.None).Dispose(); return true; }));
 
                         // the edge is "Up": going off sends nothing
                         eve.Set(20, "0");
                         Thread.Sleep(2500);
                         Assert.Equal(2, smtp.Messages.Count);
-                    }
-                }
-            }
-            finally
-            {
-                if (ownReport)
-                    File.Delete(reportFile);
-            }
-        }
-
-        [Fact]
-        public void EmailSend_attaches_the_report_to_every_mail_and_leaves_the_file_free()
-        {
-            string reportFile = Path.Combine(PlugIn.exeFolder(), "plugins", "Report", "data", "report.xlsx");
-            bool ownReport = !File.Exists(reportFile);
-            if (ownReport)
-            {
-                Directory.CreateDirectory(Path.GetDirectoryName(reportFile));
-                File.WriteAllBytes(reportFile, new byte[] { 0x50, 0x4B, 0x03, 0x04, 1, 2, 3 });
-            }
-            try
-            {
-                using (SmtpSink smtp = new SmtpSink())
-                {
-                    for (int port = new Random().Next(20000, 30000); smtp.Port == 0; port++)
-                        try { smtp.Start(port); } catch (System.Net.Sockets.SocketException) { }
-                    string project = Project(
-                        Param(14, "switch"),
-                        Param(15, "text", new { plugin = "emailAccount", SMTP = "127.0.0.1", Port = smtp.Port.ToString(), Username = "casa", Password = "segreta", ssl = "false" }),
-                        Param(16, "text", Contact("Mario Rossi", "mario@casa.example", "")),
-                        Param(17, "text", Contact("Anna Bianchi", "anna@casa.example", "")),
-                        Param(18, "text", new
-                        {
-                            plugin = "emailMessage", component = "14", edge = "Up", subject = "Report", content = "Report",
-                            info1 = "None", info2 = "None", info3 = "None", info4 = "None", image = "None", report = "report", sendTo = SendTo(16, 17)
-                        }));
-                    using (EveStandIn eve = StartProgram(project, new EmailAccount_Plugin.EmailAccount_Plugin(), new Contact_Plugin.Contact_Plugin(), new EmailSend_Plugin.EmailSend_Plugin()))
-                    {
-                        eve.Set(14, "0");
-                        Thread.Sleep(300);
-                        eve.Set(14, "1");
-                        Assert.Contains("report.xlsx", smtp.WaitFor(m => m.To.Contains("mario@casa.example"), 20000)?.Data);
-                        Assert.Contains("report.xlsx", smtp.WaitFor(m => m.To.Contains("anna@casa.example"), 20000)?.Data);
-                        // the sent mails no longer hold the file
-                        Assert.True(EveStandIn.WaitFor(() => { File.Open(reportFile, FileMode.Open, FileAccess.ReadWrite, FileShare.None).Dispose(); return true; }));
                     }
                 }
             }

@@ -196,20 +196,6 @@ namespace Logic.Tests
                 before = WriteCount(eve);
                 eve.Set(Tunnel, Alexa("kitchen", "strip", "set", "50"));
                 Assert.NotNull(WaitWriteAfter(eve, before, 52, v => v == 0xFF000080u.ToString()));
-            }
-        }
-
-        [Fact]
-        public void Alexa_brightness_of_a_colour_light_is_acknowledged()
-        {
-            string project = Project(
-                Param(54, "color"),
-                Param(55, "text", new { plugin = "ALEXACommand", placement_en = "Kitchen", device_en = "Strip", placement_de = "", device_de = "", component = "54" }));
-            using (EveStandIn eve = StartProgram(project, null, new Alexa_Plugin.Alexa_Plugin()))
-            {
-                Base<Alexa_Plugin.Alexa_Base>("Alexa_Base");
-                int before = WriteCount(eve);
-                eve.Set(Tunnel, Alexa("kitchen", "strip", "set", "50"));
                 Assert.Equal("true", TunnelAnswer(eve, before, "ack"));
             }
         }
@@ -387,14 +373,6 @@ namespace Logic.Tests
             msFingerPrintServer offline = new msFingerPrintServer("127.0.0.1", "x", null, new List<string>());
             DateTime start = DateTime.Now;
             Assert.False(offline.EnrollFinger(5, EmsFingerType.User, 1, 0));
-            Assert.True((DateTime.Now - start).TotalSeconds < 5);
-        }
-
-        [Fact]
-        public void FingerPrint_delete_all_without_a_reader_refuses_at_once()
-        {
-            msFingerPrintServer offline = new msFingerPrintServer("127.0.0.1", "x", null, new List<string>());
-            DateTime start = DateTime.Now;
             Assert.False(offline.DeleteAllFingers());
             Assert.True((DateTime.Now - start).TotalSeconds < 5);
         }

@@ -219,6 +219,29 @@ namespace Logic.Tests
         }
 
         [Fact]
+        public void AreaLightController_presence_in_the_level2_band_lights_L1_and_L2_at_once_and_leaves_the_night_light_off()
+        {
+            string project = Project(
+                Param(30, "text"),      // lux
+                Param(31, "switch"),    // L1
+                Param(32, "switch"),    // L2
+                Param(33, "switch"),    // LNotte1
+                Tagged(34, "switch", "Movement Sensor"),
+                Param(35, "tuner"),     // level1
+                Param(36, "tuner"),     // level2
+                Area(37, new { elenco_componenti = "[{\"UId\":\"34\"}]", level1 = "35", level2 = "36", L1 = "31", L2 = "32", LNotte1 = "33", crepuscolare = "30" }));
+            Action<EveStandIn> levels = e => { e.Set(35, "500"); e.Set(36, "200"); e.Set(30, "100"); };
+            using (EveStandIn eve = StartProgram(project, levels, new PlugIn[] { new AreaLightController_Plugin.AreaLightController_Plugin() }, "AreaLightController"))
+            {
+                Base<AreaLightController_Plugin.AreaLightController_Base>("AreaLightController_Base");
+                ClearWrites(eve);
+                eve.Set(34, "true");
+                Assert.True(EveStandIn.WaitFor(() => eve.Server.GetValue(31) == "1" && eve.Server.GetValue(32) == "1" && eve.Server.GetValue(33) == "0", 1500),
+                    "L1 " + eve.Server.GetValue(31) + " L2 " + eve.Server.GetValue(32) + " LNotte1 " + eve.Server.GetValue(33));
+            }
+        }
+
+        [Fact]
         public void AreaLightController_lights_L1_alone_in_the_level2_band_and_the_return_to_automatic_leaves_it_on()
         {
             string project = Project(

@@ -251,6 +251,29 @@ namespace Logic.Tests
         }
 
         [Fact]
+        public void Chart_year_view_of_a_counter_draws_the_rise_of_each_month_under_the_months()
+        {
+            string project = Project(
+                Param(999999, "text"),
+                Param(98, "text", new { datarecording = "true", incremental = "true" }),
+                ChartParam(39, 98, "Year", "29"),
+                Param(29, "pulse"));
+            using (EveStandIn eve = StartProgram(project, new Recorder_Plugin.Recorder_Plugin(), new Chart_Plugin.Chart_Plugin()))
+            {
+                Base<Chart_Plugin.Chart_Base>("Chart_Base");
+                Recorder_Plugin.Recorder_Base rb = Base<Recorder_Plugin.Recorder_Base>("Recorder_Base");
+                // this year's counter: 100 on 31 October, 130 on 30 November, 150 on 5 December
+                int year = DateTime.Now.Year;
+                foreach (var s in new[] { Tuple.Create(10, 31, 100.0), Tuple.Create(11, 30, 130.0), Tuple.Create(12, 5, 150.0) })
+                    rb.insertQueue.Enqueue(new Recorder.widgetFunction.record { uid = "EVEInfo98", date = new DateTime(year, s.Item1, s.Item2, 20, 0, 0), val_double = s.Item3 });
+                Recorder.widgetFunction recorded = (Recorder.widgetFunction)rb.getWidget("EVEInfo98");
+                Assert.True(EveStandIn.WaitFor(() => recorded.readOneDayFromDate(new DateTime(year, 12, 5), "Sensor").Count == 1));
+                eve.Set(29, "1");
+                Assert.NotNull(eve.WaitWrite(39, v => v.Contains("kWh/anno") && v.Contains("\"NOV\"") && v.Contains("\"steps\": [\"30\"]") && v.Contains("\"steps\": [\"20\"]")));
+            }
+        }
+
+        [Fact]
         public void ChartEnergy_draws_production_immission_and_consumption_with_their_colours()
         {
             string project = Project(

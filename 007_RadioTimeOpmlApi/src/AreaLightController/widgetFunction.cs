@@ -921,8 +921,8 @@ namespace AreaLightController
         }
 
         /// <summary>
-        /// Active sensor: cancels any release delay; recalc then switches the lights for the band.
-        /// Inactive: the delay starts only when no other sensor is still active.
+        /// Active sensor: cancels any release delay and turns all lights on. Inactive: the delay
+        /// starts only when no other sensor is still active.
         /// </summary>
         private void sensoriMovimento_Change(object sender, ComponentChangeEventArgs ca)
         {
@@ -932,6 +932,10 @@ namespace AreaLightController
                 presenzaRilevata = true;
                 delaySensoriInCorso = false;
                 countdownSensoriPresenza.Stop();
+                if (L1 != null) L1.ON();
+                if (L2 != null) L2.ON();
+                if (LNotte1 != null) LNotte1.ON();
+                if (LNotte2 != null) LNotte2.ON();
             }
             else
             {

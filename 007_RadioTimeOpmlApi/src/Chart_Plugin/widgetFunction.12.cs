@@ -52,7 +52,7 @@ namespace Chart_Plugin
                 assi.setMax(chartMax * 1.2);
                 info.setMinMax(chartMin, chartMax * 1.2);
 
-                prepareAxisMonth(assi, 0, (int)chartMax * 1.2, day);
+                prepareAxisYear(assi, 0, (int)chartMax * 1.2);
 
 
                 // The twelve months split the width evenly, each bar starting at i/12 with a width
@@ -69,8 +69,8 @@ namespace Chart_Plugin
                     for (int i = 0; i < 12; i++)
                     {
                         var bar = new GarvoTix.libs.Charts.Bar(gap * i, 0.048, "FF000000");
-                        var item = new GarvoTix.libs.Charts.BarItem(data[i].value, colorData);
-                        pos += data[i].value;
+                        var item = new GarvoTix.libs.Charts.BarItem(data[i].diff, colorData);
+                        pos += data[i].diff;
                         bar.Add(item);
                         ((GarvoTix.libs.Charts.BarChart)chart).Add(bar);
                     }

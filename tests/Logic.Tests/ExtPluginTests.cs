@@ -285,20 +285,32 @@ namespace Logic.Tests
             }
         }
 
+        /// <summary>
+        /// Irrigation on a project whose 13 is its widget (garden model, cycle counter 12): the
+        /// model is in before the components are reported ready, and the widget is built.
+        /// </summary>
+        static EveStandIn StartIrrigation(string project, string garden)
+        {
+            EveStandIn eve = StartProgram(project, "irrigation", new Irrigation_Plugin.Irrigation_Plugin(), e =>
+            {
+                e.Set(13, garden);
+                e.Set(12, "1");
+                Assert.True(EveStandIn.WaitFor(() => e.Parameter(13).getValueAsString() == garden));
+            });
+            bool built = EveStandIn.WaitFor(() => ((Irrigation_Plugin.Irrigation_Base)Base("Irrigation_Base")).widgets.Count == 1);
+            if (!built) eve.Dispose();
+            Assert.True(built, "no widget");
+            return eve;
+        }
+
         [Fact]
         public void Irrigation_widget_waters_each_zone_of_the_garden_model_for_its_time()
         {
             string garden = "[{\"zoneSelected\":\"0\",\"maskDays\":\"127\",\"enabled\":\"True\",\"duration\":\"00:00:01\"}]";
             string project = Project(Param(1, "switch"), Param(2, "switch"), Param(12, "tuner"),
                 Param(13, "info-text", new { plugin = "Irrigation", linkedcomponents = "[{\"UId\":\"1\"}]", startIrrigation = "2", rainsensor = "None", dischargevalue = "None", dischargeTime = "0", cyclecounter = "12" }));
-            using (EveStandIn eve = StartProgram(project, "irrigation", new Irrigation_Plugin.Irrigation_Plugin(), e =>
+            using (EveStandIn eve = StartIrrigation(project, garden))
             {
-                e.Set(13, garden);
-                e.Set(12, "1");
-                Assert.True(EveStandIn.WaitFor(() => e.Parameter(13).getValueAsString() == garden));
-            }))
-            {
-                Assert.True(EveStandIn.WaitFor(() => ((Irrigation_Plugin.Irrigation_Base)Base("Irrigation_Base")).widgets.Count == 1), "no widget");
                 eve.Set(2, "on");
                 Assert.NotNull(eve.WaitWrite(1, v => v == "1"));
                 Assert.NotNull(eve.WaitWrite(1, v => v == "0"));
@@ -312,14 +324,8 @@ namespace Logic.Tests
             string garden = "[{\"zoneSelected\":\"0\",\"maskDays\":\"127\",\"enabled\":\"True\",\"duration\":\"00:10:00\"}]";
             string project = Project(Param(1, "switch"), Param(2, "switch"), Param(3, "switch"), Param(12, "tuner"),
                 Param(13, "info-text", new { plugin = "Irrigation", linkedcomponents = "[{\"UId\":\"1\"}]", startIrrigation = "2", rainsensor = "None", dischargevalue = "3", dischargeTime = "1", cyclecounter = "12" }));
-            using (EveStandIn eve = StartProgram(project, "irrigation", new Irrigation_Plugin.Irrigation_Plugin(), e =>
+            using (EveStandIn eve = StartIrrigation(project, garden))
             {
-                e.Set(13, garden);
-                e.Set(12, "1");
-                Assert.True(EveStandIn.WaitFor(() => e.Parameter(13).getValueAsString() == garden));
-            }))
-            {
-                Assert.True(EveStandIn.WaitFor(() => ((Irrigation_Plugin.Irrigation_Base)Base("Irrigation_Base")).widgets.Count == 1), "no widget");
                 eve.Set(2, "on");
                 Assert.NotNull(eve.WaitWrite(1, v => v == "1"));
                 // the valve writes start off; its echo stops the cycle and closes the zone

@@ -54,6 +54,9 @@ namespace ChromoTherapy_Plugin
 
         private PluginConfig pluginConfig;
 
+        // Lights that currently have a sequence thread driving them.
+        private readonly HashSet<Component> runningLights = new HashSet<Component>();
+
         public override void setComponentInitVar()
         {
             base.setComponentInitVar();
@@ -145,6 +148,7 @@ namespace ChromoTherapy_Plugin
             // to disabled.
             if (c.uid == "ColorSequencerPluginOnOff")
             {
+                string previousStatus = pluginConfig.pluginStatus;
                 if (c.value.ToString().ToLower() == "true")
                 {
                     pluginConfig.pluginStatus = "enabled";
@@ -154,7 +158,9 @@ namespace ChromoTherapy_Plugin
                 {
                     pluginConfig.pluginStatus = "disabled";
                 }
-                updateInfo(JsonConvert.SerializeObject(pluginConfig));
+                string newConfig = JsonConvert.SerializeObject(pluginConfig);
+                pluginConfig.pluginStatus = previousStatus;
+                updateInfo(newConfig);
             }
             else
             {
@@ -243,11 +249,31 @@ namespace ChromoTherapy_Plugin
                                         Component destinationComponent = PlugIn.globalComponentList.searchUID(comp.uid);
                                         if (destinationComponent == null)
                                             continue;
+                                        lock (runningLights)
+                                        {
+                                            if (!runningLights.Add(destinationComponent))
+                                                continue;
+                                        }
                                         // Each light gets its own thread, so the lights step in
                                         // parallel and the change handler is not held up by
                                         // Thread.Sleep. destinationComponent is declared inside
                                         // the loop, so each lambda captures its own light.
-                                        Thread tdm = new Thread(() => startColorSequence(config.starters, destinationComponent, config.colors));
+                                        Thread tdm = new Thread(() =>
+                                        {
+                                            try
+                                            {
+                                                startColorSequence(config.starters, destinationComponent, config.colors);
+                                            }
+                                            catch (Exception ex)
+                                            {
+                                                EVEdebug("Color sequence ended: " + ex.Message);
+                                            }
+                                            finally
+                                            {
+                                                lock (runningLights)
+                                                    runningLights.Remove(destinationComponent);
+                                            }
+                                        });
                                         tdm.Start();
                                     }
                                 }

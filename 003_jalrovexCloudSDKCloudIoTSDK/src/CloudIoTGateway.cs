@@ -7,6 +7,7 @@ using MQTTnet.Protocol;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 
 namespace jalrovex.Cloud.SDK.CloudIoTSDK
@@ -904,15 +905,15 @@ namespace jalrovex.Cloud.SDK.CloudIoTSDK
 											type = CloudIoTTraitType.TemperatureControl;
 											gateSettings.Add("eveBind", trait["eveBind"].ToString());
 											float temperatureMin, temperatureMax;
-											if (trait.ContainsKey("temperatureMin") && trait.ContainsKey("temperatureMax") && Single.TryParse(trait["temperatureMin"].ToString(), out temperatureMin) && Single.TryParse(trait["temperatureMax"].ToString(), out temperatureMax))
+											if (trait.ContainsKey("temperatureMin") && trait.ContainsKey("temperatureMax") && Single.TryParse(Convert.ToString((trait["temperatureMin"] as JValue)?.Value, CultureInfo.InvariantCulture), NumberStyles.Float, CultureInfo.InvariantCulture, out temperatureMin) && Single.TryParse(Convert.ToString((trait["temperatureMax"] as JValue)?.Value, CultureInfo.InvariantCulture), NumberStyles.Float, CultureInfo.InvariantCulture, out temperatureMax))
 											{
-												// The floats are formatted with the current culture,
-												// so a comma decimal separator would produce invalid
-												// JSON.
-												res.Attributes.Add(new CloudIoTDeviceAttribute() { Name = "temperatureRange", Value = "{\"minThresholdCelsius\":" + temperatureMin.ToString() + ",\"maxThresholdCelsius\":" + temperatureMax.ToString() + "}" });
+												// The floats are formatted with the invariant culture,
+												// so the decimal separator is always a dot, as JSON
+												// requires.
+												res.Attributes.Add(new CloudIoTDeviceAttribute() { Name = "temperatureRange", Value = "{\"minThresholdCelsius\":" + temperatureMin.ToString(CultureInfo.InvariantCulture) + ",\"maxThresholdCelsius\":" + temperatureMax.ToString(CultureInfo.InvariantCulture) + "}" });
 											}
 											float incrementStep;
-											if (trait.ContainsKey("incrementStep") && Single.TryParse(trait["incrementStep"].ToString(), out incrementStep))
+											if (trait.ContainsKey("incrementStep") && Single.TryParse(Convert.ToString((trait["incrementStep"] as JValue)?.Value, CultureInfo.InvariantCulture), NumberStyles.Float, CultureInfo.InvariantCulture, out incrementStep))
 											{
 												res.Attributes.Add(new CloudIoTDeviceAttribute() { Name = "temperatureStepCelsius", Value = incrementStep });
 											}

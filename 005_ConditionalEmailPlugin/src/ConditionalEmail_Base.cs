@@ -69,7 +69,7 @@ namespace ConditionalEmail_Plugin
                 {
                     pluginConfig.pluginStatus = "disabled";
                 }
-                updateInfo(JsonConvert.SerializeObject(pluginConfig));
+                PlugIn.savePluginConfig(configFileFolder, JsonConvert.SerializeObject(pluginConfig));
             }
             
             if (c.value != null && pluginConfig != null && pluginConfig.pluginStatus.ToLower() != "disabled")

@@ -671,8 +671,7 @@ namespace EVE.Components.EVE
                             string _parameter = (string)o["id"];
                             string _ready = (string)o["ready"];
                             // Only "1" counts as ready. Any other value removes the id from the
-                            // pending list, but the completion check runs only in the default
-                            // branch, so removing the last id here does not fire
+                            // pending list, and removing the last id here also fires
                             // OnComponentsDataReady.
                             if (_ready == "1")
                             {
@@ -684,6 +683,12 @@ namespace EVE.Components.EVE
                                 if (infoArrived.Contains(_parameter.ToString()))
                                 {
                                     infoArrived.Remove(_parameter.ToString());
+                                    if (infoArrived.Count == 0)
+                                    {
+                                        parametersAlreadyReceived = true;
+                                        Console.WriteLine("-------------->All components arrived XXXX");
+                                        eveBase.OnComponentsDataReady();
+                                    }
                                 }
                             }
                         }
@@ -709,7 +714,8 @@ namespace EVE.Components.EVE
 
 
                     // Each listed id is recorded as pending before it is queried. Completion is
-                    // declared when the last pending id gets a Response in the default branch.
+                    // declared when the last pending id gets a Response in the default branch or is
+                    // reported not ready.
                     uint[] ParamID = iFrame.GetDataAsUInt32Array();
 
                     for (int paramIndex = 0; paramIndex < ParamID.Length; paramIndex++)

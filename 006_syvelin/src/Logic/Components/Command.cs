@@ -27,6 +27,8 @@ namespace Logic.Components
             System.Diagnostics.Process process = new System.Diagnostics.Process();
             System.Diagnostics.ProcessStartInfo startInfo = new System.Diagnostics.ProcessStartInfo();
             startInfo.WindowStyle = System.Diagnostics.ProcessWindowStyle.Hidden;
+            if (command == null)
+                return;
             int index = command.IndexOf(" ");
             if (index < 0)
             {
@@ -50,7 +52,7 @@ namespace Logic.Components
                 XmlDocument XMLdoc = new XmlDocument();
                 try
                 {
-                    XMLdoc.LoadXml(string.Format(newInfo));
+                    XMLdoc.LoadXml(newInfo);
 
 
                     foreach (XmlElement node in XMLdoc.ChildNodes)

@@ -262,7 +262,7 @@ namespace Logic.Components.EVE
             XmlDocument xmlConfig = new XmlDocument();
             if (x != "" && x != "null")
             {
-                xmlConfig.LoadXml(String.Format(x));
+                xmlConfig.LoadXml(x);
                 foreach (XmlElement mynode in xmlConfig.ChildNodes)//Devono essercene solo 1 sicuramente, comunque
                 {
                     networkIp = mynode.GetAttribute("ip");

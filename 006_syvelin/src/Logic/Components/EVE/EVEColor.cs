@@ -58,6 +58,8 @@ namespace Logic.Components.EVE
                 {
                 if (Convert.ToBoolean(newValue))
                 {
+                    if (oldColor == null)
+                        return;
                     newValue = oldColor;
                 }
                 else
@@ -68,11 +70,12 @@ namespace Logic.Components.EVE
             }
                 if (this.inibited)
                     return;
-                if (this._value == null)
+                bool firstValue = this._value == null;
+                if (firstValue)
                 {
                     this.value = newValue.ToString().ToUpper();
                 }
-                if ((newValue.ToString().ToUpper() != value.ToString()) | physical || sendIfEqual)
+                if ((newValue.ToString().ToUpper() != value.ToString()) | physical || sendIfEqual || firstValue)
                 {
                     value = newValue;
                     EVEBase.oEve.eve.SendParameterValueAsUint((uint)parameterID, Convert.ToUInt32(value), physical);
@@ -85,11 +88,12 @@ namespace Logic.Components.EVE
         {
             if (this.inibited)
                 return;
-            if (this._value == null)
+            bool firstValue = this._value == null;
+            if (firstValue)
             {
                 this.value = newValue.ToString().ToUpper();
             }
-            if (newValue.ToString().ToUpper() != value.ToString() || sendIfEqual)
+            if (newValue.ToString().ToUpper() != value.ToString() || sendIfEqual || firstValue)
             {
                 value = newValue;
                 EVEBase.oEve.eve.SendParameterValueAsUint((uint)parameterID, Convert.ToUInt32(value), false);

@@ -80,14 +80,15 @@ namespace Logic.Components.EVE
         {
             if (inibited)
                 return;
-            if (_value == null)
+            bool firstValue = _value == null;
+            if (firstValue)
             {
                 value = newValue.ToString().ToUpper();
             }
 
             // Compares upper-cased text with the stored value, so "50" against a stored 50 counts
-            // as equal and nothing is sent unless sendIfEqual is set.
-            if (newValue.ToString().ToUpper() != value.ToString() || sendIfEqual)
+            // as equal and nothing is sent unless sendIfEqual is set or no value was stored yet.
+            if (newValue.ToString().ToUpper() != value.ToString() || sendIfEqual || firstValue)
             {
                 value = newValue;
                 EVEBase.oEve.eve.SendParameterValueAsByte((uint)parameterID, Convert.ToByte(value), false);

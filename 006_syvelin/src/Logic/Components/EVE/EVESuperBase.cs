@@ -185,7 +185,7 @@ namespace Logic.Components.EVE
                     List<Component> subs = c.subComponents.toList();
                     foreach (Component s in subs)
                     {
-                        if (s.GetType().IsAssignableFrom(testType.GetType()))
+                        if (testType.GetType().IsAssignableFrom(s.GetType()))
                         {
                             if (s.EVE_ID == id)
                             {

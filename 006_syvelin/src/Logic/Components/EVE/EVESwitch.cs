@@ -230,14 +230,26 @@ namespace Logic.Components.EVE
         /// </summary>
         void timerToOn_Elapsed(object sender, ElapsedEventArgs e)
         {
-            updateValue("TRUE", false);
+            applyDelayedValue(timerToOn, "TRUE");
 
         }
 
         void timerToOff_Elapsed(object sender, ElapsedEventArgs e)
         {
-            updateValue("FALSE", false);
+            applyDelayedValue(timerToOff, "FALSE");
 
+        }
+
+        private void applyDelayedValue(System.Timers.Timer timer, string newValue)
+        {
+            timer.Stop();
+            if (inibited == true) return;
+            if (newValue != this.value.ToString() || sendIfEqual == true)
+            {
+                this.value = newValue;
+                if (newValue == "TRUE") EVEBase.oEve.eve.SendParameterValueAsByte((uint)parameterID, 1, false);
+                else EVEBase.oEve.eve.SendParameterValueAsByte((uint)parameterID, 0, false);
+            }
         }
         #endregion Hysteresis process methods
             public override void ON()
@@ -414,12 +426,11 @@ namespace Logic.Components.EVE
             else updateValue(newValue, false);
         }
         /// <summary>
-        /// When a delay is set, the timers are armed and the code below still applies the value at
-        /// once, so both paths run.
+        /// When a delay is set for the requested edge, the timer is armed and the value is applied
+        /// when it ends.
         /// </summary>
         public override void updateValue(object newValue, bool physical)
         {
-            if (hysteresisTimeToOn != 0 || hysteresisTimeToOff != 0) updateValueWithTimeHysteresis(newValue, physical);
             if (inibited == true) return;
             if (validateChangeCheck(this, ref newValue) == false) return;
             if (this._value == null)
@@ -432,6 +443,15 @@ namespace Logic.Components.EVE
             if (newValue.ToString() == "0") newValue = "FALSE";
             if (newValue.ToString().ToUpper() == "ON") newValue = "TRUE";
             if (newValue.ToString().ToUpper() == "OFF") newValue = "FALSE";
+            if ((hysteresisTimeToOn != 0 || hysteresisTimeToOff != 0) && (this.value.ToString() == "TRUE" || this.value.ToString() == "FALSE"))
+            {
+                if (newValue.ToString().ToUpper() == "TRUE") timerToOff.Stop(); else timerToOn.Stop();
+                if (newValue.ToString().ToUpper() != this.value.ToString() && (newValue.ToString().ToUpper() == "TRUE" ? hysteresisTimeToOn : hysteresisTimeToOff) != 0)
+                {
+                    updateValueWithTimeHysteresis(newValue, physical);
+                    return;
+                }
+            }
             if ((physical == true || (newValue.ToString().ToUpper() != this.value.ToString())) || sendIfEqual == true)
             {
                 this.value = newValue.ToString().ToUpper();

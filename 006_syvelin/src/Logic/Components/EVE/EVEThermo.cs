@@ -29,8 +29,8 @@ namespace Logic.Components.EVE
 
         public override void sendPhysicalFeedback()
         {
-            // Explicit cast, so this throws when the value is held as a string or a double.
-            float dataToSend = (float)this.value;
+            // Converted from whatever type the value is held as (string, int or double).
+            float dataToSend = Convert.ToSingle(this.value, System.Globalization.CultureInfo.InvariantCulture);
 
             EVEBase.oEve.eve.SendParameterValueAsFloat((uint)parameterID, dataToSend, true);
         }
@@ -69,13 +69,14 @@ namespace Logic.Components.EVE
         public override void updateValue(object newVal, bool physical)
         {
             if (inibited == true) return;
-            if (this._value == null)
+            bool firstValue = this._value == null;
+            if (firstValue)
             {
                 value = newVal.ToString().ToUpper();
             }
-            // Only a change that still shows at one decimal is sent unless the change is physical:
-            // for example 21.04 after 21.0 gives "21.0" both times, so nothing is sent.
-            if ((((newVal.ToString().ToUpper() != this.value.ToString()) || sendIfEqual == true) || physical == true))
+            // Only a change that still shows at one decimal is sent unless the change is physical or
+            // no value was stored yet: for example 21.04 after 21.0 gives "21.0" both times.
+            if ((((newVal.ToString().ToUpper() != this.value.ToString()) || sendIfEqual == true) || physical == true || firstValue))
             {
              
                 // Replaces the thread culture with one that uses '.' as the decimal separator, so
@@ -94,7 +95,7 @@ namespace Logic.Components.EVE
                 string newValNoDecimals = newValNoDecimals_dbl.ToString("F1");
                 string oldValNoDecimals = (Convert.ToDouble(this.value.ToString())).ToString("F1");
 
-                if ((newValNoDecimals != oldValNoDecimals) || physical == true)
+                if ((newValNoDecimals != oldValNoDecimals) || physical == true || firstValue)
                 {
                     value = newVal;
                     

@@ -72,7 +72,7 @@ namespace Logic.Components.EVE
         {
             float val = o.GetAsFloat();            
             int cVal = Convert.ToInt32(val);
-            if (cVal != (int)value)
+            if (_value == null || cVal != Convert.ToInt32(value))
             {
                 this.value = cVal;
                 outputs[0].setValue(value);
@@ -252,7 +252,7 @@ namespace Logic.Components.EVE
         {
             //so che è on/off..
             Byte var = (Byte)o.GetAsChar();
-            value = var;
+            value = var == 0 ? "FALSE" : "TRUE";
             this.content = value.ToString();
             outputs[0].setValue(value);
             return 1;

@@ -31,6 +31,7 @@ namespace Logic.Components
 
         private System.Timers.Timer everySecond = new System.Timers.Timer();
         private List<sequenceOfTime> sequences = new List<sequenceOfTime>();
+        private DateTime lastTick;
 
         public override string execute(string info = null)
         {
@@ -67,6 +68,8 @@ namespace Logic.Components
 
             dt = DateTime.Now;
             dt = dt.AddMilliseconds(-dt.Millisecond);
+            int gap = (lastTick == default(DateTime)) ? 1 : Convert.ToInt32((dt - lastTick).TotalSeconds);
+            lastTick = dt;
 
             int i = 0;
 
@@ -79,7 +82,7 @@ namespace Logic.Components
 
                         DateTime NoFracDT = item.timeValue;
                         int diff = Convert.ToInt32((dt - NoFracDT).TotalSeconds);
-                        if (diff == 0)
+                        if (diff >= 0 && diff < gap)
                         { 
                             GarvoTix.Connector con1 = searchOutputByName(item.dest);
                             if (con1 != null)
@@ -102,6 +105,7 @@ namespace Logic.Components
         public override int start()
         {
             Console.WriteLine("MultiTimer Start");
+            lastTick = default(DateTime);
             everySecond.Start();
             return 0;
 
@@ -138,7 +142,7 @@ namespace Logic.Components
                         string[] msglist = System.Text.RegularExpressions.Regex.Split(newVal, "\r");
 
                         int l = 0;
-                        while (msglist[l].ToUpper().Substring(0, 1) != "M")
+                        while (l < msglist.Length && (msglist[l].Length == 0 || msglist[l].ToUpper().Substring(0, 1) != "M"))
                         {
                             string entryLine = msglist[l];
                             string[] entryItem = System.Text.RegularExpressions.Regex.Split(entryLine, " ");

@@ -31,7 +31,7 @@ namespace Logic.Components
             XmlDocument XMLdoc = new XmlDocument();
             try
             {
-                XMLdoc.LoadXml(string.Format(info));
+                XMLdoc.LoadXml(info);
                 foreach (XmlElement node in XMLdoc.ChildNodes)
                 {
                     string evName = node.GetAttribute("event");

@@ -126,7 +126,7 @@ namespace Logic.Components
 
         public override void updateValue(object newValue, GarvoTix.Component comp, bool physical, long msDelay = 0, long msStayTime = 0, Boolean? valueAfterStayTime = null)
         {
-            this.value = Convert.ToInt32(newValue);
+            this.value = Convert.ToSingle(newValue);
             outputs[0].setValue(value);
         }
 

@@ -18,7 +18,7 @@ namespace Logic.Components
             using (WebClient client = new WebClient())
             {
                 //Get items from website
-                string returnedString = client.DownloadString("http://www.earthtools.org/sun/40.71417/11.00639/" + System.DateTime.Now.Day.ToString() + "/" + System.DateTime.Now.Month.ToString() + "/+1/0");
+                string returnedString = client.DownloadString("http://www.earthtools.org/sun/40.71417/11.00639/" + System.DateTime.Now.Day.ToString() + "/" + System.DateTime.Now.Month.ToString() + "/+1/" + (System.DateTime.Now.IsDaylightSavingTime() ? "1" : "0"));
 
                 XmlDocument doc = new XmlDocument();
                 doc.LoadXml(returnedString);

@@ -451,6 +451,14 @@ namespace syvelin.Eden
                     Console.WriteLine(e);
                 }
             }
+            catch (syvelinException exc)
+            {
+                if (exc.errorNumber != EError.NoError) Console.WriteLine(exc);
+            }
+            catch (Exception e)
+            {
+                Console.WriteLine(e);
+            }
             finally
             {
                 // Runs on every path, including the early exits, so expired frames gathered before

@@ -58,6 +58,7 @@ namespace syvelin.Eden
         private IPAddress m_multicastaddressclient = null;
         private IPAddress m_multicastaddressserver = null;
         private IPEndPoint m_remoteep = null;
+        private IAsyncResult m_pendingReceive = null;
 
         private Thread m_threadSend = null;
         private Thread m_threadReceive = null;
@@ -239,6 +240,7 @@ namespace syvelin.Eden
                 m_multicastaddressclient = null;
                 m_multicastaddressserver = null;
                 m_remoteep = null;
+                m_pendingReceive = null;
                 m_threadSend = null;
                 m_threadReceive = null;
                 m_exitSend = null;
@@ -272,11 +274,13 @@ namespace syvelin.Eden
             try
             {
                 // Waits at most msSearchTime for one datagram. If nothing arrives in time, the
-                // pending receive is left as it is and the loop tries again.
-                IAsyncResult ar = m_server.BeginReceive(null, null);
+                // pending receive is kept and waited on again by the next loop.
+                IAsyncResult ar = m_pendingReceive ?? m_server.BeginReceive(null, null);
+                m_pendingReceive = ar;
                 ar.AsyncWaitHandle.WaitOne(m_msSearchTime);
                 if (ar.IsCompleted == true)
                 {
+                    m_pendingReceive = null;
                     // EndReceive overwrites m_localep with the sender's endpoint, and that becomes
                     // the reported address.
                     byte[] data = m_server.EndReceive(ar, ref m_localep);

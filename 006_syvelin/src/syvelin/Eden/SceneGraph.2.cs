@@ -716,30 +716,30 @@ namespace syvelin.Eden
                     }
                     if (m_jsonCurrentUser.ContainsKey("mapmainmenutextvisible"))
                     {
-                        m_scene.isMapMainMenuTextVisible = Boolean.Parse(syvelinJson.GetValueAsString(m_jsonCurrentUser["mainmenutextvisible"]));
+                        m_scene.isMapMainMenuTextVisible = Boolean.Parse(syvelinJson.GetValueAsString(m_jsonCurrentUser["mapmainmenutextvisible"]));
                     }
                     if (m_jsonCurrentUser.ContainsKey("mapsubmenutextvisible"))
                     {
-                        m_scene.isMapSubMenuTextVisible = Boolean.Parse(syvelinJson.GetValueAsString(m_jsonCurrentUser["submenutextvisible"]));
+                        m_scene.isMapSubMenuTextVisible = Boolean.Parse(syvelinJson.GetValueAsString(m_jsonCurrentUser["mapsubmenutextvisible"]));
                     }
                     if (m_jsonCurrentUser.ContainsKey("mapbarmenutextvisible"))
                     {
-                        m_scene.isMapBarMenuTextVisible = Boolean.Parse(syvelinJson.GetValueAsString(m_jsonCurrentUser["barmenutextvisible"]));
+                        m_scene.isMapBarMenuTextVisible = Boolean.Parse(syvelinJson.GetValueAsString(m_jsonCurrentUser["mapbarmenutextvisible"]));
                     }
                 }
                 else
                 {
                     if (m_jsonCurrentUser.ContainsKey("classicmainmenutextvisible"))
                     {
-                        m_scene.isClassicMainMenuTextVisible = Boolean.Parse(syvelinJson.GetValueAsString(m_jsonCurrentUser["mainmenutextvisible"]));
+                        m_scene.isClassicMainMenuTextVisible = Boolean.Parse(syvelinJson.GetValueAsString(m_jsonCurrentUser["classicmainmenutextvisible"]));
                     }
                     if (m_jsonCurrentUser.ContainsKey("classicsubmenutextvisible"))
                     {
-                        m_scene.isClassicSubMenuTextVisible = Boolean.Parse(syvelinJson.GetValueAsString(m_jsonCurrentUser["submenutextvisible"]));
+                        m_scene.isClassicSubMenuTextVisible = Boolean.Parse(syvelinJson.GetValueAsString(m_jsonCurrentUser["classicsubmenutextvisible"]));
                     }
                     if (m_jsonCurrentUser.ContainsKey("classicbarmenutextvisible"))
                     {
-                        m_scene.isClassicBarMenuTextVisible = Boolean.Parse(syvelinJson.GetValueAsString(m_jsonCurrentUser["barmenutextvisible"]));
+                        m_scene.isClassicBarMenuTextVisible = Boolean.Parse(syvelinJson.GetValueAsString(m_jsonCurrentUser["classicbarmenutextvisible"]));
                     }
                 }
 

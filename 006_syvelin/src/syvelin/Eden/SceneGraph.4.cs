@@ -794,7 +794,7 @@ namespace syvelin.Eden
 			{
 				bool isEqual = false;
 				string value = strCompare.ToLower();
-				isEqual = m_value == value;
+				isEqual = string.Equals(m_value, value, StringComparison.OrdinalIgnoreCase);
 				return isEqual;
 			}
 			public string value { get { return m_value; } }

@@ -120,10 +120,9 @@ namespace syvelin.Eden
 					step		= source.step;			
 					digits		= source.digits;
 					suffix		= source.suffix;
-					// Assigns the list by reference, so the copy and the source share one ranges
-					// list. The Tuner and Thermostat copies below clone their TextFormat entries
-					// instead.
-					ranges		= source.ranges;
+					// Copies the list, so the copy and the source each own their ranges list. The
+					// Tuner and Thermostat copies below clone their TextFormat entries too.
+					ranges		= new List<float>(source.ranges);
 					
 					// Routed through SetValue, not assigned, so observers are notified and an
 					// active recording captures the value. Because Clone calls Init first, any
@@ -529,9 +528,9 @@ namespace syvelin.Eden
 					step			= source.step;			
 					
 					m_mode			= source.mode;
-					// The schedule array is taken by reference here, so both nodes share the same
-					// 168-entry array.
-					m_temperatures	= source.temperatures;					
+					// A fresh 168-entry array is allocated here, and SetValue below copies the
+					// source schedule into it.
+					m_temperatures	= new float[m_temperatures.Length];
 					
 					SetValue(source.temperatures);
 					SetValue(source.mode);

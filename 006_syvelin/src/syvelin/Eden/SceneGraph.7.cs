@@ -674,11 +674,11 @@ namespace syvelin.Eden
 				return m_power_value;
 			}
 	        /// <summary>
-	        /// Reads the intensity slider only when the cached value is exactly 0. Any other cached
-	        /// value, including the initial float.MinValue, is returned as it is.
+	        /// Reads the intensity slider only when the cached value is exactly 0 or still the
+	        /// initial float.MinValue. Any other cached value is returned as it is.
 	        /// </summary>
 	        public float GetIntensityValue() {
-				if (m_intensity_value == 0 && intensity != null)
+				if ((m_intensity_value == 0 || m_intensity_value == float.MinValue) && intensity != null)
 					m_intensity_value = intensity.value;
 				return m_intensity_value;
 			}
@@ -743,11 +743,10 @@ namespace syvelin.Eden
 		    }
 			
 		    /// <summary>
-		    /// Only the argument is lowercased. A stored value containing uppercase letters never
-		    /// matches.
+		    /// The value and the argument are compared ignoring case.
 		    /// </summary>
 		    public override bool HasValueEqualTo(string strCompare) {
-				return m_value == strCompare.ToLower();
+				return string.Equals(m_value, strCompare, StringComparison.OrdinalIgnoreCase);
 			}
 			
 			public override void SetValue(IFrame frame)
@@ -859,11 +858,10 @@ namespace syvelin.Eden
 		    }
 			
 		    /// <summary>
-		    /// Only the argument is lowercased. A stored value containing uppercase letters never
-		    /// matches.
+		    /// The value and the argument are compared ignoring case.
 		    /// </summary>
 		    public override bool HasValueEqualTo(string strCompare) {
-				return m_value == strCompare.ToLower();
+				return string.Equals(m_value, strCompare, StringComparison.OrdinalIgnoreCase);
 			}
 			
 			/// <summary>

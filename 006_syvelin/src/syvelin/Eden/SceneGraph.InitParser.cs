@@ -441,9 +441,9 @@ namespace syvelin.Eden {
                       // byte.Parse rejects values above 255 or below 0 with an exception.
                       textFormat.decimals = byte.Parse(syvelinJson.GetValueAsString(nodeTextFormat["decimals"]));
                       textFormat.digits = byte.Parse(syvelinJson.GetValueAsString(nodeTextFormat["digits"]));
-                      // div is parsed with the current culture, so a "." decimal separator may
-                      // fail or misread on some locales.
-                      textFormat.divisor = double.Parse(syvelinJson.GetValueAsString(nodeTextFormat["div"]));
+                      // div is parsed with the invariant culture, so a "." decimal separator
+                      // reads the same on any locale.
+                      textFormat.divisor = double.Parse(syvelinJson.GetValueAsString(nodeTextFormat["div"]), System.Globalization.CultureInfo.InvariantCulture);
                       textFormat.suffix = syvelinJson.GetValueAsString(nodeTextFormat["suffix"]);
                       if (l != null) {
                         l.TextFormat.Add(textFormat);
@@ -580,7 +580,7 @@ namespace syvelin.Eden {
                       TextFormat textFormat = new TextFormat();
                       textFormat.decimals = byte.Parse(syvelinJson.GetValueAsString(nodeTextFormat["decimals"]));
                       textFormat.digits = byte.Parse(syvelinJson.GetValueAsString(nodeTextFormat["digits"]));
-                      textFormat.divisor = double.Parse(syvelinJson.GetValueAsString(nodeTextFormat["div"]));
+                      textFormat.divisor = double.Parse(syvelinJson.GetValueAsString(nodeTextFormat["div"]), System.Globalization.CultureInfo.InvariantCulture);
                       textFormat.suffix = syvelinJson.GetValueAsString(nodeTextFormat["suffix"]);
                       t.TextFormat.Add(textFormat);
                     }
@@ -619,7 +619,7 @@ namespace syvelin.Eden {
                       TextFormat textFormat = new TextFormat();
                       textFormat.decimals = byte.Parse(syvelinJson.GetValueAsString(nodeTextFormat["decimals"]));
                       textFormat.digits = byte.Parse(syvelinJson.GetValueAsString(nodeTextFormat["digits"]));
-                      textFormat.divisor = double.Parse(syvelinJson.GetValueAsString(nodeTextFormat["div"]));
+                      textFormat.divisor = double.Parse(syvelinJson.GetValueAsString(nodeTextFormat["div"]), System.Globalization.CultureInfo.InvariantCulture);
                       textFormat.suffix = syvelinJson.GetValueAsString(nodeTextFormat["suffix"]);
                       t.TextFormat.Add(textFormat);
                     }

@@ -93,7 +93,7 @@ namespace syvelin.Eden
                             break;
                     }
                 }
-                bool isNewVersion = (m_serverV0 >= 3 && m_serverV1 >= 2);
+                bool isNewVersion = (m_serverV0 > 3 || (m_serverV0 == 3 && m_serverV1 >= 2));
                 Destroy ();
                 m_dbPath = dbPath;
                 m_jsonRoot = syvelinJson.Parse (syvelin.Storage.Data.Eden.LoadProject (m_dbPath));
@@ -578,6 +578,7 @@ namespace syvelin.Eden
             catch (Exception e)
             {
                 Console.WriteLine(e);
+                throw;
             }
         }
 

@@ -131,9 +131,8 @@ namespace syvelin.Eden
                     strRecord += ",";
                 }
             }
-            // The play mode is appended as an extra array element after the records. With no
-            // records this produces a leading comma.
-            strRecord += ",{\"playMode\":\"" + ((int)m_playMode).ToString() + "\"}";
+            // The play mode is appended as an extra array element after the records.
+            strRecord += (m_records.Count > 0 ? "," : "") + "{\"playMode\":\"" + ((int)m_playMode).ToString() + "\"}";
             strRecord += "]}";
             return strRecord;
         }
@@ -153,7 +152,7 @@ namespace syvelin.Eden
                     strRecord += ",";
                 }
             }
-            strRecord += ",{\"playMode\":\"" + ((int)m_playMode).ToString() + "\"}";
+            strRecord += (m_records.Count > 0 ? "," : "") + "{\"playMode\":\"" + ((int)m_playMode).ToString() + "\"}";
             strRecord += "]}";
             return strRecord;
         }

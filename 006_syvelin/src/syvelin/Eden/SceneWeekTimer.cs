@@ -92,7 +92,7 @@ namespace syvelin.Eden
             {
                 // Packs time and mask into one field, e.g. 7:05:00 with mask 0x1F gives
                 // "0705001F". This is the same layout the JSON builders parse back.
-                string strTimer = "{\"time\":\"" + hour.ToString("D2") + minutes.ToString("D2") + seconds.ToString("D2") + daysMask.ToString("X2") + "\",\"value\":\"" + value + "\",\"mode\":\"" + mode.ToString("X") + "\"}";
+                string strTimer = "{\"time\":\"" + hour.ToString("D2") + minutes.ToString("D2") + seconds.ToString("D2") + daysMask.ToString("X2") + "\",\"value\":\"" + value + "\",\"mode\":\"" + mode.ToString() + "\"}";
                 return strTimer;
             }
         }
@@ -387,7 +387,7 @@ namespace syvelin.Eden
             string strTimers = "{\"tid\":\"" + m_tid.ToString() + "\",\"name\":\"" + m_name + "\",\"enable\":\"" + (m_bEnable ? 1 : 0).ToString() + "\",\"pid\":\"" + m_pid.ToString() + "\",\"events\":[";
             int index = 0;
             // A comma follows each event except the very last event of the last key. If the last
-            // key's list is empty, the output ends with a trailing comma.
+            // key's list is empty, the trailing comma is trimmed before the array closes.
             foreach (var memberPair in m_events)
             {
                 List<Event> events = memberPair.Value;
@@ -417,6 +417,10 @@ namespace syvelin.Eden
                         strTimers += evt + ",";
                     }
                 }
+            }
+            if (strTimers.EndsWith(","))
+            {
+                strTimers = strTimers.Substring(0, strTimers.Length - 1);
             }
             strTimers += "]}";
             return strTimers;
@@ -864,8 +868,13 @@ namespace syvelin.Eden
                 }
                 else
                 {
-                    // A date belongs to one timer only in m_days, but the previous timer's
-                    // m_daysID list still keeps it. Both maps can then disagree.
+                    // A date belongs to one timer only, so it is moved out of the previous
+                    // timer's m_daysID list.
+                    UInt32 oldTid = m_days[strDay];
+                    if ((oldTid != tid) && m_daysID.ContainsKey(oldTid))
+                    {
+                        m_daysID[oldTid].Remove(strDay);
+                    }
                     m_days[strDay] = tid;
                 }
                 List<string> list = null;

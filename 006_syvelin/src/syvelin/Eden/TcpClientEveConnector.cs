@@ -346,7 +346,12 @@ namespace syvelin.Eden
 				m_eveConnectionResponse = "";
 				// Counts down once per completed command channel, so the "no controller found"
 				// answer is given only after every address has finished.
-				m_remainingAddress = addressess.Count;
+				m_remainingAddress = 0;
+				foreach (string address in addressess)
+				{
+					if (!string.IsNullOrEmpty(address))
+						++m_remainingAddress;
+				}
 
 				//Create a tcp connections to settle addressess
 				for (int i = 0; i < addressess.Count; ++i)

@@ -309,7 +309,7 @@ namespace syvelin
 					Buffer.BlockCopy(p9bytes, 0, this.m_pBuffer, 0, (int)headerSize);
 					if(this.hasValidChk == false)
 					{
-						Console.WriteLine("[Invalid Checksum][" + this.Dump(32) + "]");
+						Console.WriteLine("[Invalid Checksum][" + (this.isSmall ? this.Dump(32) : BitConverter.ToString(this.m_pBuffer)) + "]");
 						return 2;
 					}
 					this.reinterpret_frame();

@@ -136,7 +136,12 @@ namespace syvelin
                 string strDay = year.ToString("D4") + month.ToString("D2") + day.ToString("D2");
                 //Day Set
                 if (!m_days.ContainsKey(strDay)) m_days.Add(strDay, tid);
-                else m_days[strDay] = tid;
+                else
+                {
+                    uint oldTid = m_days[strDay];
+                    if (oldTid != tid && m_daysID.ContainsKey(oldTid)) m_daysID[oldTid].Remove(strDay);
+                    m_days[strDay] = tid;
+                }
                 //Day id for tid
                 List<string> L = null;
                 if (!m_daysID.ContainsKey(tid))

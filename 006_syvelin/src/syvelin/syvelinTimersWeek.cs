@@ -266,8 +266,8 @@ namespace syvelin
 
 		/// <summary>
 		/// Commas are placed so none follows the final event. If the last key holds an empty list,
-		/// the previous event's trailing comma is left in the output. Name and values are not
-		/// escaped.
+		/// the previous event's trailing comma is trimmed before the array closes. Name and values
+		/// are not escaped.
 		/// </summary>
 		public override string ToString()
 		{
@@ -301,6 +301,10 @@ namespace syvelin
 						strJson += oEvent + ",";
 					}
 				}
+			}
+			if (strJson.EndsWith(","))
+			{
+				strJson = strJson.Substring(0, strJson.Length - 1);
 			}
 			strJson += "]}";
 			return strJson;
@@ -462,13 +466,15 @@ namespace syvelin
 		public Boolean IsDefaultTimerWeek(int index)
 		{
 			syvelinTimerWeek timerWeek = null;
+			int n = 0;
 			foreach (var KeyValue in m_timers)
 			{
 				timerWeek = KeyValue.Value;
-				if (m_defaultTimer == timerWeek.name)
+				if (n == index && m_defaultTimer == timerWeek.name)
 				{
 					return true;
 				}
+				n++;
 			}
 			return false;
 		}

@@ -488,7 +488,7 @@ namespace Alexa_Plugin
                                                                 ack = true;
                                                             }
                                                         }
-                                                        else if (actionsValues.Contains("2") || (actionsValues.Contains("1") && float.TryParse(value, out tryVal)))
+                                                        else if ((actionsValues.Contains("2") || actionsValues.Contains("1")) && float.TryParse(value, out tryVal))
                                                         {
                                                             // percentage
                                                             uint val = cmp.getValueAsUInt();

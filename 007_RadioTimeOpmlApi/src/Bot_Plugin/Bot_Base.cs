@@ -625,7 +625,7 @@ namespace Bot_Plugin
 																					float paramOffset = float.MinValue;
 																					if (float.TryParse((string)customData.max, out max) && float.TryParse(offset, out paramOffset))
 																					{
-																						cmp.updateValue(cmp.getValueAsFloat());
+																						cmp.updateValue(paramOffset);
 																						changed = true;
 																					}
 																				}
@@ -762,7 +762,7 @@ namespace Bot_Plugin
 																				changed = true;
 																			}
 																		}
-																		else if (vals.Contains("2") || (vals.Contains("1") && float.TryParse(offset, out colVal)))
+																		else if ((vals.Contains("2") || vals.Contains("1")) && float.TryParse(offset, out colVal))
 																		{
 																			//Metodo per luminosita
 																			uint currentColor = cmp.getValueAsUInt();

@@ -81,6 +81,8 @@ namespace CEC_Plugin
                 );
 
             // Disposing the client closes the connection once the command returns.
+            try
+            {
             using (SshClient client = new SshClient(connectionInfo))
             {
                 client.Connect();
@@ -112,6 +114,11 @@ namespace CEC_Plugin
                 }
 
                 baseObject.EVEdebug("Command complete", null);
+            }
+            }
+            catch (Exception ex)
+            {
+                System.Console.WriteLine(ex.Message);
             }
 
 

@@ -80,8 +80,8 @@ namespace Callerio.ModuleSDK
                     // Suche STX-Zeichen (0x02)
                     if (this.rxBuffer[blockStartIdx] != 0x02)
                     {
-                        // Bytes before the first STX are left in place and are only removed when a
-                        // later frame is cut out.
+                        // Bytes before the first STX are removed when a frame is cut out, or at once
+                        // when no STX is present.
                         blockStartIdx = -1;
                         for (int i = 0; i < this.rxBufferPos; i++)
                         {
@@ -93,9 +93,8 @@ namespace Callerio.ModuleSDK
                         }
                     }
 
-                    // With no STX the pass ends without compacting, so stray bytes stay until a
-                    // frame arrives or the buffer fills.
-                    if (blockStartIdx == -1) continue;
+                    // With no STX none of the pending bytes can start a frame, so they are dropped.
+                    if (blockStartIdx == -1) { this.rxBufferPos = 0; continue; }
 
                     // Suche ETX-Zeichen (0x03)
                     for (int i = blockStartIdx + 1; i < this.rxBufferPos; i++)
@@ -109,10 +108,10 @@ namespace Callerio.ModuleSDK
                     // and ETX at 9 give an 8-byte block.
                     block = new byte[blockEndIdx - blockStartIdx + 1];
                     Array.Copy(this.rxBuffer, blockStartIdx, block, 0, blockEndIdx - blockStartIdx + 1);
-                    // Shifts the remaining bytes down to the frame start, so any bytes before the
-                    // STX are kept and the frame is removed.
-                    Array.Copy(this.rxBuffer, blockEndIdx + 1, this.rxBuffer, blockStartIdx, this.rxBufferPos - (blockEndIdx + 1));
-                    this.rxBufferPos -= blockEndIdx - blockStartIdx + 1;
+                    // Shifts the remaining bytes down to index 0, so any bytes before the STX are
+                    // dropped along with the frame.
+                    Array.Copy(this.rxBuffer, blockEndIdx + 1, this.rxBuffer, 0, this.rxBufferPos - (blockEndIdx + 1));
+                    this.rxBufferPos -= blockEndIdx + 1;
                 }
 
                 // With no subscriber, the extracted frame is discarded and the loop keeps sleeping

@@ -226,11 +226,11 @@ namespace Callerio.ModuleSDK
 
             try
             {
-                // Layout: bits 26-31 year after 2000, bits 22-25 month, bits 17-21 day, low 16
+                // Layout: bits 26-31 year after 2000, bits 22-25 month, bits 17-21 day, low 17
                 // bits seconds of the day; e.g. 3661 in the low bits gives 01:01:01.
                 return new DateTime(((Int32)rawTime >> 26 & 0b111111) + 2000, (Int32)rawTime >> 22 & 0b1111,
-                (Int32)rawTime >> 17 & 0b11111, (Int32)(rawTime & 0xffff) / 3600,
-                (Int32)((rawTime & 0xffff) / 60) % 60, (Int32)(rawTime & 0xffff) % 60);
+                (Int32)rawTime >> 17 & 0b11111, (Int32)(rawTime & 0x1ffff) / 3600,
+                (Int32)((rawTime & 0x1ffff) / 60) % 60, (Int32)(rawTime & 0x1ffff) % 60);
             } catch (ArgumentOutOfRangeException)
             {
                 return null;

@@ -54,6 +54,14 @@ namespace Chart_Plugin
                         sumDrive = data[ii].value;
                     }
                 }
+                if (data.Count > 0 && data[data.Count - 1].value != 0)
+                {
+                    if (previous == 0)
+                    {
+                        previous = data[data.Count - 1].value;
+                    }
+                    sumDrive = data[data.Count - 1].value;
+                }
                 // The axis never shrinks below maxChart; it only grows when a bar exceeds it.
                 if (maxim > maxChart)
                     maxi = maxim;

@@ -62,7 +62,7 @@ namespace Chart_Plugin
                 if (this.sumOfData != null)
                 {
                     //calcolo la somma del riepilogo
-                    double bo = localMax - counter;
+                    double bo = totalAverage1;
                     sumOfData.updateValue(bo.ToString());
                 }
             }

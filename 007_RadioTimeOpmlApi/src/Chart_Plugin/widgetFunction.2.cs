@@ -98,7 +98,7 @@ namespace Chart_Plugin
 
                             // Times are compared as seconds since midnight; this walks readings up
                             // to the end of slice k.
-                            while (temp.Hour * 60 * 60 + temp.Minute * 60 + temp.Second < temptime && j<data.Count)
+                            while (temp.Hour * 60 * 60 + temp.Minute * 60 + temp.Second < temptime && j<data.Count - 1)
                              {
                                 double  temp4 = (double)time.value; 
                                 currentValue = temp4;

@@ -53,7 +53,7 @@ namespace Chart_Plugin
                 chart2.setRGBAColor(colorData);
                 chart3.setRGBAColor(colorMax);
 
-                prepareAxisMonth(assi, 0, (int)topf * 1.2, day);
+                prepareAxisMonth(assi, maxf, topf, day);
                 // Each day takes one thirty-first of the horizontal axis, so day i sits at i/31.
                 double stp = 1f / 31;
                 if (data.Count > 0)

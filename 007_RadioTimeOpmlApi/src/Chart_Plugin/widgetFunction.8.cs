@@ -81,16 +81,14 @@ namespace Chart_Plugin
                 chart1.setRGBAColor(colorMin);
                 chart2.setRGBAColor(colorData);
                 chart3.setRGBAColor(colorMax);
-                // The cast applies to maxGrafico before the multiply, so 96.0 becomes 96 and then
-                // 105.6.
-                this.prepareAxisYear(assi, 0, (int)maxGrafico * 1.1);
+                this.prepareAxisYear(assi, minGrafico, maxGrafico);
                 double offset = 1.0f / 12;
                 if (data.Count > 0)
                 {
 
-                    // Exactly 12 points are read, so data needs at least 12 entries once it is
-                    // non-empty. Fewer throw and end in the catch.
-                    for (int p = 0; p < 12; p++)
+                    // Up to 12 points are read; a year with fewer entries plots only the
+                    // entries it has.
+                    for (int p = 0; p < Math.Min(12, data.Count); p++)
                     {
                         chart1.AddPoint(offset * p, ((dynamic)data[p]).min);
                         chart2.AddPoint(offset * p, ((dynamic)data[p]).average);

@@ -66,6 +66,7 @@ namespace Chart_Plugin{
 		private EVEParameter shell;
 
         private Thread workerThread;
+        private readonly object refreshLock = new object();
 
 		#region initialization
 
@@ -324,8 +325,8 @@ namespace Chart_Plugin{
         /// Refreshes the chart. apre il thread principale
         /// </summary>
 		private void refresh(){
-			// A new worker thread is started on each refresh and the previous one is not stopped,
-			// so redraws can overlap.
+			// A new worker thread is started on each refresh and the previous one is not stopped;
+			// refreshChart runs the redraws one at a time.
 			Console.WriteLine ("ChartThread killed " + mainComponent.parameterID);
 
 			workerThread=new Thread(refreshChart);
@@ -360,6 +361,7 @@ namespace Chart_Plugin{
 
 			// Redraws the view stored in viewMode. View_Change calls the refresh methods directly
 			// and does not set viewMode here.
+			lock (refreshLock) {
 			switch (viewMode) {
 				case ViewMode.giornaliero:
 					refresh_day (null, null);
@@ -373,6 +375,7 @@ namespace Chart_Plugin{
 				case ViewMode.annuale:
 					refresh_year (null, null);
 					break;
+			}
 			}
 		}
 

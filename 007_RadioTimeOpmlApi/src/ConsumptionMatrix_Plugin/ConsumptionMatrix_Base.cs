@@ -189,7 +189,12 @@ namespace ConsumptionMatrix_Plugin
                     }
                 }
 
-                catch { return;  }
+                catch (Exception ex)
+                {
+                    Console.WriteLine(ex.Message);
+                    this.OnInitComplete();
+                    return;
+                }
 
                  
 

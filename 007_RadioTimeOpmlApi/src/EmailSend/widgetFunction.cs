@@ -148,7 +148,8 @@ namespace EmailSend
 
                             // The notice is removed before sending. A failed Send is only logged,
                             // and the notice is not queued again.
-                            msg m = messggiPendenti.Dequeue();
+                            msg m;
+                            lock (messggiPendenti) m = messggiPendenti.Dequeue();
 
                             MailMessage msxMail = prepareMessage(m.nomeDestinatario, m.emailDestinatario, m.oggetto, m.messaggio, m.path, m.filename);
 
@@ -164,6 +165,7 @@ namespace EmailSend
                             }
 
                             Console.WriteLine(DateTime.Now.ToString() + " Email spedita a: " + msxMail.To.ToString() + " - " + msxMail.Subject);
+                            msxMail.Dispose();
 
                         }
                         catch (Exception ex) {
@@ -334,7 +336,7 @@ namespace EmailSend
                             newMessage.filename = "report.xlsx";
                         }
 
-                        messggiPendenti.Enqueue(newMessage);
+                        lock (messggiPendenti) messggiPendenti.Enqueue(newMessage);
                     }
                 }
                 else baseObject.EVEdebug("Destination emails not present on email component " + mainComponent.uid);
@@ -359,7 +361,8 @@ namespace EmailSend
             // When an image is set, an HTML view repeats the body and adds the snapshot. Mail
             // clients that show alternate views display that view.
             if (image != "None") {
-                mail.AlternateViews.Add(getEmbeddeImage(messaggio));
+                AlternateView av = getEmbeddeImage(messaggio);
+                if (av != null) mail.AlternateViews.Add(av);
             }
 
             if (path != "" && path != null) {

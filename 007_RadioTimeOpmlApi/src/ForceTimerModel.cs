@@ -42,6 +42,12 @@ public class ForceTimerModel
 		set { _componentID = value; }
 	}
 
+	private static string EscapeJSON(string s)
+	{
+		if (s == null) return "";
+		return s.Replace("\\", "\\\\").Replace("\"", "\\\"");
+	}
+
 	public static string ToJSON(List<ForceTimerModel> data)
 	{
 		string json = "[";
@@ -50,8 +56,8 @@ public class ForceTimerModel
 			json += "{ " +
 				"\"startDate\":\"" + t.StartDate.ToString(CultureInfo.InvariantCulture) + "\"" +
 			   ",\"endDate\":\"" + t.EndDate.ToString(CultureInfo.InvariantCulture) + "\"" +
-			   ",\"value\":\"" + t.Value + "\"" +
-			   ",\"componentID\":\"" + t.ComponentID + "\"" +
+			   ",\"value\":\"" + EscapeJSON(t.Value) + "\"" +
+			   ",\"componentID\":\"" + EscapeJSON(t.ComponentID) + "\"" +
 			   "},";
 		}
 		if (data != null && data.Count > 0)
@@ -89,7 +95,7 @@ public class ForceTimerModel
 								DateTime startDate = DateTime.MinValue;
 								DateTime endDate = DateTime.MinValue;
 								string value = "";
-								string componentID = "";
+								string componentID = keyval.ContainsKey("componentID") && keyval["componentID"] != null ? keyval["componentID"].ToString() : "";
 								// Dates were written with the invariant culture in ToJSON, so they
 								// are parsed back with the same culture. An entry is kept only if
 								// both dates parse.

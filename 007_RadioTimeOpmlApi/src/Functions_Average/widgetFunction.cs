@@ -12,6 +12,7 @@ namespace Functions_Average
         public string everySeconds;
         int seconds = -1;
         double somma = 0;
+        int ticks = 0;
         System.Timers.Timer every = new System.Timers.Timer();
 
         public void configure()
@@ -29,8 +30,8 @@ namespace Functions_Average
 
         private void Every_Elapsed(object sender, System.Timers.ElapsedEventArgs e)
         {
-            int tick = Convert.ToInt32((DateTime.Now - new DateTime(2010, 1, 1, 0, 0, 0)).TotalSeconds);
-            // Publishes when the whole-second count is a multiple of seconds; with 60, once a
+            int tick = ++ticks;
+            // Publishes when the count of elapsed ticks is a multiple of seconds; with 60, once a
             // minute.
             if (tick % seconds == 0)
             {

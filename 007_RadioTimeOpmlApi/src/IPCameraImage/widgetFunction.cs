@@ -74,8 +74,9 @@ namespace IPCameraImage
                 string credentials = Convert.ToBase64String(
                     System.Text.Encoding.GetEncoding("ISO-8859-1").GetBytes(serverUsername + ":" + serverPassword));
                 request.Headers.Add("Authorization", "Basic " + credentials);
-                var response = request.GetResponse();
-                var stream = response.GetResponseStream();
+                using (var response = request.GetResponse())
+                using (var stream = response.GetResponseStream())
+                {
 
                 responseUrl = response.ResponseUri.ToString();
 
@@ -99,6 +100,7 @@ namespace IPCameraImage
 
                 stream.Close();
                 memStream.Close();
+                }
             }
             catch
             {

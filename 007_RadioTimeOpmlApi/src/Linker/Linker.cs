@@ -35,6 +35,7 @@ namespace Linker
         System.Timers.Timer copyTimer = new System.Timers.Timer();
 
         int intcopyTime = 0;
+        long lastCopySecond = -1;
 
         public EVEParameter source;
         public EVEParameter previous;
@@ -125,13 +126,15 @@ namespace Linker
             DateTime someDatetime = new DateTime(2010, 1, 1, 0, 0, 0);
 
             // The copy timer ticks every second, and a copy runs only on ticks whose whole-second
-            // count since a fixed local midnight is a multiple of copytime. Copies therefore line
-            // up with the wall clock: copytime 60 copies at each hh:mm:00, and 3600 copies on the
-            // hour.
-            if (Convert.ToInt32((DateTime.Now - someDatetime).TotalSeconds) % intcopyTime == 0)
+            // count since a fixed local midnight reaches or passes a multiple of copytime. Copies
+            // therefore line up with the wall clock: copytime 60 copies at each hh:mm:00, and 3600
+            // copies on the hour.
+            long nowSecond = Convert.ToInt64((DateTime.Now - someDatetime).TotalSeconds);
+            if (lastCopySecond < 0 ? nowSecond % intcopyTime == 0 : nowSecond / intcopyTime != lastCopySecond / intcopyTime)
             {
                 execute();
             }
+            lastCopySecond = nowSecond;
 
         }
 
@@ -494,7 +497,7 @@ namespace Linker_Plugin
 
                  // The class name is upper-cased before matching, so "Linker_Base" and
                  // "linker_base" both match. Any other class returns null.
-                 componentClass = componentClass.ToUpper();
+                 componentClass = componentClass.ToUpperInvariant();
 
                 switch (componentClass)
                 {

@@ -32,7 +32,7 @@ namespace LiveTouch_Plugin
             // component a unique UID.
             if (componentUID == null || componentUID == "") componentUID = Guid.NewGuid().ToString();
 
-            componentClass = componentClass.ToUpper();
+            componentClass = componentClass.ToUpperInvariant();
 
             switch (componentClass)
             {

@@ -54,13 +54,15 @@ namespace LoadControl
             // Delays are in seconds: "30" gives 30000 ms. Text that does not parse leaves the
             // value at 0.
             int.TryParse(shutoffdelay, out shutOffDelayValue);
-            delayOffTime.Interval = shutOffDelayValue * 1000;
+            if (shutOffDelayValue > 0)
+                delayOffTime.Interval = shutOffDelayValue * 1000;
             // Both timers share one handler, which decides between shedding and restoring by
             // sopraSoglia at the moment it fires.
             delayOffTime.Elapsed += DelayTime_Elapsed;
 
             int.TryParse(powerondelay, out onDelayValue);
-            delayOnTime.Interval = onDelayValue * 1000;
+            if (onDelayValue > 0)
+                delayOnTime.Interval = onDelayValue * 1000;
             delayOnTime.Elapsed += DelayTime_Elapsed;
 
             //Loads IDs
@@ -166,6 +168,7 @@ namespace LoadControl
             if(disable != null)
                 if(disable.getValueAsBoolean()) return;
 
+            if (instantPower == null) return;
             double currentValue = instantPower.getValueAsDouble();
             double finalValue = 0;
 

@@ -117,9 +117,9 @@ namespace Logic
                 {
                     try
                     {
-                        // ReadLine returns null once the host closes, and that null is still
-                        // passed to OnMessageReceived.
+                        // ReadLine returns null once the host closes, which ends the loop.
                         String responseData = clientStreamReader.ReadLine();
+                        if (responseData == null) break;
 
                         OnMessageReceived(ref responseData);
                     }
@@ -139,14 +139,15 @@ namespace Logic
             }
         }
         /// <summary>
-        /// sendingQueue is a plain List shared with Send with no locking, and at most one line goes
+        /// sendingQueue is a plain List shared with Send under a lock, and at most one line goes
         /// out per 150 ms pass.
         /// </summary>
         public void tcpClientSend()
         {
             while (!stopThreads) {
                
-                if (sendingQueue.Count > 0)
+                lock (sendingQueue)
+                if (sendingQueue.Count > 0 && clientStreamWriter != null)
                 {
                     Console.WriteLine("Sending -> " + sendingQueue[0]);
                     clientStreamWriter.WriteLine(sendingQueue[0]);
@@ -192,7 +193,7 @@ namespace Logic
         protected virtual void Send(String msg)
         {
 
-            if (msg != null) sendingQueue.Add(msg);
+            if (msg != null) lock (sendingQueue) sendingQueue.Add(msg);
 
         }
     }

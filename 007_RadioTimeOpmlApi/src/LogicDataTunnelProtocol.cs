@@ -129,13 +129,13 @@ public class LogicDataTunnelProtocol
            
             // The JSON is built by string concatenation. Plugin and command are written lower-case
             // to match the parser's switch values, and only parameter values are Base64-encoded.
-            // The other fields, including keys, go in as-is, so quotes in them would break the
-            // JSON. The timestamp uses the local culture's default format.
-            protocol = "{ \"plugin\":\"" + _plugin.ToString().ToLower() + "\",\"command\":\"" + _command.ToString().ToLower() + "\",\"sender\":\"" + _senderID + "\",\"receiver\":\"" + _receiverID + "\",\"timestamp\":\"" + DateTime.Now.ToString() + "\",\"componentreference\":\"" + _componentReference + "\",\"parameters\":[";
+            // The other fields, including keys, are JSON-escaped as they go in. The timestamp uses
+            // the local culture's default format.
+            protocol = "{ \"plugin\":\"" + _plugin.ToString().ToLower() + "\",\"command\":\"" + _command.ToString().ToLower() + "\",\"sender\":\"" + EscapeJson(_senderID) + "\",\"receiver\":\"" + EscapeJson(_receiverID) + "\",\"timestamp\":\"" + DateTime.Now.ToString() + "\",\"componentreference\":\"" + EscapeJson(_componentReference) + "\",\"parameters\":[";
 
             foreach (KeyValuePair<string, string> kvp in parameters)
             {
-                protocol += "{\"key\":\"" + kvp.Key + "\",\"value\":\"" + EncodeBase64(kvp.Value) + "\"},";
+                protocol += "{\"key\":\"" + EscapeJson(kvp.Key) + "\",\"value\":\"" + EncodeBase64(kvp.Value) + "\"},";
             }
 
             // Drops the trailing comma after the last parameter object. This is only safe because
@@ -145,7 +145,7 @@ public class LogicDataTunnelProtocol
         }
         else
         {
-            protocol = "{ \"plugin\":\"" + _plugin.ToString().ToLower() + "\",\"command\":\"" + _command.ToString().ToLower() + "\",\"sender\":\"" + _senderID + "\",\"receiver\":\"" + _receiverID + "\",\"timestamp\":\"" + DateTime.Now.ToString() + "\",\"componentreference\":\"" + _componentReference + "\"}";
+            protocol = "{ \"plugin\":\"" + _plugin.ToString().ToLower() + "\",\"command\":\"" + _command.ToString().ToLower() + "\",\"sender\":\"" + EscapeJson(_senderID) + "\",\"receiver\":\"" + EscapeJson(_receiverID) + "\",\"timestamp\":\"" + DateTime.Now.ToString() + "\",\"componentreference\":\"" + EscapeJson(_componentReference) + "\"}";
 
         }
 
@@ -454,6 +454,35 @@ public class LogicDataTunnelProtocol
         }
 
         return returnValue;
+    }
+
+    /// <summary>
+    /// Escapes a value for use inside a JSON string literal. Null becomes an empty string.
+    /// </summary>
+    private static string EscapeJson(string value)
+    {
+        if (value == null)
+        {
+            return "";
+        }
+
+        System.Text.StringBuilder sb = new System.Text.StringBuilder(value.Length);
+        foreach (char c in value)
+        {
+            if (c == '"' || c == '\\')
+            {
+                sb.Append('\\').Append(c);
+            }
+            else if (c < 0x20)
+            {
+                sb.Append("\\u").Append(((int)c).ToString("x4"));
+            }
+            else
+            {
+                sb.Append(c);
+            }
+        }
+        return sb.ToString();
     }
 
     /// <summary>

@@ -81,12 +81,14 @@ namespace LogicServer.Plugins.Brivivik
                 // Unlike the constructor, this read is not guarded, so a conversion error
                 // propagates to the event raiser.
                 _umidita = EVEumidita.getValueAsDouble();
+                HumidityChanged?.Invoke(this, _umidita);
            
         }
 
         private void Temperatura_Change(object sender, ComponentChangeEventArgs ca)
         {
             _temperatura = EVEtemperatura.getValueAsDouble();
+            TemperatureChanged?.Invoke(this, _temperatura);
         }
 
     }

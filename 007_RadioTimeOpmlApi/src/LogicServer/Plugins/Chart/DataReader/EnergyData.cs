@@ -50,6 +50,7 @@ namespace LogicServer.Plugins.Chart.DataReader
             {
                 Console.WriteLine(e.Message);
                 Console.WriteLine(e.StackTrace);
+                throw;
             }            
         }
 

@@ -33,6 +33,7 @@ namespace LogicServer.Plugins.ShellMessages
             List<ModbusRtuMessage> list = new List<ModbusRtuMessage>();
             // Constructing this probe also registers it in listeners.
             ModbusRtuMessage objModbusRtuMessage = new ModbusRtuMessage(gateway, unitId);
+            listeners.Remove(objModbusRtuMessage);
 
             foreach (ModbusRtuMessage l in listeners)
             {

@@ -108,7 +108,7 @@ namespace LogicServer.Plugins.SunsetSunrise
                     longitude = 0;
 
                 }
-                HttpWebRequest req = (HttpWebRequest)WebRequest.Create("http://127.0.0.1/webserver/logic/plugins/SunriseSunset/sunTime.php?long=" + longitude + "&lat=" + latitude);
+                HttpWebRequest req = (HttpWebRequest)WebRequest.Create("http://127.0.0.1/webserver/logic/plugins/SunriseSunset/sunTime.php?long=" + longitude.ToString(System.Globalization.CultureInfo.InvariantCulture) + "&lat=" + latitude.ToString(System.Globalization.CultureInfo.InvariantCulture));
                 using (WebResponse response = req.GetResponse())
                 {
                     using (System.IO.Stream stream = response.GetResponseStream())

@@ -135,7 +135,7 @@ namespace LogicServer.Plugins.remoteScenario
             List<record> rlist = new List<record>();
             try
             {                
-                string query = "SELECT * FROM dataTable where Uid=? group by componentUid ";            
+                string query = "SELECT * FROM dataTable where Uid=? group by Uid ";            
                 List<record> avg = db.QueryAsync<record>(query, ((GarvoTix.Component)pWeek).uid).Result;                
                 for (int i = 0; i < avg.Count; i++)
                 {

@@ -23,7 +23,7 @@ namespace Onvif_Plugin
             GarvoTix.Component c = null;
             if (componentUID == "" || componentUID == null)
                 componentUID = Guid.NewGuid().ToString();
-            componentClass = componentClass.ToUpper();
+            componentClass = componentClass.ToUpperInvariant();
             switch (componentClass)
             {
                 case "ONVIF_BASE": c = new Onvif_Base(); break;

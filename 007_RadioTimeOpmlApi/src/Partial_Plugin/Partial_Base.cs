@@ -182,6 +182,7 @@ namespace Partial_Plugin
 
             // The recorder thread starts only after every widget is configured.
             Thread recordThread = new Thread(this.queueInsert);
+            recordThread.IsBackground = true;
             recordThread.Start();
 
             // Init completion is reported only after the widgets are wired and the recorder thread

@@ -213,7 +213,8 @@ namespace PowerControl
                             x.realswitch.OFF();
                             if(x.countdown != null)
                                 x.countdown.stop();
-                            x.EVECountdown.updateValue("");
+                            if(x.EVECountdown != null)
+                                x.EVECountdown.updateValue("");
                             break;
                         }
                     }
@@ -232,7 +233,8 @@ namespace PowerControl
                             x.realswitch.OFF();
                             if(x.countdown != null)
                                 x.countdown.stop();
-                            x.EVECountdown.updateValue("");
+                            if(x.EVECountdown != null)
+                                x.EVECountdown.updateValue("");
                             break;
                         }
                     }
@@ -242,8 +244,8 @@ namespace PowerControl
             }
             else
             {
-                lockListDeactivated.WaitOne();
                 lockListActivated.WaitOne();
+                lockListDeactivated.WaitOne();
                 foreach(loadToControl x in loadsToControl)
                 {
                     if(x.virtualswitch != null)
@@ -442,7 +444,8 @@ namespace PowerControl
                             // turn on
                             x.realswitch.ON();
                             
-                            x.EVECountdown.updateValue("", true);
+                            if(x.EVECountdown != null)
+                                x.EVECountdown.updateValue("", true);
                             
                             lockListActivated.ReleaseMutex();
                             lockListDeactivated.ReleaseMutex();
@@ -481,7 +484,8 @@ namespace PowerControl
             lockListActivated.ReleaseMutex();
             lockListDeactivated.ReleaseMutex();
             
-            ltc.EVECountdown.updateValue("");
+            if(ltc.EVECountdown != null)
+                ltc.EVECountdown.updateValue("");
             
             // Called after both mutexes are released, since recalc takes them again itself.
             recalc();

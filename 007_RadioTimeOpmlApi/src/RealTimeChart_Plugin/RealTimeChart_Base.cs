@@ -261,8 +261,8 @@ namespace RealTimeChart_Plugin
 
                         try
                         {
-                            alarmManagement.maxChart = Convert.ToDouble((string)stuff.max);
-                            alarmManagement.minChart = Convert.ToDouble((string)stuff.min);
+                            alarmManagement.maxChart = double.Parse((string)stuff.max, DecimalSeparatorFormat);
+                            alarmManagement.minChart = double.Parse((string)stuff.min, DecimalSeparatorFormat);
 
                             alarmManagement.autoScale = false;
                         }

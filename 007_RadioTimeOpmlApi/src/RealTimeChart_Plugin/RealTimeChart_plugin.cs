@@ -18,7 +18,7 @@ namespace RealTimeChart_Plugin
 
             // Class names match case-insensitively; the upper-cased form is also what gets stored
             // in cclass.
-            componentClass = componentClass.ToUpper();
+            componentClass = componentClass.ToUpperInvariant();
 
             switch (componentClass)
             {

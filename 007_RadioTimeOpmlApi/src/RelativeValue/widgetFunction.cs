@@ -66,6 +66,7 @@ namespace RelativeValue
         /// </summary>
         public static System.Threading.Mutex recording = new System.Threading.Mutex();
         System.Timers.Timer everySecond = new System.Timers.Timer();
+        DateTime lastTick = DateTime.Now;
 
         public  void configure()
         {
@@ -76,9 +77,15 @@ namespace RelativeValue
             string sQuery = "INSERT OR IGNORE INTO components_info (mainComponentUid,year, month, week,day, custom) VALUES (?,0,0,0,0,0)";
 
             recording.WaitOne();
-            var query = this.baseObject.db.ExecuteAsync(sQuery, mainComponent.uid);
-            query.Wait();
-            recording.ReleaseMutex();
+            try
+            {
+                var query = this.baseObject.db.ExecuteAsync(sQuery, mainComponent.uid);
+                query.Wait();
+            }
+            finally
+            {
+                recording.ReleaseMutex();
+            }
 
             
             // Any casing of "true" enables recomputation on source change; updateonchange must not
@@ -96,6 +103,7 @@ namespace RelativeValue
             // A one-second tick lets the period boundaries below be matched to the exact second.
             everySecond.Interval = 1000;
             everySecond.Elapsed += EverySecond_Elapsed;
+            lastTick = DateTime.Now;
             everySecond.Start();
         }
 
@@ -134,16 +142,18 @@ namespace RelativeValue
         {
             try {
                 DateTime t = DateTime.Now;
+                DateTime prev = lastTick;
+                lastTick = t;
                 bool isToBeUpdated = false;
 
                 if (customizedcounting != null)
                 {
                     // Seconds since local midnight; for example, an interval of 900 fires at
                     // 00:15:00, 00:30:00 and so on.
-                    int intNowInterval = Convert.ToInt32(t.TimeOfDay.TotalSeconds);
+                    int intNowInterval = (int)t.TimeOfDay.TotalSeconds;
                     if (intcustominterval != 0)
                     {
-                        if (intNowInterval % intcustominterval == 0)
+                        if (intNowInterval / intcustominterval != (int)prev.TimeOfDay.TotalSeconds / intcustominterval || t.Date != prev.Date)
                         {
                             double nowvalue = sorgente.getValueAsDouble();
                             diff_custom = nowvalue - lastrecord.custom;
@@ -155,7 +165,7 @@ namespace RelativeValue
 
                 // Daily rollover happens at 00:00:00 local time; month and year roll over nested
                 // inside it, on day 1 and on January 1.
-                if (t.Second == 0 && t.Minute == 0)
+                if (t.Date != prev.Date)
                 {
                     if (t.Hour == 0)
                     {
@@ -231,9 +241,15 @@ namespace RelativeValue
             sqldel += " where  mainComponentUid=?";
 
             recording.WaitOne();
-            var query = this.baseObject.db.ExecuteAsync(sqldel, mainComponent.uid);
-            query.Wait();
-            recording.ReleaseMutex();
+            try
+            {
+                var query = this.baseObject.db.ExecuteAsync(sqldel, mainComponent.uid);
+                query.Wait();
+            }
+            finally
+            {
+                recording.ReleaseMutex();
+            }
             baseObject.EVEdebug("Recording Relative Value " + mainComponent.uid,null);
         }
 

@@ -35,6 +35,8 @@ namespace Report
         
         eInterval intervalType;
 
+        DateTime lastReportDate = DateTime.MinValue;
+
         /// <summary>
         /// componentsToReportString is a JSON array whose items each carry a "UId". Each one is
         /// resolved to a parameter through baseObject. The interval string selects which template
@@ -74,7 +76,7 @@ namespace Report
 
             if (interval == "Daily") intervalType = eInterval.daily;
             if (interval == "Weekly") intervalType = eInterval.weekly;
-            if (interval == "Montly") intervalType = eInterval.monthly;
+            if (interval == "Montly" || interval == "Monthly") intervalType = eInterval.monthly;
             if (interval == "Yearly") intervalType = eInterval.yearly;
 
             // The timer interval is one second so the 23:59:50 check in the handler can match.
@@ -87,10 +89,10 @@ namespace Report
         {
             DateTime dt = DateTime.Now;
 
-            // The timer ticks once a second, and a report is built only when a tick lands in the
-            // second 23:59:50. That is ten seconds before midnight, so the day being closed is
-            // still the current date.
-            if (dt.Hour == 23 && dt.Minute == 59 && dt.Second == 50)
+            // The timer ticks once a second, and a report is built once per day, on the first tick
+            // from 23:59:50 onwards. That is in the last seconds before midnight, so the day being
+            // closed is still the current date.
+            if (dt.Hour == 23 && dt.Minute == 59 && dt.Second >= 50 && lastReportDate != dt.Date)
             {
                 if (intervalType == eInterval.monthly)
                 {
@@ -104,6 +106,7 @@ namespace Report
                     // year.
                     if (dt.AddDays(1).DayOfYear != 1) return;
                 }
+                lastReportDate = dt.Date;
             } else return;
 
 

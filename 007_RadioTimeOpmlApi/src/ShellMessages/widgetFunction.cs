@@ -315,19 +315,18 @@ namespace ShellMessages
 
 
 
+                        DateTime now = DateTime.Now;
+
+                        // The today file is emptied before the first message written on a new day,
+                        // so it only holds lines written today.
+                        if (File.GetLastWriteTime(today).Date != now.Date)
+                        {
+                            File.WriteAllText(today, "");
+                        }
+
                         using (StreamWriter sw = File.AppendText(today))
                         {
                             sw.WriteLine(item.date.ToString("yyyy-MM-dd HH:mm:ss") + "," + item.titolo + "," + item.messaggio);
-                        }
-
-                        DateTime now = DateTime.Now;
-
-                        // The today file is emptied only if a message is written during the first
-                        // second of an hour. Hours in which nothing is written at that exact
-                        // second keep their content.
-                        if (now.Minute == 0 && now.Second == 0)
-                        {
-                            File.WriteAllText(today, "");
                         }
 
 
@@ -345,11 +344,12 @@ namespace ShellMessages
 
 
         private System.Timers.Timer everyTimer = new System.Timers.Timer();
+        int lastSec = -1;
 		/// <summary>
-		/// Fires when the UTC second of the day is a multiple of NumEverySeconds. With 60 it fires
-		/// on every whole minute. With 7 the count restarts at UTC midnight, because 86400 is not a
-		/// multiple of 7. Convert.ToInt32 rounds TotalSeconds to the nearest second, so a slow tick
-		/// can skip or repeat a slot.
+		/// Fires when the UTC second of the day reaches or passes a multiple of NumEverySeconds.
+		/// With 60 it fires on every whole minute. With 7 the count restarts at UTC midnight,
+		/// because 86400 is not a multiple of 7. A slow tick that skips a second still fires once
+		/// for its slot.
 		/// </summary>
 		private void everyTimer_Elapsed(object sender = null, System.Timers.ElapsedEventArgs e = null)
 
@@ -360,12 +360,13 @@ namespace ShellMessages
 
                 if (NumEverySeconds != 0)
                 {
-                    int sec = Convert.ToInt32(DateTime.UtcNow.TimeOfDay.TotalSeconds);
+                    int sec = (int)DateTime.UtcNow.TimeOfDay.TotalSeconds;
 
-                    if (sec % NumEverySeconds == 0)
+                    if (lastSec < 0 ? sec % NumEverySeconds == 0 : sec / NumEverySeconds != lastSec / NumEverySeconds)
                     {
                         ShellMessagesEvent();
                     }
+                    lastSec = sec;
 
 
                 }

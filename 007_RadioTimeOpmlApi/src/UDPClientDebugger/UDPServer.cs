@@ -42,8 +42,8 @@ namespace UDPClientDebugger
         }
 
         /// <summary>
-        /// Never returns once the loop is entered, since every exception inside it is caught; only
-        /// a failure before it, such as the port already in use, ends the call.
+        /// Every exception inside the loop is caught; the call returns once Stop releases the socket,
+        /// or on a failure before the loop, such as the port already in use.
         /// </summary>
         public void Start()
         {
@@ -63,11 +63,12 @@ namespace UDPClientDebugger
 
                 Console.WriteLine("[" + this + "][UDP]");
 
-                while (true)
+                UdpClient sock = newsock;
+                while (newsock == sock)
                 {
                     try
                     {
-                        byte[] data = newsock.Receive(ref sender);
+                        byte[] data = sock.Receive(ref sender);
                         parse_frame(data);
                     }
                     catch (SocketException e)

@@ -159,7 +159,7 @@ namespace WeekCalendar_Plugin
 				}
 				catch (Exception ex)
 				{
-					sqL.Close();
+					if (sqL != null) sqL.Close();
 					sqL = null;
 					EVEdebug("error creating Sqlite database: " + ex.Message, this);
 					Console.WriteLine(ex.Message);

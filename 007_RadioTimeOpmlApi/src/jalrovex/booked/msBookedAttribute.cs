@@ -273,11 +273,10 @@ namespace jalrovex.booked
 								var tmpValues = json["possibleValues"] as List<object>;
 								if (tmpValues != null)
 								{
-									// Each element must be a string; a number or object here
-									// throws and aborts the rest of the parse.
-									foreach (string tmpValue in tmpValues)
+									// Each element is stored as its text form.
+									foreach (object tmpValue in tmpValues)
 									{
-										_possibleValues.Add(tmpValue);
+										_possibleValues.Add(tmpValue == null ? null : tmpValue.ToString());
 									}
 								}
 							}
@@ -298,11 +297,11 @@ namespace jalrovex.booked
 								var tmpValues = json["appliesToIds"] as List<object>;
 								if (tmpValues != null)
 								{
-									// Same string-only rule as possibleValues; a numeric ID here
-									// throws.
-									foreach (string tmpValue in tmpValues)
+									// Same handling as possibleValues; a numeric ID is kept as
+									// text.
+									foreach (object tmpValue in tmpValues)
 									{
-										_appliesToIds.Add(tmpValue);
+										_appliesToIds.Add(tmpValue == null ? null : tmpValue.ToString());
 									}
 								}
 							}

@@ -53,9 +53,21 @@ namespace jalrovex.booked
                     string hoursChunk = "";
                     hoursChunk = duration.ToLower().Replace("hours", "").RemoveWhitespace();
                     int theHours = -1;
-                    if (int.TryParse(hoursChunk, out theHours))
+                    int theExtraMinutes = 0;
+                    bool minutesOk = true;
+                    string lowered = duration.ToLower();
+                    int hoursPos = lowered.IndexOf("hours");
+                    int minutesPos = lowered.IndexOf("minutes");
+                    if (minutesPos > hoursPos)
                     {
-                        ts = new TimeSpan(theHours, 0, 0);
+                        // Combined form, eg: 2 Hours, 20 Minutes
+                        hoursChunk = lowered.Substring(0, hoursPos).RemoveWhitespace();
+                        string extraChunk = lowered.Substring(hoursPos + 5, minutesPos - hoursPos - 5).Replace(",", "").RemoveWhitespace();
+                        minutesOk = int.TryParse(extraChunk, out theExtraMinutes);
+                    }
+                    if (minutesOk && int.TryParse(hoursChunk, out theHours))
+                    {
+                        ts = new TimeSpan(theHours, theExtraMinutes, 0);
                     }
                 }
                 //minutes

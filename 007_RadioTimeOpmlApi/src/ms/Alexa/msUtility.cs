@@ -583,7 +583,7 @@ namespace ms.Alexa
         /// resolves to deepskyblue.
         /// </summary>
         static Dictionary<string, string[]> colors = new Dictionary<string, string[]>{
-          {"aliceblue", new[] {"stahlblau","blualice"}},
+          {"aliceblue", new[] {"blualice"}},
           {"antiquewhite", new[] {"altweiss","biancoantico"}},
           {"aqua", new[] {"wasser","acqua"}},
           {"aquamarine", new[] {"aquamarin","acquamarina"}},
@@ -596,7 +596,7 @@ namespace ms.Alexa
           {"blueviolet", new[] {"violett"}},
           {"brown", new[] {"braun","marrone"}},
           {"burlywood", new[] {""}},
-          {"cadetblue", new[] {"grau","grigiocadetto"}},
+          {"cadetblue", new[] {"grigiocadetto"}},
           {"chartreuse", new[] {""}},
           {"chocolate", new[] {"schokoladenbraun","cioccolato"}},
           {"coral", new[] {"korallenrot","corallo"}},

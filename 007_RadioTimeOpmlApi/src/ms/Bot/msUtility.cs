@@ -14,7 +14,7 @@ namespace ms.Bot
     {
         //http://www.w3schools.com/html/html_colornames.asp
         private static Dictionary<string, string[]> colors = new Dictionary<string, string[]>(){
-            { "alice blue", new string[]{"stahlblau"}},
+            { "alice blue", new string[]{""}},
             { "antique white", new string[]{"altweiss"}},
             { "aqua", new string[]{"wasser"}},
             { "aquamarine", new string[]{"aquamarin"}},
@@ -27,7 +27,7 @@ namespace ms.Bot
             { "blue violet", new string[]{"violett"}},
             { "brown", new string[]{"braun"}},
             { "burlywood", new string[]{""}},
-            { "cadet blue", new string[]{"grau"}},
+            { "cadet blue", new string[]{""}},
             { "chartreuse", new string[]{""}},
             { "chocolate", new string[]{"schokoladenbraun"}},
             { "coral", new string[]{"korallenrot"}},
@@ -366,7 +366,8 @@ namespace ms.Bot
         /// </summary>
         public static string ColorNameToHex(string value)
         {
-            value = ToENColor(value);
+            string enColor = ToENColor(value);
+            if (enColor != "") value = enColor;
             // Only spaces are removed. Other separators, such as underscores or hyphens, do not
             // match.
             switch (value.ToLower().Replace(" ", ""))

@@ -215,10 +215,10 @@ public class msCalleRioServer
             msCallerioReader reader = _msCallerioBridge.readers.FirstOrDefault(x => x.ID == uuid);
             if (reader != null)
             {
-                // First throws when no user has this index, and the database row is then left in
-                // place.
-                msCallerioUser user = reader.users.First(x => x.ID == index);
-                result = reader.RemoveUser(user);
+                // When no user has this index the result is false, and the database row is still
+                // removed.
+                msCallerioUser user = reader.users.FirstOrDefault(x => x.ID == index);
+                result = user != null && reader.RemoveUser(user);
                 // The row is removed whether or not RemoveUser succeeded.
                 RemoveFingerFromDB(uuid, index);
             }

@@ -388,10 +388,11 @@ public class msCallerioReader
                     _users = new List<msCallerioUser>();
                 }
 
+                _users.RemoveAll(x => !_comDevice.Users.Any(u => u.ID == x.ID));
                 foreach (User user in _comDevice.Users)
                 {
-                    // Users are matched by ID and only appended. A user whose ID is already stored
-                    // is never refreshed.
+                    // Users are matched by ID; users gone from the device are dropped. A user whose
+                    // ID is already stored is never refreshed.
                     if (_users.Where<msCallerioUser>(x => x.ID == user.ID).Count() == 0)
                     {
                         newUsers.Add(msCallerioUser.TomsCallerioUser(user, _comDevice));

@@ -42,7 +42,9 @@ public class msEISCPServer
         if (!System.Net.IPAddress.TryParse(_ip, out ipAddress))
         {
             //Tentativo di DNS lookup
-            IPHostEntry tmpHost = Dns.GetHostEntry(_ip);
+            IPHostEntry tmpHost = null;
+            try { tmpHost = Dns.GetHostEntry(_ip); }
+            catch (SocketException) { }
             if (tmpHost != null && tmpHost.AddressList.Length > 0)
             {
                 // Only the first resolved address is used, even when the name resolves to several.

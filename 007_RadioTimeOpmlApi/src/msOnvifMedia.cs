@@ -35,14 +35,14 @@ public class msOnvifMedia
 	{
 
 
-		string ret = hr.Request("POST", this.header + "<ns1:Body><GetProfiles>xmlns =http://www.onvif.org/ver10/media/wsdl</GetProfiles></ns1:Body></SOAP-ENV:Envelope>", this.url);
+		string ret = hr.Request("POST", this.header + "<ns1:Body><GetProfiles xmlns=\"http://www.onvif.org/ver10/media/wsdl\"/></ns1:Body></SOAP-ENV:Envelope>", this.url);
 		return ret;
 	}
 
 	public string GetProfile(string Profile)
 	{
 
-		string ret = hr.Request("POST", this.header + "<s:Body xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\" xmlns:xsd=\"http://www.w3.org/2001/XMLSchema\"><GetStreamUri xmlns=\"http://www.onvif.org/ver10/media/wsdl\"><ProfileToken>" + Profile + "</ProfileToken></GetStreamUri></s:Body></SOAP-ENV:Envelope>", this.url);
+		string ret = hr.Request("POST", this.header + "<s:Body xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\" xmlns:xsd=\"http://www.w3.org/2001/XMLSchema\"><GetProfile xmlns=\"http://www.onvif.org/ver10/media/wsdl\"><ProfileToken>" + Profile + "</ProfileToken></GetProfile></s:Body></SOAP-ENV:Envelope>", this.url);
 
 		return ret;
 	}

@@ -494,7 +494,7 @@ internal class msPushNotificationServer
         {
             foreach (string user in users)
             {
-                users_string += "\\\"" + user + "\\\",";
+                users_string += "\\\"" + JsonEscape(JsonEscape(user)) + "\\\",";
             }
             //rimuovo la virgola in più
             users_string = users_string.Substring(0, users_string.Length - 1);
@@ -507,7 +507,7 @@ internal class msPushNotificationServer
                 //SE DEVO FARE UNA NOTIFICA A UN DISPOSITIVO IOS:
                 ApnsNotification APNSnotification = new ApnsNotification();
                 APNSnotification.DeviceToken = ID;//RegistrationID     
-                APNSnotification.Payload = JObject.Parse("{ \"aps\":{ \"alert\":\"" + title + "\n" + message + "\"},\"text\":\"" + message + "\", \"title\":\"" + title + "\", \"notification_profile\":\"" +
+                APNSnotification.Payload = JObject.Parse("{ \"aps\":{ \"alert\":\"" + JsonEscape(title + "\n" + message) + "\"},\"text\":\"" + JsonEscape(message) + "\", \"title\":\"" + JsonEscape(title) + "\", \"notification_profile\":\"" +
                     notification_profile + "\", \"reference_component\":\"" + referenceCmp + "\", \"users\":" + users_string + ", \"badge_number\":\"0\"}");//OBBLIGATORIO PER IOS
                 APNSbroker.QueueNotification(APNSnotification);
                 break;
@@ -516,7 +516,7 @@ internal class msPushNotificationServer
                 //SE DEVO FARE UNA NOTIFICA A UN DISPOSITIVO ANDROID:
                 GcmNotification GCMnotification = new GcmNotification();
                 GCMnotification.RegistrationIds = new List<string>() { ID };
-                GCMnotification.Data = JObject.Parse("{ \"text\" : \"" + message + "\", \"title\" : \"" + title + "\" , \"notification_profile\" : \"" + notification_profile + "\", \"reference_component\":\"" +
+                GCMnotification.Data = JObject.Parse("{ \"text\" : \"" + JsonEscape(message) + "\", \"title\" : \"" + JsonEscape(title) + "\" , \"notification_profile\" : \"" + notification_profile + "\", \"reference_component\":\"" +
                     referenceCmp + "\", \"users\":" + users_string + ", \"badge_number\":\"0\"}");
 
                 GCMbroker.QueueNotification(GCMnotification);
@@ -526,11 +526,17 @@ internal class msPushNotificationServer
                 //notifica a applicazioni windows phone e windows 8
                 WnsToastNotification WNSnotification = new WnsToastNotification();
                 WNSnotification.ChannelUri = ID;
-                var toast1 = "<toast><visual><binding template=\"ToastGeneric\"><text>" + title + "</text><text>" + message + "</text></binding></visual></toast>";
+                var toast1 = "<toast><visual><binding template=\"ToastGeneric\"><text>" + new XText(title ?? "").ToString() + "</text><text>" + new XText(message ?? "").ToString() + "</text></binding></visual></toast>";
                 WNSnotification.Payload = XElement.Parse(toast1);
                 WNSbroker.QueueNotification(WNSnotification);
                 break;
         }
+    }
+
+    private static string JsonEscape(string value)
+    {
+        string quoted = Newtonsoft.Json.JsonConvert.ToString(value ?? "");
+        return quoted.Substring(1, quoted.Length - 2);
     }
 
     public void StopServices()

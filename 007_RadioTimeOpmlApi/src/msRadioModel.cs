@@ -46,6 +46,19 @@ public class msRadioModel
     /// </summary>
     public override string ToString()
     {
-        return "{\"name\":\"" + _name + "\",\"url\":\"" + _url + "\",\"iconURL\":\"" + _iconURL + "\" , \"isStreamingURL\" : \"" + _isStreamingURL.ToString() + "\"}";
+        return "{\"name\":\"" + JsonEscape(_name) + "\",\"url\":\"" + JsonEscape(_url) + "\",\"iconURL\":\"" + JsonEscape(_iconURL) + "\" , \"isStreamingURL\" : \"" + _isStreamingURL.ToString() + "\"}";
+    }
+
+    private static string JsonEscape(string s)
+    {
+        if (s == null) return "";
+        var sb = new System.Text.StringBuilder(s.Length);
+        foreach (char c in s)
+        {
+            if (c == '"' || c == '\\') sb.Append('\\').Append(c);
+            else if (c < ' ') sb.Append("\\u").Append(((int)c).ToString("x4"));
+            else sb.Append(c);
+        }
+        return sb.ToString();
     }
 }

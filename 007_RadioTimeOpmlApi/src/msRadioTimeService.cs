@@ -76,9 +76,9 @@ class msRadioTimeService
                             string rawContents = reader.ReadToEnd();
                             
                             // Splitting on both CRLF and LF handles either line ending. The first
-                            // line that does not contain ".pls" is taken. If every line contains
+                            // non-empty line that does not contain ".pls" is taken. If every line contains
                             // it, rawContents stays as the whole body. An empty body gives "".
-                            string[] urls = rawContents.Split(new string[] { "\r\n", "\n" }, StringSplitOptions.None); 
+                            string[] urls = rawContents.Split(new string[] { "\r\n", "\n" }, StringSplitOptions.RemoveEmptyEntries); 
 
                             foreach (string url in urls)
                             {

@@ -174,8 +174,9 @@ public class msUPnPMessage
     }
 
     /// <summary>
-    /// Places the "value" entry into the JSON without quotes or escaping, so the caller must supply
-    /// text that is already valid JSON. When the entry is absent the result is an empty object.
+    /// Places the "value" entry lower-cased into the JSON without quotes or escaping, so the caller
+    /// must supply text that is already valid JSON once lower-cased ("True" gives true). When the
+    /// entry is absent the result is an empty object.
     /// </summary>
     public static string EncodeAckCommand(Dictionary<string, string> parameters)
     {
@@ -185,7 +186,7 @@ public class msUPnPMessage
         // TryGetValue sets ackValue to null when the key is missing, but that value is only used
         // on the success branch.
         if(parameters.TryGetValue("value", out ackValue)) {
-            cmd = "{\"value\":" + ackValue+ "}";
+            cmd = "{\"value\":" + ackValue.ToLower()+ "}";
         } else {
             cmd = "{}";
         }
@@ -459,8 +460,8 @@ public class msUPnPMessage
     }
 
     /// <summary>
-    /// bool.ToString gives "True" or "False" with a capital letter. That text is what
-    /// EncodeAckCommand places into the JSON.
+    /// bool.ToString gives "True" or "False" with a capital letter. That text is the tunnel's ack
+    /// value; EncodeAckCommand places it lower-cased into the JSON.
     /// </summary>
     public static Dictionary<string, string> CreateAckParameters(bool value)
     {

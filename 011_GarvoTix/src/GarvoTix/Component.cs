@@ -597,9 +597,9 @@ namespace GarvoTix
                     // gives 2.
                     if (value.ToString() == "TRUE") return 1;
                     if (value.ToString() == "FALSE") return 0;
-                    // TryParse here uses the current culture, unlike the other conversions, so
-                    // "2,5" may read as 2.5 or as 25 depending on the machine.
-                    double.TryParse(value.ToString(), out x);
+                    // TryParse here uses the invariant culture, like the other conversions, so
+                    // "2,5" reads as 25 on every machine.
+                    double.TryParse(value.ToString(), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out x);
                     r = Convert.ToInt32(x);
                     return r;
                 }
@@ -955,8 +955,9 @@ namespace GarvoTix
             c.component = this;
             c.name = name;
 
-            // Each call subscribes inChanged again, so calling addInput twice with the same name
-            // makes inChanged run twice per change.
+            // inChanged is removed before it is subscribed, so calling addInput twice with the
+            // same name still makes inChanged run once per change.
+            c.Change -= inChanged;
             c.Change += inChanged;
         }
         /// <summary>
@@ -1196,8 +1197,8 @@ namespace GarvoTix
 
         /// <summary>
         /// Shared by all components. The key is the requester uid followed by the target uid, or
-        /// only the target uid when there is no requester. It is not synchronized, and timer
-        /// callbacks change it from thread-pool threads.
+        /// only the target uid when there is no requester. Access is locked on the dictionary
+        /// itself, because timer callbacks change it from thread-pool threads.
         /// </summary>
         public static Dictionary<string, ComponentTimer> timers = new Dictionary<string, ComponentTimer>();
         /// <summary>
@@ -1247,7 +1248,10 @@ namespace GarvoTix
             }
             // This can also remove a newer timer stored under the same key by the restore update
             // just above, since both share uidBase + uid when uidBase equals this uid.
-            timers.Remove(uidBase + uid);
+            lock (timers)
+            {
+                timers.Remove(uidBase + uid);
+            }
         }
  
         /// <summary>
@@ -1258,6 +1262,7 @@ namespace GarvoTix
         {
             // Timer keys are the requester uid followed by this component's uid, so only the timer
             // this pair started is stopped.
+            lock (timers)
             if (timers.ContainsKey(comp.uid + uid))
             {
                 ComponentTimer timer = timers[comp.uid + uid];
@@ -1276,14 +1281,17 @@ namespace GarvoTix
             // Keys are matched by prefix, so this stops every timer whose requester is comp, on
             // any target component. Keys are copied to a list first so entries can be removed
             // while looping.
-            List<string> keys = timers.Keys.Where(key => key.StartsWith(comp.uid)).ToList();
-            foreach (string k in keys)
+            lock (timers)
             {
-                ComponentTimer timer = timers[k];
-                timer.timer.Stop();
-                timer.timer.Enabled = false;
-                timer.timer.Dispose();
-                timers.Remove(k);
+                List<string> keys = timers.Keys.Where(key => key.StartsWith(comp.uid)).ToList();
+                foreach (string k in keys)
+                {
+                    ComponentTimer timer = timers[k];
+                    timer.timer.Stop();
+                    timer.timer.Enabled = false;
+                    timer.timer.Dispose();
+                    timers.Remove(k);
+                }
             }
 
         }
@@ -1296,13 +1304,16 @@ namespace GarvoTix
         {
             // Returns the target component uid of each timer whose key starts with comp.uid, one
             // entry per running timer.
-            List<string> keys = timers.Keys.Where(key => key.StartsWith(comp.uid)).ToList();
             var retKeys=new List<string>();
-            
-            foreach (string k in keys)
+            lock (timers)
             {
-                var timer = timers[k];
-                retKeys.Add(timer.component.uid);
+                List<string> keys = timers.Keys.Where(key => key.StartsWith(comp.uid)).ToList();
+            
+                foreach (string k in keys)
+                {
+                    var timer = timers[k];
+                    retKeys.Add(timer.component.uid);
+                }
             }
             return retKeys;
 
@@ -1354,12 +1365,11 @@ namespace GarvoTix
             if (delay_mode== DELAY_MODE.ActivateTimerOnce)
             {
                 // In ActivateTimerOnce mode a differing value leaves an already running timer from
-                // comp untouched and returns, so the first pending change wins. Reading value here
-                // throws ValueNotReady when the stored value is null, and a null newValue throws
-                // as well.
-                if (newValue.ToString() != value.ToString())
+                // comp untouched and returns, so the first pending change wins. An unset stored
+                // value counts as differing, and a null newValue throws.
+                if (_value == null || newValue.ToString() != _value.ToString())
                 {
-                    if (getRunningTimersUidsByComponent(comp).Count>0) // if there is already an active timer leave it :)
+                    if (getRunningTimersUidsByComponent(comp).Contains(uid)) // if there is already an active timer leave it :)
                     {
                         return;
                     }
@@ -1410,6 +1420,7 @@ namespace GarvoTix
                 timer.timer = aTimer;
                 timer.component = this;
 
+                lock (timers)
                 if (comp == null)
                 {
                     // Remove before Add because Dictionary.Add throws on a duplicate key. A
@@ -1441,6 +1452,7 @@ namespace GarvoTix
                 // fires, and it can no longer be found by stopTimer.
                 if (newValue.ToString().ToUpper() == value.ToString().ToUpper())
                 {
+                    lock (timers)
                     if (comp == null)
                     {
                         timers.Remove(uid);

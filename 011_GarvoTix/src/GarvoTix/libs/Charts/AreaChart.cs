@@ -109,10 +109,9 @@ namespace GarvoTix.libs.Charts
                 DateTime date = obj.date;
                 // Seconds since midnight, e.g. 01:02:03 gives 3723.
                 double diff = (date.Hour * 60 * 60) + (date.Minute * 60) + (date.Second);
-                // x is 0 for both the first and second items, since it becomes (i)/Count after
-                // use.
+                // x is set after AddPoint, so the first point always sits at 0.
                 AddPoint(x * diff, obj.diff);
-                x = (i) * (1.0f / dati.Count);
+                x = (i + 1) * (1.0f / dati.Count);
             }
         }
     

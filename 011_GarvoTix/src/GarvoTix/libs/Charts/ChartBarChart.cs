@@ -215,10 +215,11 @@ namespace GarvoTix.libs.Charts
 
         public override string toJSONText()
         {
+            CultureInfo savedCulture = System.Threading.Thread.CurrentThread.CurrentCulture;
             try { 
             CultureInfo ci = (CultureInfo)System.Threading.Thread.CurrentThread.CurrentCulture.Clone();
             ci.NumberFormat.NumberDecimalSeparator = ".";
-            // Switches the thread to the invariant culture, which also stays after return.
+            // Switches the thread to the invariant culture until return.
             System.Threading.Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
             string jsonText = "";
             int i = 0;
@@ -253,6 +254,9 @@ namespace GarvoTix.libs.Charts
             return jsonText;}
             catch {
                 return "";
+            }
+            finally {
+                System.Threading.Thread.CurrentThread.CurrentCulture = savedCulture;
             }
         }
     }

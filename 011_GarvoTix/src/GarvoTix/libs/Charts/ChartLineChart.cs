@@ -116,8 +116,8 @@ namespace GarvoTix.libs.Charts
         public void shiftValues(double v)
         {
             var maxTime = points[points.Count - 1].x;
-            // Stops at i = 3, so indices 0 to 3 keep their x values.
-            for (int i = points.Count - 2; i > 2; i--)
+            // Each point takes the x value of the point before it.
+            for (int i = points.Count - 2; i >= 0; i--)
             {
                 points[i + 1].x = points[i].x;
             }

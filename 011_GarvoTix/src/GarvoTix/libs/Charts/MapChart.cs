@@ -63,12 +63,9 @@ namespace GarvoTix.libs.Charts
         {
             bars.Clear();
 
-            // pos is never given to a Bar after the first one, so every bar is built with the
-            // value it held at the start of the loop (0).
             float pos = 0;
 
-            // dati is read as dati[hour][month], so it needs at least 24 rows, and each row needs
-            // at least dati.Count columns.
+            // dati is read as dati[month][hour], so each row needs at least 24 columns.
             for (int mon = 0; mon < dati.Count; mon ++)
             {
                 Bar b1 = new Bar(pos, 0.1);
@@ -77,17 +74,17 @@ namespace GarvoTix.libs.Charts
                 //totali
                 for (int h = 0; h < 24; h++)
                 {
-                    double vf = dati[h][mon];
+                    double vf = dati[mon][h];
 
                     BarItem bi = new BarItem(vf, "FFFF00FF");
                     b1.Add(bi);
 
                     BarItem bi2 = new BarItem(vf, "FF5500FF");
                     b1.Add(bi2);
-
-                    // Each month adds 24 / dati.Count. With 12 months that is 2 per month.
-                    pos += (float)(1.0f / dati.Count);
                 }
+
+                // Each month adds 1 / dati.Count.
+                pos += (float)(1.0f / dati.Count);
             }
         }
 
@@ -158,6 +155,7 @@ namespace GarvoTix.libs.Charts
         /// <returns></returns>
         override public string toJSONText()
         {
+            System.Globalization.CultureInfo _origCulture = System.Threading.Thread.CurrentThread.CurrentCulture;
             try
             {
                 System.Globalization.CultureInfo _ci = (System.Globalization.CultureInfo)System.Threading.Thread.CurrentThread.CurrentCulture.Clone();
@@ -219,6 +217,10 @@ namespace GarvoTix.libs.Charts
             {
                 // On failure, no labels are returned instead of a partial list.
                 return "";
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = _origCulture;
             }
         }
     }

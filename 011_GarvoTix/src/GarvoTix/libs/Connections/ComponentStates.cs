@@ -9,7 +9,8 @@ namespace GarvoTix.libs.Connections
 
         public bool compare(Component c, bool value)
         {
-            // Throws KeyNotFoundException when c has no cached value; this overload has no try.
+            // Returns false when c has no cached value; this overload has no try.
+            if (!cacheValue.ContainsKey(c)) return false;
             bool value2 = Convert.ToBoolean(cacheValue[c]);
             if (value2 == value) return true;
             else return false;

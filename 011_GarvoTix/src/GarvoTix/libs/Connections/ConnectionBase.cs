@@ -72,11 +72,10 @@ namespace GarvoTix.libs.Connections
         public void TryGet_Message_From_Connection(out byte[] result)
         {
             ReceiveEventArgs msg = null;
-            // Count and TryDequeue are separate steps, so a concurrent reader can empty the queue
-            // between them and leave msg null.
-            if (receivedData.Count > 0)
+            // TryDequeue checks and removes in one step, so a concurrent reader cannot leave msg
+            // unset here.
+            if (receivedData.TryDequeue(out msg))
             {
-                receivedData.TryDequeue(out msg);
                 result = msg.data;
             }
             else

@@ -53,9 +53,9 @@ namespace GarvoTix.libs.Connections
             {
                 _debug("Tentativo di connessione");
                 IPAddress iP = IPAddress.Parse((string)connectionParameter["IP"]);
-                // Int16 caps the parsed port at 32767; higher port numbers throw and are only
-                // reported through _debug.
-                TCPConnect(iP, Convert.ToInt16((string)connectionParameter["Port"]), 2000);
+                // The port is parsed as Int32, so the full port range is accepted; parse errors are
+                // only reported through _debug.
+                TCPConnect(iP, Convert.ToInt32((string)connectionParameter["Port"]), 2000);
             }
             catch(Exception ex)
             {
@@ -269,9 +269,8 @@ namespace GarvoTix.libs.Connections
 
         public override string Send(string msg, int msTimeOut)
         {
-            // Waits at most 1000 ms for the semaphore, and the result is ignored, so the call goes
-            // ahead even if another request holds it.
-            busy.WaitOne(1000);
+            // Waits until no other timed request holds the semaphore.
+            busy.WaitOne();
             Clear_Message_From_Connection();
             Send(msg);
 
@@ -288,15 +287,15 @@ namespace GarvoTix.libs.Connections
                 timeelapsed = DateTime.UtcNow - start;
             } while (timeelapsed.TotalMilliseconds < msTimeOut);
             _debug(ret);
-            // Released even when the wait above timed out, which can raise the count past its
-            // maximum of 1 and throw SemaphoreFullException.
+            // Released once the request is done, matching the wait above.
             busy.Release();
             return ret;
         }
 
         public override byte[] Send(byte[] msg, int msTimeOut)
         {
-            // Unlike the string overloads, this one does not take the busy semaphore.
+            // Like the string overloads, this one takes the busy semaphore.
+            busy.WaitOne();
             Clear_Message_From_Connection();
             Send(msg);
 
@@ -317,6 +316,7 @@ namespace GarvoTix.libs.Connections
                 // Logs the array type name, not the received bytes.
                 _debug(ret.ToString());
             }
+            busy.Release();
             return ret;
         }
     }

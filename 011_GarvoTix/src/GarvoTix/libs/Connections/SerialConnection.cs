@@ -33,9 +33,9 @@ namespace GarvoTix.libs.Connections
         {
             _serialPort = new SerialPort();
             _serialPort.PortName = (string)parameters.PortName;
-            // Int16 caps the parsed rate at 32767; a larger configured baud rate makes Convert
+            // Int32 holds every standard baud rate; a value that does not parse makes Convert
             // throw before the port is opened.
-            _serialPort.BaudRate = Convert.ToInt16((string)parameters.BaudRate);
+            _serialPort.BaudRate = Convert.ToInt32((string)parameters.BaudRate);
             // An unmatched parity name leaves the SerialPort default in place rather than failing.
             switch ((string)parameters.Parity)
             {

@@ -27,7 +27,7 @@ namespace XLS
         public void selectWorkSheet(string sheetName)
         {
 
-            wb.Sheet = wb.findSheetByName("config");
+            wb.Sheet = wb.findSheetByName(sheetName);
         }
 
         /// <summary>

@@ -27,6 +27,8 @@ namespace Irrigation_Plugin
 
         private PluginConfig pluginConfig = null;
 
+        private string lastStartMinute = null;
+
         /// <summary>
         /// Used when no saved configuration exists: plugin disabled, no zones, automatic mode off
         /// and no rain sensor or main pump chosen.
@@ -189,14 +191,13 @@ namespace Irrigation_Plugin
 
                     if (pluginConfig.pluginStatus == "enabled" && pluginConfig.autoMode)
                     {
-                        // Read separately from the seconds below; when the minute changes between
-                        // the two reads the start for that minute can be missed.
+                        // Read once per pass; a start is due on the first pass that sees a new minute.
                         String time = DateTime.Now.ToString("HH':'mm");
                         String dayNow = DateTime.Now.DayOfWeek.ToString().ToLower();
-                        // A zone starts only when the second is 0, so with the 1 s sleep each
-                        // planned minute fires at most once; a pass that jumps over second 0
-                        // misses that start.
-                        int currentSecond = DateTime.Now.Second;
+                        // A zone starts only on the first pass of each minute, so each planned
+                        // minute fires at most once even when the loop drifts.
+                        bool newMinute = time != lastStartMinute;
+                        lastStartMinute = time;
                         foreach (ZoneSettings zoneSettings in zonesSettings)
                         {
                             IrrigationDays days = zoneSettings.irrigationDays;
@@ -208,7 +209,7 @@ namespace Irrigation_Plugin
                             if (zoneSettings.included && needStart)
                             {
                                 String zoneTime = zoneSettings.startAt.Substring(0, 5);
-                                if (zoneTime == time && currentSecond == 0)
+                                if (zoneTime == time && newMinute)
                                 {
                                     GarvoTix.Component zone = PlugIn.globalComponentList.searchUID(zoneSettings.uid);
                                     if (zone == null || zone.value == null)
@@ -263,8 +264,7 @@ namespace Irrigation_Plugin
             // Removes escaping from quotes when the JSON arrives wrapped inside a string.
             json = json.Replace("\\\"", "\"");
             pluginConfig = JsonConvert.DeserializeObject<PluginConfig>(json);
-            // The JSON saved below is the incoming one, not the merged object, so the file can
-            // differ from the kept sensor and pump uids.
+            // The merged object is saved below, so the file keeps the sensor and pump uids.
             pluginConfig.rainSensorUid = rainSensorUid;
             pluginConfig.pressometerUid = pressometerUid;
             
@@ -306,7 +306,7 @@ namespace Irrigation_Plugin
                 }
             }
             
-            PlugIn.savePluginConfig(configFileFolder,json);
+            PlugIn.savePluginConfig(configFileFolder,JsonConvert.SerializeObject(pluginConfig));
             EVEdebug("New configuration saved", this);
             return "";
         }

@@ -20,7 +20,7 @@ namespace Irrigation_Plugin
         {
             Component c = null;
             if (componentUID == null || componentUID=="") componentUID = Guid.NewGuid().ToString();
-            componentClass = componentClass.ToUpper();
+            componentClass = componentClass.ToUpperInvariant();
             switch (componentClass)
             {
                 case "IRRIGATION_BASE":

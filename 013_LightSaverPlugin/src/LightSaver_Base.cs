@@ -80,6 +80,7 @@ namespace LightSaver_Plugin
             if (c.uid == "LightSaverPluginOnOff")
             {
                 // Sync plugin status with the on/off switch
+                string previousStatus = pageResponse.pluginStatus;
                 if (c.value.ToString().ToLower() == "true")
                 {
                     pageResponse.pluginStatus = "enabled";
@@ -90,7 +91,9 @@ namespace LightSaver_Plugin
                 {
                     pageResponse.pluginStatus = "disabled";
                 }
-                updateInfo(JsonConvert.SerializeObject(pageResponse));
+                string newConfig = JsonConvert.SerializeObject(pageResponse);
+                pageResponse.pluginStatus = previousStatus;
+                updateInfo(newConfig);
             }
             // Check changed values and start timers
             if ((c.value != null) && (pageResponse != null) && (pageResponse.pluginStatus != null) && (pageResponse.pluginStatus.ToLower().Equals("enabled")) && (pageResponse.response != null))

@@ -71,6 +71,7 @@ namespace Subscribe
                 // The thread starts before EVEstatus and EVEerror are assigned, so the first
                 // connect attempt may see them null.
                 Thread thread = new Thread(() => subscriberThread(client, _ip, _port, _username, _password, clientid, messages, pendingSubscriptions));
+                thread.IsBackground = true;
                 thread.Start();
 
                 brokers.Add(id, this);

@@ -37,10 +37,11 @@ namespace jalrovex.SDK.EVE.SmartHome
         [JsonProperty(PropertyName = "powerValue")]
         public bool PowerValue { get; set; }
 
+        private EVETraitType? updatingTraitType;
+
 
         /// <summary>
-        /// A message is built only when UpdateValue returns true. For FAN_SPEED that never happens,
-        /// so fan speed changes yield null even though the state changed.
+        /// A message is built only when UpdateValue returns true.
         /// </summary>
         public override EVE.MQTT.MqttMessage UpdateMqtt(string parameterID, object data)
         {
@@ -101,8 +102,7 @@ namespace jalrovex.SDK.EVE.SmartHome
         }
 
         /// <summary>
-        /// Value is always null here; callers get the ID and trait type of the updated trait, not
-        /// the new value.
+        /// Value is the data as received, with the ID and trait type of the updated trait.
         /// </summary>
         public override UpdateTraitInfo UpdateTraitByTopic(string topic, object data)
         {
@@ -115,7 +115,7 @@ namespace jalrovex.SDK.EVE.SmartHome
                         var info = new UpdateTraitInfo();
                         info.ID = t.ParameterID;
                         info.TraitType = t.TraitType;
-                        object value = null;
+                        object value = data;
                         info.Value = value;
                         return info;
                     }
@@ -141,6 +141,10 @@ namespace jalrovex.SDK.EVE.SmartHome
             }
             foreach (var t in ts)
             {
+                if (updatingTraitType != null && t.TraitType != updatingTraitType)
+                {
+                    continue;
+                }
                 switch (t.TraitType)
                 {
                     case EVETraitType.ON_OFF:
@@ -167,9 +171,9 @@ namespace jalrovex.SDK.EVE.SmartHome
                             }
                             else if (data is EVEComponentOnOffMqttPayload)
                             {
-                                // Power is set from a payload object or JSON here, but re stays
-                                // false. No MQTT message follows these forms.
+                                // Power is set from a payload object or JSON here.
                                 PowerValue = (data as EVEComponentOnOffMqttPayload).On;
+                                re = true;
                             }
                             else
                             {
@@ -179,6 +183,7 @@ namespace jalrovex.SDK.EVE.SmartHome
                                 if (v != null)
                                 {
                                     PowerValue = v.On;
+                                    re = true;
                                 }
                             }
                             break;
@@ -190,11 +195,11 @@ namespace jalrovex.SDK.EVE.SmartHome
                     case EVETraitType.FAN_SPEED:
                         try
                         {
-                            // Fan speed is applied in both branches, but re is never set true for
-                            // FAN_SPEED.
+                            // Fan speed is applied in both branches.
                             if (data is EVEComponentFanSpeedMqttPayload)
                             {
                                 FanSpeedState.CurrentFanSpeedSetting = (data as EVEComponentFanSpeedMqttPayload).CurrentFanSpeedSetting;
+                                re = true;
                             }
                             else
                             {
@@ -202,6 +207,7 @@ namespace jalrovex.SDK.EVE.SmartHome
                                 if (v != null)
                                 {
                                     FanSpeedState.CurrentFanSpeedSetting = v.CurrentFanSpeedSetting;
+                                    re = true;
                                 }
                             }
                             break;
@@ -274,10 +280,18 @@ namespace jalrovex.SDK.EVE.SmartHome
         {
             bool re = false;
             var ts = Traits.Where(x => x.TraitType == traitType).ToList();
-            foreach (var t in ts)
+            updatingTraitType = traitType;
+            try
             {
-                re = UpdateValue(t.ParameterID, data);
+                foreach (var t in ts)
+                {
+                    re = UpdateValue(t.ParameterID, data);
 
+                }
+            }
+            finally
+            {
+                updatingTraitType = null;
             }
             return re;
         }

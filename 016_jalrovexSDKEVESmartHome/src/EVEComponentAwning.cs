@@ -238,10 +238,9 @@ namespace jalrovex.SDK.EVE.SmartHome
                                 states.Add("openStateValue", JsonConvert.SerializeObject(OpenState));
                             break;
                         case EVEStateFormatType.GOOGLE:
-                            // The guard checks "openState", which only the multi-entry branch
-                            // adds. With several traits and one entry, adding "openPercent" again
-                            // would throw.
-                            if(!states.ContainsKey("openState"))
+                            // The guard checks the keys both branches add, so the state is added
+                            // once however many OPEN_CLOSE traits exist.
+                            if(!states.ContainsKey("openState") && !states.ContainsKey("openPercent"))
                             {
                                 if(OpenState != null && OpenState != null)
                                 {

@@ -317,7 +317,7 @@ namespace jalrovex.SDK.EVE.SmartHome
                             continue;
 
                         case EVEStateFormatType.GOOGLE:
-                            if (!result.ContainsKey("openState") && this.OpenState != null)
+                            if (!result.ContainsKey("openState") && !result.ContainsKey("openPercent") && this.OpenState != null)
                             {
 
                                 if (this.OpenState != null)

@@ -75,7 +75,7 @@ namespace jalrovex.SDK.EVE.SmartHome
                 {
                     if (UpdateValue(t.TraitType, data))
                     {
-                        object update = null;
+                        object update = data;
                         var newTrait = new UpdateTraitInfo()
                         {
                             ID = t.ParameterID,

@@ -355,11 +355,10 @@ namespace jalrovex.SDK.EVE.SmartHome
                             break;
                         case EVEStateFormatType.GOOGLE:
 
-                            // The guard tests "openState", but the single-entry branch below
-                            // writes "openPercent" instead. So with two open/close traits and one
-                            // entry, the second pass calls Add with "openPercent" again, and
-                            // Dictionary.Add throws on a duplicate key.
-                            if (!stateValues.ContainsKey("openState") && this.OpenState != null)
+                            // The guard tests both "openState" and "openPercent", the keys the
+                            // branches below may write, so a second open/close trait does not add
+                            // the same entries again.
+                            if (!stateValues.ContainsKey("openState") && !stateValues.ContainsKey("openPercent") && this.OpenState != null)
                             {
                                 if (this.OpenState != null)
                                 {

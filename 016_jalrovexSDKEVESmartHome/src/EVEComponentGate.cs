@@ -331,10 +331,9 @@ namespace jalrovex.SDK.EVE.SmartHome
                             break;
                         case EVEStateFormatType.GOOGLE:
 
-                            // This guard checks "openState", but one entry is written as
-                            // "openPercent". A second OPEN_CLOSE trait then repeats that Add and
-                            // throws on the duplicate key.
-                            if (!stateValues.ContainsKey("openState") && this.OpenState != null)
+                            // This guard checks "openState" and "openPercent", so a second
+                            // OPEN_CLOSE trait adds nothing more.
+                            if (!stateValues.ContainsKey("openState") && !stateValues.ContainsKey("openPercent") && this.OpenState != null)
                             {
                                 if (this.OpenState != null)
                                 {

@@ -2,6 +2,7 @@ using jalrovex.SDK.EVE.MQTT;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 
 namespace jalrovex.SDK.EVE.SmartHome
@@ -152,7 +153,7 @@ namespace jalrovex.SDK.EVE.SmartHome
                     // The string is deserialized twice, once here as a check and again below; any
                     // text that passes this check is treated as a full payload, never as a plain
                     // value.
-                    if (!string.IsNullOrEmpty(data.ToString()) && EVEComponentUtility.IsValidJson(data.ToString()) == true && JsonConvert.DeserializeObject<EVEComponentLightMqttPayload>(data.ToString()) != null)
+                    if (!string.IsNullOrEmpty(data.ToString()) && EVEComponentUtility.IsValidJson(data.ToString()) == true && IsLightPayload(data.ToString()))
                     {
                         try
                         {
@@ -250,7 +251,7 @@ namespace jalrovex.SDK.EVE.SmartHome
                     {
                     }
                 }
-                else if (!string.IsNullOrEmpty(data.ToString()) && EVEComponentUtility.IsValidJson(data.ToString()) == true && JsonConvert.DeserializeObject<EVEComponentLightMqttPayload>(data.ToString()) != null)
+                else if (!string.IsNullOrEmpty(data.ToString()) && EVEComponentUtility.IsValidJson(data.ToString()) == true && IsLightPayload(data.ToString()))
                 {
                     try
                     {
@@ -299,9 +300,9 @@ namespace jalrovex.SDK.EVE.SmartHome
                                     float fData;
                                     try
                                     {
-                                        // Parsing uses the current culture, so "0,5" or "0.5" is
-                                        // accepted depending on the machine's locale.
-                                        if (float.TryParse(data.ToString(), out fData))
+                                        // Parsing tries the invariant culture first, then the
+                                        // machine's current culture.
+                                        if (float.TryParse(data.ToString(), NumberStyles.Float, CultureInfo.InvariantCulture, out fData) || float.TryParse(data.ToString(), out fData))
                                         {
                                             this.BrightnessValue = fData;
                                             returnValue = true;
@@ -320,6 +321,15 @@ namespace jalrovex.SDK.EVE.SmartHome
                                     try
                                     {
                                         colorData = Color.FromHexColor(data.ToString());
+
+                                        if (colorData == null)
+                                        {
+                                            var hsbData = JsonConvert.DeserializeObject<HSBColor>(data.ToString());
+                                            if (hsbData != null)
+                                            {
+                                                colorData = hsbData.ToColor();
+                                            }
+                                        }
 
                                         if (colorData != null)
                                         {
@@ -391,7 +401,7 @@ namespace jalrovex.SDK.EVE.SmartHome
                             {
                                 float fData;
 
-                                if (float.TryParse(data.ToString(), out fData))
+                                if (float.TryParse(data.ToString(), NumberStyles.Float, CultureInfo.InvariantCulture, out fData) || float.TryParse(data.ToString(), out fData))
                                 {
                                     this.BrightnessValue = fData;
                                     returnValue = true;
@@ -472,6 +482,12 @@ namespace jalrovex.SDK.EVE.SmartHome
             }
 
             return returnValue;
+        }
+
+        private static bool IsLightPayload(string json)
+        {
+            var payload = JsonConvert.DeserializeObject<EVEComponentLightMqttPayload>(json);
+            return payload != null && (payload.ColorValue != null || payload.BrightnessValue != null || payload.PowerValue != null);
         }
 
         #endregion
@@ -632,9 +648,21 @@ namespace jalrovex.SDK.EVE.SmartHome
                         {
                             if (state.Value is string)
                             {
-                                // A string value is read as Color JSON; bad JSON throws here
-                                // because this branch has no try/catch.
-                                this.ColorValue = JsonConvert.DeserializeObject<Color>(state.Value.ToString());
+                                // A string value is read as Color JSON, or else as a hex colour.
+                                Color _strColor = null;
+                                try
+                                {
+                                    _strColor = JsonConvert.DeserializeObject<Color>(state.Value.ToString());
+                                }
+                                catch
+                                {
+                                    _strColor = Color.FromHexColor(state.Value.ToString());
+                                }
+
+                                if (_strColor != null)
+                                {
+                                    this.ColorValue = _strColor;
+                                }
                             }
                             else if (state.Value is Color)
                             {

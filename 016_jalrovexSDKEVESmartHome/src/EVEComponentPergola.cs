@@ -374,10 +374,9 @@ namespace jalrovex.SDK.EVE.SmartHome
                             break;
 
                         case EVEStateFormatType.GOOGLE:
-                            // This guard looks at "openState" but the single-entry branch adds
-                            // "openPercent", so with two OPEN_CLOSE traits and one entry the
-                            // second Add throws on the duplicate key.
-                            if (!states.ContainsKey("openState"))
+                            // This guard looks at both "openState" and "openPercent", so several
+                            // OPEN_CLOSE traits add the state only once.
+                            if (!states.ContainsKey("openState") && !states.ContainsKey("openPercent"))
                             {
                                 if (this.OpenState != null)
                                 {

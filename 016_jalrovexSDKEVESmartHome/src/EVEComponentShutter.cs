@@ -367,10 +367,9 @@ namespace jalrovex.SDK.EVE.SmartHome
                             break;
 
                         case EVEStateFormatType.GOOGLE:
-                            // The guard checks "openState" while the single-entry branch adds
-                            // "openPercent", so a second OPEN_CLOSE trait with one entry makes the
-                            // Add throw.
-                            if (!states.ContainsKey("openState"))
+                            // The guard checks both "openState" and "openPercent", so repeated
+                            // OPEN_CLOSE traits add no key twice.
+                            if (!states.ContainsKey("openState") && !states.ContainsKey("openPercent"))
                             {
                                 if (this.OpenState != null)
                                 {

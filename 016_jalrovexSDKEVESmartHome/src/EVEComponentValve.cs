@@ -285,10 +285,10 @@ namespace jalrovex.SDK.EVE.SmartHome
                             break;
                         case EVEStateFormatType.GOOGLE:
                             {
-                                // This guard checks "openState", but a single entry writes
-                                // "openPercent" instead, so for one entry the guard never stops a
-                                // second trait. An empty list writes nothing.
-                                if (!result.ContainsKey("openState"))
+                                // This guard checks "openState" and "openPercent", the keys written
+                                // for several entries and for a single entry, so a second trait
+                                // adds nothing. An empty list writes nothing.
+                                if (!result.ContainsKey("openState") && !result.ContainsKey("openPercent"))
                                 {
                                     if (OpenState != null)
                                     {

@@ -2,6 +2,7 @@ using Newtonsoft.Json.Linq;
 
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 
 namespace jalrovex.SDK.IoT.Spaces
@@ -602,10 +603,8 @@ namespace jalrovex.SDK.IoT.Spaces
                                         int volDef = 0;
                                         if (trait.ContainsKey("defaultValue") && Int32.TryParse(trait["defaultValue"].ToString(), out volDef))
                                         {
-                                            d.Attributes.Add(new DeviceAttribute() { Name = "levelStepSize", Value = volDef });
                                             // When defaultValue parses, it is stored as
-                                            // volumeDefaultPercentage and also as a second
-                                            // levelStepSize entry.
+                                            // volumeDefaultPercentage.
                                             d.Attributes.Add(new DeviceAttribute() { Name = "volumeDefaultPercentage", Value = volDef });
                                         }
 
@@ -684,7 +683,7 @@ namespace jalrovex.SDK.IoT.Spaces
                                                 // The final comma is removed before the closing
                                                 // bracket. For example, "off" and "heat" give
                                                 // ["off","heat"].
-                                                if (modesArray.Count() > 0) { modes = modes.Substring(0, modes.Length - 1); }
+                                                if (modes.EndsWith(",")) { modes = modes.Substring(0, modes.Length - 1); }
                                                 modes += "]";
                                                 d.Attributes.Add(new DeviceAttribute() { Name = "availableThermostatModes", Value = modes });
                                             }
@@ -709,7 +708,7 @@ namespace jalrovex.SDK.IoT.Spaces
                                         // thermostat limits above.
                                         if (trait.ContainsKey("temperatureMin") && trait.ContainsKey("temperatureMax") && Single.TryParse(trait["temperatureMin"].ToString(), out limit_min) && Single.TryParse(trait["temperatureMax"].ToString(), out limit_max))
                                         {
-                                            d.Attributes.Add(new DeviceAttribute() { Name = "temperatureRange", Value = $"{{\"minThresholdCelsius\":{limit_min},\"maxThresholdCelsius\":{limit_max}}}" });
+                                            d.Attributes.Add(new DeviceAttribute() { Name = "temperatureRange", Value = $"{{\"minThresholdCelsius\":{limit_min.ToString(CultureInfo.InvariantCulture)},\"maxThresholdCelsius\":{limit_max.ToString(CultureInfo.InvariantCulture)}}}" });
                                         }
 
                                         float stepTemp = 0f;

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
 using jalrovex.SDK.IoT.Spaces.Items;
@@ -703,14 +704,8 @@ namespace jalrovex.SDK.IoT.Spaces
                                             int defaultLevel;
                                             if (trait.ContainsKey("defaultValue") && int.TryParse(trait["defaultValue"].ToString(), out defaultLevel))
                                             {
-                                                // defaultValue adds a second levelStepSize
-                                                // attribute, so a trait with both incrementStep and
-                                                // defaultValue gives two entries with that name.
-                                                newDevice.Attributes.Add(new DeviceAttribute()
-                                                {
-                                                    Name = "levelStepSize",
-                                                    Value = defaultLevel
-                                                });
+                                                // defaultValue is stored only as the default volume
+                                                // percentage.
                                                 newDevice.Attributes.Add(new DeviceAttribute()
                                                 {
                                                     Name = "volumeDefaultPercentage",
@@ -802,7 +797,7 @@ namespace jalrovex.SDK.IoT.Spaces
                                                                 break;
                                                         }
                                                     }
-                                                    if (modes.Count > 0)
+                                                    if (mode.EndsWith(","))
                                                     {
                                                         mode = mode.Substring(0, mode.Length - 1);
                                                     }
@@ -852,7 +847,7 @@ namespace jalrovex.SDK.IoT.Spaces
                                                 newDevice.Attributes.Add(new DeviceAttribute()
                                                 {
                                                     Name = "temperatureRange",
-                                                    Value = "{\"minThresholdCelsius\":" + minTargetTemperatureRange + ",\"maxThresholdCelsius\":" + maxTargetTemperatureRange + "}"
+                                                    Value = "{\"minThresholdCelsius\":" + minTargetTemperatureRange.ToString(CultureInfo.InvariantCulture) + ",\"maxThresholdCelsius\":" + maxTargetTemperatureRange.ToString(CultureInfo.InvariantCulture) + "}"
                                                 });
                                             }
                                             float incrementStep;

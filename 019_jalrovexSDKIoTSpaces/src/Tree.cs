@@ -78,6 +78,14 @@ namespace jalrovex.SDK.IoT.Spaces
             {
                 if (child != null)
                 {
+                    for (Tree node = this; node != null; node = node.parent_Tree)
+                    {
+                        if (node == child)
+                        {
+                            throw new Exception("child is this node or one of its ancestors");
+                        }
+                    }
+
                     if (!children_Trees.Contains(child))
                     {
                         // set a new parent

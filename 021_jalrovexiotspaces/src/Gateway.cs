@@ -2,6 +2,7 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 
 namespace jalrovex.iot.spaces
@@ -459,13 +460,9 @@ namespace jalrovex.iot.spaces
                                                 deviceItem.Attributes.Add(new DeviceAttribute { Name = "levelStepSize", Value = incrementStep });
                                             }
 
-                                            // defaultValue is written twice: once as
-                                            // levelStepSize, adding a second attribute with that
-                                            // name after any incrementStep entry, and once as the
-                                            // default percentage.
+                                            // defaultValue is written as the default percentage.
                                             if (jTrait.ContainsKey("defaultValue") && int.TryParse(jTrait["defaultValue"].ToString(), out int defaultValue))
                                             {
-                                                deviceItem.Attributes.Add(new DeviceAttribute { Name = "levelStepSize", Value = defaultValue });
                                                 deviceItem.Attributes.Add(new DeviceAttribute { Name = "volumeDefaultPercentage", Value = defaultValue });
                                             }
 
@@ -527,11 +524,8 @@ namespace jalrovex.iot.spaces
                                                         }
                                                     }
                                                     // Removes the trailing comma before closing the
-                                                    // array. The count is of input modes, so an input
-                                                    // holding only unrecognised modes leaves "[" cut to
-                                                    // "" and the attribute becomes "]"; a mix like
-                                                    // ["heat","foo"] gives ["heat"].
-                                                    if (jModesArray.Count() > 0) modes = modes.Substring(0, modes.Length - 1);
+                                                    // array; a mix like ["heat","foo"] gives ["heat"].
+                                                    if (modes.EndsWith(",")) modes = modes.Substring(0, modes.Length - 1);
                                                     modes += "]";
                                                     deviceItem.Attributes.Add(new DeviceAttribute { Name = "availableThermostatModes", Value = modes });
                                                 }
@@ -555,9 +549,8 @@ namespace jalrovex.iot.spaces
                                             traitType = TraitType.TemperatureControl;
                                             eveParametersBind.Add("eveBind", jTrait["eveBind"].ToString());
 
-                                            // Floats are formatted with the current culture, so on
-                                            // a comma-decimal locale 18.5 renders as 18,5 inside
-                                            // the JSON text.
+                                            // Floats are formatted with the invariant culture, so
+                                            // 18.5 renders as 18.5 inside the JSON text.
                                             if (jTrait.ContainsKey("temperatureMin") && jTrait.ContainsKey("temperatureMax")
                                                 && float.TryParse(jTrait["temperatureMin"].ToString(), out float temperatureMin)
                                                 && float.TryParse(jTrait["temperatureMax"].ToString(), out float temperatureMax))
@@ -565,7 +558,7 @@ namespace jalrovex.iot.spaces
                                                 deviceItem.Attributes.Add(new DeviceAttribute
                                                 {
                                                     Name = "temperatureRange",
-                                                    Value = $"{{\"minThresholdCelsius\":{temperatureMin.ToString()},\"maxThresholdCelsius\":{temperatureMax.ToString()}}}"
+                                                    Value = $"{{\"minThresholdCelsius\":{temperatureMin.ToString(CultureInfo.InvariantCulture)},\"maxThresholdCelsius\":{temperatureMax.ToString(CultureInfo.InvariantCulture)}}}"
                                                 });
                                             }
 

@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using jalrovex.iot.spaces.items;
 using System.Linq;
+using System.Globalization;
 
 
 namespace jalrovex.iot.spaces
@@ -621,10 +622,8 @@ namespace jalrovex.iot.spaces
                                         if (trait.ContainsKey("defaultValue") &&
                                             int.TryParse(trait["defaultValue"].ToString(), out int defaultValue))
                                         {
-                                            // A defaultValue adds a second "levelStepSize"
-                                            // attribute after any incrementStep one, so the list
-                                            // can hold that name twice.
-                                            result.Attributes.Add(new DeviceAttribute() { Name = "levelStepSize", Value = defaultValue });
+                                            // A defaultValue is emitted as the default volume
+                                            // percentage.
                                             result.Attributes.Add(new DeviceAttribute() { Name = "volumeDefaultPercentage", Value = defaultValue });
                                         }
 
@@ -711,10 +710,9 @@ namespace jalrovex.iot.spaces
                                                             break;
                                                     }
                                                 }
-                                                // The same trailing-comma trim as for directions: it
-                                                // depends on the input count, not on how many modes
+                                                // The trailing comma is trimmed only when a mode
                                                 // matched.
-                                                if (modes.Count() > 0)
+                                                if (availableThermostatModes.EndsWith(","))
                                                     availableThermostatModes = availableThermostatModes.Substring(0, availableThermostatModes.Length - 1);
                                                 availableThermostatModes += "]";
                                                 result.Attributes.Add(new DeviceAttribute() { Name = "availableThermostatModes", Value = availableThermostatModes });
@@ -749,9 +747,9 @@ namespace jalrovex.iot.spaces
                                             float.TryParse(trait["temperatureMax"].ToString(), out float temperatureMax))
                                         {
                                             // The float limits are written with ToString in the
-                                            // current culture, which can put a comma into the JSON
-                                            // text.
-                                            result.Attributes.Add(new DeviceAttribute() { Name = "temperatureRange", Value = "{\"minThresholdCelsius\":" + temperatureMin.ToString() + ",\"maxThresholdCelsius\":" + temperatureMax.ToString() + "}" });
+                                            // invariant culture, so the JSON text uses a decimal
+                                            // point.
+                                            result.Attributes.Add(new DeviceAttribute() { Name = "temperatureRange", Value = "{\"minThresholdCelsius\":" + temperatureMin.ToString(CultureInfo.InvariantCulture) + ",\"maxThresholdCelsius\":" + temperatureMax.ToString(CultureInfo.InvariantCulture) + "}" });
                                         }
 
                                         if (trait.ContainsKey("incrementStep") && float.TryParse(trait["incrementStep"].ToString(), out float temperatureStep))

@@ -120,6 +120,11 @@ namespace jalrovex.iot.spaces
                 if (child != null)
                 {
 
+                    for (Tree op = this; op != null; op = op.m_parent)
+                    {
+                        if (op == child) throw new Exception("child is this node or one of its ancestors");
+                    }
+
                     if (!m_children.Contains(child))
                     {
 

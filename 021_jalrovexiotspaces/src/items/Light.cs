@@ -6,7 +6,7 @@ namespace jalrovex.iot.spaces.items
 {
     public class Light : Device
     {
-        public override ItemType ItemType { get; }
+        public override ItemType ItemType { get; } = ItemType.Light;
         public override string ID { get; set; } = "";
         public override string HardwareVersion { get; set; } = "";
         public override string Manufacturer { get; set; } = "";

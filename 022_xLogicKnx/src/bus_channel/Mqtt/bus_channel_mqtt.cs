@@ -65,11 +65,13 @@ namespace bus_channel.Mqtt
             MqttFactory mqttFactory = new MqttFactory();
             _mqttClient = mqttFactory.CreateManagedMqttClient();
 
-            MqttClientOptions options = new MqttClientOptionsBuilder()
+            MqttClientOptionsBuilder optionsBuilder = new MqttClientOptionsBuilder()
                 .WithTcpServer(_broker, _port)
                 .WithClientId(_clientid)
-                .WithKeepAlivePeriod(TimeSpan.FromSeconds(5))
-                .Build();
+                .WithKeepAlivePeriod(TimeSpan.FromSeconds(5));
+            if (!string.IsNullOrEmpty(_username))
+                optionsBuilder.WithCredentials(_username, _password);
+            MqttClientOptions options = optionsBuilder.Build();
 
             ManagedMqttClientOptions managedoptions = new ManagedMqttClientOptionsBuilder()
                 .WithClientOptions(options)

@@ -238,27 +238,29 @@ namespace ZennoRo
             }
         }
 
+        private TransmitOptions _txOptions = TransmitOptions.TransmitOptionAck | TransmitOptions.TransmitOptionAutoRoute | TransmitOptions.TransmitOptionExplore;
         public TransmitOptions TxOptions
         {
             get
             {
-                return TransmitOptions.TransmitOptionAck | TransmitOptions.TransmitOptionAutoRoute | TransmitOptions.TransmitOptionExplore;
+                return _txOptions;
             }
             set
             {
-                TxOptions = value;
+                _txOptions = value;
             }
         }
 
+        private TransmitOptions2 _txOptions2 = TransmitOptions2.TransmitOptions2Explore;
         public TransmitOptions2 TxOptions2
         {
             get
             {
-                return TransmitOptions2.TransmitOptions2Explore;
+                return _txOptions2;
             }
             set
             {
-                TxOptions2 = value;
+                _txOptions2 = value;
             }
         }
 
@@ -565,7 +567,7 @@ namespace ZennoRo
 
             if (status != CommunicationStatuses.Done)
             {
-                OnDeviceInitFailed(myController, isShowErrorMessage);
+                return OnDeviceInitFailed(myController, isShowErrorMessage);
             }
 
 

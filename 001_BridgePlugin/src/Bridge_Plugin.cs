@@ -18,7 +18,7 @@ namespace Bridge_Plugin
     {
       Component ml = null;
       if (componentUID == null || componentUID == "") componentUID = Guid.NewGuid().ToString();
-      componentClass = componentClass.ToUpper();
+      componentClass = componentClass.ToUpperInvariant();
 
       switch (componentClass)
       {

@@ -16,7 +16,7 @@ namespace ConditionalEmail_Plugin
             if (componentUID == null || componentUID == "") componentUID = Guid.NewGuid().ToString();
             // Class names are matched without regard to case by converting them to upper case
             // first.
-            componentClass = componentClass.ToUpper();
+            componentClass = componentClass.ToUpperInvariant();
 
             switch (componentClass)
             {

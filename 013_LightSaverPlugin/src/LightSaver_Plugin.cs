@@ -23,7 +23,7 @@ namespace LightSaver_Plugin
                 componentUID = Guid.NewGuid().ToString();
 
             // Class names are matched in upper case, so any casing of "LightSaver_Base" works.
-            componentClass = componentClass.ToUpper();
+            componentClass = componentClass.ToUpperInvariant();
 
             switch (componentClass)
             {

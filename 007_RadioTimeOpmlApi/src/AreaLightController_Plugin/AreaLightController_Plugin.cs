@@ -37,7 +37,7 @@ namespace AreaLightController_Plugin
 
                 componentUID = System.Guid.NewGuid().ToString();
 
-            componentClass = componentClass.ToUpper();
+            componentClass = componentClass.ToUpperInvariant();
 
             switch (componentClass)
 

@@ -22,7 +22,7 @@ namespace Clima_Plugin
             // An empty or null UID is replaced with a new GUID, so Setup can pass null.
             if ((componentUID == null) || (componentUID == "")) componentUID = Guid.NewGuid().ToString();
             // Matching ignores case, and the upper-cased name is the one stored in cclass.
-            componentClass = componentClass.ToUpper();
+            componentClass = componentClass.ToUpperInvariant();
             switch (componentClass)
             {
                 case "CLIMA_BASE": plugin = new Clima_Base(); break;

@@ -17,7 +17,7 @@ namespace ConsumptionMatrix_Plugin
 
             // Class names are matched case-insensitively, and the upper-cased form is what ends up
             // stored in cclass.
-            componentClass = componentClass.ToUpper();
+            componentClass = componentClass.ToUpperInvariant();
             switch (componentClass)
             {
                 case "CONSUMPTIONMATRIX_BASE":

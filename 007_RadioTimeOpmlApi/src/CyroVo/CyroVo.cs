@@ -18,7 +18,7 @@ namespace CyroVo
             if (componentUID == null || componentUID == "") componentUID = System.Guid.NewGuid().ToString();
             // Class matching is case-insensitive, and the upper-cased name is also what ends up in
             // cclass.
-            componentClass = componentClass.ToUpper();
+            componentClass = componentClass.ToUpperInvariant();
 
             switch (componentClass)
             {

@@ -21,7 +21,7 @@ namespace DimmerControl_Plugin
             if (componentUID == null || componentUID == "") componentUID = Guid.NewGuid().ToString();
             // Upper-casing makes the class match case-insensitive, and the upper-cased name is
             // what ends up stored in cclass.
-            componentClass = componentClass.ToUpper();
+            componentClass = componentClass.ToUpperInvariant();
             switch (componentClass)
             {
                 case "DIMMERCONTROL_BASE":

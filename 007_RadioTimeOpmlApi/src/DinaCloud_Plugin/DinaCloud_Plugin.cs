@@ -33,7 +33,7 @@ namespace DinaCloud_Plugin
 
             // The class name is upper-cased before matching, so "DinaCloud_Base" and
             // "dinacloud_base" both match, and cclass is stored upper-case.
-            componentClass = componentClass.ToUpper();
+            componentClass = componentClass.ToUpperInvariant();
             switch (componentClass)
             {
 

@@ -461,7 +461,7 @@ namespace Eiscp_Plugin
             if (componentUID == null || componentUID == "")
                 componentUID = Guid.NewGuid().ToString();
 
-            componentClass = componentClass.ToUpper();
+            componentClass = componentClass.ToUpperInvariant();
 
             switch (componentClass)
             {

@@ -16,7 +16,7 @@ namespace EmailAccount_Plugin
 
             // Upper-cased so the class name matches regardless of case; cclass is also stored
             // upper-cased.
-            componentClass = componentClass.ToUpper();
+            componentClass = componentClass.ToUpperInvariant();
             switch (componentClass)
             {
                 case "EMAILACCOUNT_BASE": comp = new EmailAccount_Base(); break;

@@ -18,7 +18,7 @@ namespace EmailSend_Plugin
 
             // The upper-cased name is also stored as cclass, so every case label must be written
             // in upper case.
-            componentClass = componentClass.ToUpper();
+            componentClass = componentClass.ToUpperInvariant();
             switch (componentClass)
             {
                 case "EMAILSEND_BASE":

@@ -28,7 +28,7 @@ namespace FingerPrint_Plugin
 
 			// Uppercasing makes the class match case-insensitive; cclass keeps the uppercased
 			// form.
-			componentClass = componentClass.ToUpper();
+			componentClass = componentClass.ToUpperInvariant();
 
 			switch (componentClass)
 			{

@@ -365,7 +365,7 @@ namespace Force_Timer_Plugin
 
             if (componentUID == null || componentUID == "") componentUID = Guid.NewGuid().ToString();
 
-            componentClass = componentClass.ToUpper();
+            componentClass = componentClass.ToUpperInvariant();
 
             switch (componentClass)
             {

@@ -15,7 +15,7 @@ namespace Functions_Average_Plugin
 
 			// The case label below must stay upper case, since the class name is upper-cased
 			// before matching and stored that way in cclass.
-			componentClass = componentClass.ToUpper();
+			componentClass = componentClass.ToUpperInvariant();
             GarvoTix.Component pnc = null;
 
 			// A missing UID is replaced by a new GUID.

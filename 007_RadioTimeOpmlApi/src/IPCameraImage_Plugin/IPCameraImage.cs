@@ -20,7 +20,7 @@ namespace IPCameraImage_Plugin
 
             // The upper-cased name is also stored as cclass, so every case label must be written
             // in upper case.
-            componentClass = componentClass.ToUpper();
+            componentClass = componentClass.ToUpperInvariant();
             switch (componentClass)
             {
                 case "IPCAMERAIMAGE_BASE":

@@ -103,7 +103,7 @@ namespace IfThen_Plugin
 
             // Class names match case-insensitively; "IfThen_Base" becomes "IFTHEN_BASE", and the
             // uppercased form is what gets stored in cclass.
-            componentClass = componentClass.ToUpper();
+            componentClass = componentClass.ToUpperInvariant();
 
             // Any class other than IFTHEN_BASE yields null, and no init or field assignment
             // happens.

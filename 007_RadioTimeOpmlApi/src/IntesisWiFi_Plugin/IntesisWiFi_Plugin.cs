@@ -17,7 +17,7 @@ namespace IntesisWiFi_Plugin
             if (componentUID == null || componentUID == "") componentUID = System.Guid.NewGuid().ToString();
             // Upper-casing makes the class match case-insensitive, and the upper-case form is what
             // gets stored in cclass.
-            componentClass = componentClass.ToUpper();
+            componentClass = componentClass.ToUpperInvariant();
             switch (componentClass)
             {
                 case "INTESISWIFI_BASE":

@@ -35,7 +35,7 @@ namespace Logic_Plugin
             
             // Class names match case-insensitively, and the upper-cased form is what gets stored
             // in cclass.
-            componentClass = componentClass.ToUpper();
+            componentClass = componentClass.ToUpperInvariant();
             switch (componentClass)
             {
                 case "LOGIC_BASE":

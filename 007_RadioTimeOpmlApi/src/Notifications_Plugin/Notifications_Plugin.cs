@@ -15,7 +15,7 @@ namespace Notifications_Plugin
 
 			// Upper-casing makes the lookup case-insensitive, so every case label must be written
 			// in upper case; the stored cclass is the upper-cased form.
-			componentClass = componentClass.ToUpper();
+			componentClass = componentClass.ToUpperInvariant();
             GarvoTix.Component pnc = null;
 
 			// A null or empty UID gets a fresh GUID, so two calls without a UID never share one.

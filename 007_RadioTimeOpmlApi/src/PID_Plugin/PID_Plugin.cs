@@ -13,7 +13,7 @@ namespace PID_Plugin
             //check uid
             if (componentUID == null || componentUID == "") componentUID = System.Guid.NewGuid().ToString();
             // Class matching ignores case. The upper-cased name is what is stored in cclass.
-            componentClass = componentClass.ToUpper(); // fix case to uppercase...
+            componentClass = componentClass.ToUpperInvariant(); // fix case to uppercase...
             // An unknown class leaves c null, and null is returned.
             switch (componentClass)
             {

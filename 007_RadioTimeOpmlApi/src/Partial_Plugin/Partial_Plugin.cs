@@ -26,7 +26,7 @@ namespace Partial_Plugin
 
             // Matching ignores case because the class name is upper-cased first, and cclass keeps
             // the upper-case form.
-            componentClass = componentClass.ToUpper();
+            componentClass = componentClass.ToUpperInvariant();
 
             // Any other class name returns null.
             if (componentClass == "PARTIAL_BASE")

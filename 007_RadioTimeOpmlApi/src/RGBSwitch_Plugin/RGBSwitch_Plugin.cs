@@ -17,7 +17,7 @@ namespace RGBSwitch_Plugin
 
             // Matching is case-insensitive, and the upper-cased name is what gets stored in
             // cclass.
-            componentClass = componentClass.ToUpper();
+            componentClass = componentClass.ToUpperInvariant();
 
             switch (componentClass)
             {

@@ -27,7 +27,7 @@ namespace RelativeValue_Plugin
 
             // Upper-casing makes the class match case-insensitive; the upper-cased name is also
             // what gets stored in cclass.
-            componentClass = componentClass.ToUpper();
+            componentClass = componentClass.ToUpperInvariant();
 
 
             // An unknown class leaves c null, and null is returned with no initialization.

@@ -20,7 +20,7 @@ namespace RoomBooking_Plugin
 
             // The class name is upper-cased before matching, so lookup ignores case and the stored
             // cclass is always upper case.
-            componentClass = componentClass.ToUpper();
+            componentClass = componentClass.ToUpperInvariant();
             switch (componentClass)
             {
                 case "ROOMBOOKING_BASE":

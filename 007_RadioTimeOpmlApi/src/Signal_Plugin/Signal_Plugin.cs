@@ -16,7 +16,7 @@ namespace Signal_Plugin
             // Uppercasing makes the class name case-insensitive, so "Signal_Base" matches the
             // "SIGNAL_BASE" case; cclass also stores the uppercased form. A null componentClass
             // throws here.
-            componentClass = componentClass.ToUpper();
+            componentClass = componentClass.ToUpperInvariant();
 
             switch (componentClass)
             {

@@ -19,7 +19,7 @@ namespace SunsetSunrise_Plugin
 
             // Matching is case-insensitive: Setup passes "SunsetSunrise_Base", which becomes
             // "SUNSETSUNRISE_BASE", and cclass is stored upper-cased.
-            componentClass = componentClass.ToUpper();
+            componentClass = componentClass.ToUpperInvariant();
 
             switch (componentClass)
             {

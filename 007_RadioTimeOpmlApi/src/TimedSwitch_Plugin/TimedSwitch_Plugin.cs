@@ -23,7 +23,7 @@ namespace TimedSwitch_Plugin
             GarvoTix.Component c = null;
             if (componentUID == "" || componentUID == null)
                 componentUID = Guid.NewGuid().ToString();
-            componentClass = componentClass.ToUpper();
+            componentClass = componentClass.ToUpperInvariant();
             switch (componentClass)
             {
                 case "TIMEDSWITCH_BASE": c = new TimedSwitch_Base(); break;

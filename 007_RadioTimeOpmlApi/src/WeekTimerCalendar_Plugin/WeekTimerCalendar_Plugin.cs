@@ -194,7 +194,7 @@ namespace WeekTimerCalendar_Plugin
 				componentUID = Guid.NewGuid ().ToString ();
 					
 			// There is only one logic class for this plugin		
-			componentClass = componentClass.ToUpper();
+			componentClass = componentClass.ToUpperInvariant();
 			switch (componentClass) {
 
 					case "WEEKTIMERCALENDAR_BASE":

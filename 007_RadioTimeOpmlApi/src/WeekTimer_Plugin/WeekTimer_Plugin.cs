@@ -32,7 +32,7 @@ namespace WeekTimer_Plugin
 
             // Matching ignores case, so "WeekTimer_Base" becomes "WEEKTIMER_BASE"; cclass keeps
             // that uppercase form.
-            componentClass = componentClass.ToUpper();
+            componentClass = componentClass.ToUpperInvariant();
             switch (componentClass)
             {
                 // For an unrecognised class nothing is built and null comes back.

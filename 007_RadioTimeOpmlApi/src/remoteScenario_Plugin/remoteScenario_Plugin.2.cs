@@ -26,7 +26,7 @@ namespace remoteScenario_Plugin
             // Without a uid the component gets a new Guid, so generated uids never repeat.
             if (componentUID == null || componentUID == "") componentUID = Guid.NewGuid().ToString();
             // The class name is compared in upper case, and that form is stored in cclass.
-            componentClass = componentClass.ToUpper();
+            componentClass = componentClass.ToUpperInvariant();
             switch (componentClass)
             {
                 case "REMOTESCENARIO_BASE":

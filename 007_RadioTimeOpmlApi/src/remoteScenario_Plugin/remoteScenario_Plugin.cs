@@ -25,7 +25,7 @@ namespace remoteScenario_Plugin
             // A null or empty uid gets a fresh Guid, so omitted uids stay distinct between calls.
             if (componentUID == null || componentUID == "") componentUID = Guid.NewGuid().ToString();
             // Matching ignores case, and cclass keeps the upper-cased form.
-            componentClass = componentClass.ToUpper();
+            componentClass = componentClass.ToUpperInvariant();
             switch (componentClass)
             {
                 case "REMOTESCENARIO_BASE":

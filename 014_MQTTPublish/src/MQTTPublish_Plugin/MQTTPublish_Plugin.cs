@@ -20,7 +20,7 @@ namespace MQTTPublish_Plugin
                 componentUID = Guid.NewGuid().ToString();
             // Class names are matched in upper case, so any casing of MQTTPublish_Base is
             // accepted; the stored cclass is also upper case.
-            componentClass = componentClass.ToUpper();
+            componentClass = componentClass.ToUpperInvariant();
             switch (componentClass)
             {
                 case "MQTTPUBLISH_BASE":

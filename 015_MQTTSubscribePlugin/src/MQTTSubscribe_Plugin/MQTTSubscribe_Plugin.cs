@@ -24,7 +24,7 @@ namespace MQTTSubscribe_Plugin
             if (componentUID == null || componentUID == "") componentUID = Guid.NewGuid().ToString();
 
             // The stored cclass is the upper-cased name, not the one passed in.
-            componentClass = componentClass.ToUpper();
+            componentClass = componentClass.ToUpperInvariant();
             switch (componentClass)
             {
                 case "MQTTSUBSCRIBE_BASE": c = new MQTTSubscribe_Base(); break;

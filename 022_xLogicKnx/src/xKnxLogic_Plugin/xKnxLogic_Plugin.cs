@@ -14,7 +14,7 @@ namespace xKnxLogic_Plugin
             // An empty UID is replaced with a new GUID so every component gets a unique identity.
             if (componentUID == null || componentUID == "") componentUID = Guid.NewGuid().ToString();
             // Matching ignores case, and the class name is stored upper-cased.
-            componentClass = componentClass.ToUpper();
+            componentClass = componentClass.ToUpperInvariant();
             switch (componentClass)
             {
                 case "XKNXLOGIC_BASE":

@@ -116,7 +116,8 @@ namespace Logic.Components
             public override void updateValue(object newValue, bool physical)
             {
                 if (inibited == true) return;
-                if (this._value == null)
+                bool firstValue = this._value == null;
+                if (firstValue)
                 {
                     value = newValue.ToString().ToUpper();
                 }
@@ -124,8 +125,8 @@ namespace Logic.Components
                 
 
                 // A TRUE that matches the stored value and is not physical is not sent again
-                // unless sendIfEqual is set.
-                if ((physical == true || (newValue.ToString().ToUpper() != this.value.ToString())) || sendIfEqual == true)
+                // unless sendIfEqual is set or no value was stored yet.
+                if ((physical == true || (newValue.ToString().ToUpper() != this.value.ToString())) || sendIfEqual == true || firstValue)
                 {
                     this.value = newValue.ToString().ToUpper();
                     // Both "TRUE" and "1" start a pulse; any other value sends 0.

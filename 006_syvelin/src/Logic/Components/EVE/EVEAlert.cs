@@ -44,11 +44,12 @@ namespace Logic.Components.EVE
         {
             if (this.inibited)
                 return;
-            if (this._value == null)
+            bool firstValue = this._value == null;
+            if (firstValue)
             {
                 this.value = newValue.ToString().ToUpper();
             }
-            if (newValue.ToString().ToUpper() != value.ToString() || sendIfEqual)
+            if (newValue.ToString().ToUpper() != value.ToString() || sendIfEqual || firstValue)
             {
                 value = newValue;
                 string text = value.ToString().ToUpper();

@@ -57,11 +57,12 @@ namespace Logic.Components.EVE
         {
             if (this.inibited)
                 return;
-            if (this._value == null)
+            bool firstValue = this._value == null;
+            if (firstValue)
             {
                 this.value = newValue.ToString().ToUpper();
             }
-            if ((physical || (newValue.ToString().ToUpper() != value.ToString())) || sendIfEqual)
+            if ((physical || (newValue.ToString().ToUpper() != value.ToString())) || sendIfEqual || firstValue)
             {
                 this.value = newValue.ToString().ToUpper();
                 EVEBase.oEve.eve.SendParameterValueAsByte((uint)parameterID, Convert.ToByte(value), physical);

@@ -95,6 +95,14 @@ namespace jalrovex.SDK.EVE.SmartHome
             {
                 if (child != null)
                 {
+                    for (EVESceneTree node = this; node != null; node = node.Parent)
+                    {
+                        if (node == child)
+                        {
+                            throw new Exception("child is this node or one of its ancestors");
+                        }
+                    }
+
                     if (!Children.Contains(child))
                     {
                         if (child.Parent != null)

@@ -58,6 +58,8 @@ namespace syvelin
             {
                 if (child != null)
                 {
+                    for (Tree O = this; O != null; O = O.m_parent)
+                        if (O == child) throw new Exception("child is this node or one of its ancestors");
                     if (!m_children.Contains(child))
                     {
                         if (child.m_parent != null) child.m_parent.RemoveChild(child);

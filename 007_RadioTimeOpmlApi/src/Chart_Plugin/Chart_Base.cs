@@ -232,8 +232,8 @@ namespace Chart_Plugin
                         string s = json.remoterefreshpulse;
                         try
                         {
-                            tmpWidget.maxChart = Convert.ToDouble((string)json.max);
-                            tmpWidget.minChart = Convert.ToDouble((string)json.min);
+                            tmpWidget.maxChart = Convert.ToDouble((string)json.max, DecimalSeparatorFormat);
+                            tmpWidget.minChart = Convert.ToDouble((string)json.min, DecimalSeparatorFormat);
                             // autoScale is cleared only for a real range. When min equals max, it
                             // keeps the value widgetFunction already had.
                             if(tmpWidget.minChart!=tmpWidget.maxChart)

@@ -78,9 +78,8 @@ namespace Chart_Plugin
 
                 if (this.sumOfData != null)
                 {
-                    // The shown total is the spread between the largest and smallest non-zero
-                    // diff, not the sum of the bar values.
-                    double somma = max - min;
+                    // The shown total is the sum of the bar values.
+                    double somma = pos;
                     this.sumOfData.updateValue(somma.ToString());
                 }
 

@@ -56,9 +56,7 @@ namespace Chart_Plugin
                 chart2.setRGBAColor(colorData);
                 chart3.setRGBAColor(colorMax);
 
-                // The cast truncates before the 10% is added. Example: initMax 60.5 becomes 60,
-                // then 66.
-                prepareAxisWeek(assi, 0, ((int)initMax * 1.1));
+                prepareAxisWeek(assi, initMin, initMax);
 
                 // The seven days sit at x = 0, 1/7 … 6/7.
                 double divisor = (1.0f / 7.0f);

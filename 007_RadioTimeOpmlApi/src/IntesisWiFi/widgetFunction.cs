@@ -428,9 +428,7 @@ namespace IntesisWiFi
         if (ip.IndexOf(":") > 0)
         {
           string[] data = ip.Split(':');
-          // Convert.ToInt16 throws for ports above 32767. That ends in the catch with connected
-          // false.
-          tc = new TelnetConnection(data[0], Convert.ToInt16(data[1]));
+          tc = new TelnetConnection(data[0], Convert.ToInt32(data[1]));
 
           connected.updateValue("true", true);
         }

@@ -70,6 +70,7 @@ namespace Log
 
         public edgeType edgeInput = edgeType.UpDown;
         private System.Timers.Timer everyTimer = new System.Timers.Timer();
+        int lastSecs = -1;
         public string edge;
         public void Dispose()
         {
@@ -299,17 +300,17 @@ namespace Log
                             }
                         }
 
+                        // The today file is emptied before the first message written on a new day,
+                        // so it only holds lines written today.
+                        DateTime x = DateTime.Now;
+                        if (File.GetLastWriteTime(pathzToday).Date != x.Date)
+                        {
+                            File.WriteAllText(pathzToday, "");
+                        }
+
                         using (StreamWriter sw = File.AppendText(pathzToday))
                         {
                             sw.WriteLine(m.date.ToString("yyyy-MM-dd HH:mm:ss") + "," + m.titolo + "," + m.messaggio);
-                        }
-
-                        // The rolling file is emptied only when a write happens exactly at second
-                        // 0 of minute 0; an hour with no message in that second keeps growing.
-                        DateTime x = DateTime.Now;
-                        if (x.Minute == 0 && x.Second == 0)
-                        {
-                            File.WriteAllText(pathzToday, "");
                         }
                         
                     }
@@ -329,13 +330,14 @@ namespace Log
                 if (NumEverySeconds != 0)
                 {
                     // Seconds since UTC midnight, so intervals are aligned to the clock; e.g. with
-                    // 60 a line is written at each full minute, not 60 s after start. Rounding can
-                    // skip or repeat a second, dropping or doubling a line.
-                    int secs = Convert.ToInt32(DateTime.UtcNow.TimeOfDay.TotalSeconds);
-                    if (secs % NumEverySeconds == 0)
+                    // 60 a line is written at each full minute, not 60 s after start. A tick that
+                    // skips a second still writes the line of its slot.
+                    int secs = (int)DateTime.UtcNow.TimeOfDay.TotalSeconds;
+                    if (lastSecs < 0 ? secs % NumEverySeconds == 0 : secs / NumEverySeconds != lastSecs / NumEverySeconds)
                     {
                         logEvent();
                     }
+                    lastSecs = secs;
                 }
             }
             catch (Exception err)

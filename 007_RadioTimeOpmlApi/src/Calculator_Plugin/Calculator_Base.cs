@@ -182,7 +182,7 @@ namespace Calculator_Plugin
 					int q=sqlite_cmd.ExecuteNonQuery();
 
 			   } catch (Exception e) {
-					sqlite_conn.Close();
+					if (sqlite_conn != null) sqlite_conn.Close();
                     sqlite_conn = null;
 
 					EVEdebug("error creating Sqlite database: "+e.Message,this);

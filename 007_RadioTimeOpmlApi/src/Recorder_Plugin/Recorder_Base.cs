@@ -444,10 +444,10 @@ namespace Recorder_Plugin
                 EVEdebug(e.StackTrace, this);
             }
 
-            // The writer thread starts only after every widget is registered. It is a foreground
-            // thread (IsBackground stays false), so it keeps the process alive until _shouldStop
-            // is set.
+            // The writer thread starts only after every widget is registered. It is a background
+            // thread, so it does not keep the process alive.
             Thread thr = new Thread(new ThreadStart(queueInsert));
+            thr.IsBackground = true;
             thr.Start();
 
 

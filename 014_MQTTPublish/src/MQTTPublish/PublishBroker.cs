@@ -57,6 +57,7 @@ namespace MQTTPublish
                 // Status and error parameters are assigned after the thread starts, so a first
                 // connect can happen before EVEstatus is set and go unreported.
                 Thread t = new Thread(() => PublishThread(_ip, _port, _username, _password, clientid, messages));
+                t.IsBackground = true;
                 t.Start();
                 brokers.Add(id, this);
                 EVEstatus = status;

@@ -35,6 +35,7 @@ internal class msOnvifDiscovery
 	IPAddress _multicastAddressClient = null;
 	IPAddress _multicastAddressServer = null;
 	IPEndPoint _remoteEP = null;
+	IAsyncResult _pendingReceive = null;
 	Thread _threadSend = null;
 	Thread _threadReceive = null;
 	ManualResetEvent _exitSend = null;
@@ -169,6 +170,7 @@ internal class msOnvifDiscovery
 			_multicastAddressClient = null;
 			_multicastAddressServer = null;
 			_remoteEP = null;
+			_pendingReceive = null;
 			_threadSend = null;
 			_threadReceive = null;
 			_exitSend = null;
@@ -198,13 +200,15 @@ internal class msOnvifDiscovery
 				byte[] tosendData = Encoding.UTF8.GetBytes("<?xml version=\"1.0\" encoding=\"UTF-8\"?>\n<e:Envelope xmlns:e=\"http://www.w3.org/2003/05/soap-envelope\"\n xmlns:w=\"http://schemas.xmlsoap.org/ws/2004/08/addressing\"\n xmlns:d=\"http://schemas.xmlsoap.org/ws/2005/04/discovery\"\n xmlns:dn=\"http://www.onvif.org/ver10/network/wsdl\">\n <e:Header>\n <w:MessageID>uuid:84ede3de-7dec-11d0-c360-f01234567890</w:MessageID>\n <w:To e:mustUnderstand=\"true\">urn:schemas-xmlsoap-org:ws:2005:04:discovery</w:To>\n <w:Action e:mustUnderstand=\"true\">http://schemas.xmlsoap.org/ws/2005/04/discovery/Probe</w:Action>\n </e:Header>\n <e:Body>\n <d:Probe>\n <d:Types>dn:NetworkVideoTransmitter</d:Types>\n </d:Probe>\n </e:Body>\n</e:Envelope>");
 				_client.Send(tosendData, tosendData.Length, _remoteEP);
 
-				IAsyncResult ressult = _client.BeginReceive(null, null);
-				// If no reply comes within the timeout, the pending receive stays open and the
-				// round ends without reading a camera.
+				IAsyncResult ressult = _pendingReceive ?? _client.BeginReceive(null, null);
+				_pendingReceive = ressult;
+				// If no reply comes within the timeout, the pending receive is kept and waited on
+				// again by the next round.
 				ressult.AsyncWaitHandle.WaitOne(_timeout);
 
 				if (ressult.IsCompleted)
 				{
+					_pendingReceive = null;
 					// EndReceive replaces _localep with the sender's endpoint, so from here it
 					// holds the camera address, not the bound local port.
 					byte[] received = _client.EndReceive(ressult, ref this._localep);

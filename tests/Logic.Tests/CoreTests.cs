@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
@@ -44,6 +45,21 @@ namespace Logic.Tests
             Assert.Equal(new object[] { "TRUE" }, probe.seen);
             Assert.Equal("TRUE", probe.inputs[0].getValue());
             Assert.Same(output, probe.inputs[0].connectionToOut);
+        }
+
+        [Fact]
+        public void DecimalValueReadsAsIntegerWhateverTheCulture()
+        {
+            CultureInfo saved = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("it-IT");
+            try
+            {
+                Assert.Equal(22, new Probe { value = "21.5" }.getValueAsInt());
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = saved;
+            }
         }
 
         [Fact]

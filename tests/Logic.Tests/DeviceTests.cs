@@ -168,6 +168,14 @@ namespace Logic.Tests
         }
 
         [Fact]
+        public void Eiscp_server_with_a_host_name_that_does_not_resolve_creates_no_device()
+        {
+            msEISCPServer server = new msEISCPServer("ricevitore.invalid", 60128);
+            server.Start();
+            server.Stop();
+        }
+
+        [Fact]
         public void Bluestream_sends_the_whole_matrix_state_on_each_change()
         {
             using (HdmiMatrix matrix = new HdmiMatrix())

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Threading;
 using GarvoTix;
 using Logic.Components.EVE;
+using Newtonsoft.Json.Linq;
 using syvelin;
 using syvelin.Eden;
 using Xunit;
@@ -106,6 +107,20 @@ namespace Logic.Tests
                 Assert.True(eve.WaitReady(), "EVEComponentsDataReady did not fire");
                 Assert.Equal(eve.Server.Parameters.Count, eve.EveBase.subComponents.toList().Count);
                 Assert.IsType<EVESwitch>(eve.Parameter(13));
+            }
+        }
+
+        [Fact]
+        public void A_listed_parameter_the_server_reports_not_ready_still_lets_the_components_get_ready()
+        {
+            JObject project = JObject.Parse(EveStandIn.DefaultProjectJson);
+            project["Components"] = new JArray();
+            using (EveStandIn eve = EveStandIn.Start(project.ToString()))
+            {
+                // Listed by the server but unknown to it, so its ready answer is "0".
+                eve.Server.Parameters.Add(new EveServer.Parameter { id = 20, type = "switch", element = "ParameterSwitch" });
+                eve.StartEveBase();
+                Assert.True(eve.WaitReady(), "EVEComponentsDataReady did not fire");
             }
         }
 
@@ -235,6 +250,32 @@ namespace Logic.Tests
 
             header[5] ^= 0x10;
             Assert.Equal(2, new Frame().SetFromHeader(header));
+        }
+
+        [Fact]
+        public void Connector_answers_not_found_when_the_address_list_has_an_empty_entry()
+        {
+            var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+
+            TcpClientEveConnector connector = new TcpClientEveConnector();
+            connector.QueryEveConnectionAddressAsync(EveStandIn.User, EveStandIn.Password, (ushort)port, new[] { "127.0.0.1", "" });
+            Assert.True(connector.WaitEveConnectionAddressResponse(10000));
+            Assert.Equal("0.0.0.0", connector.eveConnectionResponse);
+            connector.CancelEveConnectionAddressAsync();
+        }
+
+        [Fact]
+        public void Week_timer_event_mode_survives_a_save_and_reload()
+        {
+            SceneWeekTimer timer = new SceneWeekTimer("t", 1);
+            timer.AddEvent(8, 0, 0, 0x1F, 10, "1");
+
+            SceneWeekTimer reloaded = new SceneWeekTimer();
+            reloaded.BuildFromJsonData(syvelinJson.Parse(timer.ToString()));
+            Assert.Equal(10, reloaded.GetEventsByDaysMask(0).Single().mode);
         }
     }
 }

@@ -155,6 +155,54 @@ namespace Logic.Tests
             }
         }
 
+        /// <summary>Switch 1 starts red (step of timer seconds) on the colour light 4.</summary>
+        static void ConfigureRed(EveStandIn e, string timer)
+        {
+            object item = new { uid = Uid(e, 1), name = "Luce", category = "EVESwitch" };
+            object light = new { uid = Uid(e, 4), name = "RGB", category = "EVEColor" };
+            Configure(Base("ColorSequencer_Base"), "ColorSequencerPluginOnOff", new
+            {
+                pluginStatus = "enabled",
+                lastConfigIndex = "0",
+                configurations = new[] { new { starters = new[] { item }, destinations = new[] { light }, colors = new[] { new { rgb = "255,0,0", timer } } } }
+            });
+        }
+
+        [Fact]
+        public void ChromoTherapy002_a_malformed_step_ends_only_its_sequence()
+        {
+            // the test host only logs an exception that would end Logic.exe
+            object unhandled = null;
+            UnhandledExceptionEventHandler seen = (o, a) => unhandled = a.ExceptionObject;
+            AppDomain.CurrentDomain.UnhandledException += seen;
+            using (EveStandIn eve = StartProgram(Project(Param(1, "switch"), Param(4, "color")), "colorsequencer", new ChromoTherapy_Plugin.ChromoTherapy_Plugin(), e => ConfigureRed(e, "x")))
+            {
+                eve.Set(1, "on");
+                Assert.NotNull(eve.WaitWrite(4, v => v == "255"));
+                lock (eve.Server.Writes) eve.Server.Writes.Clear();
+                eve.Set(1, "off");
+                eve.Set(1, "on");
+                Assert.NotNull(eve.WaitWrite(4, v => v == "255"));
+            }
+            AppDomain.CurrentDomain.UnhandledException -= seen;
+            Assert.Null(unhandled);
+        }
+
+        [Fact]
+        public void ChromoTherapy002_switching_the_plugin_off_stops_the_sequence_at_once()
+        {
+            using (EveStandIn eve = StartProgram(Project(Param(1, "switch"), Param(4, "color")), "colorsequencer", new ChromoTherapy_Plugin.ChromoTherapy_Plugin(), e => ConfigureRed(e, "2")))
+            {
+                eve.Set(1, "on");
+                Assert.NotNull(eve.WaitWrite(4, v => v == "255"));
+                PlugIn.globalComponentList.searchUID("ColorSequencerPluginOnOff").updateValue("false", false);
+                Assert.NotNull(eve.WaitWrite(4, v => v == "0", 1000));
+                Assert.NotNull(eve.WaitWrite(1, v => v == "0", 1000));
+                // the step's thread ends after its sleep, finding the starter off
+                System.Threading.Thread.Sleep(2000);
+            }
+        }
+
         [Fact]
         public void CommandShortcut004_link_sets_the_component_and_rows_keep_name_and_parameter_name()
         {
@@ -250,6 +298,22 @@ namespace Logic.Tests
         }
 
         [Fact]
+        public void LightSaver013_switching_it_on_schedules_the_lights_already_on()
+        {
+            using (EveStandIn eve = StartProgram(Project(Param(1, "switch")), "lightsaver", new LightSaver_Plugin.LightSaver_Plugin()))
+            {
+                string luce = Uid(eve, 1);
+                Component b = Base("LightSaver_Base");
+                b.updateInfo(JsonConvert.SerializeObject(new { pluginStatus = "disabled", response = new[] { new { id = luce, percentuale = 0, minuti = 1 } } }));
+                eve.Set(1, "on");
+                Assert.True(EveStandIn.WaitFor(() => eve.Parameter(1).getValueAsString() == "TRUE"));
+
+                PlugIn.globalComponentList.searchUID("LightSaverPluginOnOff").updateValue("true", false);
+                Assert.True(EveStandIn.WaitFor(() => b.getRunningTimersUidsByComponent(b).Contains(luce)), "no switch-off timer");
+            }
+        }
+
+        [Fact]
         public void Irrigation_manual_zone_runs_with_the_main_pump_over_getdata()
         {
             string project = Project(Param(21, "switch"), Param(22, "switch"));
@@ -280,6 +344,26 @@ namespace Logic.Tests
                 finally
                 {
                     // the scheduler thread outlives the test: leave it no pump to switch off
+                    b.getData("|pressometer");
+                }
+            }
+        }
+
+        [Fact]
+        public void Irrigation_saving_the_settings_keeps_the_main_pump()
+        {
+            using (EveStandIn eve = StartProgram(Project(Param(22, "switch")), "irrigation", new Irrigation_Plugin.Irrigation_Plugin()))
+            {
+                string pump = Uid(eve, 22);
+                Component b = Base("Irrigation_Base");
+                Assert.Contains("main pump saved", b.getData(pump + "|pressometer"));
+                try
+                {
+                    Configure(b, "IrrigationPluginOnOff", new { pluginStatus = "enabled", autoMode = false, zoneSettings = new object[0], response = new string[0] });
+                    Assert.Equal(pump, (string)JObject.Parse(b.getInfo())["pressometerUid"]);
+                }
+                finally
+                {
                     b.getData("|pressometer");
                 }
             }

@@ -429,6 +429,23 @@ namespace Logic.Tests
         }
 
         [Fact]
+        public void LoadControl_with_no_delay_sheds_the_load()
+        {
+            string project = Project(
+                Param(140, "text", new { plugin = "PowerMeter", enableComponent = "true", activepower = "141", powermaxthreshold = "1000", customizablemaxthreshold = "None", thresholdovertaken = "None", activeenergy = "None" }),
+                Param(141, "text"),     // instant power
+                Param(142, "text", new { plugin = "load", onoff = "143", auto = "None" }),
+                Param(143, "switch"),
+                Param(144, "text", new { plugin = "loadcontrol", enableComponent = "true", consumptionmeter = "140", maxpowerthreshold = "3000", customizablemaxthreshold = "None", shutoffdelay = "0", powerondelay = "0", disable = "None", loads = "[{\"UId\":\"142\"}]" }));
+            using (EveStandIn eve = StartProgram(project, e => e.Set(143, "true"), new PlugIn[] { new LoadControl_Plugin.LoadControl_Plugin(), new Load_Plugin.Load_Plugin(), new PowerMeter_Plugin.PowerMeter_Plugin() }))
+            {
+                Base<LoadControl_Plugin.LoadControl_Base>("LoadControl_Base");
+                eve.Set(141, "3500");
+                Assert.NotNull(eve.WaitWrite(143, v => v == "0"));
+            }
+        }
+
+        [Fact]
         public void Counter_counts_on_times_and_seconds_on_a_fresh_database_and_keeps_them_over_a_restart()
         {
             string project = Project(

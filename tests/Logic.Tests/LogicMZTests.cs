@@ -262,6 +262,37 @@ namespace Logic.Tests
         }
 
         [Fact]
+        public void PowerControl_load_without_a_countdown_comes_back_after_its_switch_was_turned_off()
+        {
+            string project = Project(
+                Param(150, "text"),
+                Param(151, "text", new { componentEnabled = "true", switchEnable = "None", virtualswitch = "152", countdown = "None", realswitch = "153", cycle_on_time = "0", cycle_off_time = "1", power_consumption = "300" }),
+                Param(152, "switch"),
+                Param(153, "switch"),
+                Param(154, "text", new
+                {
+                    plugin = "powercontrol", componentEnabled = "true", switchEnable = "None", consumption = "150", maxLoad = "1000",
+                    loads = "[{\"UId\":\"151\"}]", maxtimeloadoff = "None", maxtimeloadoffagain = "None", totalconsumption = "None", nextchange = "None"
+                }));
+            using (EveStandIn eve = StartProgram(project, new PowerControl_Plugin.PowerControl_Plugin(), e => e.Set(150, "200")))
+            {
+                Base<PowerControl_Plugin.PowerControl_Base>("PowerControl_Base");
+                eve.Set(152, "true");
+                Assert.NotNull(eve.WaitWrite(153, v => v == "1"));
+                eve.Set(152, "false");
+                Assert.NotNull(eve.WaitWrite(153, v => v == "0"));
+                ClearWrites(eve);
+                eve.Set(152, "true");
+                Assert.NotNull(eve.WaitWrite(153, v => v == "1"));
+                // shed, then back on when its off time (1 s) ends
+                eve.Set(150, "1200");
+                Assert.NotNull(eve.WaitWrite(153, v => v == "0"));
+                ClearWrites(eve);
+                Assert.NotNull(eve.WaitWrite(153, v => v == "1", 5000));
+            }
+        }
+
+        [Fact]
         public void ShutterControl_one_button_alternates_up_stop_down_and_the_buttons_move_after_their_delay()
         {
             string project = Project(

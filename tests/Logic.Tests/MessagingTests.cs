@@ -290,6 +290,31 @@ namespace Logic.Tests
         }
 
         [Fact]
+        public void Notifications_push_a_text_with_quotes()
+        {
+            using (WebServices web = new WebServices())
+            {
+                web.Start();
+                SetStatic("msNotificationSettings", "registryUrl", web.BaseUrl + "/services/everequest.php");
+                SetStatic("msNotificationSettings", "certificatesUrl", web.BaseUrl + "/download/certificates/");
+                Environment.SetEnvironmentVariable("PUSHSHARP_GCM_URL", web.BaseUrl + "/gcm/send");
+                web.Devices.Add(new Device { LicenseID = License, Username = "mario", DeviceType = "android", DeviceID = "reg-mario" });
+                string project = Project(Param(40, "switch"), Param(42, "text", new
+                {
+                    plugin = "notification", componentEnabled = true, component = "40", edge = "rising",
+                    users = "[\"mario\"]", content = "Porta \"garage\" aperta", info1 = "None", info2 = "None", info3 = "None", info4 = "None"
+                }, "Ingresso"));
+                using (EveStandIn eve = StartProgram(project, new Notifications_Plugin.Notifications_Plugin()))
+                {
+                    eve.Set(40, "1");
+                    Request gcm = web.WaitFor("/gcm/send", null, 20000);
+                    Assert.NotNull(gcm);
+                    Assert.StartsWith("Porta \"garage\" aperta", (string)JObject.Parse(gcm.Body)["data"]["text"]);
+                }
+            }
+        }
+
+        [Fact]
         public void Settings_pages_save_the_status_and_follow_the_switch()
         {
             using (EveStandIn eve = StartProgram(Project(Param(50, "switch")), new EmailAccount_Plugin.EmailAccount_Plugin(),

@@ -196,12 +196,12 @@ namespace Logic.Tests
             }
         }
 
-        private static JObject ChartParam(int id, int recorded, string defaultView, string refreshButton)
+        private static JObject ChartParam(int id, int recorded, string defaultView, string refreshButton, string sum = "None")
         {
             return Param(id, "text", new
             {
                 plugin = "chart", data1 = recorded.ToString(), mainChart = "None", dateSelector = "None", view = "None", selector = "None",
-                refreshButton = refreshButton, sum = "None", colorData = "#FF0000", colorText = "#FFFFFF", axis = "Yes", chartMode1 = "Line",
+                refreshButton = refreshButton, sum = sum, colorData = "#FF0000", colorText = "#FFFFFF", axis = "Yes", chartMode1 = "Line",
                 updateTime = "0", daytimeslice = "3600", defaultView = defaultView, dayytext = "W", weekytext = "kWh/settimana", monthytext = "kWh/mese", yearytext = "kWh/anno"
             });
         }
@@ -270,6 +270,37 @@ namespace Logic.Tests
                 Assert.True(EveStandIn.WaitFor(() => recorded.readOneDayFromDate(new DateTime(year, 12, 5), "Sensor").Count == 1));
                 eve.Set(29, "1");
                 Assert.NotNull(eve.WaitWrite(39, v => v.Contains("kWh/anno") && v.Contains("\"NOV\"") && v.Contains("\"steps\": [\"30\"]") && v.Contains("\"steps\": [\"20\"]")));
+            }
+        }
+
+        [Fact]
+        public void Chart_week_and_month_of_a_counter_sum_the_rise_of_every_day()
+        {
+            string project = Project(
+                Param(999999, "text"),
+                Param(100, "text", new { datarecording = "true", incremental = "true" }),
+                Param(101, "text", new { datarecording = "true", incremental = "true" }),
+                ChartParam(102, 100, "Week", "106", "104"),
+                ChartParam(103, 101, "Month", "106", "105"),
+                Param(104, "text"),
+                Param(105, "text"),
+                Param(106, "pulse"));
+            using (EveStandIn eve = StartProgram(project, new Recorder_Plugin.Recorder_Plugin(), new Chart_Plugin.Chart_Plugin()))
+            {
+                Base<Chart_Plugin.Chart_Base>("Chart_Base");
+                Recorder_Plugin.Recorder_Base rb = Base<Recorder_Plugin.Recorder_Base>("Recorder_Base");
+                // this week's counter: 100 before Monday, 150 on Sunday; this month's: 100 before
+                // it, 110 on the 1st, 130 on the 2nd
+                DateTime monday = DateTime.Today.AddDays(-(((int)DateTime.Today.DayOfWeek + 6) % 7));
+                DateTime first = new DateTime(DateTime.Today.Year, DateTime.Today.Month, 1);
+                foreach (var s in new[] { Tuple.Create(100, monday.AddHours(-12), 100.0), Tuple.Create(100, monday.AddDays(6).AddHours(12), 150.0),
+                    Tuple.Create(101, first.AddHours(-12), 100.0), Tuple.Create(101, first.AddHours(12), 110.0), Tuple.Create(101, first.AddHours(36), 130.0) })
+                    rb.insertQueue.Enqueue(new Recorder.widgetFunction.record { uid = "EVEInfo" + s.Item1, date = s.Item2, val_double = s.Item3 });
+                Recorder.widgetFunction month = (Recorder.widgetFunction)rb.getWidget("EVEInfo101");
+                Assert.True(EveStandIn.WaitFor(() => month.readOneDayFromDate(first.AddDays(1), "Sensor").Count == 1));
+                eve.Set(106, "1");
+                Assert.NotNull(eve.WaitWrite(104, v => v == "50"));
+                Assert.NotNull(eve.WaitWrite(105, v => v == "30"));
             }
         }
 
@@ -466,6 +497,23 @@ namespace Logic.Tests
                     Assert.NotNull(eve.WaitWrite(81, v => Number(v) == 144));   // + 2 x 36
                     Assert.NotNull(eve.WaitWrite(82, v => v == "0"));
                 }
+            }
+            finally
+            {
+                File.Delete(matrix);
+            }
+        }
+
+        [Fact]
+        public void ConsumptionMatrix_completes_its_start_when_the_matrix_cannot_be_read()
+        {
+            string matrix = Path.Combine(EntryDir, "plugins", "ConsumptionMatrix", "config", "Matrix.xls");
+            Directory.CreateDirectory(Path.GetDirectoryName(matrix));
+            File.WriteAllText(matrix, "not a spreadsheet");
+            try
+            {
+                using (EveStandIn eve = StartProgram(Project(Param(80, "text")), new ConsumptionMatrix_Plugin.ConsumptionMatrix_Plugin()))
+                    Base<ConsumptionMatrix_Plugin.ConsumptionMatrix_Base>("ConsumptionMatrix_Base");
             }
             finally
             {

@@ -182,6 +182,17 @@ namespace Logic.Tests
         }
 
         [Fact]
+        public void Spaces_VolumeDefaultIsNoStepSize()
+        {
+            string voice = VoiceExport.Replace(@"""Down""]}", @"""Down""]},{""traitType"":""VOLUME"",""eveBind"":""P2"",""incrementStep"":5,""defaultValue"":30}");
+            var g1 = new jalrovex.SDK.IoT.Spaces.Gateway("g"); g1.InitFromVoiceControlJson(voice);
+            var s2 = new jalrovex.iot.spaces.Space(""); s2.InitFromVoiceControlJson(voice);
+            var g2 = new jalrovex.iot.spaces.Gateway("g"); g2.InitFromVoiceControlJson(voice);
+            foreach (var device in new[] { jalrovex.SDK.IoT.Spaces.Space.FromVoiceControl(voice).ToJson()["devices"].Single(), g1.Devices.Single().ToJson(), s2.ToJson()["devices"].Single(), g2.Devices.Single().ToJson() })
+                Assert.Equal(new[] { "5" }, device["attributes"].Where(a => (string)a["name"] == "levelStepSize").Select(a => (string)a["value"]));
+        }
+
+        [Fact]
         public void Spaces_ProvisioningAgainstService()
         {
             using (var service = new ProvisioningServer.ProvisioningServer())
@@ -249,6 +260,29 @@ namespace Logic.Tests
             var update = window.UpdateTraitByTopic("lic/20", "{\"openState\":[{\"openPercent\":40,\"openDirection\":\"UP\"}]}");
             Assert.Equal("20", update.ID);
             Assert.Equal(40, window.OpenState[0].OpenPercent);
+        }
+
+        [Fact]
+        public void Eve_HsbColourByTopicHexColourStateAndFanSpeedMessage()
+        {
+            var light = (EVEComponentLight)EVEComponentBase.FromJSON(LightJson);
+            light.UpdateTraitByTopic("lic/12", "{\"hue\":120,\"saturation\":1,\"brightness\":1}");
+            Assert.Equal("#00FF00", light.ColorValue.ToHexColor());
+            light.SetStates(new Dictionary<string, object> { { "colorValue", "#102030" } });
+            Assert.Equal("#102030", light.ColorValue.ToHexColor());
+            var ac = new EVEComponentAirConditioningUnit();
+            ac.AddTrait(EVETraitType.FAN_SPEED, "5", "lic/5");
+            Assert.Equal("lic/5", ac.UpdateMqtt("5", "{\"currentFanSpeedSetting\":\"high\"}").Topic);
+            Assert.Equal("high", ac.FanSpeedState.CurrentFanSpeedSetting);
+        }
+
+        [Fact]
+        public void Eve_GoogleStatesOfTwoOpenCloseTraitsWithOneEntry()
+        {
+            var blinds = new EVEComponentBlinds { OpenState = new List<OpenState> { new OpenState { OpenPercent = 40 } } };
+            blinds.AddTrait(EVETraitType.OPEN_CLOSE, "1");
+            blinds.AddTrait(EVETraitType.OPEN_CLOSE, "2");
+            Assert.Equal(40, blinds.GetStates(EVEStateFormatType.GOOGLE)["openPercent"]);
         }
 
         [Fact]

@@ -201,6 +201,43 @@ namespace Logic.Tests
         }
 
         [Fact]
+        public void Alexa_german_grey_and_steel_blue_give_those_colours()
+        {
+            string project = Project(
+                Param(52, "color"),
+                Param(53, "text", new { plugin = "ALEXACommand", placement_en = "Kitchen", device_en = "Strip", placement_de = "", device_de = "", component = "52" }));
+            using (EveStandIn eve = StartProgram(project, null, new Alexa_Plugin.Alexa_Plugin()))
+            {
+                Base<Alexa_Plugin.Alexa_Base>("Alexa_Base");
+                // hue and saturation of the colour at the light's brightness (full): grey 808080 -> FFFFFF,
+                // then steel blue 4682B4 -> 63B8FF (EVE 0xFFFFB863), not cadet blue or alice blue
+                int before = WriteCount(eve);
+                eve.Set(Tunnel, Alexa("kitchen", "strip", "set", "grau"));
+                Assert.NotNull(WaitWriteAfter(eve, before, 52, v => v == 0xFFFFFFFFu.ToString()));
+                before = WriteCount(eve);
+                eve.Set(Tunnel, Alexa("kitchen", "strip", "set", "stahlblau"));
+                Assert.NotNull(WaitWriteAfter(eve, before, 52, v => v == 0xFFFFB863u.ToString()));
+            }
+        }
+
+        [Fact]
+        public void Alexa_dim_on_a_colour_sets_the_brightness()
+        {
+            string project = Project(
+                Param(54, "color"),
+                Param(55, "text", new { plugin = "ALEXACommand", placement_en = "Kitchen", device_en = "Strip", placement_de = "", device_de = "", component = "54" }));
+            using (EveStandIn eve = StartProgram(project, new Dictionary<uint, string> { { 54, 0xFF0000FFu.ToString() } }, new Alexa_Plugin.Alexa_Plugin()))
+            {
+                Base<Alexa_Plugin.Alexa_Base>("Alexa_Base");
+
+                // red at 50% -> RRGGBBAA 800000FF -> EVE 0xFF000080
+                int before = WriteCount(eve);
+                eve.Set(Tunnel, Alexa("kitchen", "strip", "dim", "50"));
+                Assert.NotNull(WaitWriteAfter(eve, before, 54, v => v == 0xFF000080u.ToString()));
+            }
+        }
+
+        [Fact]
         public void Bot_chat_action_sets_the_device_of_the_room_and_acks()
         {
             string project = Project(
@@ -225,6 +262,23 @@ namespace Logic.Tests
                 before = WriteCount(eve);
                 eve.Set(Tunnel, Request(ELogicDataTunnelPluginType.Bot, LogicDataTunnelProtocol.EVECloudID, "bot2", "bot", bot));
                 Assert.NotNull(WaitWriteAfter(eve, before, 60, v => Near(v, 0.5)));
+            }
+        }
+
+        [Fact]
+        public void Bot_set_writes_the_requested_value_on_a_thermostat()
+        {
+            string project = Project(
+                Param(63, "thermostat", new { max = "30" }),
+                Param(64, "text", new { device_it = "Termostato", offset = "", component = "63" }),
+                Param(65, "text", new { plugin = "botroom", placement_it = "Soggiorno", idbot = "bot1", botdevices = new[] { new { UId = "64" } } }));
+            using (EveStandIn eve = StartProgram(project, new Dictionary<uint, string> { { 63, "20" } }, new Bot_Plugin.Bot_Plugin()))
+            {
+                Base<Bot_Plugin.Bot_Base>("Bot_Base");
+                string bot = JsonConvert.SerializeObject(new { token = "bot1", actions = new[] { new { action = "impostare", device = "termostato", room = "soggiorno", value = "21" } } });
+                int before = WriteCount(eve);
+                eve.Set(Tunnel, Request(ELogicDataTunnelPluginType.Bot, LogicDataTunnelProtocol.EVECloudID, "bot1", "bot", bot));
+                Assert.NotNull(WaitWriteAfter(eve, before, 63, v => Near(v, 21)));
             }
         }
 

@@ -226,16 +226,16 @@ namespace jalrovex.SDK.EVE.SmartHome
                             {
                                 try
                                 {
-                                    var theater = data as EVEComponentTemperatureSettingsMqttPayload;
+                                    var temperatureSettings = data as EVEComponentTemperatureSettingsMqttPayload;
                                     // This check can't fail after the type test above.
-                                    if (theater != null)
+                                    if (temperatureSettings != null)
                                     {
-                                        TemperatureSettingsState.ThermostatHumidityAmbient = theater.ThermostatHumidityAmbient;
-                                        TemperatureSettingsState.ThermostatMode = theater.ThermostatMode;
-                                        TemperatureSettingsState.ThermostatTemperatureAmbient = theater.ThermostatTemperatureAmbient;
-                                        TemperatureSettingsState.ThermostatTemperatureSetpoint = theater.ThermostatTemperatureSetpoint;
-                                        TemperatureSettingsState.ThermostatTemperatureSetpointHigh = theater.ThermostatTemperatureSetpointHigh;
-                                        TemperatureSettingsState.ThermostatTemperatureSetpointLow = theater.ThermostatTemperatureSetpointLow;
+                                        TemperatureSettingsState.ThermostatHumidityAmbient = temperatureSettings.ThermostatHumidityAmbient;
+                                        TemperatureSettingsState.ThermostatMode = temperatureSettings.ThermostatMode;
+                                        TemperatureSettingsState.ThermostatTemperatureAmbient = temperatureSettings.ThermostatTemperatureAmbient;
+                                        TemperatureSettingsState.ThermostatTemperatureSetpoint = temperatureSettings.ThermostatTemperatureSetpoint;
+                                        TemperatureSettingsState.ThermostatTemperatureSetpointHigh = temperatureSettings.ThermostatTemperatureSetpointHigh;
+                                        TemperatureSettingsState.ThermostatTemperatureSetpointLow = temperatureSettings.ThermostatTemperatureSetpointLow;
                                         re = true;
                                     }
                                     break;

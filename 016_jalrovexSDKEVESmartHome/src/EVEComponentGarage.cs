@@ -64,10 +64,10 @@ namespace jalrovex.SDK.EVE.SmartHome
                 // UpdateValue also falls back to matching by topic, but this lookup uses
                 // ParameterID only. An update found only through its topic returns null here even
                 // though the state was changed.
-                List<EVESmartHomeTrait> erf = this.Traits.Where(x => x.ParameterID == parameterID).ToList();
-                if (erf.Count > 0)
+                List<EVESmartHomeTrait> traits = this.Traits.Where(x => x.ParameterID == parameterID).ToList();
+                if (traits.Count > 0)
                 {
-                    EVEComponentOpenCloseMqttPayload ostate = new EVEComponentOpenCloseMqttPayload()
+                    EVEComponentOpenCloseMqttPayload updatePayload = new EVEComponentOpenCloseMqttPayload()
                     {
                         OpenState = this.OpenState
                     };
@@ -75,10 +75,10 @@ namespace jalrovex.SDK.EVE.SmartHome
                     // part. When several traits match, the first one's topic is used.
                     return new MqttMessage
                     {
-                        Payload = ostate.ToByteArray(),
+                        Payload = updatePayload.ToByteArray(),
                         QualityOfServiceLevel = MqttQualityOfServiceLevel.AtLeastOnce,
                         Retain = false,
-                        Topic = erf.First().Topic
+                        Topic = traits.First().Topic
                     };
                 }
                 else
@@ -104,19 +104,19 @@ namespace jalrovex.SDK.EVE.SmartHome
             {
                 // When several traits share the type, the message goes only to the first trait's
                 // topic.
-                List<EVESmartHomeTrait> erf = this.Traits.Where(x => x.TraitType == traitType).ToList();
-                if (erf.Count > 0)
+                List<EVESmartHomeTrait> traits = this.Traits.Where(x => x.TraitType == traitType).ToList();
+                if (traits.Count > 0)
                 {
-                    EVEComponentOpenCloseMqttPayload ostate = new EVEComponentOpenCloseMqttPayload()
+                    EVEComponentOpenCloseMqttPayload updatePayload = new EVEComponentOpenCloseMqttPayload()
                     {
                         OpenState = this.OpenState
                     };
                     return new MqttMessage
                     {
-                        Payload = ostate.ToByteArray(),
+                        Payload = updatePayload.ToByteArray(),
                         QualityOfServiceLevel = MqttQualityOfServiceLevel.AtLeastOnce,
                         Retain = false,
-                        Topic = erf.First().Topic
+                        Topic = traits.First().Topic
                     };
                 }
                 else
@@ -210,13 +210,13 @@ namespace jalrovex.SDK.EVE.SmartHome
 
             // The argument is first matched as a ParameterID and, only when nothing matches, as a
             // topic. So one string can address a trait either way.
-            List<EVESmartHomeTrait> compTr = this.Traits.Where(x => x.ParameterID == parameterID).ToList();
-            if (compTr.Count == 0)
+            List<EVESmartHomeTrait> traits = this.Traits.Where(x => x.ParameterID == parameterID).ToList();
+            if (traits.Count == 0)
             {
-                compTr = this.Traits.Where(x => x.Topic == parameterID).ToList();
+                traits = this.Traits.Where(x => x.Topic == parameterID).ToList();
             }
 
-            foreach (EVESmartHomeTrait trait in compTr)
+            foreach (EVESmartHomeTrait trait in traits)
             {
                 // Only OPEN_CLOSE traits take part. Traits of any other type are skipped, and
                 // their presence alone never makes the result true.
@@ -276,8 +276,8 @@ namespace jalrovex.SDK.EVE.SmartHome
         {
             bool retValue = false;
 
-            List<EVESmartHomeTrait> compTr = this.Traits.Where(x => x.TraitType == traitType).ToList();
-            foreach (EVESmartHomeTrait trait in compTr)
+            List<EVESmartHomeTrait> traits = this.Traits.Where(x => x.TraitType == traitType).ToList();
+            foreach (EVESmartHomeTrait trait in traits)
             {
                 // Each call overwrites the previous result, so only the last trait's outcome is
                 // returned. Every trait of this type still gets the same data.
@@ -416,25 +416,25 @@ namespace jalrovex.SDK.EVE.SmartHome
         /// <param name="states">Values in the specific way used into the plugin. For example "TargetPosition : 50"</param>
         public override void SetStates(Dictionary<string, object> states)
         {
-            foreach (var ki in states)
+            foreach (var item in states)
             {
                 // Null values and keys other than "openStateValue" are ignored.
-                if (ki.Value != null)
+                if (item.Value != null)
                 {
-                    if (ki.Key == "openStateValue")
+                    if (item.Key == "openStateValue")
                     {
                         try
                         {
                             // A string is read as a JSON array of OpenState. A list object is
                             // stored by reference, not copied. Other value types and parse errors
                             // leave the state unchanged.
-                            if (ki.Value is String)
+                            if (item.Value is String)
                             {
-                                this.OpenState = JsonConvert.DeserializeObject<List<OpenState>>(ki.Value.ToString());
+                                this.OpenState = JsonConvert.DeserializeObject<List<OpenState>>(item.Value.ToString());
                             }
-                            else if (ki.Value is List<OpenState>)
+                            else if (item.Value is List<OpenState>)
                             {
-                                this.OpenState = ki.Value as List<OpenState>;
+                                this.OpenState = item.Value as List<OpenState>;
                             }
                         }
                         catch

@@ -59,10 +59,10 @@ namespace jalrovex.SDK.EVE.SmartHome
             // topic fallback. The lookup below uses ParameterID alone.
             if (this.UpdateValue(parameterID, data))
             {
-                List<EVESmartHomeTrait> erf = this.Traits.Where(x => x.ParameterID == parameterID).ToList();
-                if (erf.Count > 0)
+                List<EVESmartHomeTrait> traits = this.Traits.Where(x => x.ParameterID == parameterID).ToList();
+                if (traits.Count > 0)
                 {
-                    EVEComponentOpenCloseMqttPayload ostate = new EVEComponentOpenCloseMqttPayload()
+                    EVEComponentOpenCloseMqttPayload updatePayload = new EVEComponentOpenCloseMqttPayload()
                     {
                         OpenState = this.OpenState
                     };
@@ -70,10 +70,10 @@ namespace jalrovex.SDK.EVE.SmartHome
                     // Retain is off, so late subscribers do not get the last state.
                     return new MqttMessage
                     {
-                        Payload = ostate.ToByteArray(),
+                        Payload = updatePayload.ToByteArray(),
                         QualityOfServiceLevel = MqttQualityOfServiceLevel.AtLeastOnce,
                         Retain = false,
-                        Topic = erf.First().Topic
+                        Topic = traits.First().Topic
                     };
                 }
                 else
@@ -91,19 +91,19 @@ namespace jalrovex.SDK.EVE.SmartHome
             if (this.UpdateValue(traitType, data))
             {
                 // When several traits have this type, only the first one's topic is used.
-                List<EVESmartHomeTrait> erf = this.Traits.Where(x => x.TraitType == traitType).ToList();
-                if (erf.Count > 0)
+                List<EVESmartHomeTrait> traits = this.Traits.Where(x => x.TraitType == traitType).ToList();
+                if (traits.Count > 0)
                 {
-                    EVEComponentOpenCloseMqttPayload ostate = new EVEComponentOpenCloseMqttPayload()
+                    EVEComponentOpenCloseMqttPayload updatePayload = new EVEComponentOpenCloseMqttPayload()
                     {
                         OpenState = this.OpenState
                     };
                     return new MqttMessage
                     {
-                        Payload = ostate.ToByteArray(),
+                        Payload = updatePayload.ToByteArray(),
                         QualityOfServiceLevel = MqttQualityOfServiceLevel.AtLeastOnce,
                         Retain = false,
-                        Topic = erf.First().Topic
+                        Topic = traits.First().Topic
                     };
                 }
                 else
@@ -193,13 +193,13 @@ namespace jalrovex.SDK.EVE.SmartHome
 
             // ParameterID matches take precedence. Topic matching is only a fallback when no
             // ParameterID matches.
-            List<EVESmartHomeTrait> compTr = this.Traits.Where(x => x.ParameterID == parameterID).ToList();
-            if (compTr.Count == 0)
+            List<EVESmartHomeTrait> traits = this.Traits.Where(x => x.ParameterID == parameterID).ToList();
+            if (traits.Count == 0)
             {
-                compTr = this.Traits.Where(x => x.Topic == parameterID).ToList();
+                traits = this.Traits.Where(x => x.Topic == parameterID).ToList();
             }
 
-            foreach (EVESmartHomeTrait trait in compTr)
+            foreach (EVESmartHomeTrait trait in traits)
             {
                 // Traits other than OPEN_CLOSE never change state and never make the result true.
                 if (trait.TraitType == EVETraitType.OPEN_CLOSE)
@@ -255,8 +255,8 @@ namespace jalrovex.SDK.EVE.SmartHome
         {
             bool retValue = false;
 
-            List<EVESmartHomeTrait> compTr = this.Traits.Where(x => x.TraitType == traitType).ToList();
-            foreach (EVESmartHomeTrait trait in compTr)
+            List<EVESmartHomeTrait> traits = this.Traits.Where(x => x.TraitType == traitType).ToList();
+            foreach (EVESmartHomeTrait trait in traits)
             {
                 // Only the last trait's result survives, because each call overwrites the previous
                 // one.
@@ -388,24 +388,24 @@ namespace jalrovex.SDK.EVE.SmartHome
         /// <param name="states">Values in the specific way used into the plugin. For example "TargetPosition : 50"</param>
         public override void SetStates(Dictionary<string, object> states)
         {
-            foreach (var ki in states)
+            foreach (var item in states)
             {
-                if (ki.Value != null)
+                if (item.Value != null)
                 {
-                    if (ki.Key == "openStateValue")
+                    if (item.Key == "openStateValue")
                     {
                         try
                         {
                             // A JSON string is deserialized. A List<OpenState> is assigned by
                             // reference. Other types and bad JSON are ignored, and the current
                             // state is kept.
-                            if (ki.Value is String)
+                            if (item.Value is String)
                             {
-                                this.OpenState = JsonConvert.DeserializeObject<List<OpenState>>(ki.Value.ToString());
+                                this.OpenState = JsonConvert.DeserializeObject<List<OpenState>>(item.Value.ToString());
                             }
-                            else if (ki.Value is List<OpenState>)
+                            else if (item.Value is List<OpenState>)
                             {
-                                this.OpenState = ki.Value as List<OpenState>;
+                                this.OpenState = item.Value as List<OpenState>;
                             }
                         }
                         catch

@@ -57,10 +57,10 @@ namespace jalrovex.iot.spaces
         /// </summary>
         public Tree GetRoot()
         {
-            Tree op = this;
+            Tree node = this;
 
-            while (op.parent != null) op = op.parent;
-            return op;
+            while (node.parent != null) node = node.parent;
+            return node;
         }
 
         /// <summary>
@@ -120,9 +120,9 @@ namespace jalrovex.iot.spaces
                 if (child != null)
                 {
 
-                    for (Tree op = this; op != null; op = op.m_parent)
+                    for (Tree node = this; node != null; node = node.m_parent)
                     {
-                        if (op == child) throw new Exception("child is this node or one of its ancestors");
+                        if (node == child) throw new Exception("child is this node or one of its ancestors");
                     }
 
                     if (!m_children.Contains(child))

@@ -76,14 +76,14 @@ namespace jalrovex.Cloud.API.Client
             }
         }
 
-        public static bool AddLogs(TokenAPI token, LoggerAPI user)
+        public static bool AddLogs(TokenAPI token, LoggerAPI log)
         {
-            if (user != null)
+            if (log != null)
             {
                 var request = new JalriRixRequest()
                 {
                     ApiURL = "logger",
-                    Body = user.ToJSON(),
+                    Body = log.ToJSON(),
                 };
                 if (token == null || string.IsNullOrEmpty(token.Token))
                 {

@@ -58,7 +58,7 @@ namespace jalrovex.SDK.EVE.SmartHome
                 {
                     // The payload carries the whole OpenState list, not just the incoming data, so
                     // every send reports the full current state.
-                    var resultMqttMessagte = new MqttMessage()
+                    var resultMqttMessage = new MqttMessage()
                     {
                         Payload = new EVEComponentOpenCloseMqttPayload()
                         {
@@ -69,7 +69,7 @@ namespace jalrovex.SDK.EVE.SmartHome
                         Topic = traits.First().Topic
                     };
 
-                    return resultMqttMessagte;
+                    return resultMqttMessage;
                 }
 
                 return null;
@@ -93,7 +93,7 @@ namespace jalrovex.SDK.EVE.SmartHome
                 var traits = Traits.Where(x => x.TraitType == traitType).ToList();
                 if (traits.Count > 0)
                 {
-                    var resultMqttMessagte = new MqttMessage()
+                    var resultMqttMessage = new MqttMessage()
                     {
                         Payload = new EVEComponentOpenCloseMqttPayload()
                         {
@@ -104,7 +104,7 @@ namespace jalrovex.SDK.EVE.SmartHome
                         Topic = traits.First().Topic
                     };
 
-                    return resultMqttMessagte;
+                    return resultMqttMessage;
                 }
 
 

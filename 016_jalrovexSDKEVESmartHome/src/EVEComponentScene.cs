@@ -51,7 +51,7 @@ namespace jalrovex.SDK.EVE.SmartHome
                 var traits = Traits.Where(x => x.ParameterID == parameterID).ToList();
                 if (traits.Count > 0)
                 {
-                    var resultMqttMessagte = new MqttMessage()
+                    var resultMqttMessage = new MqttMessage()
                     {
                         Payload = Encoding.UTF8.GetBytes(data.ToString()),
                         QualityOfServiceLevel = MqttQualityOfServiceLevel.AtLeastOnce,
@@ -59,7 +59,7 @@ namespace jalrovex.SDK.EVE.SmartHome
                         Topic = traits.First().Topic
                     };
 
-                    return resultMqttMessagte;
+                    return resultMqttMessage;
                 }
 
                 return null;
@@ -81,7 +81,7 @@ namespace jalrovex.SDK.EVE.SmartHome
                 var traits = Traits.Where(x => x.TraitType == traitType).ToList();
                 if (traits.Count > 0)
                 {
-                    var resultMqttMessagte = new MqttMessage()
+                    var resultMqttMessage = new MqttMessage()
                     {
                         Payload = Encoding.UTF8.GetBytes(data.ToString()),
                         QualityOfServiceLevel = MqttQualityOfServiceLevel.AtLeastOnce,
@@ -89,7 +89,7 @@ namespace jalrovex.SDK.EVE.SmartHome
                         Topic = traits.First().Topic
                     };
 
-                    return resultMqttMessagte;
+                    return resultMqttMessage;
                 }
 
 

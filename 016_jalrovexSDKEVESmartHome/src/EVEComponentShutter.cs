@@ -58,7 +58,7 @@ namespace jalrovex.SDK.EVE.SmartHome
                 {
                     // The payload carries the whole current OpenState list rather than the
                     // incoming data.
-                    var resultMqttMessagte = new MqttMessage()
+                    var resultMqttMessage = new MqttMessage()
                     {
                         Payload = new EVEComponentOpenCloseMqttPayload()
                         {
@@ -69,7 +69,7 @@ namespace jalrovex.SDK.EVE.SmartHome
                         Topic = traits.First().Topic
                     };
 
-                    return resultMqttMessagte;
+                    return resultMqttMessage;
                 }
 
                 return null;
@@ -92,7 +92,7 @@ namespace jalrovex.SDK.EVE.SmartHome
                 var traits = Traits.Where(x => x.TraitType == traitType).ToList();
                 if (traits.Count > 0)
                 {
-                    var resultMqttMessagte = new MqttMessage()
+                    var resultMqttMessage = new MqttMessage()
                     {
                         Payload = new EVEComponentOpenCloseMqttPayload()
                         {
@@ -103,7 +103,7 @@ namespace jalrovex.SDK.EVE.SmartHome
                         Topic = traits.First().Topic
                     };
 
-                    return resultMqttMessagte;
+                    return resultMqttMessage;
                 }
 
 

@@ -86,12 +86,12 @@ namespace jalrovex.SDK.Google.SmartHome.Device
         {
             // The device's public properties are serialized first, and the "attributes" entry is
             // then replaced with the merged object.
-            JObject devicesJSONObj = JObject.FromObject(this);
+            JObject deviceJSONObj = JObject.FromObject(this);
             try
             {
                 // This is cleared before merging so that, if merging throws, the null entry is
                 // dropped by the final NullValueHandling.Ignore.
-                devicesJSONObj["attributes"] = null;
+                deviceJSONObj["attributes"] = null;
                 JObject attributesJSONobjAggregated = new JObject();
                 foreach (object attribute in this.Attributes)
                 {
@@ -100,13 +100,13 @@ namespace jalrovex.SDK.Google.SmartHome.Device
                         // An attribute that cannot become a JObject (for example a string or a
                         // list) throws here and is skipped without affecting the others.
                         JObject attributeJSONObj = JObject.FromObject(attribute);
-                        foreach (KeyValuePair<string, JToken> attributes in attributeJSONObj)
+                        foreach (KeyValuePair<string, JToken> attributeField in attributeJSONObj)
                         {
                             // First writer wins. If two attributes both carry "modes", only the
                             // earlier one is kept, and null or empty values never claim a key.
-                            if (!attributesJSONobjAggregated.ContainsKey(attributes.Key) && !GoogleSmartHomeUtility.IsNullOrEmpty(attributes.Value))
+                            if (!attributesJSONobjAggregated.ContainsKey(attributeField.Key) && !GoogleSmartHomeUtility.IsNullOrEmpty(attributeField.Value))
                             {
-                                attributesJSONobjAggregated.Add(attributes.Key, attributes.Value);
+                                attributesJSONobjAggregated.Add(attributeField.Key, attributeField.Value);
                             }
                         }
                     }
@@ -114,7 +114,7 @@ namespace jalrovex.SDK.Google.SmartHome.Device
                     {
                     }
                 }
-                devicesJSONObj["attributes"] = JObject.FromObject(attributesJSONobjAggregated, new JsonSerializer
+                deviceJSONObj["attributes"] = JObject.FromObject(attributesJSONobjAggregated, new JsonSerializer
                 {
                     NullValueHandling = NullValueHandling.Ignore
                 });
@@ -123,7 +123,7 @@ namespace jalrovex.SDK.Google.SmartHome.Device
             {
             }
             // Compact output with null members omitted.
-            return JsonConvert.SerializeObject(devicesJSONObj, Formatting.None, new JsonSerializerSettings
+            return JsonConvert.SerializeObject(deviceJSONObj, Formatting.None, new JsonSerializerSettings
             {
                 NullValueHandling = NullValueHandling.Ignore
             });

@@ -85,12 +85,12 @@ namespace jalrovex.SDK.Google.SmartHome.Device
         {
             // Serializes the whole device first. The "attributes" entry is then rebuilt from the
             // merged attribute objects.
-            JObject devicesJSONObj = JObject.FromObject(this);
+            JObject deviceJSONObj = JObject.FromObject(this);
             try
             {
                 // Nulled up front, so a failure in the merge leaves the entry null and it is
                 // dropped from the output.
-                devicesJSONObj["attributes"] = null;
+                deviceJSONObj["attributes"] = null;
                 JObject attributesJSONobjAggregated = new JObject();
                 foreach (object attribute in this.Attributes)
                 {
@@ -99,13 +99,13 @@ namespace jalrovex.SDK.Google.SmartHome.Device
                         // Non-object attributes throw here. The inner catch skips only that
                         // attribute.
                         JObject attributeJSONObj = JObject.FromObject(attribute);
-                        foreach (KeyValuePair<string, JToken> attributes in attributeJSONObj)
+                        foreach (KeyValuePair<string, JToken> attributeField in attributeJSONObj)
                         {
                             // The earliest attribute supplying a key keeps it. Null or empty
                             // values are skipped and leave the key open for later attributes.
-                            if (!attributesJSONobjAggregated.ContainsKey(attributes.Key) && !GoogleSmartHomeUtility.IsNullOrEmpty(attributes.Value))
+                            if (!attributesJSONobjAggregated.ContainsKey(attributeField.Key) && !GoogleSmartHomeUtility.IsNullOrEmpty(attributeField.Value))
                             {
-                                attributesJSONobjAggregated.Add(attributes.Key, attributes.Value);
+                                attributesJSONobjAggregated.Add(attributeField.Key, attributeField.Value);
                             }
                         }
                     }
@@ -113,7 +113,7 @@ namespace jalrovex.SDK.Google.SmartHome.Device
                     {
                     }
                 }
-                devicesJSONObj["attributes"] = JObject.FromObject(attributesJSONobjAggregated, new JsonSerializer
+                deviceJSONObj["attributes"] = JObject.FromObject(attributesJSONobjAggregated, new JsonSerializer
                 {
                     NullValueHandling = NullValueHandling.Ignore
                 });
@@ -122,7 +122,7 @@ namespace jalrovex.SDK.Google.SmartHome.Device
             {
             }
             // Single-line JSON with null properties omitted.
-            return JsonConvert.SerializeObject(devicesJSONObj, Formatting.None, new JsonSerializerSettings
+            return JsonConvert.SerializeObject(deviceJSONObj, Formatting.None, new JsonSerializerSettings
             {
                 NullValueHandling = NullValueHandling.Ignore
             });

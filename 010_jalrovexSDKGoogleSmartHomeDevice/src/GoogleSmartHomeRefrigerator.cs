@@ -85,12 +85,12 @@ namespace jalrovex.SDK.Google.SmartHome.Device
         public string ToJSON()
         {
             // Reflects all public properties. "attributes" is replaced below by the merged object.
-            JObject devicesJSONObj = JObject.FromObject(this);
+            JObject deviceJSONObj = JObject.FromObject(this);
             try
             {
                 // Set to null first, so a failed merge results in the key being omitted from the
                 // output.
-                devicesJSONObj["attributes"] = null;
+                deviceJSONObj["attributes"] = null;
                 JObject attributesJSONobjAggregated = new JObject();
                 foreach (object attribute in this.Attributes)
                 {
@@ -99,13 +99,13 @@ namespace jalrovex.SDK.Google.SmartHome.Device
                         // Conversion of a non-object attribute throws, and that attribute alone is
                         // skipped.
                         JObject attributeJSONObj = JObject.FromObject(attribute);
-                        foreach (KeyValuePair<string, JToken> attributes in attributeJSONObj)
+                        foreach (KeyValuePair<string, JToken> attributeField in attributeJSONObj)
                         {
                             // First non-empty value per key wins. Null or empty values never block
                             // a later attribute.
-                            if (!attributesJSONobjAggregated.ContainsKey(attributes.Key) && !GoogleSmartHomeUtility.IsNullOrEmpty(attributes.Value))
+                            if (!attributesJSONobjAggregated.ContainsKey(attributeField.Key) && !GoogleSmartHomeUtility.IsNullOrEmpty(attributeField.Value))
                             {
-                                attributesJSONobjAggregated.Add(attributes.Key, attributes.Value);
+                                attributesJSONobjAggregated.Add(attributeField.Key, attributeField.Value);
                             }
                         }
                     }
@@ -113,7 +113,7 @@ namespace jalrovex.SDK.Google.SmartHome.Device
                     {
                     }
                 }
-                devicesJSONObj["attributes"] = JObject.FromObject(attributesJSONobjAggregated, new JsonSerializer
+                deviceJSONObj["attributes"] = JObject.FromObject(attributesJSONobjAggregated, new JsonSerializer
                 {
                     NullValueHandling = NullValueHandling.Ignore
                 });
@@ -122,7 +122,7 @@ namespace jalrovex.SDK.Google.SmartHome.Device
             {
             }
             // Emits compact JSON with nulls removed.
-            return JsonConvert.SerializeObject(devicesJSONObj, Formatting.None, new JsonSerializerSettings
+            return JsonConvert.SerializeObject(deviceJSONObj, Formatting.None, new JsonSerializerSettings
             {
                 NullValueHandling = NullValueHandling.Ignore
             });

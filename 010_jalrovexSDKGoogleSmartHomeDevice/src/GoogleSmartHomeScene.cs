@@ -82,11 +82,11 @@ namespace jalrovex.SDK.Google.SmartHome.Device
         public string ToJSON()
         {
             // The whole object is serialized, then "attributes" is swapped for the merged form.
-            JObject devicesJSONObj = JObject.FromObject(this);
+            JObject deviceJSONObj = JObject.FromObject(this);
             try
             {
                 // Nulled before merging, so an exception leaves it to be stripped as null.
-                devicesJSONObj["attributes"] = null;
+                deviceJSONObj["attributes"] = null;
                 JObject attributesJSONobjAggregated = new JObject();
                 foreach (object attribute in this.Attributes)
                 {
@@ -94,12 +94,12 @@ namespace jalrovex.SDK.Google.SmartHome.Device
                     {
                         // Non-object attributes throw and are skipped one by one.
                         JObject attributeJSONObj = JObject.FromObject(attribute);
-                        foreach (KeyValuePair<string, JToken> attributes in attributeJSONObj)
+                        foreach (KeyValuePair<string, JToken> attributeField in attributeJSONObj)
                         {
                             // A key goes to the first attribute that gives it a non-empty value.
-                            if (!attributesJSONobjAggregated.ContainsKey(attributes.Key) && !GoogleSmartHomeUtility.IsNullOrEmpty(attributes.Value))
+                            if (!attributesJSONobjAggregated.ContainsKey(attributeField.Key) && !GoogleSmartHomeUtility.IsNullOrEmpty(attributeField.Value))
                             {
-                                attributesJSONobjAggregated.Add(attributes.Key, attributes.Value);
+                                attributesJSONobjAggregated.Add(attributeField.Key, attributeField.Value);
                             }
                         }
                     }
@@ -107,7 +107,7 @@ namespace jalrovex.SDK.Google.SmartHome.Device
                     {
                     }
                 }
-                devicesJSONObj["attributes"] = JObject.FromObject(attributesJSONobjAggregated, new JsonSerializer
+                deviceJSONObj["attributes"] = JObject.FromObject(attributesJSONobjAggregated, new JsonSerializer
                 {
                     NullValueHandling = NullValueHandling.Ignore
                 });
@@ -116,7 +116,7 @@ namespace jalrovex.SDK.Google.SmartHome.Device
             {
             }
             // Compact output with null members omitted.
-            return JsonConvert.SerializeObject(devicesJSONObj, Formatting.None, new JsonSerializerSettings
+            return JsonConvert.SerializeObject(deviceJSONObj, Formatting.None, new JsonSerializerSettings
             {
                 NullValueHandling = NullValueHandling.Ignore
             });

@@ -83,11 +83,11 @@ namespace jalrovex.SDK.Google.SmartHome.Device
         public string ToJSON()
         {
             // Serializes the device, then replaces "attributes" with the merged object.
-            JObject devicesJSONObj = JObject.FromObject(this);
+            JObject deviceJSONObj = JObject.FromObject(this);
             try
             {
                 // Nulled first, so a failed merge leaves a null that the final serializer omits.
-                devicesJSONObj["attributes"] = null;
+                deviceJSONObj["attributes"] = null;
                 JObject attributesJSONobjAggregated = new JObject();
                 foreach (object attribute in this.Attributes)
                 {
@@ -95,13 +95,13 @@ namespace jalrovex.SDK.Google.SmartHome.Device
                     {
                         // Attributes that are not JSON objects throw and are skipped individually.
                         JObject attributeJSONObj = JObject.FromObject(attribute);
-                        foreach (KeyValuePair<string, JToken> attributes in attributeJSONObj)
+                        foreach (KeyValuePair<string, JToken> attributeField in attributeJSONObj)
                         {
                             // The first non-empty value for each key is kept. For example, {x:""}
                             // then {x:"y"} yields x:"y".
-                            if (!attributesJSONobjAggregated.ContainsKey(attributes.Key) && !GoogleSmartHomeUtility.IsNullOrEmpty(attributes.Value))
+                            if (!attributesJSONobjAggregated.ContainsKey(attributeField.Key) && !GoogleSmartHomeUtility.IsNullOrEmpty(attributeField.Value))
                             {
-                                attributesJSONobjAggregated.Add(attributes.Key, attributes.Value);
+                                attributesJSONobjAggregated.Add(attributeField.Key, attributeField.Value);
                             }
                         }
                     }
@@ -109,7 +109,7 @@ namespace jalrovex.SDK.Google.SmartHome.Device
                     {
                     }
                 }
-                devicesJSONObj["attributes"] = JObject.FromObject(attributesJSONobjAggregated, new JsonSerializer
+                deviceJSONObj["attributes"] = JObject.FromObject(attributesJSONobjAggregated, new JsonSerializer
                 {
                     NullValueHandling = NullValueHandling.Ignore
                 });
@@ -118,7 +118,7 @@ namespace jalrovex.SDK.Google.SmartHome.Device
             {
             }
             // Compact JSON with nulls removed.
-            return JsonConvert.SerializeObject(devicesJSONObj, Formatting.None, new JsonSerializerSettings
+            return JsonConvert.SerializeObject(deviceJSONObj, Formatting.None, new JsonSerializerSettings
             {
                 NullValueHandling = NullValueHandling.Ignore
             });

@@ -130,8 +130,8 @@ namespace jalrovex.SDK.Google.SmartHome.Device
                     // merged.
                     try
                     {
-                        JObject attribute2 = Newtonsoft.Json.Linq.JObject.FromObject(attribute);
-                        foreach (KeyValuePair<string, JToken> i in attribute2)
+                        JObject jsonAttribute = Newtonsoft.Json.Linq.JObject.FromObject(attribute);
+                        foreach (KeyValuePair<string, JToken> i in jsonAttribute)
                         {
                             // This is first-wins merging. For example, if two attributes both
                             // carry "x", with values 1 and then 2, the output keeps "x": 1.

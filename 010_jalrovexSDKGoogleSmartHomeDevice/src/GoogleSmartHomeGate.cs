@@ -123,8 +123,8 @@ namespace jalrovex.SDK.Google.SmartHome.Device
                     // value, does not stop the others from being merged.
                     try
                     {
-                        JObject attribute2 = Newtonsoft.Json.Linq.JObject.FromObject(attribute);
-                        foreach (KeyValuePair<string, JToken> i in attribute2)
+                        JObject jsonAttribute = Newtonsoft.Json.Linq.JObject.FromObject(attribute);
+                        foreach (KeyValuePair<string, JToken> i in jsonAttribute)
                         {
                             // Keys are merged first-wins. For example, "x": 1 followed by "x": 2
                             // gives "x": 1 in the output.

@@ -131,8 +131,8 @@ namespace jalrovex.SDK.Google.SmartHome.Device
                     // object, lands in this catch.
                     try
                     {
-                        JObject attribute2 = Newtonsoft.Json.Linq.JObject.FromObject(attribute);
-                        foreach (KeyValuePair<string, JToken> i in attribute2)
+                        JObject jsonAttribute = Newtonsoft.Json.Linq.JObject.FromObject(attribute);
+                        foreach (KeyValuePair<string, JToken> i in jsonAttribute)
                         {
                             // The merge is first-wins. For example, "x": 1 followed later by "x":
                             // 2 keeps 1. Values that are null or empty are dropped before they are

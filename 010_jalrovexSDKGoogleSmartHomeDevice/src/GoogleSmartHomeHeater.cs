@@ -128,8 +128,8 @@ namespace jalrovex.SDK.Google.SmartHome.Device
                     // skipped and the others are still merged.
                     try
                     {
-                        JObject attribute2 = Newtonsoft.Json.Linq.JObject.FromObject(attribute);
-                        foreach (KeyValuePair<string, JToken> i in attribute2)
+                        JObject jsonAttribute = Newtonsoft.Json.Linq.JObject.FromObject(attribute);
+                        foreach (KeyValuePair<string, JToken> i in jsonAttribute)
                         {
                             // For example, if the first attribute has "x": 1 and a later one has
                             // "x": 2, the output is "x": 1. Empty values are never merged.

@@ -128,8 +128,8 @@ namespace jalrovex.SDK.Google.SmartHome.Device
                     // itself.
                     try
                     {
-                        JObject attribute2 = Newtonsoft.Json.Linq.JObject.FromObject(attribute);
-                        foreach (KeyValuePair<string, JToken> i in attribute2)
+                        JObject jsonAttribute = Newtonsoft.Json.Linq.JObject.FromObject(attribute);
+                        foreach (KeyValuePair<string, JToken> i in jsonAttribute)
                         {
                             // The merge is first-wins. For example, "x": 1 followed by "x": 2
                             // yields "x": 1. Null or empty values are filtered out here.

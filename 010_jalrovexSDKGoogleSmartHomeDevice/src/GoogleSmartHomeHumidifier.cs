@@ -129,8 +129,8 @@ namespace jalrovex.SDK.Google.SmartHome.Device
                     // without aborting the merge.
                     try
                     {
-                        JObject attribute2 = Newtonsoft.Json.Linq.JObject.FromObject(attribute);
-                        foreach (KeyValuePair<string, JToken> i in attribute2)
+                        JObject jsonAttribute = Newtonsoft.Json.Linq.JObject.FromObject(attribute);
+                        foreach (KeyValuePair<string, JToken> i in jsonAttribute)
                         {
                             // The merge is first-wins. For example, "x": 1 then "x": 2 gives "x":
                             // 1. Null or empty values are left out.

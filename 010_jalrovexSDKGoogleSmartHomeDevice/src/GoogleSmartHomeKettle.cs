@@ -131,8 +131,8 @@ namespace jalrovex.SDK.Google.SmartHome.Device
                     // stopping the rest of the merge.
                     try
                     {
-                        JObject attribute2 = Newtonsoft.Json.Linq.JObject.FromObject(attribute);
-                        foreach (KeyValuePair<string, JToken> i in attribute2)
+                        JObject jsonAttribute = Newtonsoft.Json.Linq.JObject.FromObject(attribute);
+                        foreach (KeyValuePair<string, JToken> i in jsonAttribute)
                         {
                             // The merge is first-wins. For example, if two attributes carry "x"
                             // with values 1 and then 2, the output keeps 1. Null or empty values

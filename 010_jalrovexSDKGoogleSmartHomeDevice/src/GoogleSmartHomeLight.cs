@@ -155,8 +155,8 @@ namespace jalrovex.SDK.Google.SmartHome.Device
                     // still merged.
                     try
                     {
-                        JObject attribute2 = Newtonsoft.Json.Linq.JObject.FromObject(attribute);
-                        foreach (KeyValuePair<string, JToken> i in attribute2)
+                        JObject jsonAttribute = Newtonsoft.Json.Linq.JObject.FromObject(attribute);
+                        foreach (KeyValuePair<string, JToken> i in jsonAttribute)
                         {
                             // The merge is first-wins. For example, "x": 1 followed by "x": 2
                             // keeps 1. Null and empty values never reach the output.

@@ -79,7 +79,7 @@ namespace jalrovex.SDK.Google.SmartHome.Device
                     // Cleared before merging so a failure later in the block leaves attributes
                     // null, which the final null-ignoring serialization then omits.
                     json["attributes"] = null;
-                    JObject jO = new JObject();
+                    JObject attributes = new JObject();
                     foreach (object attribute in this.Attributes)
                     {
                         {
@@ -93,9 +93,9 @@ namespace jalrovex.SDK.Google.SmartHome.Device
                                     {
                                         // First value per key wins and empty values are skipped.
                                         // For example, {a:1} then {a:2,b:3} merges to {a:1,b:3}.
-                                        if (!jO.ContainsKey(key.Key) && !GoogleSmartHomeUtility.IsNullOrEmpty(key.Value))
+                                        if (!attributes.ContainsKey(key.Key) && !GoogleSmartHomeUtility.IsNullOrEmpty(key.Value))
                                         {
-                                            jO.Add(key.Key, key.Value);
+                                            attributes.Add(key.Key, key.Value);
                                         }
                                     }
                                 }
@@ -103,7 +103,7 @@ namespace jalrovex.SDK.Google.SmartHome.Device
                             catch { }
                         }
                     }
-                    json["attributes"] = JObject.FromObject(jO, new JsonSerializer()
+                    json["attributes"] = JObject.FromObject(attributes, new JsonSerializer()
                     {
                         NullValueHandling = NullValueHandling.Ignore
                     });

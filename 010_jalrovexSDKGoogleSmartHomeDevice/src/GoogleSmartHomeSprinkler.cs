@@ -76,7 +76,7 @@ namespace jalrovex.SDK.Google.SmartHome.Device
                     // Cleared first so a failure in the merge leaves attributes null, and the
                     // final serialization drops it.
                     json["attributes"] = null;
-                    JObject jO = new JObject();
+                    JObject attributes = new JObject();
                     foreach (object attribute in this.Attributes)
                     {
                         {
@@ -90,9 +90,9 @@ namespace jalrovex.SDK.Google.SmartHome.Device
                                     {
                                         // First value per key wins and empty values are skipped.
                                         // For example, {a:1} then {a:2,b:3} gives {a:1,b:3}.
-                                        if (!jO.ContainsKey(key.Key) && !GoogleSmartHomeUtility.IsNullOrEmpty(key.Value))
+                                        if (!attributes.ContainsKey(key.Key) && !GoogleSmartHomeUtility.IsNullOrEmpty(key.Value))
                                         {
-                                            jO.Add(key.Key, key.Value);
+                                            attributes.Add(key.Key, key.Value);
                                         }
                                     }
                                 }
@@ -100,7 +100,7 @@ namespace jalrovex.SDK.Google.SmartHome.Device
                             catch { }
                         }
                     }
-                    json["attributes"] = JObject.FromObject(jO, new JsonSerializer()
+                    json["attributes"] = JObject.FromObject(attributes, new JsonSerializer()
                     {
                         NullValueHandling = NullValueHandling.Ignore
                     });

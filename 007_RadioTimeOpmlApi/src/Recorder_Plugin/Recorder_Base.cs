@@ -322,7 +322,7 @@ namespace Recorder_Plugin
                 List<Component> a1 = GarvoTix.PlugIn.globalComponentList.searchByTag("Record value");
                 foreach (Component c in a1)
                 {
-                    EVEParameter ffff = (EVEParameter)c;
+                    EVEParameter parameter = (EVEParameter)c;
 
                     widgetFunction widf = new widgetFunction();
                     widf.baseObject = this;
@@ -378,7 +378,7 @@ namespace Recorder_Plugin
                         }
                     }
 
-                    if(ffff.EVEComponentType== EVEComponentTypes.numberBox)
+                    if(parameter.EVEComponentType== EVEComponentTypes.numberBox)
                     {
                         widf.dataType = "Measure Value";
 
@@ -401,7 +401,7 @@ namespace Recorder_Plugin
                 List<Component> a2 = GarvoTix.PlugIn.globalComponentList.searchByParameterValue("datarecording", "true");
                 foreach (Component c in a2)
                 {
-                    EVEParameter ffff = (EVEParameter)c;
+                    EVEParameter parameter = (EVEParameter)c;
 
                     widgetFunction widf = new widgetFunction();
                     widf.baseObject = this;
@@ -569,15 +569,15 @@ namespace Recorder_Plugin
 
                                 string customData = ((Component)c).customData;
 
-                                string fakedata1isIncremental = "";
+                                string isIncremental = "";
                                 try
                                 {
                                     dynamic parameterParameters = JsonConvert.DeserializeObject<dynamic>(customData);
                                     if (parameterParameters != null)
                                     {
-                                        fakedata1isIncremental = (string)parameterParameters["incremental"];
+                                        isIncremental = (string)parameterParameters["incremental"];
                                     }
-                                    if (fakedata1isIncremental == null) fakedata1isIncremental = "";
+                                    if (isIncremental == null) isIncremental = "";
                                 }
                                 catch (Exception ee)
                                 {
@@ -592,7 +592,7 @@ namespace Recorder_Plugin
                                 // incremental key gives "", so it takes the aggregated switch
                                 // instead. The chart path below tests for "TRUE", so the two paths
                                 // treat a missing key differently.
-                                if (fakedata1isIncremental.ToUpper() == "FALSE" || viewMode == "data")
+                                if (isIncremental.ToUpper() == "FALSE" || viewMode == "data")
                                 {
                                     // Measurement
                                     string sqlCommand ="SELECT * from '" + ((Component)widget2.componentToRecord).uid + "' WHERE   strftime('%s', date) BETWEEN strftime('%s', ?) AND strftime('%s', ?)    order by date asc";
@@ -711,23 +711,23 @@ namespace Recorder_Plugin
 
                     dt2 = dt2.AddDays(1);
 
-                    Component bla1 = null;
+                    Component recordedComponent = null;
 
-                    bla1 = PlugIn.globalComponentList.searchUID(uidp);
-                    EVEParameter dummy1 = (EVEParameter)bla1;
+                    recordedComponent = PlugIn.globalComponentList.searchUID(uidp);
+                    EVEParameter recordedParameter = (EVEParameter)recordedComponent;
 
-                    string customData = ((Component)dummy1).customData;
+                    string customData = ((Component)recordedParameter).customData;
 
-                    String fakedata1isIncremental="";
+                    String isIncremental="";
 
                     try
                     {
                         dynamic parameterParameters = JsonConvert.DeserializeObject<dynamic>(customData);
                         if (parameterParameters != null)
                         {
-                            fakedata1isIncremental = (string)parameterParameters["incremental"];
+                            isIncremental = (string)parameterParameters["incremental"];
                         }
-                        if (fakedata1isIncremental == null) fakedata1isIncremental = "";
+                        if (isIncremental == null) isIncremental = "";
                     }
                     catch(Exception ee)
                     {
@@ -739,7 +739,7 @@ namespace Recorder_Plugin
                     // widget is looked up by the requested uid and supplies info and title.
                     // widget3 is looked up by the recorded parameter's uid and supplies the rows
                     // and the uid in each entry.
-                    widget3 = (widgetFunction)getWidget(bla1.uid);
+                    widget3 = (widgetFunction)getWidget(recordedComponent.uid);
 
 
                     // numberBox parameters only get aggregates for Month (per-day on-time) and
@@ -838,7 +838,7 @@ namespace Recorder_Plugin
                     else
                     {
                         // Measurement or counter
-                        if (fakedata1isIncremental.ToUpper() == "TRUE")
+                        if (isIncremental.ToUpper() == "TRUE")
                         {
 
                             switch (viewMode)
@@ -980,7 +980,7 @@ namespace Recorder_Plugin
 
                         // Raw rows of incremental parameters whose value is exactly 0 are left out
                         // of the output.
-                        if (fakedata1isIncremental.ToUpper() == "TRUE")
+                        if (isIncremental.ToUpper() == "TRUE")
                         {
                             // Remove 0
                             if(record.val_double!=0)

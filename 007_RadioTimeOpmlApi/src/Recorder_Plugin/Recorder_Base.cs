@@ -401,8 +401,6 @@ namespace Recorder_Plugin
                 List<Component> a2 = GarvoTix.PlugIn.globalComponentList.searchByParameterValue("datarecording", "true");
                 foreach (Component c in a2)
                 {
-                    EVEParameter parameter = (EVEParameter)c;
-
                     widgetFunction widf = new widgetFunction();
                     widf.baseObject = this;
                     widf.mainComponent = null;

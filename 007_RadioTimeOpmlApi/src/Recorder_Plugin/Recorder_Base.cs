@@ -1003,8 +1003,7 @@ namespace Recorder_Plugin
                     }
                     aStringBuilderTypeData.Append("]}");
 
-                    string request_04 = aStringBuilderTypeData.ToString();
-                    return request_04;
+                    return aStringBuilderTypeData.ToString();
 
                 }
                 else
@@ -1015,8 +1014,7 @@ namespace Recorder_Plugin
                     aStringBuilderTypeData.Append("{\"stats\":[");
                     aStringBuilderTypeData.Append("]}");
 
-                    string request_04 = aStringBuilderTypeData.ToString();
-                    return request_04;
+                    return aStringBuilderTypeData.ToString();
                 }
             }
             catch
@@ -1027,8 +1025,7 @@ namespace Recorder_Plugin
                 aStringBuilderTypeData.Append("{\"stats\":[");
                 aStringBuilderTypeData.Append("]}");
 
-                string request_04 = aStringBuilderTypeData.ToString();
-                return request_04;
+                return aStringBuilderTypeData.ToString();
             }
         }
 

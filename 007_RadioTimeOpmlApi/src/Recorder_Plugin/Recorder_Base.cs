@@ -266,7 +266,7 @@ namespace Recorder_Plugin
 
                                 // The recorded parameter's own customData can switch it to
                                 // "Incremental". A missing "incremental" key counts as false.
-                                dynamic parameterParameters = JsonConvert.DeserializeObject<dynamic>(((Component)widf.componentToRecord).customData);
+                                dynamic parameterParameters = JsonConvert.DeserializeObject<dynamic>(widf.componentToRecord.customData);
                                 if (parameterParameters != null)
                                 {
                                     string isInc = (string)parameterParameters["incremental"];
@@ -565,7 +565,7 @@ namespace Recorder_Plugin
                                 // stamped exactly at that next midnight.
                                 dt2 = dt2.AddDays(1);
 
-                                string customData = ((Component)c).customData;
+                                string customData = c.customData;
 
                                 string isIncremental = "";
                                 try
@@ -593,7 +593,7 @@ namespace Recorder_Plugin
                                 if (isIncremental.ToUpper() == "FALSE" || viewMode == "data")
                                 {
                                     // Measurement
-                                    string sqlCommand ="SELECT * from '" + ((Component)widget2.componentToRecord).uid + "' WHERE   strftime('%s', date) BETWEEN strftime('%s', ?) AND strftime('%s', ?)    order by date asc";
+                                    string sqlCommand ="SELECT * from '" + widget2.componentToRecord.uid + "' WHERE   strftime('%s', date) BETWEEN strftime('%s', ?) AND strftime('%s', ?)    order by date asc";
                                     var query = db.QueryAsync<widgetFunction.record>(sqlCommand, widgetFunction.DateTimeSQLite(dt), widgetFunction.DateTimeSQLite(dt2));
 
                                     var queryResult = query.Result;
@@ -701,7 +701,7 @@ namespace Recorder_Plugin
                 {
                     
                     
-                    string uidp = ((Component)widget.componentToRecord).uid;
+                    string uidp = widget.componentToRecord.uid;
                     DateTime dt = DateTime.Parse(parts[1]);
                     DateTime dt2 = DateTime.Parse(parts[2]);
                     string viewMode = parts[3]; // Day, Month, Year, data (measurement)
@@ -714,7 +714,7 @@ namespace Recorder_Plugin
                     recordedComponent = PlugIn.globalComponentList.searchUID(uidp);
                     EVEParameter recordedParameter = (EVEParameter)recordedComponent;
 
-                    string customData = ((Component)recordedParameter).customData;
+                    string customData = recordedParameter.customData;
 
                     String isIncremental="";
 
@@ -769,8 +769,8 @@ namespace Recorder_Plugin
                                 }
 
                                 StringBuilder aStringBuilderTypeM = new StringBuilder("");
-                                aStringBuilderTypeM.Append("{\"info\":\"" + ((Component)widget.componentToRecord).parameterName + "\",");
-                                aStringBuilderTypeM.Append("\"title\":\"" + ((Component)widget.componentToRecord).title + "\",");
+                                aStringBuilderTypeM.Append("{\"info\":\"" + widget.componentToRecord.parameterName + "\",");
+                                aStringBuilderTypeM.Append("\"title\":\"" + widget.componentToRecord.title + "\",");
                                 aStringBuilderTypeM.Append("\"stats\":[");
 
                                 Boolean bFirstTypeM = true;
@@ -788,7 +788,7 @@ namespace Recorder_Plugin
                                     // No culture is passed, so '/' in the format becomes the
                                     // current culture's date separator.
                                     string val = String.Format("{0:dd/MM/yyyy HH:mm:ss}", value.date);
-                                    aStringBuilderTypeM.Append("{\"uid\":\"" + ((Component)widget3.componentToRecord).uid + "\",\"value\":\"" + result1AsString + "\",\"change_time\":\"" + val + "\"}");
+                                    aStringBuilderTypeM.Append("{\"uid\":\"" + widget3.componentToRecord.uid + "\",\"value\":\"" + result1AsString + "\",\"change_time\":\"" + val + "\"}");
                                 }
 
                                 aStringBuilderTypeM.Append("]}");
@@ -809,8 +809,8 @@ namespace Recorder_Plugin
                                 }
 
                                 StringBuilder aStringBuilderTypeY = new StringBuilder("");
-                                aStringBuilderTypeY.Append("{\"info\":\"" + ((Component)widget.componentToRecord).parameterName + "\",");
-                                aStringBuilderTypeY.Append("\"title\":\"" + ((Component)widget.componentToRecord).title + "\",");
+                                aStringBuilderTypeY.Append("{\"info\":\"" + widget.componentToRecord.parameterName + "\",");
+                                aStringBuilderTypeY.Append("\"title\":\"" + widget.componentToRecord.title + "\",");
                                 aStringBuilderTypeY.Append("\"stats\":[");
 
                                 Boolean bFirstTypeY = true;
@@ -824,7 +824,7 @@ namespace Recorder_Plugin
                                     string result1AsString = value.diff.ToString(CultureInfo.InvariantCulture);
 
                                     string val = String.Format("{0:dd/MM/yyyy HH:mm:ss}", value.date);
-                                    aStringBuilderTypeY.Append("{\"uid\":\"" + ((Component)widget3.componentToRecord).uid + "\",\"value\":\"" + result1AsString + "\",\"change_time\":\"" + val + "\"}");
+                                    aStringBuilderTypeY.Append("{\"uid\":\"" + widget3.componentToRecord.uid + "\",\"value\":\"" + result1AsString + "\",\"change_time\":\"" + val + "\"}");
                                 }
 
                                 aStringBuilderTypeY.Append("]}");
@@ -857,8 +857,8 @@ namespace Recorder_Plugin
                                     }
 
                                     StringBuilder aStringBuilderTypeD = new StringBuilder("");
-                                    aStringBuilderTypeD.Append("{\"info\":\"" + ((Component)widget.componentToRecord).parameterName + "\",");
-                                    aStringBuilderTypeD.Append("\"title\":\"" + ((Component)widget.componentToRecord).title + "\",");
+                                    aStringBuilderTypeD.Append("{\"info\":\"" + widget.componentToRecord.parameterName + "\",");
+                                    aStringBuilderTypeD.Append("\"title\":\"" + widget.componentToRecord.title + "\",");
                                     aStringBuilderTypeD.Append("\"stats\":[");
 
                                     Boolean bFirstTypeD = true;
@@ -872,7 +872,7 @@ namespace Recorder_Plugin
                                         string result1AsString = value.diff.ToString(CultureInfo.InvariantCulture);
 
                                         string val = String.Format("{0:dd/MM/yyyy HH:mm:ss}", value.date);
-                                        aStringBuilderTypeD.Append("{\"uid\":\"" + ((Component)widget3.componentToRecord).uid + "\",\"value\":\"" + result1AsString + "\",\"change_time\":\"" + val + "\"}");
+                                        aStringBuilderTypeD.Append("{\"uid\":\"" + widget3.componentToRecord.uid + "\",\"value\":\"" + result1AsString + "\",\"change_time\":\"" + val + "\"}");
                                     }
 
                                     aStringBuilderTypeD.Append("]}");
@@ -892,8 +892,8 @@ namespace Recorder_Plugin
                                     }
 
                                     StringBuilder aStringBuilderTypeM = new StringBuilder("");
-                                    aStringBuilderTypeM.Append("{\"info\":\"" + ((Component)widget.componentToRecord).parameterName + "\",");
-                                    aStringBuilderTypeM.Append("\"title\":\"" + ((Component)widget.componentToRecord).title + "\",");
+                                    aStringBuilderTypeM.Append("{\"info\":\"" + widget.componentToRecord.parameterName + "\",");
+                                    aStringBuilderTypeM.Append("\"title\":\"" + widget.componentToRecord.title + "\",");
                                     aStringBuilderTypeM.Append("\"stats\":[");
 
                                     Boolean bFirstTypeM = true;
@@ -907,7 +907,7 @@ namespace Recorder_Plugin
                                         string result1AsString = value.diff.ToString(CultureInfo.InvariantCulture);
 
                                         string val = String.Format("{0:dd/MM/yyyy HH:mm:ss}", value.date);
-                                        aStringBuilderTypeM.Append("{\"uid\":\"" + ((Component)widget3.componentToRecord).uid + "\",\"value\":\"" + result1AsString + "\",\"change_time\":\"" + val + "\"}");
+                                        aStringBuilderTypeM.Append("{\"uid\":\"" + widget3.componentToRecord.uid + "\",\"value\":\"" + result1AsString + "\",\"change_time\":\"" + val + "\"}");
                                     }
 
                                     aStringBuilderTypeM.Append("]}");
@@ -929,8 +929,8 @@ namespace Recorder_Plugin
                                     }
 
                                     StringBuilder aStringBuilderTypeY = new StringBuilder("");
-                                    aStringBuilderTypeY.Append("{\"info\":\"" + ((Component)widget.componentToRecord).parameterName + "\",");
-                                    aStringBuilderTypeY.Append("\"title\":\"" + ((Component)widget.componentToRecord).title + "\",");
+                                    aStringBuilderTypeY.Append("{\"info\":\"" + widget.componentToRecord.parameterName + "\",");
+                                    aStringBuilderTypeY.Append("\"title\":\"" + widget.componentToRecord.title + "\",");
                                     aStringBuilderTypeY.Append("\"stats\":[");
 
                                     Boolean bFirstTypeY = true;
@@ -944,7 +944,7 @@ namespace Recorder_Plugin
                                         string result1AsString = value.diff.ToString(CultureInfo.InvariantCulture);
 
                                         string val = String.Format("{0:dd/MM/yyyy HH:mm:ss}", value.date);
-                                        aStringBuilderTypeY.Append("{\"uid\":\"" + ((Component)widget3.componentToRecord).uid + "\",\"value\":\"" + result1AsString + "\",\"change_time\":\"" + val + "\"}");
+                                        aStringBuilderTypeY.Append("{\"uid\":\"" + widget3.componentToRecord.uid + "\",\"value\":\"" + result1AsString + "\",\"change_time\":\"" + val + "\"}");
                                     }
 
                                     aStringBuilderTypeY.Append("]}");
@@ -956,13 +956,13 @@ namespace Recorder_Plugin
                     }
 
                     // Stats
-                    string sqlCommand = "SELECT * from '" + ((Component)widget3.componentToRecord).uid + "' WHERE   strftime('%s', date) BETWEEN strftime('%s', ?) AND strftime('%s', ?)    order by date asc";
+                    string sqlCommand = "SELECT * from '" + widget3.componentToRecord.uid + "' WHERE   strftime('%s', date) BETWEEN strftime('%s', ?) AND strftime('%s', ?)    order by date asc";
                     var query = db.QueryAsync<widgetFunction.record>(sqlCommand, widgetFunction.DateTimeSQLite(dt), widgetFunction.DateTimeSQLite(dt2));
 
 
                     StringBuilder aStringBuilderTypeData = new StringBuilder("");
-                    aStringBuilderTypeData.Append("{\"info\":\"" + ((Component)widget.componentToRecord).parameterName + "\",");
-                    aStringBuilderTypeData.Append("\"title\":\"" + ((Component)widget.componentToRecord).title + "\",");
+                    aStringBuilderTypeData.Append("{\"info\":\"" + widget.componentToRecord.parameterName + "\",");
+                    aStringBuilderTypeData.Append("\"title\":\"" + widget.componentToRecord.title + "\",");
                     aStringBuilderTypeData.Append("\"stats\":[");
 
                     Boolean bFirstTypeData = true;

@@ -253,9 +253,9 @@ namespace WeekTimer_Plugin.WeekTimer
                                     // becomes 21500. Convert.ToInt16 throws OverflowException
                                     // above 32767, so 33.0 (33000) cannot be sent.
                                     value *= 1000.0;
-                                    int vvv = Convert.ToInt16(value);
-                                    ti.component.updateValue(vvv.ToString(), true);
-                                    baseObject.EVEdebug("Par:" + ti.component.parameterID + " " + ti.component.parameterName + "->" + vvv, null);
+                                    int thousandths = Convert.ToInt16(value);
+                                    ti.component.updateValue(thousandths.ToString(), true);
+                                    baseObject.EVEdebug("Par:" + ti.component.parameterID + " " + ti.component.parameterName + "->" + thousandths, null);
                                 }
                                 else if (ti.component.EVEComponentType == EVEComponentTypes.PROCEDURE)
                                 {

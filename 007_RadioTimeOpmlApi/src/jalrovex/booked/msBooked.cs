@@ -20,7 +20,7 @@ namespace jalrovex.booked
 		const string GET			= "GET";
 		const string DELETE			= "DELETE";
 		const string AUTHENTICATE	= "/Authentication/Authenticate";
-		const string SINGOUT		= "/Authentication/SignOut";
+		const string SIGNOUT		= "/Authentication/SignOut";
 		const string GETRESOURCES	= "/Resources/";		
 		const string GETRESOURCESGROUP = "/Resources/Groups";
 		const string GETRESERVATIONS = "/Reservations/";
@@ -943,7 +943,7 @@ namespace jalrovex.booked
 		{			
 			// Sign-out identifies the session through the body, not the headers, so useToken is
 			// false and no renewal happens.
-			string authentication = Request(POST, SignOutRequest(), AddressComposer(SINGOUT), false);
+			string authentication = Request(POST, SignOutRequest(), AddressComposer(SIGNOUT), false);
 		}
 
 		private string AuthentificationRequest()

@@ -415,13 +415,13 @@ namespace ShellMessages
 						string values = EVEInfo1.getCustomParameter("values");
 						dynamic json = JsonConvert.DeserializeObject(values);
 						int valinput = EVEInfo1.getValueAsInt();
-						string temp0 = json[valinput].description;
-						string temp1 = json[valinput].value;
-						tempContent = tempContent.Replace("#1", temp0 + " (" + temp1 + ")");
+						string description = json[valinput].description;
+						string value = json[valinput].value;
+						tempContent = tempContent.Replace("#1", description + " (" + value + ")");
 					}
 					{
-						string temp0 = EVEInfo1.getValueAsString();
-						tempContent = tempContent.Replace("#1", temp0);
+						string value = EVEInfo1.getValueAsString();
+						tempContent = tempContent.Replace("#1", value);
 					}
 				}
 			
@@ -445,13 +445,13 @@ namespace ShellMessages
 							string values = EVEInfo2.getCustomParameter("values");
 							dynamic json = JsonConvert.DeserializeObject(values);
 							int valinput = EVEInfo2.getValueAsInt();
-							string temp0 = json[valinput].description;
-							string temp1 = json[valinput].value;
-							tempContent = tempContent.Replace("#2", temp0 + " (" + temp1 + ")");
+							string description = json[valinput].description;
+							string value = json[valinput].value;
+							tempContent = tempContent.Replace("#2", description + " (" + value + ")");
 						}
 						{
-							string temp0 = EVEInfo2.getValueAsString();
-							tempContent = tempContent.Replace("#2", temp0);
+							string value = EVEInfo2.getValueAsString();
+							tempContent = tempContent.Replace("#2", value);
 						}
 					}
 				
@@ -472,13 +472,13 @@ namespace ShellMessages
 							string values = EVEInfo3.getCustomParameter("values");
 							dynamic json = JsonConvert.DeserializeObject(values);
 							int valinput = EVEInfo3.getValueAsInt();
-							string temp0 = json[valinput].description;
-							string temp1 = json[valinput].value;
-							tempContent = tempContent.Replace("#3", temp0 + " (" + temp1 + ")");
+							string description = json[valinput].description;
+							string value = json[valinput].value;
+							tempContent = tempContent.Replace("#3", description + " (" + value + ")");
 						}
 						{
-							string temp0 = EVEInfo3.getValueAsString();
-							tempContent = tempContent.Replace("#3", temp0);
+							string value = EVEInfo3.getValueAsString();
+							tempContent = tempContent.Replace("#3", value);
 						}
 					}
 				
@@ -499,13 +499,13 @@ namespace ShellMessages
 							string values = EVEInfo4.getCustomParameter("values");
 							dynamic json = JsonConvert.DeserializeObject(values);
 							int valinput = EVEInfo4.getValueAsInt();
-							string temp0 = json[valinput].description;
-							string temp1 = json[valinput].value;
-							tempContent = tempContent.Replace("#4", temp0 + " (" + temp1 + ")");
+							string description = json[valinput].description;
+							string value = json[valinput].value;
+							tempContent = tempContent.Replace("#4", description + " (" + value + ")");
 						}
 						{
-							string temp0 = EVEInfo4.getValueAsString();
-							tempContent = tempContent.Replace("#4", temp0);
+							string value = EVEInfo4.getValueAsString();
+							tempContent = tempContent.Replace("#4", value);
 						}
 					}
 				

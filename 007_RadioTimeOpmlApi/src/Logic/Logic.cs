@@ -257,8 +257,8 @@ namespace Logic
                 BathRoom_Plugin.BathRoom_Plugin bathr = new BathRoom_Plugin.BathRoom_Plugin();
                 GarvoTix.Plugins.pluginList.Add(bathr);
 
-                SMSSend_Plugin.SMSSend_Plugin Sparkp = new SMSSend_Plugin.SMSSend_Plugin();
-                GarvoTix.Plugins.pluginList.Add(Sparkp);
+                SMSSend_Plugin.SMSSend_Plugin smssendp = new SMSSend_Plugin.SMSSend_Plugin();
+                GarvoTix.Plugins.pluginList.Add(smssendp);
 
                 Contact_Plugin.Contact_Plugin contactp = new Contact_Plugin.Contact_Plugin();
                 GarvoTix.Plugins.pluginList.Add(contactp);

@@ -157,11 +157,11 @@ namespace Log_Plugin
 
             // The writer starts only after every widget is added, and drains the shared
             // pending-message queue.
-            var amigaThread = new Thread(() => Log.widgetFunction.WriteMessages(Log.widgetFunction.messggiPendenti))
+            var writerThread = new Thread(() => Log.widgetFunction.WriteMessages(Log.widgetFunction.messggiPendenti))
             {
 
             };
-            amigaThread.Start();
+            writerThread.Start();
             OnInitComplete();
 
             

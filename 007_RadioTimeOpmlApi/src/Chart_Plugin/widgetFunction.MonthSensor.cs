@@ -19,7 +19,7 @@ namespace Chart_Plugin
                 List<dynamic> list = new List<dynamic>();
                 // Both bounds start at zero, so the range always includes zero: all-positive
                 // readings keep the bottom at 0.
-                double maxf = 0;
+                double bottomf = 0;
                 double minf = 0;
                 double maxff = 0;
                 for (int i = 0; i < data.Count; i++)
@@ -31,21 +31,21 @@ namespace Chart_Plugin
 
                 // A negative lowest reading gets 20% headroom, e.g. -5 becomes -6; a top of 50
                 // becomes 60.
-                maxf = minf;
+                bottomf = minf;
                 double topf = maxff;
                 // With no data or all-zero readings the top falls back to 100 (120 after
                 // headroom).
-                if (topf == 0 && maxf == 0) topf = 100;
-                if (maxf < 0) maxf *= 1.2;
-                else maxf = 0;
+                if (topf == 0 && bottomf == 0) topf = 100;
+                if (bottomf < 0) bottomf *= 1.2;
+                else bottomf = 0;
                 if (topf > 0) topf *= 1.2;
                 else topf = 0;
 
                 data = list;
 
-                chart1.Clear(); chart1.setMinMax(maxf, topf);
-                chart2.Clear(); chart2.setMinMax(maxf, topf);
-                chart3.Clear(); chart3.setMinMax(maxf, topf);
+                chart1.Clear(); chart1.setMinMax(bottomf, topf);
+                chart2.Clear(); chart2.setMinMax(bottomf, topf);
+                chart3.Clear(); chart3.setMinMax(bottomf, topf);
                 chart1.setTitle("Min");
                 chart2.setTitle("Average");
                 chart3.setTitle("Max");
@@ -53,7 +53,7 @@ namespace Chart_Plugin
                 chart2.setRGBAColor(colorData);
                 chart3.setRGBAColor(colorMax);
 
-                prepareAxisMonth(assi, maxf, topf, day);
+                prepareAxisMonth(assi, bottomf, topf, day);
                 // Each day takes one thirty-first of the horizontal axis, so day i sits at i/31.
                 double stp = 1f / 31;
                 if (data.Count > 0)
@@ -69,8 +69,8 @@ namespace Chart_Plugin
                 if (sumOfData != null)
                 {
                     // Spread uses the unpadded extremes, including the zero start.
-                    double rasl = maxff - minf;
-                    sumOfData.updateValue(rasl.ToString());
+                    double spread = maxff - minf;
+                    sumOfData.updateValue(spread.ToString());
                 }
 
             }

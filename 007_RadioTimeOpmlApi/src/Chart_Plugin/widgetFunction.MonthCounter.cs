@@ -62,8 +62,7 @@ namespace Chart_Plugin
                 if (this.sumOfData != null)
                 {
                     //calcolo la somma del riepilogo
-                    double bo = totalAverage1;
-                    sumOfData.updateValue(bo.ToString());
+                    sumOfData.updateValue(totalAverage1.ToString());
                 }
             }
             catch (Exception e)

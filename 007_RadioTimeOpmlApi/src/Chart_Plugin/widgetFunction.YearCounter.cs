@@ -79,8 +79,7 @@ namespace Chart_Plugin
                 if (this.sumOfData != null)
                 {
                     // The shown total is the sum of the bar values.
-                    double somma = pos;
-                    this.sumOfData.updateValue(somma.ToString());
+                    this.sumOfData.updateValue(pos.ToString());
                 }
 
 

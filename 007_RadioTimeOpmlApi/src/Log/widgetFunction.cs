@@ -81,7 +81,7 @@ namespace Log
             // here and aborts the rest of configure.
             if(switchEnable != null && switchEnable != "None")
             {
-                Logic.Components.EVE.EVEParameter t = (Logic.Components.EVE.EVEParameter)baseObject.searchByParameterId((int)Convert.ToInt16(switchEnable));
+                Logic.Components.EVE.EVEParameter t = baseObject.searchByParameterId(Convert.ToInt16(switchEnable));
                 componentEnabler = t;
             }
 
@@ -138,7 +138,7 @@ namespace Log
             }
             if (component != null && component != "None")
             {
-                Logic.Components.EVE.EVEParameter t = (Logic.Components.EVE.EVEParameter)baseObject.searchByParameterId((int)Convert.ToInt16(component));
+                Logic.Components.EVE.EVEParameter t = baseObject.searchByParameterId(Convert.ToInt16(component));
                 if(t != null)
                 {
                     // Unknown or null edge text keeps the default UpDown, so every change of the

@@ -78,14 +78,14 @@ namespace Callerio.ModuleSDK
                 lock (API.syncRoot)
                 {
                     // Suche STX-Zeichen (0x02)
-                    if (this.rxBuffer[blockStartIdx] != 0x02)
+                    if (this.rxBuffer[blockStartIdx] != AbstractBlock.BlockStartByte)
                     {
                         // Bytes before the first STX are removed when a frame is cut out, or at once
                         // when no STX is present.
                         blockStartIdx = -1;
                         for (int i = 0; i < this.rxBufferPos; i++)
                         {
-                            if (this.rxBuffer[i] == 0x02)
+                            if (this.rxBuffer[i] == AbstractBlock.BlockStartByte)
                             {
                                 blockStartIdx = i;
                                 break;
@@ -99,7 +99,7 @@ namespace Callerio.ModuleSDK
                     // Suche ETX-Zeichen (0x03)
                     for (int i = blockStartIdx + 1; i < this.rxBufferPos; i++)
                     {
-                        if (this.rxBuffer[i] == 0x03) { blockEndIdx = i; break; }
+                        if (this.rxBuffer[i] == AbstractBlock.BlockEndByte) { blockEndIdx = i; break; }
                     }
 
                     if (blockEndIdx == -1) continue;

@@ -309,14 +309,14 @@ namespace Callerio.ModuleSDK
 
             MemoryStream output = new MemoryStream();
 
-            output.WriteByte(0x02);
+            output.WriteByte(AbstractBlock.BlockStartByte);
             output.Write(data, 0, dataStart);
 
             for (int i = dataStart; i < data.Length; i++)
             {
                 // 0x02, 0x03 and 0x3F are never written literally, so start, end and escape bytes
                 // stay unique; even a single one is escaped.
-                if (data[i] == 0x02 || data[i] == 0x03 || data[i] == 0x3F)
+                if (data[i] == AbstractBlock.BlockStartByte || data[i] == AbstractBlock.BlockEndByte || data[i] == AbstractBlock.BlockEscapeByte)
                 {
                     byte reCount = 1;
                     while (i + reCount < data.Length &&
@@ -326,17 +326,17 @@ namespace Callerio.ModuleSDK
                     // An escape is 0x3F then a byte whose top two bits give the type (0 = literal
                     // follows, 1 = 0x02, 2 = 0x03, 3 = 0x3F) and whose low 6 bits give the count,
                     // so runs are capped at 63.
-                    output.WriteByte(0x3F);
+                    output.WriteByte(AbstractBlock.BlockEscapeByte);
 
                     switch (data[i])
                     {
-                        case 0x02:
+                        case AbstractBlock.BlockStartByte:
                             output.WriteByte((byte)(reCount | 0x40)); //0b0100_0000
                             break;
-                        case 0x03:
+                        case AbstractBlock.BlockEndByte:
                             output.WriteByte((byte)(reCount | 0x80)); //0b1000_0000
                             break;
-                        case 0x3F:
+                        case AbstractBlock.BlockEscapeByte:
                             output.WriteByte((byte)(reCount | 0xC0)); //0b1100_0000
                             break;
                     }
@@ -352,7 +352,7 @@ namespace Callerio.ModuleSDK
                         data[i] == data[i + reCount] &&
                         reCount < 0x3F)
                         reCount++;
-                    output.WriteByte(0x3F);
+                    output.WriteByte(AbstractBlock.BlockEscapeByte);
                     output.WriteByte(reCount);
                     output.WriteByte(data[i]);
                     i += reCount - 1;
@@ -361,7 +361,7 @@ namespace Callerio.ModuleSDK
                     output.WriteByte(data[i]);
             }
 
-            output.WriteByte(0x03);
+            output.WriteByte(AbstractBlock.BlockEndByte);
 
             byte[] res = output.ToArray();
             // The size is the frame length minus start and end bytes, split as low 6 bits into
@@ -388,8 +388,8 @@ namespace Callerio.ModuleSDK
 
             MemoryStream output = new MemoryStream();
 
-            if (data[0] != 0x02)
-                throw new Exception(String.Format("Block has wrong start byte: expected {0:X}, got {1:X}", 0x02, data[0]));
+            if (data[0] != AbstractBlock.BlockStartByte)
+                throw new Exception(String.Format("Block has wrong start byte: expected {0:X}, got {1:X}", AbstractBlock.BlockStartByte, data[0]));
             // Copies the two size bytes and header to output index 0, giving the 24-byte offset
             // layout that FromByteData expects.
             output.Write(data, 1, dataStart - 1);
@@ -397,7 +397,7 @@ namespace Callerio.ModuleSDK
             // Stops before the last byte, which must be the end marker checked below.
             for (int i = dataStart; i < data.Length - 1; i++)
             {
-                if (data[i] == 0x3F)
+                if (data[i] == AbstractBlock.BlockEscapeByte)
                 {
                     i++;
                     switch (data[i] & 0b1100_0000)
@@ -413,19 +413,19 @@ namespace Callerio.ModuleSDK
                         case 0x40:
                             count = data[i] & 0b0011_1111;
                             for (int j = 0; j < count; j++)
-                                output.WriteByte(0x02);
+                                output.WriteByte(AbstractBlock.BlockStartByte);
                             break;
 
                         case 0x80:
                             count = data[i] & 0b0011_1111;
                             for (int j = 0; j < count; j++)
-                                output.WriteByte(0x03);
+                                output.WriteByte(AbstractBlock.BlockEndByte);
                             break;
 
                         case 0xC0:
                             count = data[i] & 0b0011_1111;
                             for (int j = 0; j < count; j++)
-                                output.WriteByte(0x3F);
+                                output.WriteByte(AbstractBlock.BlockEscapeByte);
                             break;
                     }
                 }
@@ -433,8 +433,8 @@ namespace Callerio.ModuleSDK
                     output.WriteByte(data[i]);
             }
 
-            if (data[data.Length - 1] != 0x03)
-                throw new Exception(String.Format("Block has wrong end byte: expected {0:X}, got {1:X}", 0x03, data[data.Length - 1]));
+            if (data[data.Length - 1] != AbstractBlock.BlockEndByte)
+                throw new Exception(String.Format("Block has wrong end byte: expected {0:X}, got {1:X}", AbstractBlock.BlockEndByte, data[data.Length - 1]));
 
             return output.ToArray();
         }

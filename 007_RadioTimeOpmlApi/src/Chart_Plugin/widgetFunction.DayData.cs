@@ -111,7 +111,7 @@ namespace Chart_Plugin
                             }
                             // 10,000,000 ticks per second; integer division drops fractions of a
                             // second.
-                            double speed =( temp.Ticks - currentdate.Ticks)/10000000;
+                            double speed =( temp.Ticks - currentdate.Ticks)/TimeSpan.TicksPerSecond;
                             double chvalue = time.value - currentValue;
 
                             double chspeed = chvalue / speed;

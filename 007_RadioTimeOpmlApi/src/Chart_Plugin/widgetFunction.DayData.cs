@@ -118,12 +118,12 @@ namespace Chart_Plugin
 
                             // Seconds from the last reading before the boundary to the boundary; a
                             // rate of 0.5 per second over 120 seconds adds 60.
-                            double tttime =temptime -(currentdate.Hour * 60 * 60 + currentdate.Minute * 60 + currentdate.Second);
-                            double ttvalue = tttime * chspeed;
+                            double secondsToBoundary =temptime -(currentdate.Hour * 60 * 60 + currentdate.Minute * 60 + currentdate.Second);
+                            double riseToBoundary = secondsToBoundary * chspeed;
 
-                            currentValue = currentValue + ttvalue;
+                            currentValue = currentValue + riseToBoundary;
 
-                            t = currentdate.AddSeconds(tttime);
+                            t = currentdate.AddSeconds(secondsToBoundary);
 
                             // Each entry is the change since the previous slice boundary, not an
                             // absolute value.

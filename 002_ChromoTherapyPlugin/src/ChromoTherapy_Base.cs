@@ -258,7 +258,7 @@ namespace ChromoTherapy_Plugin
                                         // parallel and the change handler is not held up by
                                         // Thread.Sleep. destinationComponent is declared inside
                                         // the loop, so each lambda captures its own light.
-                                        Thread tdm = new Thread(() =>
+                                        Thread sequenceThread = new Thread(() =>
                                         {
                                             try
                                             {
@@ -274,7 +274,7 @@ namespace ChromoTherapy_Plugin
                                                     runningLights.Remove(destinationComponent);
                                             }
                                         });
-                                        tdm.Start();
+                                        sequenceThread.Start();
                                     }
                                 }
                             }

@@ -51,17 +51,17 @@ namespace ChromoTherapy_Plugin
             name = "Color Sequencer";
 
             // A null uid means the base component gets a new GUID on every Setup.
-            Component tdm = newComponent("ColorSequencer_Base",null, "ColorSequencer_Base");
-            componentList.Add(tdm);
+            Component baseComponent = newComponent("ColorSequencer_Base",null, "ColorSequencer_Base");
+            componentList.Add(baseComponent);
 
             // This uid must match the "ColorSequencerPluginOnOff" lookups in ChromoTherapy_Base,
             // or the switch is never found.
             Component onOffSwitch = new GarvoTix.Components.Switch(this, "ColorSequencerPluginOnOff", "ColorSequencerPluginOnOff");
-            tdm.subComponents.Add(onOffSwitch);
+            baseComponent.subComponents.Add(onOffSwitch);
 
             comp = componentList;
             // The configuration is loaded only after the component and its switch are registered.
-            tdm.start();
+            baseComponent.start();
 
             externalEditing = true;
             // Metadata is read from the "colorsequencer" entry.
@@ -99,9 +99,9 @@ namespace ChromoTherapy_Plugin
 
         public override string GetXmlDescription()
         {
-            string tdmXml = @"<plugin title='ColorSequencer Plugin' v='0.0.1'>";
-            tdmXml += @"</plugin>";
-            return tdmXml;
+            string xml = @"<plugin title='ColorSequencer Plugin' v='0.0.1'>";
+            xml += @"</plugin>";
+            return xml;
         }
     }
 }

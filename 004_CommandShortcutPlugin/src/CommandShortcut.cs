@@ -191,11 +191,11 @@ namespace CommandShortcut_Plugin {
       pluginConfig = JsonConvert.DeserializeObject<PluginConfig>(json);
 
       foreach (ComponentLogic c in pluginConfig.response) {
-        ComponentLogic compoLogi = getComponentLogic(c);
-        if (compoLogi == null)
+        ComponentLogic stored = getComponentLogic(c);
+        if (stored == null)
           insertComponentLogic(c);
         else {
-          c.id = compoLogi.id;
+          c.id = stored.id;
           updateComponentLogic(c);
         }
       }
@@ -311,15 +311,15 @@ namespace CommandShortcut_Plugin {
     }
 
 
-    private ComponentLogic getComponentLogic(ComponentLogic compoLogi) {
+    private ComponentLogic getComponentLogic(ComponentLogic componentLogic) {
       string sql = "SELECT id, uid, name, parameterName, link, value_to_set, icon FROM command_shortcuts WHERE uid=@uid";
       sql += " AND value_to_set=@valueToSet";
       ComponentLogic c = null;
       try {
         IDbCommand cmd = sqliteConnection.CreateCommand();
         cmd.CommandText = sql;
-        addParameter(cmd, "@uid", compoLogi.uid);
-        addParameter(cmd, "@valueToSet", compoLogi.valueToSet);
+        addParameter(cmd, "@uid", componentLogic.uid);
+        addParameter(cmd, "@valueToSet", componentLogic.valueToSet);
         IDataReader reader = cmd.ExecuteReader();
         while (reader.Read()) {
           c = new ComponentLogic();

@@ -211,7 +211,7 @@ namespace CommandShortcut_Plugin {
     private string generateLink() {
       long i = 1;
       foreach (byte b in Guid.NewGuid().ToByteArray()) {
-        i *= ((int)b + 1);
+        i *= (b + 1);
       }
       return string.Format("{0:x}", i - DateTime.Now.Ticks);
     }

@@ -208,21 +208,21 @@ namespace LightSaver_Plugin
                 // Stop all timers
                 base.stopAllTimers(this);
                 // Update on off switch on UI
-                Component ctp = PlugIn.globalComponentList.searchUID("LightSaverPluginOnOff");
+                Component onOffSwitch = PlugIn.globalComponentList.searchUID("LightSaverPluginOnOff");
                 // The switch is written only when it differs, so updating it does not set the same
                 // value again.
-                if (ctp.value.ToString().ToLower() == "true")
+                if (onOffSwitch.value.ToString().ToLower() == "true")
                 {
-                    ctp.updateValue("false");
+                    onOffSwitch.updateValue("false");
                 }
             }
             else
             {
                 // Update on off switch on UI
-                Component ctp = PlugIn.globalComponentList.searchUID("LightSaverPluginOnOff");
-                if (ctp.value.ToString().ToLower() == "false")
+                Component onOffSwitch = PlugIn.globalComponentList.searchUID("LightSaverPluginOnOff");
+                if (onOffSwitch.value.ToString().ToLower() == "false")
                 {
-                    ctp.updateValue("true");
+                    onOffSwitch.updateValue("true");
                 }
             }
             // Only a change from disabled to enabled schedules lights that are already on, since

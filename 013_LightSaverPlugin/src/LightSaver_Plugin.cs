@@ -65,8 +65,8 @@ namespace LightSaver_Plugin
 
             // The on/off switch uid must stay "LightSaverPluginOnOff", the uid LightSaver_Base
             // looks for.
-            Component c42 = new Switch(this, "LightSaverPluginOnOff", "LightSaverPluginOnOff");
-            mc.subComponents.Add(c42);
+            Component onOffSwitch = new Switch(this, "LightSaverPluginOnOff", "LightSaverPluginOnOff");
+            mc.subComponents.Add(onOffSwitch);
 
             /* Return */
             comp = componentList;//Return list of all components

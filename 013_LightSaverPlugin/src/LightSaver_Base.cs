@@ -118,7 +118,7 @@ namespace LightSaver_Plugin
                         if (c.name.Equals("EVESlider"))
                         {
                             int currentValue = Convert.ToInt32(c.value);
-                            int newValue = Convert.ToInt32(component.percentuale);
+                            int newValue = component.percentuale;
                             // The configured percent is scaled by 10 to the slider's range, so 30%
                             // becomes 300.
                             newValue = newValue * 10;
@@ -173,7 +173,7 @@ namespace LightSaver_Plugin
                             if (gc.name.Equals("EVESlider"))
                             {
                                 int currentValue = Convert.ToInt32(gc.value);
-                                int newValue = Convert.ToInt32(component.percentuale);
+                                int newValue = component.percentuale;
                                 newValue = newValue * 10;
                                 if (newValue < currentValue - 40)
                                 {

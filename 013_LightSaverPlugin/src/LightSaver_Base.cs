@@ -244,8 +244,7 @@ namespace LightSaver_Plugin
         public override string getInfo()
         {
             // Load current configuration
-            string info = PlugIn.loadPluginConfig(configFileFolder, defaultConfig);
-            return info;
+            return PlugIn.loadPluginConfig(configFileFolder, defaultConfig);
         }
 
     }

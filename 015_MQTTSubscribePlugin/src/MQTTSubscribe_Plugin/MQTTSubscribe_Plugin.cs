@@ -51,14 +51,14 @@ namespace MQTTSubscribe_Plugin
             UID = "MQTTSubscribe Plugin";
             name = "MQTTSubscribe";
             // Passing null as UID makes newComponent generate a GUID for the base component.
-            Component castMCP = newComponent("MQTTSubscribe_Base", null, "MQTTSubscribe_Base", "");
-            componentList.Add(castMCP);
-            Component sH_loadOnOff = new GarvoTix.Components.Switch(this, "loadOnOff", "loadOnOff");
-            castMCP.subComponents.Add(sH_loadOnOff);
+            Component c = newComponent("MQTTSubscribe_Base", null, "MQTTSubscribe_Base", "");
+            componentList.Add(c);
+            Component loadOnOff = new GarvoTix.Components.Switch(this, "loadOnOff", "loadOnOff");
+            c.subComponents.Add(loadOnOff);
 
             comp = componentList;
             // start is called only after comp is assigned, so the host already holds the list.
-            castMCP.start();
+            c.start();
 
             externalEditing = true;
             // Any failure reading the JSON properties is swallowed, leaving those fields at their

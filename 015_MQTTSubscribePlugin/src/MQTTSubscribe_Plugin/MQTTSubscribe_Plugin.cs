@@ -74,15 +74,12 @@ namespace MQTTSubscribe_Plugin
             { }
 
 
-            string deviceXML = "" +
-            @"
+            return @"
             <Plugin>
               <FirstName status=""required"">Jim</FirstName>
               <LastName status=""required"">Smith</LastName>
             </Plugin>
             ";
-
-            return deviceXML;
 
         }
 

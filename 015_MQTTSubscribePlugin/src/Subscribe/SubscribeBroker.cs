@@ -121,8 +121,6 @@ namespace Subscribe
                         // throws before the countdown is reset, so it is retried on the next tick.
                         if (periodo_reconnect == 0)
                         {
-                          ((Action)(() =>
-                          {                       
                             client.Connect(clientid, username, password);
                             baseObject.EVEdebug("Connected > " + client.IsConnected.ToString(), null);
                             if (EVEstatus != null)
@@ -133,7 +131,6 @@ namespace Subscribe
                             if (client.IsConnected)
                                 foreach (PendingSubscription done in subscribed)
                                     client.Subscribe(done.Topic, new byte[] { MqttMsgBase.QOS_LEVEL_EXACTLY_ONCE });
-                          }))();
                             periodo_reconnect = 1000;
                         }
                         else

@@ -153,7 +153,7 @@ namespace xLogicKnx.Datapoints
     {
         public object FromJsonToValue(JObject val)
         {
-            int num7 = 0;
+            int rgb = 0;
             byte r = 0;
             byte g = 0;
             byte b = 0;
@@ -163,13 +163,13 @@ namespace xLogicKnx.Datapoints
             b = Convert.ToByte(val["b"]);
 
             // Each channel must fit a byte, or Convert.ToByte throws.
-            num7 |= r;
-            num7 = num7 << 8;
-            num7 |= g;
-            num7 = num7 << 8;
-            num7 |= b;
+            rgb |= r;
+            rgb = rgb << 8;
+            rgb |= g;
+            rgb = rgb << 8;
+            rgb |= b;
 
-            return JalrovexColorUtils.StandardRgbToJalrovexRgb(num7);
+            return JalrovexColorUtils.StandardRgbToJalrovexRgb(rgb);
 
         }
 
@@ -367,7 +367,7 @@ namespace xLogicKnx.Datapoints
         public object FromJsonToValue(JObject val)
         {
 
-            int num7 = 0;
+            int rgb = 0;
             byte r = 0;
             byte g = 0;
             byte b = 0;
@@ -376,13 +376,13 @@ namespace xLogicKnx.Datapoints
             g = Convert.ToByte(val["g"]);
             b = Convert.ToByte(val["b"]);
 
-            num7 |= r;
-            num7 = num7 << 8;
-            num7 |= g;
-            num7 = num7 << 8;
-            num7 |= b;
+            rgb |= r;
+            rgb = rgb << 8;
+            rgb |= g;
+            rgb = rgb << 8;
+            rgb |= b;
 
-            return JalrovexColorUtils.StandardRgbToHsb(num7);
+            return JalrovexColorUtils.StandardRgbToHsb(rgb);
         }
 
         public JObject FromValueToJson(object val)

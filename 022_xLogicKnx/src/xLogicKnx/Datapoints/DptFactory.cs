@@ -66,7 +66,7 @@ namespace xLogicKnx.Datapoints
     {
         public object FromJsonToValue(JObject val)
         {
-            return (object)float.Parse(val["fvalue"].ToString());
+            return float.Parse(val["fvalue"].ToString());
         }
 
         public JObject FromValueToJson(object val)
@@ -344,7 +344,7 @@ namespace xLogicKnx.Datapoints
             {
                 return null;
             }
-            return (object)Single.Parse(value["fvalue"].ToString());
+            return Single.Parse(value["fvalue"].ToString());
         }
 
         public JObject FromValueToJson(object val)

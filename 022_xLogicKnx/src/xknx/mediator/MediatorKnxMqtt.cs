@@ -335,7 +335,7 @@ namespace xknx.mediator
                 if (!Convert.ToBoolean(color.getCustomParameter("hsb")))
                     rgb_int = color.getValueAsInt();
                 else
-                    rgb_int = (int)JalrovexColorUtils.StandardRgbToJalrovexRgb(
+                    rgb_int = JalrovexColorUtils.StandardRgbToJalrovexRgb(
                         JalrovexColorUtils.HsbToStandardRgb((uint)color.getValueAsInt()));
                 // If no channel feedback address matches, ret is still 0, and 0 is written to the
                 // control.

@@ -43,14 +43,14 @@ namespace xKnxLogic_Plugin
             UID = "xKnxLogic Plugin";
             name = "xKnxLogic";
             // create default component(s)
-            Component _id = newComponent("xKnxLogic_Base", null, "xKnxLogic_Base");
-            this.componentList.Add(_id);
+            Component baseComponent = newComponent("xKnxLogic_Base", null, "xKnxLogic_Base");
+            this.componentList.Add(baseComponent);
 
             comp = this.componentList;
 
             // The start call returns 0 and does nothing; the real work waits for
             // startAfterComponentsReady.
-            _id.start();
+            baseComponent.start();
             this.externalEditing = true;
 
 

@@ -85,13 +85,13 @@ namespace xKnxLogic_Plugin
             {
                 // Relies on the factory returning KnxProprietiesRGB for every EVEColor; any other
                 // type makes this cast throw.
-                KnxProprietiesRGB ap = (KnxProprietiesRGB)ob;
+                KnxProprietiesRGB knxProprietiesRGB = (KnxProprietiesRGB)ob;
                 // Mode 0 is the only mode with separate per-channel addresses here, and it is the
                 // same mode OnChangeHandler splits into three writes.
-                if (ap.KnxColorMode == 0)
+                if (knxProprietiesRGB.KnxColorMode == 0)
                 {
-                    AddToReverseMap(ap.KnxGreenFeedbackAddress, param);
-                    AddToReverseMap(ap.KnxBlueFeedbackAddress, param);
+                    AddToReverseMap(knxProprietiesRGB.KnxGreenFeedbackAddress, param);
+                    AddToReverseMap(knxProprietiesRGB.KnxBlueFeedbackAddress, param);
                 }
             }
         }

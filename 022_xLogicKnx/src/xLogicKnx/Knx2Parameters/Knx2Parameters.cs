@@ -149,7 +149,7 @@ namespace xLogicKnx.Knx2Parameters
                         obj.Convertable = new xDpt5_255(0,255);
                     return obj;
                 }
-                case EVEShutter eveEvent:
+                case EVEShutter eveShutter:
                 {
                     var obj = ob.ToObject<KnxProprietiesShutter>();
                     obj.Convertable = new xDpt1_shutter(obj.KnxInvertUpDown);
@@ -184,7 +184,7 @@ namespace xLogicKnx.Knx2Parameters
                         obj.Convertable = DptFactory.Get(obj.GetDpt());
                     return obj;
                 }
-                case EVETuner eveEvent:
+                case EVETuner eveTuner:
                 {
                     var obj = ob.ToObject<KnxProprietiesTuner>();
                     obj.Convertable = DptFactory.Get(obj.GetDpt());

@@ -109,10 +109,10 @@ namespace Bridge_Plugin
             {
               if (lastChange.ContainsKey(r.rightUid))
               {
-                DateTime ex = lastChange[r.rightUid];
+                DateTime changedAt = lastChange[r.rightUid];
                 // If the target itself changed under 3 seconds ago, this update is treated as an
                 // echo and this relation is skipped.
-                if ((DateTime.UtcNow - ex).TotalSeconds < 3) continue;
+                if ((DateTime.UtcNow - changedAt).TotalSeconds < 3) continue;
               }
               // Stamped before forwarding, so the reverse branch drops the target's echo back to
               // this control.
@@ -237,8 +237,8 @@ namespace Bridge_Plugin
               {
                 if (lastChange.ContainsKey(r.leftUid))
                 {
-                  DateTime ex = lastChange[r.leftUid];
-                  if ((DateTime.UtcNow - ex).TotalSeconds < 3) continue;
+                  DateTime changedAt = lastChange[r.leftUid];
+                  if ((DateTime.UtcNow - changedAt).TotalSeconds < 3) continue;
                 }
                 lastChange[r.rightUid] = DateTime.UtcNow;
                 if (c2.value.ToString().ToLower() != c.value.ToString().ToLower())

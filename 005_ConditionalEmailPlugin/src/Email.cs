@@ -104,8 +104,6 @@ namespace ConditionalEmail_Plugin
                 try
                 {
 
-                    string sMessagio = string.Empty;
-
                     Console.WriteLine("TRY finale to " + messggiPendenti[0].To);
                     Console.WriteLine("TRY finale sender " + messggiPendenti[0].Sender);
                       

@@ -81,7 +81,6 @@ namespace xKnxLogic_Plugin
            
 
 
-            List<EVEParameter> elst = new List<EVEParameter>();
             List<JObject> Components = EVE.Project.JSON_Project.Components.Select(p =>
 (JObject)p).Where(m => (string)m["gateway"] == (string)gw["UId"]).ToList();
             foreach (JObject b in Components)
@@ -104,7 +103,6 @@ namespace xKnxLogic_Plugin
 
 
                 param.Change += EveManagerComponent_Change;
-                elst.Add(param);
                 // Dictionary.Add throws if the same parameter is already bound to another gateway,
                 // which stops the loop for the remaining components.
                 _client_drivers.Add(param, adapter);
@@ -129,7 +127,6 @@ namespace xKnxLogic_Plugin
             // The bus starts only after every parameter is mapped, so early messages can resolve
             // their addresses.
             bus.Start();
-            elst = null;
         }
 
 

@@ -123,7 +123,6 @@ namespace ChromoTherapy_Plugin
                     }
 
                     Component starterComponent = null;
-                    bool anyStarterOn = false;
                     foreach (ChromoComponent comp in config.starters)
                     {
                         starterComponent = PlugIn.globalComponentList.searchUID(comp.uid);

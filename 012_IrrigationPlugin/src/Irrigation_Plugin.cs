@@ -45,17 +45,17 @@ namespace Irrigation_Plugin
         {
             this.UID = "Irrigation Plugin";
             this.name = "Irrigation";
-            Component tempComponent = this.newComponent("Irrigation_Base", null, "Irrigation_Base", "");
-            this.componentList.Add(tempComponent);
+            Component baseComponent = this.newComponent("Irrigation_Base", null, "Irrigation_Base", "");
+            this.componentList.Add(baseComponent);
             // The on/off switch uid must match the "IrrigationPluginOnOff" string that
             // Irrigation_Base looks up.
-            Component comp1 = new GarvoTix.Components.Switch(this, "IrrigationPluginOnOff", "IrrigationPluginOnOff");
-            comp1.parameterName = "IrrigationPluginOnOff";
-            tempComponent.subComponents.Add(comp1);
+            Component onOffSwitch = new GarvoTix.Components.Switch(this, "IrrigationPluginOnOff", "IrrigationPluginOnOff");
+            onOffSwitch.parameterName = "IrrigationPluginOnOff";
+            baseComponent.subComponents.Add(onOffSwitch);
             comp = this.componentList;
             // Starts the base, loading its configuration and its scheduler thread, while Setup is
             // still running.
-            tempComponent.start();
+            baseComponent.start();
             this.externalEditing = true;
             // The version, icon and scripts come from the plugin's "irrigation" JSON description
             // and not from code.

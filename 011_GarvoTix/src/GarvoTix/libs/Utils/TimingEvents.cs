@@ -32,11 +32,11 @@ namespace GarvoTix.libs.Utils
             previousTimer = new DateTime(previousTimer.Ticks / TimeSpan.TicksPerSecond * TimeSpan.TicksPerSecond);
 
             generator_thread_exit = false;
-            Thread thet = new Thread(new ThreadStart(generator_thread));
-            thet.Name = "gen00";
+            Thread generatorThread = new Thread(new ThreadStart(generator_thread));
+            generatorThread.Name = "gen00";
             // A background thread does not keep the process alive.
-            thet.IsBackground = true;
-            thet.Start();
+            generatorThread.IsBackground = true;
+            generatorThread.Start();
         }
 
         /// <summary>

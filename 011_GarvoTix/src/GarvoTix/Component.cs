@@ -1234,11 +1234,10 @@ namespace GarvoTix
             {
                 if (o.valAfterDelayTime.HasValue)
                 {
-                    object temp = o.valAfterDelayTime;
                     // The restore is requested with this component as comp, so its timer key is
                     // this uid twice. The remove on the next-but-one line uses uidBase + uid,
                     // which for a restore timer is that same key.
-                    o.component.updateValue(temp, this, o.physical, o.duration, 0, (bool?)null);
+                    o.component.updateValue(o.valAfterDelayTime, this, o.physical, o.duration, 0, (bool?)null);
 
                 }
                 else

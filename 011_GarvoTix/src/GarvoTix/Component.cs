@@ -1237,12 +1237,12 @@ namespace GarvoTix
                     // The restore is requested with this component as comp, so its timer key is
                     // this uid twice. The remove on the next-but-one line uses uidBase + uid,
                     // which for a restore timer is that same key.
-                    o.component.updateValue(o.valAfterDelayTime, this, o.physical, o.duration, 0, (bool?)null);
+                    o.component.updateValue(o.valAfterDelayTime, this, o.physical, o.duration, 0, null);
 
                 }
                 else
                 {
-                    o.component.updateValue(previousValue, this, o.physical, o.duration, 0, (bool?)null);
+                    o.component.updateValue(previousValue, this, o.physical, o.duration, 0, null);
                 }
             }
             // This can also remove a newer timer stored under the same key by the restore update

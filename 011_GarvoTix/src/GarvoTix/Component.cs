@@ -559,8 +559,7 @@ namespace GarvoTix
             }
             try
             {
-                UInt32 c = Convert.ToUInt32(value.ToString(), CultureInfo.InvariantCulture);
-                return c;
+                return Convert.ToUInt32(value.ToString(), CultureInfo.InvariantCulture);
             }
             catch (ValueNotReady vnr)
             {
@@ -1743,8 +1742,7 @@ namespace GarvoTix
         public virtual Byte[] export(string parameters)
         {
             System.Console.WriteLine("Export override missing");
-            Byte[] bytes =null;
-            return bytes;
+            return null;
         }
 
         /// <summary>

@@ -85,8 +85,7 @@ namespace GarvoTix
         {
             // Convert.ToInt32 throws FormatException on non-numeric text and OverflowException
             // outside the int range; a null string converts to 0.
-            int n_id = Convert.ToInt32(id);
-            return getByEVE_ID(n_id);
+            return getByEVE_ID(Convert.ToInt32(id));
         }
         /// <summary>
         /// Search the component with the UID
@@ -194,8 +193,7 @@ namespace GarvoTix
         public Component searchUID(string uid)
         {
 
-            Component c = getByUID(uid);
-            return c;
+            return getByUID(uid);
         }
 
         /// <summary>

@@ -106,9 +106,7 @@ namespace GarvoTix.libs.Connections
                 {
                     if (receivedData.Count > 0)
                     {
-                        ReceiveEventArgs msg;
-                        receivedData.TryDequeue(out msg);
-                        ret = msg;
+                        receivedData.TryDequeue(out ret);
                         break;
                     }
                     else

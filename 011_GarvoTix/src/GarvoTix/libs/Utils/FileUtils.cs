@@ -20,8 +20,7 @@ namespace GarvoTix.libs.Utils
             {
                 try
                 {
-                    string content = File.ReadAllText(full_path);
-                    return content;
+                    return File.ReadAllText(full_path);
                 }
                 catch (Exception ex)
                 {

@@ -171,9 +171,7 @@ namespace GarvoTix.libs.Charts
             CultureInfo ci = (CultureInfo)System.Threading.Thread.CurrentThread.CurrentCulture.Clone();
             ci.NumberFormat.NumberDecimalSeparator = ".";
             
-            string jsonText = texts.toJSONText();
-            
-            return jsonText;
+            return texts.toJSONText();
         }
         
     }

@@ -50,8 +50,7 @@ namespace GarvoTix.libs.Charts
         /// </summary>
         public override string toJSONText()
         {
-            string jsonText =  "";
-            return jsonText;
+            return "";
         }
         public override string toJSONString()
         {

@@ -84,8 +84,7 @@ namespace GarvoTix.libs.Charts
             CultureInfo ci = (CultureInfo)System.Threading.Thread.CurrentThread.CurrentCulture.Clone();
             ci.NumberFormat.NumberDecimalSeparator = ".";
             System.Threading.Thread.CurrentThread.CurrentCulture = ci;
-            string jsonText = "";
-            return jsonText;
+            return "";
         }
     }
     

@@ -84,7 +84,7 @@ namespace GarvoTix.libs.Charts
                 }
 
                 // Each month adds 1 / dati.Count.
-                pos += (float)(1.0f / dati.Count);
+                pos += (1.0f / dati.Count);
             }
         }
 

@@ -68,15 +68,13 @@ namespace XLS
             {
                 // The number is converted to Int16, which rounds it, so 3.7 gives "4" and 2.5
                 // gives "2". A value outside -32768 to 32767 makes Convert throw.
-                String val = Convert.ToInt16(wb.getNumber(y, x)).ToString();
-                return (val);
+                return Convert.ToInt16(wb.getNumber(y, x)).ToString();
             }
             else if (cellDataType == 2)
             {
                 // The coordinates are re-incremented here because getCellText decrements them
                 // again.
-                String val = getCellText(x + 1, y + 1);
-                return (val);
+                return getCellText(x + 1, y + 1);
             }
             else if (cellDataType == 3)
             {
@@ -101,8 +99,7 @@ namespace XLS
 
             --y;
             // This returns the raw double with no rounding, unlike the string conversion above.
-            double val = wb.getNumber(y, x);
-            return val;
+            return wb.getNumber(y, x);
         }
         /// <summary>
         /// Returns text Value of Cell from Workbook
@@ -114,8 +111,7 @@ namespace XLS
             --x;
 
             --y;
-            String val = wb.getText(y, x);
-            return val;
+            return wb.getText(y, x);
         }
 
         /// <summary>

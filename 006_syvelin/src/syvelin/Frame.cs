@@ -118,10 +118,10 @@ namespace syvelin
 				get { return GetParameterID(this.m_pBuffer[1], this.m_pBuffer[2], this.m_pBuffer[3]); }
 			}
 			public uint dataPtrIndex {
-				get { return (uint)(this.m_pBuffer.Length > headerSize ? (int)headerSize : 4); }
+				get { return this.m_pBuffer.Length > headerSize ? headerSize : 4; }
 			}
 			public uint dataSize {
-				get { return (uint)(this.m_pBuffer.Length > headerSize ? (int)GetDataSize(this.m_pBuffer[4], this.m_pBuffer[5], this.m_pBuffer[6], this.m_pBuffer[7]) : 4); }
+				get { return this.m_pBuffer.Length > headerSize ? GetDataSize(this.m_pBuffer[4], this.m_pBuffer[5], this.m_pBuffer[6], this.m_pBuffer[7]) : 4; }
 			}
 
 			public uint[] GetDataAsUInt32Array()

@@ -134,7 +134,7 @@ namespace Logic.Components.EVE
         override public void busChangeValue(object newVal, GarvoTix.Component.eChangeType changeType)
         {
             Frame val = (Frame)newVal;
-            value = (UInt32)val.GetAsUInt();
+            value = val.GetAsUInt();
             GarvoTix.MessageManager.add("EVEServer", null, this, value, changeType);
         }
         override public void busChangeEvent(GarvoTix.Message msg)

@@ -22,8 +22,7 @@ namespace syvelin
         }
         public static string SynthesizeException(Exception e)
         {
-            string strException = e.Message.TrimEnd(new char[] { '\n' });
-            return strException;
+            return e.Message.TrimEnd(new char[] { '\n' });
         }
         public static int Find(byte[] array, byte[] needle, int startIndex, int sourceLength)
         {

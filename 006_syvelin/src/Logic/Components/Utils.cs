@@ -13,8 +13,7 @@ namespace Logic.Components
 
                 if (subComponents.Empty() == false)
                 {
-                    string retVal = "";
-                    return retVal;
+                    return "";
                 }
 
 

@@ -51,8 +51,7 @@ namespace Logic.Components.EVE
 
         public override object toJSON()
         {
-           var data = new { name = this.parameterName, uid = this.uid, id = this.parameterID, type_of_component = this.typeOfComponent, sub_type_of_component = this.subTypeOfComponent };
-           return data;
+           return new { name = this.parameterName, uid = this.uid, id = this.parameterID, type_of_component = this.typeOfComponent, sub_type_of_component = this.subTypeOfComponent };
         }
 
         virtual public void ON()

@@ -99,8 +99,7 @@ namespace Logic.Components.EVE
                 {
                     value = newVal;
                     
-                    float valueToSend = (float)newValNoDecimals_dbl;
-                    EVEBase.oEve.eve.SendParameterValueAsFloat((uint)parameterID, valueToSend, physical);
+                    EVEBase.oEve.eve.SendParameterValueAsFloat((uint)parameterID, (float)newValNoDecimals_dbl, physical);
                 }
 
             }

@@ -179,8 +179,11 @@ namespace Logic.Tests
             {
                 eve.Set(1, "on");
                 Assert.NotNull(eve.WaitWrite(4, v => v == "255"));
+                // the step's thread ends on the malformed timer; a light whose sequence still runs is not started again
+                System.Threading.Thread.Sleep(1000);
                 lock (eve.Server.Writes) eve.Server.Writes.Clear();
                 eve.Set(1, "off");
+                Assert.NotNull(eve.WaitWrite(4, v => v == "0"));
                 eve.Set(1, "on");
                 Assert.NotNull(eve.WaitWrite(4, v => v == "255"));
             }

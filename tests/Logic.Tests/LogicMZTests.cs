@@ -392,6 +392,8 @@ namespace Logic.Tests
                 Assert.NotNull(eve.WaitWrite(160, v => v == "1"));
                 eve.Set(161, "50");
                 Assert.NotNull(eve.WaitWrite(160, v => v == "0"));
+                // the server's echo of that switch-off reaches the program before the next reading
+                System.Threading.Thread.Sleep(300);
                 ClearWrites(eve);
                 eve.Set(161, "600");
                 Assert.NotNull(eve.WaitWrite(160, v => v == "1"));

@@ -281,9 +281,12 @@ namespace Logic.Tests
                 Assert.NotNull(eve.WaitWrite(153, v => v == "1"));
                 eve.Set(152, "false");
                 Assert.NotNull(eve.WaitWrite(153, v => v == "0"));
+                // the server's echo of each write reaches the program before the next change
+                System.Threading.Thread.Sleep(300);
                 ClearWrites(eve);
                 eve.Set(152, "true");
                 Assert.NotNull(eve.WaitWrite(153, v => v == "1"));
+                System.Threading.Thread.Sleep(300);
                 // shed, then back on when its off time (1 s) ends
                 eve.Set(150, "1200");
                 Assert.NotNull(eve.WaitWrite(153, v => v == "0"));

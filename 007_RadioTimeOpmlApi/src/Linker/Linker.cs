@@ -130,7 +130,7 @@ namespace Linker
             // therefore line up with the wall clock: copytime 60 copies at each hh:mm:00, and 3600
             // copies on the hour.
             long nowSecond = Convert.ToInt64((DateTime.Now - someDatetime).TotalSeconds);
-            if (lastCopySecond < 0 ? nowSecond % intcopyTime == 0 : nowSecond / intcopyTime != lastCopySecond / intcopyTime)
+            if (GarvoTix.libs.Utils.TimingEvents.reachedMultiple(nowSecond, lastCopySecond, intcopyTime))
             {
                 execute();
             }

@@ -333,7 +333,7 @@ namespace Log
                     // 60 a line is written at each full minute, not 60 s after start. A tick that
                     // skips a second still writes the line of its slot.
                     int secs = (int)DateTime.UtcNow.TimeOfDay.TotalSeconds;
-                    if (lastSecs < 0 ? secs % NumEverySeconds == 0 : secs / NumEverySeconds != lastSecs / NumEverySeconds)
+                    if (GarvoTix.libs.Utils.TimingEvents.reachedMultiple(secs, lastSecs, NumEverySeconds))
                     {
                         logEvent();
                     }

@@ -362,7 +362,7 @@ namespace ShellMessages
                 {
                     int sec = (int)DateTime.UtcNow.TimeOfDay.TotalSeconds;
 
-                    if (lastSec < 0 ? sec % NumEverySeconds == 0 : sec / NumEverySeconds != lastSec / NumEverySeconds)
+                    if (GarvoTix.libs.Utils.TimingEvents.reachedMultiple(sec, lastSec, NumEverySeconds))
                     {
                         ShellMessagesEvent();
                     }

@@ -293,6 +293,16 @@ namespace GarvoTix.libs.Utils
             return sleepTime;
         }
 
+        /// <summary>
+        /// True when a multiple of interval lies after lastSecond, up to and including second, so a
+        /// tick that skips a second still takes its slot. On the first tick (lastSecond below 0)
+        /// only second itself is checked.
+        /// </summary>
+        public static bool reachedMultiple(long second, long lastSecond, long interval)
+        {
+            return lastSecond < 0 ? second % interval == 0 : second / interval != lastSecond / interval;
+        }
+
         public static event EventHandler<LogicTimerEvent> SecondChanged;
 
         /// <summary>

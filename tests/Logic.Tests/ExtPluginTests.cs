@@ -339,6 +339,8 @@ namespace Logic.Tests
                     Assert.NotNull(eve.WaitWrite(22, v => v == "1"));
                     Assert.NotNull(eve.WaitWrite(21, v => v == "1"));
                     Assert.True(EveStandIn.WaitFor(() => eve.Parameter(22).getValueAsString() == "TRUE"));
+                    // the server's echo of the zone's switch-on reaches the program before the stop
+                    System.Threading.Thread.Sleep(300);
 
                     Assert.Equal("{\"running\":[]}", b.getData(zone + "|stop"));
                     Assert.NotNull(eve.WaitWrite(21, v => v == "0"));

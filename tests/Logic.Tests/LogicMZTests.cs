@@ -186,9 +186,10 @@ namespace Logic.Tests
                 Param(113, "text", new { plugin = "pid", setpoint = "110", feedback = "111", destination = "112", proportional = "1", integral = "0", derivative = "0" }));
             using (EveStandIn eve = StartProgram(project, new PID_Plugin.PID_Plugin(), e => { e.Set(110, "80"); e.Set(111, "30"); }))
             {
-                Base<PID_Plugin.PID_Base>("PID_Base");
+                PID_Plugin.PID_Base b = Base<PID_Plugin.PID_Base>("PID_Base");
                 Assert.NotNull(eve.WaitWrite(112, v => v == "0.5"));
                 // the echo of 0.5 tells the slider it moved: the start value 0 is written again
+                Assert.True(EveStandIn.WaitFor(() => b.searchByParameterId(112).getValueAsDouble() == 50));
                 eve.Set(111, "80");
                 Assert.NotNull(eve.WaitWrite(112, v => v == "0"));
             }

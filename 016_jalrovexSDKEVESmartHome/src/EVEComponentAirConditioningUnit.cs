@@ -37,8 +37,6 @@ namespace jalrovex.SDK.EVE.SmartHome
         [JsonProperty(PropertyName = "powerValue")]
         public bool PowerValue { get; set; }
 
-        private EVETraitType? updatingTraitType;
-
 
         /// <summary>
         /// A message is built only when UpdateValue returns true.
@@ -130,6 +128,15 @@ namespace jalrovex.SDK.EVE.SmartHome
         /// </summary>
         public override bool UpdateValue(string parameterID, object data)
         {
+            return UpdateValue(parameterID, data, null);
+        }
+
+        /// <summary>
+        /// As UpdateValue(parameterID, data); with traitType, only the traits of that type are
+        /// updated.
+        /// </summary>
+        private bool UpdateValue(string parameterID, object data, EVETraitType? traitType)
+        {
             bool re = false;
 
             // An empty parameterID matches every trait added without an ID, since AddTrait
@@ -141,7 +148,7 @@ namespace jalrovex.SDK.EVE.SmartHome
             }
             foreach (var t in ts)
             {
-                if (updatingTraitType != null && t.TraitType != updatingTraitType)
+                if (traitType != null && t.TraitType != traitType)
                 {
                     continue;
                 }
@@ -280,18 +287,10 @@ namespace jalrovex.SDK.EVE.SmartHome
         {
             bool re = false;
             var ts = Traits.Where(x => x.TraitType == traitType).ToList();
-            updatingTraitType = traitType;
-            try
+            foreach (var t in ts)
             {
-                foreach (var t in ts)
-                {
-                    re = UpdateValue(t.ParameterID, data);
+                re = UpdateValue(t.ParameterID, data, traitType);
 
-                }
-            }
-            finally
-            {
-                updatingTraitType = null;
             }
             return re;
         }

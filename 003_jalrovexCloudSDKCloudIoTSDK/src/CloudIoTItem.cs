@@ -189,6 +189,12 @@ namespace jalrovex.Cloud.SDK.CloudIoTSDK
         /// something assigns another value.
         /// </summary>
         public object Value { get; set; } = "";
+        /// <summary>
+        /// Value as it goes into a device's config JSON: text is taken as a ready JSON literal (a
+        /// text value carries its own quotes), the empty default as "", any other value (number,
+        /// bool, object) as Newtonsoft.Json writes it, so true gives true, not True.
+        /// </summary>
+        public string JsonValue => Value is string text ? (text == "" ? "\"\"" : text) : Newtonsoft.Json.JsonConvert.SerializeObject(Value);
     }
 
     /* type room, unsupported for most actions*/

@@ -130,9 +130,9 @@ namespace jalrovex.Cloud.SDK.CloudIoTSDK
             {
                 foreach (CloudIoTDeviceAttribute attribute in Attributes)
                 {
-                    // Value is written without quotes or escaping, so it must already be a JSON
-                    // literal. A value of 5 gives "n":5; a text value needs its own quotes.
-                    jsonAttributes += $"\"{attribute.Name}\":{attribute.Value},";
+                    // JsonValue writes text as given, so a text value needs its own quotes; a
+                    // value of 5 gives "n":5, true gives "n":true and the empty default "n":"".
+                    jsonAttributes += $"\"{attribute.Name}\":{attribute.JsonValue},";
                 }
                 // Same trailing comma removal as for traits. No attributes gives "attributes":{}.
                 jsonAttributes = jsonAttributes.Substring(0, jsonAttributes.Length - 1);

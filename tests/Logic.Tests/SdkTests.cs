@@ -358,14 +358,15 @@ namespace Logic.Tests
                     RoomName = "Cucina",
                     Name = new CloudIoTItemName { Name = "Luce" },
                     Traits = new List<CloudIoTDeviceTrait> { new CloudIoTDeviceTrait { TraitType = jalrovex.SDK.IoT.Spaces.TraitType.OnOff } },
-                    Attributes = new List<CloudIoTDeviceAttribute> { new CloudIoTDeviceAttribute { Name = "colorModel", Value = "\"rgb\"" } }
+                    Attributes = new List<CloudIoTDeviceAttribute> { new CloudIoTDeviceAttribute { Name = "colorModel", Value = "\"rgb\"" },
+                        new CloudIoTDeviceAttribute { Name = "commandOnlyOnOff", Value = true }, new CloudIoTDeviceAttribute { Name = "note" } }
                 };
                 Assert.True(light.Init());
                 Assert.False(light.Init());
                 var stored = registry.Device("casa", "europe-west1", "reg", "l1");
                 Assert.Equal("devices.types.Light", (string)stored["metadata"]["device_type"]);
                 var config = System.Text.Encoding.UTF8.GetString(Convert.FromBase64String((string)stored["config"]["binaryData"]));
-                Assert.Equal("{\"traits\":[\"OnOff\"],\"roomHint\":\"Cucina\",\"attributes\":{\"colorModel\":\"rgb\"}}", config);
+                Assert.Equal("{\"traits\":[\"OnOff\"],\"roomHint\":\"Cucina\",\"attributes\":{\"colorModel\":\"rgb\",\"commandOnlyOnOff\":true,\"note\":\"\"}}", config);
             }
         }
 

@@ -369,8 +369,6 @@ namespace Chart_Plugin
                     break;
                 }
                 reader.Close();
-                // After the read the value is set to zero, so this method returns 0 on every path.
-                value = 0;
             }
             catch (Exception ex)
             {
@@ -402,8 +400,6 @@ namespace Chart_Plugin
                     break;
                 }
                 reader.Close();
-                // After the read the value is set to zero, so this method returns 0 on every path.
-                value = 0;
             }
             catch (Exception ex)
             {

@@ -17,23 +17,22 @@ internal class msOnvifPTZ
     public void ContinuousMove(EmsPTZDirection direction)
     {
 
-        // The velocity sent for each direction is kept exactly as given: Down and Left vary x,
-        // while Right and Up vary y.
+        // Pan is x and tilt is y, positive towards the right and up.
         switch (direction)
         {
             case EmsPTZDirection.Down:
-                _httpRequest.Request("POST", this._header + "<ns1:Body><ns0:ContinuousMove><ns0:ProfileToken>Profile_1</ns0:ProfileToken><ns0:Velocity><ns2:PanTilt x='1.0' y='0.0'/></ns0:Velocity></ns0:ContinuousMove></ns1:Body></SOAP-ENV:Envelope>", this._address);
+                _httpRequest.Request("POST", this._header + "<ns1:Body><ns0:ContinuousMove><ns0:ProfileToken>Profile_1</ns0:ProfileToken><ns0:Velocity><ns2:PanTilt x='0.0' y='-1.0'/></ns0:Velocity></ns0:ContinuousMove></ns1:Body></SOAP-ENV:Envelope>", this._address);
 
                 break;
             case EmsPTZDirection.Left:
                 _httpRequest.Request("POST", this._header + "<ns1:Body><ns0:ContinuousMove><ns0:ProfileToken>Profile_1</ns0:ProfileToken><ns0:Velocity><ns2:PanTilt x='-1.0' y='0.0'/></ns0:Velocity></ns0:ContinuousMove></ns1:Body></SOAP-ENV:Envelope>", this._address);
                 break;
             case EmsPTZDirection.Right:
-                _httpRequest.Request("POST", this._header + "<ns1:Body><ns0:ContinuousMove><ns0:ProfileToken>Profile_1</ns0:ProfileToken><ns0:Velocity><ns2:PanTilt x='0.0' y='1.0'/></ns0:Velocity></ns0:ContinuousMove></ns1:Body></SOAP-ENV:Envelope>", this._address);
+                _httpRequest.Request("POST", this._header + "<ns1:Body><ns0:ContinuousMove><ns0:ProfileToken>Profile_1</ns0:ProfileToken><ns0:Velocity><ns2:PanTilt x='1.0' y='0.0'/></ns0:Velocity></ns0:ContinuousMove></ns1:Body></SOAP-ENV:Envelope>", this._address);
                 break;
             case EmsPTZDirection.Up:
 
-                _httpRequest.Request("POST", this._header + "<ns1:Body><ns0:ContinuousMove><ns0:ProfileToken>Profile_1</ns0:ProfileToken><ns0:Velocity><ns2:PanTilt x='0.0' y='-1.0'/></ns0:Velocity></ns0:ContinuousMove></ns1:Body></SOAP-ENV:Envelope>", this._address);
+                _httpRequest.Request("POST", this._header + "<ns1:Body><ns0:ContinuousMove><ns0:ProfileToken>Profile_1</ns0:ProfileToken><ns0:Velocity><ns2:PanTilt x='0.0' y='1.0'/></ns0:Velocity></ns0:ContinuousMove></ns1:Body></SOAP-ENV:Envelope>", this._address);
                 break;
             default:
                 break;

@@ -1,9 +1,11 @@
 // Stand-in for an ONVIF camera: answers WS-Discovery probes (UDP multicast 239.255.255.250:3702,
 // only inside a network namespace) with a ProbeMatch naming the camera in its scopes, and serves
 // the media service at POST /onvif/Media (GetProfiles, GetStreamUri, GetSnapshotUri) after
-// checking the WS-Security UsernameToken password digest. Replies use the env:/trt:/tt: prefixes.
+// checking the WS-Security UsernameToken password digest, and ContinuousMove at POST /onvif/ptz
+// (its pan and tilt velocity, "x y", is kept in Moves). Replies use the env:/trt:/tt: prefixes.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
@@ -33,6 +35,7 @@ namespace DeviceStandIns
         };
         public int ProbesAnswered = 0;
         public int Unauthorized = 0;
+        public readonly List<string> Moves = new List<string>();
 
         private UdpClient discovery;
         private readonly string uuid = Guid.NewGuid().ToString();
@@ -101,7 +104,7 @@ namespace DeviceStandIns
 
         protected override void Handle(HttpListenerContext ctx)
         {
-            if (ctx.Request.HttpMethod != "POST" || ctx.Request.Url.AbsolutePath != "/onvif/Media")
+            if (ctx.Request.HttpMethod != "POST" || ctx.Request.Url.AbsolutePath != "/onvif/Media" && ctx.Request.Url.AbsolutePath != "/onvif/ptz")
             {
                 Reply(ctx, "text/plain", "not found", 404);
                 return;
@@ -124,6 +127,12 @@ namespace DeviceStandIns
             {
                 answer = "<trt:GetStreamUriResponse><trt:MediaUri><tt:Uri>rtsp://" + ctx.Request.Url.Host + ":554/" + ProfileFor(body).Token +
                     "</tt:Uri><tt:InvalidAfterConnect>false</tt:InvalidAfterConnect><tt:InvalidAfterReboot>false</tt:InvalidAfterReboot><tt:Timeout>PT0S</tt:Timeout></trt:MediaUri></trt:GetStreamUriResponse>";
+            }
+            else if (HasElement(body, "ContinuousMove"))
+            {
+                Match v = Regex.Match(body, @"PanTilt x=['""]([^'""]*)['""] y=['""]([^'""]*)['""]");
+                lock (Moves) Moves.Add(string.Format(CultureInfo.InvariantCulture, "{0} {1}", double.Parse(v.Groups[1].Value, CultureInfo.InvariantCulture), double.Parse(v.Groups[2].Value, CultureInfo.InvariantCulture)));
+                answer = "<ContinuousMoveResponse xmlns=\"http://www.onvif.org/ver20/ptz/wsdl\"/>";
             }
             else if (HasElement(body, "GetProfiles"))
             {

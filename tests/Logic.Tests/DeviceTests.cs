@@ -406,6 +406,20 @@ namespace Logic.Tests
                 }
             }
         }
+
+        [Fact]
+        public void Onvif_moves_send_the_pan_or_tilt_velocity_of_their_direction()
+        {
+            using (OnvifCamera camera = new OnvifCamera { User = "admin", Password = "segreta" })
+            {
+                camera.Start();
+                msOnvifCamera cam = new msOnvifCamera("", "127.0.0.1:" + camera.Port);
+                cam.InitUsernamePassword("admin", "segreta");
+                foreach (EmsPTZDirection d in new[] { EmsPTZDirection.Up, EmsPTZDirection.Down, EmsPTZDirection.Left, EmsPTZDirection.Right })
+                    cam.Move(d);
+                Assert.Equal(new[] { "0 1", "0 -1", "-1 0", "1 0" }, camera.Moves.ToArray());
+            }
+        }
     }
 
     static class JObjectMerge

@@ -635,7 +635,9 @@ public class msUPnPServer
 
     public void Thread_Start()
     {
-
+        // Thread_Stop disposes the client, so a start after it makes a new one.
+        if (client == null)
+            Init();
         oThread = new syvelinThread(new syvelinThread.PrtProcedure(thread_procedure));
         oThread.Start();
     }

@@ -306,5 +306,32 @@ namespace Logic.Tests
                 }
             }
         }
+
+        [Fact]
+        public void A_server_stopped_and_started_again_finds_a_new_player()
+        {
+            using (MediaRenderer first = new MediaRenderer("Studio"))
+            using (MediaRenderer second = new MediaRenderer("Bagno"))
+            {
+                first.Start();
+                UPnPCommand_Base upnp;
+                using (EveStandIn eve = StartProgram(Project(), out upnp))
+                {
+                    try
+                    {
+                        WaitDiscovered(eve, first.Udn);
+                        msUPnPServer server = (msUPnPServer)typeof(UPnPCommand_Base).GetField("server", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(upnp);
+                        server.Thread_Stop();
+                        server.Thread_Start();
+                        second.Start();
+                        WaitDiscovered(eve, second.Udn);
+                    }
+                    finally
+                    {
+                        StopServer(upnp);
+                    }
+                }
+            }
+        }
     }
 }

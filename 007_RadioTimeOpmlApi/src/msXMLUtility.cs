@@ -41,9 +41,17 @@ class msXMLUtility
 			};
 
 
-			// Reading to the end is what raises the validation events.
-			while (reader.Read())
+			// Reading to the end is what raises the validation events; text that is not well-formed
+			// XML throws instead, and is not valid either.
+			try
 			{
+				while (reader.Read())
+				{
+				}
+			}
+			catch (XmlException)
+			{
+				errored = true;
 			}
 			reader.Close();
 		}

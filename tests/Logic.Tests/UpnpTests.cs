@@ -333,5 +333,11 @@ namespace Logic.Tests
                 }
             }
         }
+
+        [Fact]
+        public void Track_metadata_that_is_not_well_formed_gives_no_document()
+        {
+            Assert.Null(msXMLUtility.xmlToNanoXMLDocument("<DIDL-Lite><item><title>Blue Train</item></DIDL-Lite>"));
+        }
     }
 }

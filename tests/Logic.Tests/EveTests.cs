@@ -277,5 +277,18 @@ namespace Logic.Tests
             reloaded.BuildFromJsonData(syvelinJson.Parse(timer.ToString()));
             Assert.Equal(10, reloaded.GetEventsByDaysMask(0).Single().mode);
         }
+
+        [Fact]
+        public void A_component_trigger_fires_only_on_a_value_that_meets_its_condition()
+        {
+            EVEParameter p = new EVEParameter { value = "20" };
+            int fired = 0;
+            new global::EVE.Actions.EVEComponentTrigger(p, global::EVE.Actions.Trigger.eCondition.GREATER, "25").EventDetected += (s, e) => fired++;
+            p.sendChange("Change", p);
+            Assert.Equal(0, fired);
+            p.value = "30";
+            p.sendChange("Change", p);
+            Assert.Equal(1, fired);
+        }
     }
 }

@@ -78,11 +78,19 @@ namespace EVE.Actions
         }
 
         /// <summary>
-        /// Fires on every change. The stored condition and value are not checked here.
+        /// Fires on a change whose value meets one of the flagged conditions: text is compared
+        /// ignoring case, and a number is compared as a number.
         /// </summary>
         void _component_Change(object sender, GarvoTix.ComponentChangeEventArgs ca)
         {
-            Activate();
+            double n;
+            bool number = double.TryParse(_value, System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.InvariantCulture, out n);
+            string v = _component.getValueAsString().ToUpper();
+            if ((_condition.HasFlag(eCondition.EQUAL) && (number ? _component.getValueAsDouble() == n : v == _value.ToUpper()))
+                || (_condition.HasFlag(eCondition.CONTAINS) && v.Contains(_value.ToUpper()))
+                || (_condition.HasFlag(eCondition.GREATER) && number && _component.getValueAsDouble() > n)
+                || (_condition.HasFlag(eCondition.LOWER) && number && _component.getValueAsDouble() < n))
+                Activate();
         }
     }
 }

@@ -290,5 +290,12 @@ namespace Logic.Tests
             p.sendChange("Change", p);
             Assert.Equal(1, fired);
         }
+
+        [Fact]
+        public void Week_mode_stored_as_one_byte_reads_as_automatic()
+        {
+            // parameterChanged stores the mode as a single byte
+            Assert.True(new EVEThermoChronoWeek { value = (byte)1 }.getAutomaticStatus());
+        }
     }
 }

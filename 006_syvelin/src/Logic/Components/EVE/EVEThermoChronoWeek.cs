@@ -90,12 +90,12 @@ namespace Logic.Components.EVE
         }
 
         /// <summary>
-        /// Needs the value to hold a byte array of at least one byte, as busChangeValue stores it;
-        /// after parameterChanged stores a single byte, data is null and this throws.
+        /// Reads the first byte of the week that busChangeValue stores, or the single mode that
+        /// parameterChanged or updateValue stores.
         /// </summary>
         public bool getAutomaticStatus()
         {
-            byte[] data = this.value as byte[];
+            byte[] data = this.value as byte[] ?? new byte[] { Convert.ToByte(this.value) };
 
             if (data[0] == 1) return true;
             else return false;

@@ -297,5 +297,19 @@ namespace Logic.Tests
             // parameterChanged stores the mode as a single byte
             Assert.True(new EVEThermoChronoWeek { value = (byte)1 }.getAutomaticStatus());
         }
+
+        [Fact]
+        public void Thermometer_and_luminance_take_the_keyword_followed_only_by_the_number()
+        {
+            global::Logic.Components.Thermometer t = new global::Logic.Components.Thermometer();
+            t.init(null);
+            t.updateValue("TEMPERATURE 21", null, false);
+            Assert.Equal((short)21, t.value);
+
+            global::Logic.Components.Luminance l = new global::Logic.Components.Luminance();
+            l.init(null);
+            l.updateValue("LUMINANCE 300", null, false);
+            Assert.Equal(700, l.value);
+        }
     }
 }

@@ -50,7 +50,7 @@ namespace Logic.Components
             {
                 if (split2[0].ToString().ToUpper() == "LUMINANCE")
                 {
-                    value = 1000 - Convert.ToInt16(split2[2]);
+                    value = 1000 - Convert.ToInt16(split2[Math.Min(split2.Length - 1, 2)]);
                     outputs[0].setValue(value);
                     outputs[0].sendMessage(value.ToString());
                     

@@ -182,7 +182,7 @@ namespace Logic.Components
             {
                 if (newValues[0].ToString().ToUpper() == "TEMPERATURE")
                 {
-                    value = Convert.ToInt16(newValues[2]);
+                    value = Convert.ToInt16(newValues[Math.Min(newValues.Length - 1, 2)]);
                     outputs[0].setValue(value);
                     outputs[0].sendMessage(value.ToString());
                     sendChange("Change", this);

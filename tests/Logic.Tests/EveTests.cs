@@ -311,5 +311,20 @@ namespace Logic.Tests
             l.updateValue("LUMINANCE 300", null, false);
             Assert.Equal(700, l.value);
         }
+
+        [Fact]
+        public void A_cloned_icon_gets_its_own_texture_transform()
+        {
+            SceneGraph.Icon icon = new SceneGraph.Icon();
+            icon.canvasSize.w = icon.canvasSize.h = 256;
+            icon.size.w = icon.size.h = 32;
+            SceneGraph.Icon.ComputeTextureTransform(icon);
+
+            SceneGraph.Icon clone = icon.Clone();
+            clone.size.w = clone.size.h = 64;
+            SceneGraph.Icon.ComputeTextureTransform(clone);
+            Assert.Equal(0.125f, icon.textureTransform.size[0]);
+            Assert.Equal(0.25f, clone.textureTransform.size[0]);
+        }
     }
 }

@@ -164,10 +164,8 @@ namespace syvelin.Eden
 
                 kClone = new TextureTransform();
                 kClone.Init();
-                // The size and offset arrays are shared with the source, not copied, so writing
-                // into the clone's arrays also changes the original.
-                kClone.size = size;
-                kClone.offset = offset;
+                kClone.size = (float[])size.Clone();
+                kClone.offset = (float[])offset.Clone();
                 kClone.pixelPosition = pixelPosition.Clone();
                 kClone.pixelSize = pixelSize.Clone();
                 return kClone;

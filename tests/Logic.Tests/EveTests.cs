@@ -277,5 +277,54 @@ namespace Logic.Tests
             reloaded.BuildFromJsonData(syvelinJson.Parse(timer.ToString()));
             Assert.Equal(10, reloaded.GetEventsByDaysMask(0).Single().mode);
         }
+
+        [Fact]
+        public void A_component_trigger_fires_only_on_a_value_that_meets_its_condition()
+        {
+            EVEParameter p = new EVEParameter { value = "20" };
+            int fired = 0;
+            new global::EVE.Actions.EVEComponentTrigger(p, global::EVE.Actions.Trigger.eCondition.GREATER, "25").EventDetected += (s, e) => fired++;
+            p.sendChange("Change", p);
+            Assert.Equal(0, fired);
+            p.value = "30";
+            p.sendChange("Change", p);
+            Assert.Equal(1, fired);
+        }
+
+        [Fact]
+        public void Week_mode_stored_as_one_byte_reads_as_automatic()
+        {
+            // parameterChanged stores the mode as a single byte
+            Assert.True(new EVEThermoChronoWeek { value = (byte)1 }.getAutomaticStatus());
+        }
+
+        [Fact]
+        public void Thermometer_and_luminance_take_the_keyword_followed_only_by_the_number()
+        {
+            global::Logic.Components.Thermometer t = new global::Logic.Components.Thermometer();
+            t.init(null);
+            t.updateValue("TEMPERATURE 21", null, false);
+            Assert.Equal((short)21, t.value);
+
+            global::Logic.Components.Luminance l = new global::Logic.Components.Luminance();
+            l.init(null);
+            l.updateValue("LUMINANCE 300", null, false);
+            Assert.Equal(700, l.value);
+        }
+
+        [Fact]
+        public void A_cloned_icon_gets_its_own_texture_transform()
+        {
+            SceneGraph.Icon icon = new SceneGraph.Icon();
+            icon.canvasSize.w = icon.canvasSize.h = 256;
+            icon.size.w = icon.size.h = 32;
+            SceneGraph.Icon.ComputeTextureTransform(icon);
+
+            SceneGraph.Icon clone = icon.Clone();
+            clone.size.w = clone.size.h = 64;
+            SceneGraph.Icon.ComputeTextureTransform(clone);
+            Assert.Equal(0.125f, icon.textureTransform.size[0]);
+            Assert.Equal(0.25f, clone.textureTransform.size[0]);
+        }
     }
 }

@@ -1,8 +1,9 @@
 // Stand-in for a Booked Scheduler server's REST API (<base>/Web/Services/index.php/...), which RoomBooking's
 // calendar service reads through jalrovex.booked.msBooked. An HttpListener on 127.0.0.1 holding users,
 // resources and reservations in memory: Authentication/Authenticate and SignOut hand out and drop session
-// tokens; Resources/, Reservations/ and Users/{id} answer only with a valid X-Booked-SessionToken and
-// X-Booked-UserId (else 401), in the JSON shapes msBooked reads. Dates go out as "yyyy-MM-ddTHH:mm:ss+hhmm".
+// tokens; Resources/, Reservations/, Users/{id} and Users/{id}/Password (a POST sets it) answer only with a
+// valid X-Booked-SessionToken and X-Booked-UserId (else 401), in the JSON shapes msBooked reads.
+// Dates go out as "yyyy-MM-ddTHH:mm:ss+hhmm".
 // Run by hand: mono BookedServer.exe [PORT [USER PASSWORD]], then type lines on standard input:
 //   resource NAME | reserve RESOURCE START END TITLE... (START/END as yyyy-MM-ddTHH:mm) | cancel REFERENCE | list
 using System;
@@ -241,6 +242,11 @@ namespace BookedServer
                     body = new JObject { ["reservations"] = new JArray(reservations.Select(ReservationJson)) };
                 else if (method == "GET" && route.StartsWith("/Users/", StringComparison.Ordinal) && users.Any(u => "/Users/" + u.Id == route))
                     body = UserJson(users.First(u => "/Users/" + u.Id == route));
+                else if (method == "POST" && users.Any(u => "/Users/" + u.Id + "/Password" == route))
+                {
+                    users.First(u => "/Users/" + u.Id + "/Password" == route).Password = (string)JObject.Parse(request)["password"];
+                    body = new JObject();
+                }
                 else
                 {
                     status = 404;

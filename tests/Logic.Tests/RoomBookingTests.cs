@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using GarvoTix;
+using jalrovex.booked;
 using Logic.Components.EVE;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -181,6 +182,19 @@ namespace Logic.Tests
                 System.Threading.Thread.Sleep(3000);
                 Assert.Single(service.GetCalendars(DateTime.Now)[0].Appointments);
                 Assert.Equal(2, booked.SignIns);
+            }
+        }
+
+        [Fact]
+        public void BookedScheduler_signs_in_and_changes_a_password_holding_quotes_and_backslashes()
+        {
+            int room, owner, guest;
+            using (BookedServer.Server booked = StartBooked(out room, out owner, out guest))
+            {
+                msBooked client = new msBooked("sala", "segreta", booked.Address);
+                Assert.True(client.Authenticate());
+                client.UpdateUserPassword("la \"mia\" C:\\sala", owner);
+                Assert.True(new msBooked("sala", "la \"mia\" C:\\sala", booked.Address).Authenticate());
             }
         }
     }

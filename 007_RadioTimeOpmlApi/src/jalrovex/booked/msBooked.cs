@@ -835,8 +835,8 @@ namespace jalrovex.booked
 
 		public void UpdateUserPassword(string newPassword, int userID)
 		{
-			// The new password is placed into the JSON text as is.
-			string jsonString = "{ \"password\":\"" + newPassword + "\"}"; 
+			// The new password is escaped as a JSON string value.
+			string jsonString = "{ \"password\":\"" + HttpUtility.JavaScriptStringEncode(newPassword) + "\"}"; 
 			string requestResult = Request(POST, jsonString, AddressComposer(USERS + userID + "/Password"), true);
 		}
 
@@ -948,7 +948,7 @@ namespace jalrovex.booked
 
 		private string AuthentificationRequest()
 		{
-			string request = "{\"username\":\"" + _username + "\",\"password\":\"" + _password + "\"}";
+			string request = "{\"username\":\"" + HttpUtility.JavaScriptStringEncode(_username) + "\",\"password\":\"" + HttpUtility.JavaScriptStringEncode(_password) + "\"}";
 			return request;
 		}
 

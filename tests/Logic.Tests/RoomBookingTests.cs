@@ -186,11 +186,14 @@ namespace Logic.Tests
         }
 
         [Fact]
-        public void BookedScheduler_signs_in_and_changes_a_password_holding_quotes_and_backslashes()
+        public void BookedScheduler_signs_in_and_changes_a_password_holding_quotes_backslashes_and_accents()
         {
             int room, owner, guest;
             using (BookedServer.Server booked = StartBooked(out room, out owner, out guest))
             {
+                booked.AddUser("anna", "caffè", "Anna", "Bianchi", "anna.bianchi@example.org");
+                Assert.True(new msBooked("anna", "caffè", booked.Address).Authenticate());
+
                 msBooked client = new msBooked("sala", "segreta", booked.Address);
                 Assert.True(client.Authenticate());
                 client.UpdateUserPassword("la \"mia\" C:\\sala", owner);

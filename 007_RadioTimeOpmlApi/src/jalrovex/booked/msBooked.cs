@@ -106,9 +106,8 @@ namespace jalrovex.booked
 			
 			try
 			{
-				// The ASCII encoder sends any character outside ASCII as '?', so non-ASCII names
-				// or passwords reach the server altered.
-				Byte[] postArray = System.Text.Encoding.ASCII.GetBytes(strRequest);
+				// JSON goes out as UTF-8, so names or passwords outside ASCII reach the server as typed.
+				Byte[] postArray = System.Text.Encoding.UTF8.GetBytes(strRequest);
 
 				webRequest = (HttpWebRequest)WebRequest.Create(address);
 				webRequest.Method = method.ToUpper();

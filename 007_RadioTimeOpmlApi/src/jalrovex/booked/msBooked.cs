@@ -106,9 +106,8 @@ namespace jalrovex.booked
 			
 			try
 			{
-				// The ASCII encoder sends any character outside ASCII as '?', so non-ASCII names
-				// or passwords reach the server altered.
-				Byte[] postArray = System.Text.Encoding.ASCII.GetBytes(strRequest);
+				// JSON goes out as UTF-8, so names or passwords outside ASCII reach the server as typed.
+				Byte[] postArray = System.Text.Encoding.UTF8.GetBytes(strRequest);
 
 				webRequest = (HttpWebRequest)WebRequest.Create(address);
 				webRequest.Method = method.ToUpper();
@@ -835,8 +834,8 @@ namespace jalrovex.booked
 
 		public void UpdateUserPassword(string newPassword, int userID)
 		{
-			// The new password is placed into the JSON text as is.
-			string jsonString = "{ \"password\":\"" + newPassword + "\"}"; 
+			// The new password is escaped as a JSON string value.
+			string jsonString = "{ \"password\":\"" + HttpUtility.JavaScriptStringEncode(newPassword) + "\"}"; 
 			string requestResult = Request(POST, jsonString, AddressComposer(USERS + userID + "/Password"), true);
 		}
 
@@ -948,7 +947,7 @@ namespace jalrovex.booked
 
 		private string AuthentificationRequest()
 		{
-			string request = "{\"username\":\"" + _username + "\",\"password\":\"" + _password + "\"}";
+			string request = "{\"username\":\"" + HttpUtility.JavaScriptStringEncode(_username) + "\",\"password\":\"" + HttpUtility.JavaScriptStringEncode(_password) + "\"}";
 			return request;
 		}
 

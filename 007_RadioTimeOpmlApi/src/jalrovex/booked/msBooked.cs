@@ -835,7 +835,7 @@ namespace jalrovex.booked
 		public void UpdateUserPassword(string newPassword, int userID)
 		{
 			// The new password is escaped as a JSON string value.
-			string jsonString = "{ \"password\":\"" + HttpUtility.JavaScriptStringEncode(newPassword) + "\"}"; 
+			string jsonString = "{ \"password\":\"" + msBookedReservationRequest.EscapeJsonString(newPassword) + "\"}"; 
 			string requestResult = Request(POST, jsonString, AddressComposer(USERS + userID + "/Password"), true);
 		}
 
@@ -947,7 +947,7 @@ namespace jalrovex.booked
 
 		private string AuthentificationRequest()
 		{
-			string request = "{\"username\":\"" + HttpUtility.JavaScriptStringEncode(_username) + "\",\"password\":\"" + HttpUtility.JavaScriptStringEncode(_password) + "\"}";
+			string request = "{\"username\":\"" + msBookedReservationRequest.EscapeJsonString(_username) + "\",\"password\":\"" + msBookedReservationRequest.EscapeJsonString(_password) + "\"}";
 			return request;
 		}
 

@@ -373,7 +373,7 @@ namespace jalrovex.booked
 		/// Escapes a string for use inside JSON quotes; null becomes "" so a missing title or
 		/// description is sent as an empty string.
 		/// </summary>
-		private static string EscapeJsonString(string value)
+		internal static string EscapeJsonString(string value)
 		{
 			if (value == null)
 			{

@@ -69,6 +69,16 @@ namespace Logic.Tests
         }
 
         [Fact]
+        public void UpdateLogicWithAnEmptyOrUnreadablePayloadChangesNothing()
+        {
+            int count = LogicManager.componentListForLogic.toList().Count;
+            // the editor channel hands each line to ClientRequest and only prints what it throws
+            LogicManager.ClientRequest("<<UPDATE LOGIC>>");
+            LogicManager.ClientRequest("<<UPDATE LOGIC>><C UID='A1'");
+            Assert.Equal(count, LogicManager.componentListForLogic.toList().Count);
+        }
+
+        [Fact]
         public void TypingEEndsTheProgram()
         {
             using (var logic = new BootedProgram())

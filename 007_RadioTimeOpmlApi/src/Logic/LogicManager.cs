@@ -552,8 +552,10 @@ namespace Logic
                     }
                 }
                    
-                    // When the payload is empty or fails to parse, doc has no root element.
-                    updateLogic(doc);
+                    // When the payload is empty or fails to parse, doc has no root element and
+                    // nothing is updated.
+                    if (doc.DocumentElement != null)
+                        updateLogic(doc);
 
 
             }

@@ -169,9 +169,8 @@ public class msAttachment
     /// </summary>
     public void Save(string path)
     {
-        // Any exception is swallowed, so the caller gets no signal on failure. An empty path and a
-        // failed download look the same as success. Check that the file exists afterwards if that
-        // matters.
+        // A failed download or write is passed on to the caller, so it is not taken for a saved
+        // file.
         try
         {
             if(_fileData != null)
@@ -181,6 +180,7 @@ public class msAttachment
         }
         catch (Exception)
         {
+            throw;
         }
 
     }

@@ -173,6 +173,14 @@ namespace Logic.Tests
             }
         }
 
+        [Fact]
+        public void AttachmentSaveReportsAFileItCouldNotWrite()
+        {
+            var attachment = new msAttachment { FileData = new Microsoft.Exchange.WebServices.Data.FileAttachment { Content = new byte[] { 1, 2, 3 } } };
+            string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"), "a.bin");
+            Assert.ThrowsAny<Exception>(() => attachment.Save(path));
+        }
+
         class BodyServer : HttpServer
         {
             public string body;

@@ -196,6 +196,30 @@ namespace Logic.Tests
             }
         }
 
+        [Fact]
+        public void smartXLS_gives_a_number_cell_as_its_whole_value_in_invariant_form()
+        {
+            string file = Path.Combine(Path.GetTempPath(), "smartXLS-" + Guid.NewGuid().ToString("N") + ".xls");
+            SmartXLS.WorkBook book = new SmartXLS.WorkBook();
+            book.setNumber(0, 0, 40000);
+            book.setNumber(0, 1, 2.5);
+            book.write(file);
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            try
+            {
+                CultureInfo.CurrentCulture = new CultureInfo("it-IT");
+                XLS.smartXLS xls = new XLS.smartXLS();
+                xls.Open(file);
+                Assert.Equal("40000", xls.getCellValueAsString(1, 1));
+                Assert.Equal("2.5", xls.getCellValueAsString(2, 1));
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+                File.Delete(file);
+            }
+        }
+
         private static JObject ChartParam(int id, int recorded, string defaultView, string refreshButton, string sum = "None")
         {
             return Param(id, "text", new

@@ -66,9 +66,8 @@ namespace XLS
             }
             else if (cellDataType == 1)
             {
-                // The number is converted to Int16, which rounds it, so 3.7 gives "4" and 2.5
-                // gives "2". A value outside -32768 to 32767 makes Convert throw.
-                return Convert.ToInt16(wb.getNumber(y, x)).ToString();
+                // The number in full and in invariant form: 40000 gives "40000" and 2.5 gives "2.5".
+                return wb.getNumber(y, x).ToString(System.Globalization.CultureInfo.InvariantCulture);
             }
             else if (cellDataType == 2)
             {
@@ -98,7 +97,7 @@ namespace XLS
             --x;
 
             --y;
-            // This returns the raw double with no rounding, unlike the string conversion above.
+            // This returns the raw double with no rounding.
             return wb.getNumber(y, x);
         }
         /// <summary>

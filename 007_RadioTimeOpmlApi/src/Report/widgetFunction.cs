@@ -94,6 +94,11 @@ namespace Report
             // closed is still the current date.
             if (dt.Hour == 23 && dt.Minute == 59 && dt.Second >= 50 && lastReportDate != dt.Date)
             {
+                if (intervalType == eInterval.weekly)
+                {
+                    // Weekly reports run only on Sunday, the last day of a Monday-to-Sunday week.
+                    if (dt.DayOfWeek != DayOfWeek.Sunday) return;
+                }
                 if (intervalType == eInterval.monthly)
                 {
                     // Monthly reports run only on the last day of the month. For example, 31
@@ -131,6 +136,7 @@ namespace Report
                         // The template file name is the template name plus a suffix for the
                         // interval, taken from baseObject.templateFileFolder.
                         if (intervalType == eInterval.daily) book.readXLSX(System.IO.Path.Combine(baseObject.templateFileFolder, template+ "_daily.xlsx"));
+                        if (intervalType == eInterval.weekly) book.readXLSX(System.IO.Path.Combine(baseObject.templateFileFolder, template + "_weekly.xlsx"));
                         if (intervalType == eInterval.monthly) book.readXLSX(System.IO.Path.Combine(baseObject.templateFileFolder, template + "_monthly.xlsx"));
                         if (intervalType == eInterval.yearly) book.readXLSX(System.IO.Path.Combine(baseObject.templateFileFolder, template + "_yearly.xlsx"));
                     }

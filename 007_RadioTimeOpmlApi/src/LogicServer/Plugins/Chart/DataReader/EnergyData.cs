@@ -333,9 +333,6 @@ namespace LogicServer.Plugins.Chart.DataReader
         {
             DateTime fromDate = d;
             DateTime toDate = fromDate.AddYears(1);
-            // The end bound is pushed eleven years past d, so the series runs over every stored
-            // month from d onward, not just twelve.
-            toDate = toDate.AddYears(10);
 
             String from = DateTimeSQLite(fromDate);
             String to = DateTimeSQLite(toDate);
@@ -371,7 +368,6 @@ namespace LogicServer.Plugins.Chart.DataReader
         {
             DateTime fromDate = d;
             DateTime toDate = fromDate.AddYears(1);
-            toDate = toDate.AddYears(10);
 
             String from = DateTimeSQLite(fromDate);
             String to = DateTimeSQLite(toDate);
@@ -405,7 +401,6 @@ namespace LogicServer.Plugins.Chart.DataReader
         {
             DateTime fromDate = d;
             DateTime toDate = fromDate.AddYears(1);
-            toDate = toDate.AddYears(10);
 
             String from = DateTimeSQLite(fromDate);
             String to = DateTimeSQLite(toDate);

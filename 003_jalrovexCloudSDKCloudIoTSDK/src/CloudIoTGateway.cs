@@ -75,9 +75,9 @@ namespace jalrovex.Cloud.SDK.CloudIoTSDK
 			{
 				foreach (CloudIoTDeviceAttribute a in this.Attributes)
 				{
-					attributesS += string.Format("\"{0}\":{1},", a.Name, a.Value);
+					attributesS += string.Format("\"{0}\":{1},", a.Name, a.JsonValue);
 				}
-				// Trims the final comma so the pairs form a valid JSON object body. Each Value is
+				// Trims the final comma so the pairs form a valid JSON object body. Each JsonValue is
 				// inserted raw, not quoted, so string values must already carry their own quotes.
 				attributesS = attributesS.Substring(0, attributesS.Length - 1);
 			}

@@ -51,8 +51,9 @@ namespace jalrovex.Cloud.SDK.CloudIoTSDK
             {
                 foreach (var a1 in this.Attributes)
                 {
-                    // Value goes in unquoted, so it must already be JSON text, such as 3 or true.
-                    a += string.Format("\"{0}\":{1},", a1.Name, a1.Value);
+                    // JsonValue writes text as given, so a text value needs its own quotes; a
+                    // value of 5 gives "n":5, true gives "n":true and the empty default "n":"".
+                    a += string.Format("\"{0}\":{1},", a1.Name, a1.JsonValue);
                 }
                 a = a.Substring(0, a.Length - 1);
             }

@@ -367,6 +367,13 @@ namespace Logic.Tests
                 Assert.Equal("devices.types.Light", (string)stored["metadata"]["device_type"]);
                 var config = System.Text.Encoding.UTF8.GetString(Convert.FromBase64String((string)stored["config"]["binaryData"]));
                 Assert.Equal("{\"traits\":[\"OnOff\"],\"roomHint\":\"Cucina\",\"attributes\":{\"colorModel\":\"rgb\",\"commandOnlyOnOff\":true,\"note\":\"\"}}", config);
+                foreach (CloudIoTDevice other in new CloudIoTDevice[] { new CloudIoTAcUnit("d1"), new CloudIoTFan("d2"), new CloudIoTGarageDoor("d3"), new CloudIoTKettle("d4"),
+                    new CloudIoTOutlet("d5"), new CloudIoTScene("d6"), new CloudIoTSmokeDetector("d7"), new CloudIoTSoundBar("d8"), new CloudIoTSprinkler("d9"), new CloudIoTTelevision("d10"), new CloudIoTThermostat("d11") })
+                {
+                    other.RoomName = "Cucina"; other.Traits = light.Traits; other.Attributes = light.Attributes;
+                    Assert.True(other.Init());
+                    Assert.Equal(config, System.Text.Encoding.UTF8.GetString(Convert.FromBase64String((string)registry.Device("casa", "europe-west1", "reg", other.ID)["config"]["binaryData"])));
+                }
             }
         }
 

@@ -53,15 +53,14 @@ namespace jalrovex.SDK.IoT.Spaces
 
         public bool InitFromVoiceControlJson(string jsonData)
         {
-            // Null or empty input leaves Rooms and Devices untouched. The method still returns
-            // true.
+            // Null or empty input leaves Rooms and Devices untouched and returns true.
             if (!string.IsNullOrEmpty(jsonData))
             {
                 try
                 {
                     // Any parse failure, or any exception thrown outside the per-device try in a
-                    // room, ends in the outer catch. Items read before that point stay in Rooms
-                    // and Devices, and the rest of the items are not read.
+                    // room, ends in the outer catch, which returns false. Items read before that
+                    // point stay in Rooms and Devices, and the rest of the items are not read.
                     JObject o = JObject.Parse(jsonData);
                     if (o != null && o.ContainsKey("voiceUuid") && o.ContainsKey("items"))
                     {
@@ -139,10 +138,11 @@ namespace jalrovex.SDK.IoT.Spaces
                 }
                 catch (Exception)
                 {
+                    return false;
                 }
             }
-            // The result is always true, whether or not anything was parsed. Callers must inspect
-            // Rooms and Devices to learn what was loaded.
+            // True once the document was read to its end, whether or not it held rooms or
+            // devices. Callers must inspect Rooms and Devices to learn what was loaded.
             return true;
         }
 
@@ -164,7 +164,7 @@ namespace jalrovex.SDK.IoT.Spaces
 
                 // A missing deviceType makes this indexer return null and throws here. For a
                 // device inside a room, the per-device catch absorbs this. For a top-level device,
-                // the outer catch in InitFromVoiceControlJson absorbs it.
+                // the outer catch in InitFromVoiceControlJson takes it and returns false.
                 switch (device["deviceType"].ToString())
                 {
                     case "BLINDS":

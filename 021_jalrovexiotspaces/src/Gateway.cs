@@ -36,8 +36,9 @@ namespace jalrovex.iot.spaces
         }
 
         /// <summary>
-        /// Always returns true, even on empty, malformed or partial input; callers can't tell
-        /// success from failure. Rooms and devices added before an exception stay in the lists.
+        /// Returns false when the document can't be read to its end (malformed JSON, or a
+        /// top-level item that throws); rooms and devices added before that stay in the lists.
+        /// Empty input, or a document without voiceUuid or items, reads nothing and returns true.
         /// </summary>
         public bool InitFromVoiceControlJson(string jsonData)
         {
@@ -117,7 +118,7 @@ namespace jalrovex.iot.spaces
                     }
                 }
                 catch (Exception ex)
-                { }
+                { return false; }
             }
             return true;
         }

@@ -182,6 +182,14 @@ namespace Logic.Tests
         }
 
         [Fact]
+        public void Spaces_GatewayReportsAVoiceExportItCouldNotRead()
+        {
+            const string voice = @"{""voiceUuid"":""ab-cd"",""items"":[{""id"":""d2"",""name"":""Luce"",""nodeType"":""DEVICE"",""traits"":[]}]}";
+            Assert.False(new jalrovex.SDK.IoT.Spaces.Gateway("g").InitFromVoiceControlJson(voice));
+            Assert.False(new jalrovex.iot.spaces.Gateway("g").InitFromVoiceControlJson(voice));
+        }
+
+        [Fact]
         public void Spaces_VolumeDefaultIsNoStepSize()
         {
             string voice = VoiceExport.Replace(@"""Down""]}", @"""Down""]},{""traitType"":""VOLUME"",""eveBind"":""P2"",""incrementStep"":5,""defaultValue"":30}");

@@ -96,8 +96,8 @@ namespace jalrovex.SDK.EVE.MQTT
 
         public async Task Connect()
         {
-            // Stops any running client and clears options first; client itself is not reset, so a
-            // second Connect on the same instance skips the block below.
+            // Stops and releases any running client and clears options first, so every Connect
+            // builds and starts a new client below.
             await Disconnect();
             // With an empty client ID nothing is created, which in cloud mode holds until the
             // credential loop has set _clientID.
@@ -258,8 +258,8 @@ namespace jalrovex.SDK.EVE.MQTT
 
                 if (_useHyperSecurity)
                 {
-                    // When credentials are missing, options keep their previous value, which may
-                    // be null after Disconnect, and the restart is skipped.
+                    // When credentials are missing, options keep their previous value, which is
+                    // null if Connect ran without them, and the restart is skipped.
                     if (_mqttCloudCredential != null)
                         options = new ManagedMqttClientOptionsBuilder()
                             .WithAutoReconnectDelay(TimeSpan.FromSeconds(5))
@@ -326,9 +326,11 @@ namespace jalrovex.SDK.EVE.MQTT
                         if (PrintLogs)
                             Debug.WriteLine("DisconnectAsync Exception : " + ex.Message);
                     }
+                    client.Dispose();
+                    client = null;
                 }
-                // Clearing options means a RefreshConnection after this must rebuild them before
-                // it can start again.
+                // With client and options cleared, a later Connect or RefreshConnection builds a
+                // new client.
                 options = null;
             }
             catch (Exception ex)

@@ -142,6 +142,28 @@ namespace Logic.Tests
         }
 
         [Fact]
+        public void Eve018_ConnectAfterDisconnectConnectsAgain()
+        {
+            using (var broker = new Mosquitto(0, "alice", "s3cret"))
+            {
+                var client = new MqttClient("again", "127.0.0.1", "alice", "s3cret", broker.Port) { PrintLogs = false };
+                try
+                {
+                    client.Connect().Wait();
+                    Assert.True(WaitFor(() => client.IsConnected, 10));
+                    client.Disconnect().Wait();
+                    Assert.False(client.IsConnected);
+                    client.Connect().Wait();
+                    Assert.True(WaitFor(() => client.IsConnected, 10));
+                }
+                finally
+                {
+                    client.Dispose();
+                }
+            }
+        }
+
+        [Fact]
         public void Eve018_CloudMode_ConnectsWithCredentialsFromTheCloudApi()
         {
             using (var cloud = new CloudApiServer.CloudApiServer { MqttUsername = "cloudclient", MqttPassword = "pw1" })

@@ -182,6 +182,14 @@ namespace Logic.Tests
         }
 
         [Fact]
+        public void Spaces_GatewayReportsAVoiceExportItCouldNotRead()
+        {
+            const string voice = @"{""voiceUuid"":""ab-cd"",""items"":[{""id"":""d2"",""name"":""Luce"",""nodeType"":""DEVICE"",""traits"":[]}]}";
+            Assert.False(new jalrovex.SDK.IoT.Spaces.Gateway("g").InitFromVoiceControlJson(voice));
+            Assert.False(new jalrovex.iot.spaces.Gateway("g").InitFromVoiceControlJson(voice));
+        }
+
+        [Fact]
         public void Spaces_VolumeDefaultIsNoStepSize()
         {
             string voice = VoiceExport.Replace(@"""Down""]}", @"""Down""]},{""traitType"":""VOLUME"",""eveBind"":""P2"",""incrementStep"":5,""defaultValue"":30}");
@@ -367,6 +375,13 @@ namespace Logic.Tests
                 Assert.Equal("devices.types.Light", (string)stored["metadata"]["device_type"]);
                 var config = System.Text.Encoding.UTF8.GetString(Convert.FromBase64String((string)stored["config"]["binaryData"]));
                 Assert.Equal("{\"traits\":[\"OnOff\"],\"roomHint\":\"Cucina\",\"attributes\":{\"colorModel\":\"rgb\",\"commandOnlyOnOff\":true,\"note\":\"\"}}", config);
+                foreach (CloudIoTDevice other in new CloudIoTDevice[] { new CloudIoTAcUnit("d1"), new CloudIoTFan("d2"), new CloudIoTGarageDoor("d3"), new CloudIoTKettle("d4"),
+                    new CloudIoTOutlet("d5"), new CloudIoTScene("d6"), new CloudIoTSmokeDetector("d7"), new CloudIoTSoundBar("d8"), new CloudIoTSprinkler("d9"), new CloudIoTTelevision("d10"), new CloudIoTThermostat("d11") })
+                {
+                    other.RoomName = "Cucina"; other.Traits = light.Traits; other.Attributes = light.Attributes;
+                    Assert.True(other.Init());
+                    Assert.Equal(config, System.Text.Encoding.UTF8.GetString(Convert.FromBase64String((string)registry.Device("casa", "europe-west1", "reg", other.ID)["config"]["binaryData"])));
+                }
             }
         }
 

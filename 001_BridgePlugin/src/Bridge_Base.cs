@@ -32,7 +32,7 @@ namespace Bridge_Plugin
     }
     /// <summary>
     /// A link between two controls. A way of "both" (any case) also makes the right control drive
-    /// the left one; any other value is left-to-right only.
+    /// the left one; any other value, or none, is left-to-right only.
     /// </summary>
     public class Relation
     {
@@ -230,7 +230,7 @@ namespace Bridge_Plugin
             }
             // The reverse direction has no catch of its own. A throw here reaches the outer catch
             // and ends processing of this update.
-            if (r.way.ToLower() == "both" && r.rightUid == c.uid)
+            if (r.way != null && r.way.ToLower() == "both" && r.rightUid == c.uid)
             {
               Component c2 = PlugIn.globalComponentList.searchUID(r.leftUid);
               if (c2 != null && c2.value != null)

@@ -229,10 +229,12 @@ namespace ConditionalEmail_Plugin
                     Email.sendMail(email, componentLogic.componentLogicToEmail.emailObject, componentLogic.componentLogicToEmail.emailBody);
 
                 // Email keeps its settings and queue in static fields that this plugin shares, so
-                // setup, queueing and sending run together in this order.
-                Email.SendPendingEmails();
-
-                EVEdebug(componentLogic.name + " " + componentLogic.value + ", email sent to: " + componentLogic.componentLogicToEmail.emailGroupName, this);
+                // setup, queueing and sending run together in this order. A mail that could not be
+                // sent stays queued and goes out with the next one.
+                if (Email.SendPendingEmails())
+                    EVEdebug(componentLogic.name + " " + componentLogic.value + ", email sent to: " + componentLogic.componentLogicToEmail.emailGroupName, this);
+                else
+                    EVEdebug(componentLogic.name + " " + componentLogic.value + ", email not sent to: " + componentLogic.componentLogicToEmail.emailGroupName, this);
             }
             else
                 EVEdebug(componentLogic.name + " " + componentLogic.value + ", email was not sent, " + componentLogic.componentLogicToEmail.emailGroupName + " not found", this);
@@ -308,11 +310,13 @@ namespace ConditionalEmail_Plugin
                         {
                             Email.sendMail(email, "EVE ConditionalEmail Plugin - Mail Test", "This email has been sent as a test. Your plugin's email account settings are correct.");
                         }
-                        Email.SendPendingEmails();
+                        if (Email.SendPendingEmails())
+                        {
+                            EVEdebug("Mail test, an email sent to: " + emailGroupName, this);
 
-                        EVEdebug("Mail test, an email sent to: " + emailGroupName, this);
-
-                        s = "{\"error\":0,\"description\":\"ConditionalEmail_Plugin\",\"message\":\"test email sent\"}";
+                            s = "{\"error\":0,\"description\":\"ConditionalEmail_Plugin\",\"message\":\"test email sent\"}";
+                        }
+                        else s = "{\"error\":1,\"description\":\"ConditionalEmail_Plugin\",\"message\":\"test email not sent\"}";
                     }
                     else s = "{\"error\":0,\"description\":\"ConditionalEmail_Plugin\",\"message\":\"no mail addresses found\"}";
                     break;

@@ -49,11 +49,14 @@ namespace ConditionalEmail_Plugin
         /// <summary>
         /// Metodo chiamato per la spedizione delle email in coda
         /// </summary>
-        public static void SendPendingEmails()
+        /// <returns>true when every queued message has been sent</returns>
+        public static Boolean SendPendingEmails()
         {
+            Boolean result = true;
 
-            // The head of the queue is removed after every attempt, so a message that fails to
-            // send is logged and dropped, not retried.
+            // A sent message leaves the queue, and so does one whose recipient the server refuses,
+            // as it can never be sent. Any other failure (server unreachable, login refused) keeps
+            // the message first in the queue and ends this call, so the next call sends it again.
             while (messggiPendenti.Count > 0)
             {
                 Console.WriteLine("Sending email ");
@@ -117,15 +120,22 @@ namespace ConditionalEmail_Plugin
                     Console.WriteLine(DateTime.Now.ToString() + " Email spedita a: " + messggiPendenti[0].To.ToString() + " - " + messggiPendenti[0].Subject);
 
                 }
+                catch (SmtpFailedRecipientException r)
+                {
+                    Console.WriteLine(r.ToString());
+                    result = false;
+                }
                 catch (Exception m)
                 {
                     Console.WriteLine(m.ToString());
+                    return false;
                 }
                 
 
                 //L'email viene tolta dalla coda
                 messggiPendenti.RemoveAt(0);
             }
+            return result;
         }
 
 

@@ -121,6 +121,21 @@ namespace Logic.Tests
         }
 
         [Fact]
+        public void Bridge001_a_relation_with_no_way_runs_one_way_and_the_next_relations_still_run()
+        {
+            string project = Project(Param(1, "switch"), Param(2, "switch"), Param(3, "switch"));
+            using (EveStandIn eve = StartProgram(project, "universalgateway", new Bridge_Plugin.Bridge_Plugin()))
+            {
+                string s1 = Uid(eve, 1), s2 = Uid(eve, 2), s3 = Uid(eve, 3);
+                Configure(Base("Bridge_Base"), "UniversalGatewayOnOff", new { pluginStatus = "enabled", relations = new[] { Relation(s1, s2, null), Relation(s1, s3, "left") } });
+
+                eve.Set(1, "on");
+                Assert.NotNull(eve.WaitWrite(2, v => v == "1"));
+                Assert.NotNull(eve.WaitWrite(3, v => v == "1"));
+            }
+        }
+
+        [Fact]
         public void ChromoTherapy002_runs_the_colour_steps_on_the_light_then_resets_the_starter()
         {
             string project = Project(Param(1, "switch"), Param(4, "color"));
@@ -272,6 +287,31 @@ namespace Logic.Tests
 
                     Assert.Contains("test email sent", b.getData("testmail|famiglia|marco@casa.it"));
                     Assert.NotNull(smtp.WaitFor(m => m.To.Contains("marco@casa.it")));
+                }
+            }
+        }
+
+        [Fact]
+        public void ConditionalEmail005_a_mail_the_server_does_not_take_is_reported_and_goes_out_with_the_next()
+        {
+            int port;
+            using (SmtpSink down = new SmtpSink { Verbose = false })
+            {
+                down.Start();
+                port = down.Port;
+            }
+            using (EveStandIn eve = StartProgram(Project(Param(1, "switch")), "conditionalemail", new ConditionalEmail_Plugin.ConditionalEmail_Plugin()))
+            {
+                Component b = Base("ConditionalEmail_Base");
+                Configure(b, "ConditionalEmailPluginOnOff", new { pluginStatus = "enabled", emailAccountSettings = new { serverAddress = "127.0.0.1", port = port.ToString(), username = "logic@casa.it", password = "pw", ssl = "disabled" } });
+                // nothing listens on the port yet
+                Assert.Contains("test email not sent", b.getData("testmail|famiglia|marco@casa.it"));
+                using (SmtpSink smtp = new SmtpSink { Verbose = false })
+                {
+                    smtp.Start(port);
+                    Assert.Contains("test email sent", b.getData("testmail|famiglia|anna@casa.it"));
+                    Assert.NotNull(smtp.WaitFor(m => m.To.Contains("marco@casa.it")));
+                    Assert.NotNull(smtp.WaitFor(m => m.To.Contains("anna@casa.it")));
                 }
             }
         }

@@ -230,7 +230,6 @@ namespace syvelin.Eden {
 		}
 		private void _onFrameCallback(TcpClientEve sender, IFrame iFrame) {
 			try {
-				System.Diagnostics.Debugger.Break();
 				System.Console.WriteLine(iFrame.Dump(32));
 
 #region __standard__
@@ -369,7 +368,6 @@ namespace syvelin.Eden {
 			}
 		}
 		private void _onQuantumFrame(IFrame frame) {
-			System.Diagnostics.Debugger.Break();
 			System.Console.WriteLine("ciao");
 			try {
 			} catch (Exception e) {

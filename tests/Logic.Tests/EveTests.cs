@@ -63,6 +63,27 @@ namespace Logic.Tests
         }
 
         [Fact]
+        public void A_thermostat_parameter_update_keeps_the_scale_of_the_server_readings()
+        {
+            using (EveStandIn eve = EveStandIn.Start())
+            {
+                eve.StartEveBase();
+                Assert.True(eve.WaitReady());
+
+                // wait until the set reading has also come through the bus message
+                EVEThermo thermo = (EVEThermo)eve.Parameter(7);
+                eve.Set(7, "22.5");
+                Assert.True(EveStandIn.WaitFor(() => Convert.ToDouble(thermo.lastChangeMessage.value) == 22.5 && thermo.getValueAsDouble() == 22.5));
+
+                Frame reading = new Frame();
+                reading.SetAsFloat(21.5f);
+                thermo.parameterChanged(reading);
+                Assert.Equal(21.5, thermo.getValueAsDouble());
+                Assert.Equal(21.5, Convert.ToDouble(thermo.outputs[0].getValue()));
+            }
+        }
+
+        [Fact]
         public void Slider_week_thermostat_and_alert_writes_keep_the_parameter_wire_type()
         {
             using (EveStandIn eve = EveStandIn.Start())

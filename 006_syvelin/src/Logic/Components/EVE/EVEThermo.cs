@@ -109,10 +109,9 @@ namespace Logic.Components.EVE
         //triggered when component is changed from EVE Server with a parameter update
         public override int parameterChanged(IFrame o)
         {
-            // The reading is scaled by 1000 here, while busChangeValue stores it unscaled.
-            float dataf = o.GetAsFloat() * 1000; //The EVE temperatures are in thousands.
-            // Midpoints round to even: 20.5 becomes 20 and 21.5 becomes 22.
-            int data = Convert.ToInt32(dataf); // C# round towards the even number when there is .5
+            // The reading is stored unscaled, as busChangeValue stores it.
+            float dataf = o.GetAsFloat();
+            double data = Convert.ToDouble(dataf);
             value = data;
             outputs[0].setValue(value);
             return 1;

@@ -334,6 +334,13 @@ namespace Logic.Tests
         }
 
         [Fact]
+        public void A_project_text_without_a_scene_fails_to_parse()
+        {
+            Assert.Throws<syvelinException>(() => new SceneGraph().ParseFromJson("{}", ""));
+            Assert.Throws<syvelinException>(() => new SceneGraph().ParseFromJson("{\"scene\":", ""));
+        }
+
+        [Fact]
         public void A_cloned_icon_gets_its_own_texture_transform()
         {
             SceneGraph.Icon icon = new SceneGraph.Icon();

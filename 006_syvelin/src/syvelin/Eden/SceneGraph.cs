@@ -636,6 +636,7 @@ namespace syvelin.Eden
             catch (Exception e)
             {
                 Console.WriteLine(e);
+                throw;
             }
         }
 

@@ -341,6 +341,28 @@ namespace Logic.Tests
         }
 
         [Fact]
+        public void A_command_block_exports_its_command_as_info_and_reads_it_back()
+        {
+            global::Logic.Components.Command command = new global::Logic.Components.Command();
+            command.init(new Toggle_Plugin.Toggle_Plugin());
+            command.updateInfo("<c val=\"echo hi\"/>");
+            System.Xml.XmlDocument doc = new System.Xml.XmlDocument();
+            command.AddToXML(doc, doc.AppendChild(doc.CreateElement("Logic")));
+            string info = doc.DocumentElement.FirstChild.Attributes["info"].Value;
+            Assert.Equal("echo hi", info);
+
+            // the editor sends the info back as the val of an element
+            System.Xml.XmlElement sent = doc.CreateElement("c");
+            sent.SetAttribute("val", info);
+            global::Logic.Components.Command reloaded = new global::Logic.Components.Command();
+            reloaded.init(new Toggle_Plugin.Toggle_Plugin());
+            reloaded.updateInfo(sent.OuterXml);
+            doc = new System.Xml.XmlDocument();
+            reloaded.AddToXML(doc, doc.AppendChild(doc.CreateElement("Logic")));
+            Assert.Equal("echo hi", doc.DocumentElement.FirstChild.Attributes["info"].Value);
+        }
+
+        [Fact]
         public void A_cloned_icon_gets_its_own_texture_transform()
         {
             SceneGraph.Icon icon = new SceneGraph.Icon();

@@ -73,7 +73,7 @@ namespace Logic.Components
         public override void specific(System.Xml.XmlDocument xmlLogic, System.Xml.XmlNode comp1)
         {
             var attribute = xmlLogic.CreateAttribute("info");
-            attribute.Value = value.ToString();
+            attribute.Value = command;
             comp1.Attributes.Append(attribute);
             base.specific(xmlLogic, comp1);
         }

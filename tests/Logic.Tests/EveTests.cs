@@ -63,6 +63,27 @@ namespace Logic.Tests
         }
 
         [Fact]
+        public void A_thermostat_parameter_update_keeps_the_scale_of_the_server_readings()
+        {
+            using (EveStandIn eve = EveStandIn.Start())
+            {
+                eve.StartEveBase();
+                Assert.True(eve.WaitReady());
+
+                // wait until the set reading has also come through the bus message
+                EVEThermo thermo = (EVEThermo)eve.Parameter(7);
+                eve.Set(7, "22.5");
+                Assert.True(EveStandIn.WaitFor(() => Convert.ToDouble(thermo.lastChangeMessage.value) == 22.5 && thermo.getValueAsDouble() == 22.5));
+
+                Frame reading = new Frame();
+                reading.SetAsFloat(21.5f);
+                thermo.parameterChanged(reading);
+                Assert.Equal(21.5, thermo.getValueAsDouble());
+                Assert.Equal(21.5, Convert.ToDouble(thermo.outputs[0].getValue()));
+            }
+        }
+
+        [Fact]
         public void Slider_week_thermostat_and_alert_writes_keep_the_parameter_wire_type()
         {
             using (EveStandIn eve = EveStandIn.Start())
@@ -310,6 +331,35 @@ namespace Logic.Tests
             l.init(null);
             l.updateValue("LUMINANCE 300", null, false);
             Assert.Equal(700, l.value);
+        }
+
+        [Fact]
+        public void A_project_text_without_a_scene_fails_to_parse()
+        {
+            Assert.Throws<syvelinException>(() => new SceneGraph().ParseFromJson("{}", ""));
+            Assert.Throws<syvelinException>(() => new SceneGraph().ParseFromJson("{\"scene\":", ""));
+        }
+
+        [Fact]
+        public void A_command_block_exports_its_command_as_info_and_reads_it_back()
+        {
+            global::Logic.Components.Command command = new global::Logic.Components.Command();
+            command.init(new Toggle_Plugin.Toggle_Plugin());
+            command.updateInfo("<c val=\"echo hi\"/>");
+            System.Xml.XmlDocument doc = new System.Xml.XmlDocument();
+            command.AddToXML(doc, doc.AppendChild(doc.CreateElement("Logic")));
+            string info = doc.DocumentElement.FirstChild.Attributes["info"].Value;
+            Assert.Equal("echo hi", info);
+
+            // the editor sends the info back as the val of an element
+            System.Xml.XmlElement sent = doc.CreateElement("c");
+            sent.SetAttribute("val", info);
+            global::Logic.Components.Command reloaded = new global::Logic.Components.Command();
+            reloaded.init(new Toggle_Plugin.Toggle_Plugin());
+            reloaded.updateInfo(sent.OuterXml);
+            doc = new System.Xml.XmlDocument();
+            reloaded.AddToXML(doc, doc.AppendChild(doc.CreateElement("Logic")));
+            Assert.Equal("echo hi", doc.DocumentElement.FirstChild.Attributes["info"].Value);
         }
 
         [Fact]

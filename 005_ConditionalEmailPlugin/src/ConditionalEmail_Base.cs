@@ -231,10 +231,9 @@ namespace ConditionalEmail_Plugin
                 // Email keeps its settings and queue in static fields that this plugin shares, so
                 // setup, queueing and sending run together in this order. A mail that could not be
                 // sent stays queued and goes out with the next one.
-                if (Email.SendPendingEmails())
-                    EVEdebug(componentLogic.name + " " + componentLogic.value + ", email sent to: " + componentLogic.componentLogicToEmail.emailGroupName, this);
-                else
-                    EVEdebug(componentLogic.name + " " + componentLogic.value + ", email not sent to: " + componentLogic.componentLogicToEmail.emailGroupName, this);
+                bool sent = Email.SendPendingEmails();
+
+                EVEdebug(componentLogic.name + " " + componentLogic.value + (sent ? ", email sent to: " : ", email not sent to: ") + componentLogic.componentLogicToEmail.emailGroupName, this);
             }
             else
                 EVEdebug(componentLogic.name + " " + componentLogic.value + ", email was not sent, " + componentLogic.componentLogicToEmail.emailGroupName + " not found", this);

@@ -241,10 +241,11 @@ public class msFingerPrintServer
     }
     private void WriteToDatabase(msFingerActionModel action)
     {
-        // INSERT OR REPLACE only replaces on the id primary key, which autoincrements, so
-        // re-enrolling the same finger adds another row rather than replacing the old one.
+        // INSERT OR REPLACE only replaces on the id primary key, which autoincrements, so the
+        // finger's old row is removed first: re-enrolling the same finger replaces its scenario.
         string r = "INSERT OR REPLACE INTO callerio_finger_action(UUID,scenarioID,fingerID) " +
             "VALUES(?,?,?)";
+        RemoveFingerFromDB((int)action.fingerID);
         if (_databaseConnection != null)
         {
             try
@@ -259,13 +260,13 @@ public class msFingerPrintServer
     }
     private List<msFingerActionDB> ReadToDatabase(string uuid)
     {
-        List<msFingerActionDB> r = null;
+        List<msFingerActionDB> r = new List<msFingerActionDB>();
         string s = "SELECT * FROM callerio_finger_action WHERE UUID = ?";
         if (_databaseConnection != null)
         {
             try
             {
-                // Returns null when there is no connection or the query fails.
+                // Returns an empty list when there is no connection or the query fails.
                 r = _databaseConnection.QueryAsync<msFingerActionDB>(s, uuid).GetAwaiter().GetResult();
             }
             catch (Exception er)
@@ -283,6 +284,21 @@ public class msFingerPrintServer
             try
             {
                 _databaseConnection.ExecuteAsync(r, _deviceUUID, finger).Wait();
+            }
+            catch (Exception er)
+            {
+
+            }
+        }
+    }
+    private void RemoveAllFingersFromDB()
+    {
+        string r = "DELETE FROM callerio_finger_action WHERE UUID = ?; ";
+        if (_databaseConnection != null)
+        {
+            try
+            {
+                _databaseConnection.ExecuteAsync(r, _deviceUUID).Wait();
             }
             catch (Exception er)
             {
@@ -374,9 +390,13 @@ public class msFingerPrintServer
             {
                 _enrollMutex = new System.Threading.ManualResetEvent(false);
             }
-            // Unlike DeleteFinger, this does not remove any finger rows from the database.
             _calleRioFingerBridge.DeleteAll();
             bool result = _enrollMutex.WaitOne(120000) && _responseStatus;
+            // As in DeleteFinger, the device's rows are removed only after it confirms.
+            if (result)
+            {
+                RemoveAllFingersFromDB();
+            }
             _enrollMutex.Reset();
             return result;
         }

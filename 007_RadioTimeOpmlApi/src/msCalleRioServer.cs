@@ -114,12 +114,13 @@ public class msCalleRioServer
 
     /// <summary>
     /// Database errors are swallowed here, so a failed insert still leaves EnrollFinger reporting
-    /// success.
+    /// success. The finger's old row is removed first, so re-enrolling it replaces its scenario.
     /// </summary>
     private void WriteToDatabase(msCalleRioFingerActionModel action)
     {
         string statement = "INSERT OR REPLACE INTO callerio_finger_action(UUID,scenarioID,fingerID) " +
                            "VALUES(?,?,?)";
+        RemoveFingerFromDB(action.UUID, (int)action.fingerID);
 
         if (_databaseConnection != null)
         {
@@ -229,7 +230,7 @@ public class msCalleRioServer
 
     /// <summary>
     /// The result reflects only the last RemoveUser call, and false when the reader has no users.
-    /// Database rows for these fingers are not deleted.
+    /// As in DeleteFinger, each user's database row is removed whether or not RemoveUser succeeded.
     /// </summary>
     public bool DeleteAllFingers(string uuid)
     {
@@ -244,6 +245,7 @@ public class msCalleRioServer
                 foreach (var user in reader.users)
                 {
                     result = reader.RemoveUser(user);
+                    RemoveFingerFromDB(uuid, user.ID);
                 }
             }
         }

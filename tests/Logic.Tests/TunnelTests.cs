@@ -417,6 +417,36 @@ namespace Logic.Tests
         }
 
         [Fact]
+        public void FingerPrint_re_enrol_replaces_the_scenario_and_delete_all_drops_the_links()
+        {
+            string path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "fp-links.sqlite");
+            if (System.IO.File.Exists(path)) System.IO.File.Delete(path);
+            SQLite.SQLiteAsyncConnection db = new SQLite.SQLiteAsyncConnection(path);
+            db.CreateTableAsync<msFingerActionDB>().Wait();
+            using (FingerPrintReader.Reader reader = new FingerPrintReader.Reader())
+            {
+                reader.Start(21, IPAddress.Loopback);
+                msFingerPrintServer server = new msFingerPrintServer("127.0.0.1", "fp2", db, new List<string> { "A", "B" });
+                List<string> started = new List<string>();
+                server.onActivateScenario += id => { lock (started) started.Add(id); };
+                server.Init();
+                Assert.True(reader.WaitClient(10000), "reader not connected");
+                Assert.True(EveStandIn.WaitFor(() => server.EnrollFinger(5, EmsFingerType.User, 1, 0)));
+
+                // finger 5 enrolled again with the second scenario: only that one starts
+                Assert.True(server.EnrollFinger(5, EmsFingerType.User, 1, 1));
+                Assert.True(reader.Touch(5));
+                Assert.True(EveStandIn.WaitFor(() => { lock (started) return started.Contains("B"); }));
+                lock (started) Assert.Equal(new[] { "B" }, started);
+
+                // after delete all no finger of this reader keeps a scenario
+                Assert.True(server.DeleteAllFingers());
+                Assert.Equal(0, db.Table<msFingerActionDB>().CountAsync().Result);
+            }
+            db.CloseAsync().Wait();
+        }
+
+        [Fact]
         public void FingerPrint_without_a_reader_refuses_at_once()
         {
             // no bridge (address not parsed): the guard refuses instead of using the missing bridge

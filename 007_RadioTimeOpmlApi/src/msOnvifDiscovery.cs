@@ -28,6 +28,7 @@ internal class msOnvifDiscovery
 
 	private volatile int _timeout = 1000;
 	Dictionary<string, msOnvifCamera> _cameras;
+	readonly object _camerasLock = new object();
 	UdpClient _client = null;
 	UdpClient _server = null;
 	IPEndPoint _localep = null;
@@ -105,15 +106,18 @@ internal class msOnvifDiscovery
 	/// </summary>
 	public Dictionary<string, msOnvifCamera> GetCameras()
 	{
-		// Returns null between Stop and the next Start; callers share the live dictionary that the
-		// send thread fills.
-		if (_cameras != null)
+		// Returns null between Stop and the next Start; otherwise a copy taken under the lock, so
+		// callers can enumerate it while the send thread adds cameras.
+		lock (_camerasLock)
 		{
-			return this._cameras;
-		}
-		else
-		{
-			return null;
+			if (_cameras != null)
+			{
+				return new Dictionary<string, msOnvifCamera>(this._cameras);
+			}
+			else
+			{
+				return null;
+			}
 		}
 	}
 
@@ -175,7 +179,10 @@ internal class msOnvifDiscovery
 			_threadReceive = null;
 			_exitSend = null;
 			_exitReceive = null;
-			_cameras = null;
+			lock (_camerasLock)
+			{
+				_cameras = null;
+			}
 
 		}
 		catch (Exception ex)
@@ -246,7 +253,10 @@ internal class msOnvifDiscovery
 
 						// Create Video
 						msOnvifCamera tVideo = new msOnvifCamera(name, ipAddress);
-						this._cameras.Add(ipAddress, tVideo);
+						lock (_camerasLock)
+						{
+							this._cameras.Add(ipAddress, tVideo);
+						}
 
 						string resultado = tVideo.Serialize();
 						if (this._onMessagge != null)

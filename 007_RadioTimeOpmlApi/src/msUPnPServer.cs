@@ -98,6 +98,8 @@ public class msUPnPServer
     Mono.Upnp.Client client = null;
     Dictionary<string, Device> _devices = new Dictionary<string, Device>();
     Dictionary<string, Device> _boseDevices = new Dictionary<string, Device>();
+    // Discovery threads change both dictionaries while callers read them: each side takes this lock.
+    readonly object _devicesLock = new object();
 
     msUPnPServerRefreshDevicesEvent _onRefreshDevices = null;
     msUPnPDeviceUpdate _onDeviceUpdate = null;
@@ -137,13 +139,16 @@ public class msUPnPServer
         {
             Console.WriteLine("[" + e.Operation + "][" + e.Device + "][" + e.Device.Udn + "]");
 
-            if (_devices.ContainsKey(e.Device.Udn))
+            lock (_devicesLock)
             {
-                _devices.Remove(e.Device.Udn);
-            }
-            else if (_boseDevices.ContainsKey(e.Device.Udn))
-            {
-                _boseDevices.Remove(e.Device.Udn);
+                if (_devices.ContainsKey(e.Device.Udn))
+                {
+                    _devices.Remove(e.Device.Udn);
+                }
+                else if (_boseDevices.ContainsKey(e.Device.Udn))
+                {
+                    _boseDevices.Remove(e.Device.Udn);
+                }
             }
 
             if (_onRefreshDevices != null)
@@ -174,10 +179,13 @@ public class msUPnPServer
                 // Add throws on a UDN already present. The catch then swallows it, so a repeated
                 // announcement is ignored and no refresh is sent. Bose systems are driven by key
                 // messages (msBoseService), so they are kept apart.
-                if (msBoseService.isBoseSystem(device))
-                    _boseDevices.Add(e.Device.Udn, device);
-                else
-                    _devices.Add(e.Device.Udn, device);
+                lock (_devicesLock)
+                {
+                    if (msBoseService.isBoseSystem(device))
+                        _boseDevices.Add(e.Device.Udn, device);
+                    else
+                        _devices.Add(e.Device.Udn, device);
+                }
 
                 States(e.Device.GetDevice());
 
@@ -855,21 +863,24 @@ public class msUPnPServer
     {
         Dictionary<string, Device> result = new Dictionary<string, Device>();
 
-        foreach (var d in _devices.Keys)
+        lock (_devicesLock)
         {
-            Device a = null;
-            if (_devices.TryGetValue(d, out a))
+            foreach (var d in _devices.Keys)
             {
-                result.Add(d, a);
+                Device a = null;
+                if (_devices.TryGetValue(d, out a))
+                {
+                    result.Add(d, a);
+                }
             }
-        }
 
-        foreach (var d in _boseDevices.Keys)
-        {
-            Device a = null;
-            if (_boseDevices.TryGetValue(d, out a))
+            foreach (var d in _boseDevices.Keys)
             {
-                result.Add(d, a);
+                Device a = null;
+                if (_boseDevices.TryGetValue(d, out a))
+                {
+                    result.Add(d, a);
+                }
             }
         }
 
@@ -2957,7 +2968,9 @@ public class msUPnPServer
     {
         Dictionary<string, Device> result = new Dictionary<string, Device>();
 
-        List<Device> ds = this._devices.Values.ToList().MergeLists(this._boseDevices.Values.ToList());
+        List<Device> ds;
+        lock (_devicesLock)
+            ds = this._devices.Values.ToList().MergeLists(this._boseDevices.Values.ToList());
 
         foreach (var d in ds)
         {
@@ -2992,8 +3005,11 @@ public class msUPnPServer
     {
         Dictionary<string, Device> result = new Dictionary<string, Device>();
 
+        List<Device> ds;
+        lock (_devicesLock)
+            ds = this._devices.Values.ToList();
 
-        foreach (var d in this._devices.Values.ToList())
+        foreach (var d in ds)
         {
             Dictionary<string, Device> cServer = GetServerDeviceInDevice(d);
 

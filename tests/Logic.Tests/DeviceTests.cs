@@ -408,6 +408,33 @@ namespace Logic.Tests
         }
 
         [Fact]
+        public void Onvif_discovery_cameras_can_be_enumerated_while_a_new_camera_is_found()
+        {
+            using (OnvifCamera camera = new OnvifCamera())
+            {
+                camera.Start();
+                camera.StartDiscovery();
+                msOnvifDiscovery discovery = new msOnvifDiscovery(1000);
+                System.Threading.ManualResetEvent found = new System.Threading.ManualResetEvent(false);
+                discovery.onMessage += delegate (string message) { found.Set(); };
+                discovery.Start();
+                try
+                {
+                    // the first probe goes out a second after Start, so the enumeration begins before the camera is added
+                    using (Dictionary<string, msOnvifCamera>.Enumerator cameras = discovery.GetCameras().GetEnumerator())
+                    {
+                        Assert.True(found.WaitOne(15000));
+                        Assert.False(cameras.MoveNext());
+                    }
+                }
+                finally
+                {
+                    discovery.Stop();
+                }
+            }
+        }
+
+        [Fact]
         public void Onvif_moves_send_the_pan_or_tilt_velocity_of_their_direction()
         {
             using (OnvifCamera camera = new OnvifCamera { User = "admin", Password = "segreta" })

@@ -198,6 +198,9 @@ namespace Logic.Tests
                 Assert.True(client.Authenticate());
                 client.UpdateUserPassword("la \"mia\" C:\\sala", owner);
                 Assert.True(new msBooked("sala", "la \"mia\" C:\\sala", booked.Address).Authenticate());
+
+                // a user the server does not hold: the refusal reaches the caller
+                Assert.Throws<System.Net.WebException>(() => client.UpdateUserPassword("nuova", 99));
             }
         }
     }

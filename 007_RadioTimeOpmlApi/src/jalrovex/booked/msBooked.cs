@@ -96,8 +96,10 @@ namespace jalrovex.booked
 		/// <summary>
 		/// Sends one HTTP call and returns the response body, or "" on any exception, including
 		/// non-success status codes that GetResponse throws. Callers treat "" as "no data".
+		/// With throwOnError the exception goes on to the caller instead, for the calls that
+		/// return nothing and so could not tell a failure otherwise.
 		/// </summary>
-		private string Request(string method, string strRequest, string address, bool useToken = false)
+		private string Request(string method, string strRequest, string address, bool useToken = false, bool throwOnError = false)
 		{
 			string response					= "";
 
@@ -150,11 +152,14 @@ namespace jalrovex.booked
 			{
 				if(msUtility.debugMode)
 					Console.WriteLine(e.Message);
+				if(throwOnError)
+					throw;
 			}
 			finally
 			{
 				// The whole body sits in the try, so a failure anywhere, from creating the request
-				// to reading the reply, falls through to an empty result.
+				// to reading the reply, falls through to an empty result (or, with throwOnError,
+				// to the caller).
 				webRequest = null;
 
 				if (webResponse != null)
@@ -439,22 +444,22 @@ namespace jalrovex.booked
 		}
 
 		/// <summary>
-		/// Approval, check-in, check-out and delete discard the reply, so failures are invisible to
-		/// the caller.
+		/// Approval, check-in, check-out and delete discard the reply; a failed call throws the
+		/// request's exception to the caller.
 		/// </summary>
 		public void ApproveReservation(string referenceNuber)
 		{
-			string requestResult = Request(POST, "", AddressComposer(RESERVATIONS + referenceNuber + "/Approval"), true);						
+			string requestResult = Request(POST, "", AddressComposer(RESERVATIONS + referenceNuber + "/Approval"), true, true);						
 		}
 
 		public void CheckInReservation(string referenceNuber)
 		{
-			string requestResult = Request(POST, "", AddressComposer(RESERVATIONS + referenceNuber + "/CheckIn"), true);						
+			string requestResult = Request(POST, "", AddressComposer(RESERVATIONS + referenceNuber + "/CheckIn"), true, true);						
 		}
 
 		public void CheckOutReservation(string referenceNuber)
 		{
-			string requestResult = Request(POST, "", AddressComposer(RESERVATIONS + referenceNuber + "/CheckOut"), true);						
+			string requestResult = Request(POST, "", AddressComposer(RESERVATIONS + referenceNuber + "/CheckOut"), true, true);						
 		}
 
 		public List<msBookedReservation> GetReservations()
@@ -525,7 +530,7 @@ namespace jalrovex.booked
 
 		public void DeleteReservation(string referenceNuber)
 		{
-			string requestResult = Request(DELETE, "", AddressComposer(RESERVATIONS + referenceNuber), true);			
+			string requestResult = Request(DELETE, "", AddressComposer(RESERVATIONS + referenceNuber), true, true);			
 		}
 
 		//Resources
@@ -535,7 +540,7 @@ namespace jalrovex.booked
 			if(resource != null)
 			{
 				string jsonString = resource.Serialize();
-				string requestResult = Request(POST, jsonString, AddressComposer(GETRESOURCES), true);
+				string requestResult = Request(POST, jsonString, AddressComposer(GETRESOURCES), true, true);
 			}
 		}
 
@@ -544,7 +549,7 @@ namespace jalrovex.booked
 			if(resource != null)
 			{
 				string jsonString = resource.Serialize();
-				string requestResult = Request(POST, jsonString, AddressComposer(GETRESOURCES + resourceID.ToString()), true);
+				string requestResult = Request(POST, jsonString, AddressComposer(GETRESOURCES + resourceID.ToString()), true, true);
 			}			
 		}
 
@@ -819,7 +824,7 @@ namespace jalrovex.booked
 			if(user != null)
 			{
 				string jsonString = user.Serialize();
-				string requestResult = Request(POST, jsonString, AddressComposer(USERS), true);
+				string requestResult = Request(POST, jsonString, AddressComposer(USERS), true, true);
 			}
 		}
 
@@ -828,7 +833,7 @@ namespace jalrovex.booked
 			if(user != null)
 			{
 				string jsonString = user.Serialize();
-				string requestResult = Request(POST, jsonString, AddressComposer(USERS + userID), true);
+				string requestResult = Request(POST, jsonString, AddressComposer(USERS + userID), true, true);
 			}
 		}
 
@@ -836,7 +841,7 @@ namespace jalrovex.booked
 		{
 			// The new password is escaped as a JSON string value.
 			string jsonString = "{ \"password\":\"" + msBookedReservationRequest.EscapeJsonString(newPassword) + "\"}"; 
-			string requestResult = Request(POST, jsonString, AddressComposer(USERS + userID + "/Password"), true);
+			string requestResult = Request(POST, jsonString, AddressComposer(USERS + userID + "/Password"), true, true);
 		}
 
 		public List<msBookedUser> GetUsers()
@@ -908,7 +913,7 @@ namespace jalrovex.booked
 
 		public void DeleteUser(int userID)
 		{
-			string requestResult = Request(DELETE, "", AddressComposer(USERS + userID), true);
+			string requestResult = Request(DELETE, "", AddressComposer(USERS + userID), true, true);
 		}
 		
 

@@ -197,6 +197,26 @@ namespace Logic.Tests
         }
 
         [Fact]
+        public void Recorder_export_of_a_measurement_gives_its_samples_in_the_day_view()
+        {
+            // no "incremental" key: a measurement, as the chart path reads it
+            string project = Project(Param(33, "text", new { datarecording = "true" }));
+            using (EveStandIn eve = StartProgram(project, new Recorder_Plugin.Recorder_Plugin()))
+            {
+                Recorder_Plugin.Recorder_Base rb = Base<Recorder_Plugin.Recorder_Base>("Recorder_Base");
+                foreach (var s in new[] { Tuple.Create("2024-03-10 08:00:00", 12.5), Tuple.Create("2024-03-10 20:00:00", 13.0) })
+                    rb.insertQueue.Enqueue(new Recorder.widgetFunction.record { uid = "EVEInfo33", date = DateTime.Parse(s.Item1, CultureInfo.InvariantCulture), val_double = s.Item2 });
+                Assert.True(EveStandIn.WaitFor(() => StatValues(rb.getData("EVEInfo33|2024-03-10|2024-03-10|data|1")).Length == 2));
+
+                rb.getData("[{\"action\":\"export\"},{\"param\":\"EVEInfo33\",\"from\":\"2024-03-10\",\"to\":\"2024-03-10\",\"viewmode\":\"Day\"}]");
+                SmartXLS.WorkBook export = new SmartXLS.WorkBook();
+                export.readXLSX(Path.Combine(rb.configFileFolder, "export.xlsx"));
+                Assert.Equal(12.5, export.getNumber(1, 1));
+                Assert.Equal(13.0, export.getNumber(2, 1));
+            }
+        }
+
+        [Fact]
         public void smartXLS_gives_a_number_cell_as_its_whole_value_in_invariant_form()
         {
             string file = Path.Combine(Path.GetTempPath(), "smartXLS-" + Guid.NewGuid().ToString("N") + ".xls");

@@ -79,6 +79,34 @@ namespace Logic.Tests
         }
 
         [Fact]
+        public void ConnectorChangeOfAComponentWithoutOutputsIsSentToTheEditor()
+        {
+            var plugin = new Toggle_Plugin.Toggle_Plugin();
+            plugin.Init();
+            var server = new TcpServer(FreePort());
+            try
+            {
+                using (var client = new TcpClient("127.0.0.1", server.port))
+                {
+                    client.ReceiveTimeout = 5000;
+                    var writer = new StreamWriter(client.GetStream()) { AutoFlush = true };
+                    var reader = new StreamReader(client.GetStream());
+                    // a reply shows that the server has taken the editor on
+                    writer.WriteLine("<<LOAD FILES>>");
+                    reader.ReadLine();
+                    var c = new Component { plugin = plugin, name = "C1" };
+                    c.addInput("0", "0", "bool", "IN1");
+                    LogicManager.car_Change(c.inputs[0], new PropertyChangeEventArgs("1"));
+                    Assert.StartsWith("<<UPDATE COMPONENT>>", reader.ReadLine());
+                }
+            }
+            finally
+            {
+                server.Stop();
+            }
+        }
+
+        [Fact]
         public void TypingEEndsTheProgram()
         {
             using (var logic = new BootedProgram())

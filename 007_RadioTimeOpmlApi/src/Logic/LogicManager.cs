@@ -190,9 +190,7 @@ namespace Logic
             Connector car = (Connector)sender;
             // aggiornato un connectore in Edit MODE -> aggiorno il form
             
-            System.Console.WriteLine("proprietà cambiata in " + car.component.name + " " + car.component.outputs[0].getValue().ToString());
-            // The console line above reads outputs[0], so it throws when the component has no
-            // outputs, and then nothing is sent.
+            System.Console.WriteLine("proprietà cambiata in " + car.component.name + " " + ca.Message());
             XmlDocument doc = new XmlDocument();
             XmlNode rootNode = doc.CreateElement("Logic");
             doc.AppendChild(rootNode);

@@ -585,12 +585,10 @@ namespace Recorder_Plugin
                                                                 
                                 widgetFunction widget2 = null;
                                 widget2 = (widgetFunction)getWidget(c.uid);
-                                // Raw rows are exported only when incremental is exactly "false"
-                                // (any case) or the view mode is "data". A parameter with no
-                                // incremental key gives "", so it takes the aggregated switch
-                                // instead. The chart path below tests for "TRUE", so the two paths
-                                // treat a missing key differently.
-                                if (isIncremental.ToUpper() == "FALSE" || viewMode == "data")
+                                // Raw rows are exported unless incremental is "true" (any case),
+                                // and always for the view mode "data"; a parameter with no
+                                // incremental key is a measurement, as in the chart path below.
+                                if (isIncremental.ToUpper() != "TRUE" || viewMode == "data")
                                 {
                                     // Measurement
                                     string sqlCommand ="SELECT * from '" + widget2.componentToRecord.uid + "' WHERE   strftime('%s', date) BETWEEN strftime('%s', ?) AND strftime('%s', ?)    order by date asc";

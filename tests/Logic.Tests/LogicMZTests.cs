@@ -380,6 +380,27 @@ namespace Logic.Tests
         }
 
         [Fact]
+        public void Signal_with_the_BothEdges_edge_passes_the_input_to_the_output()
+        {
+            string project = Project(
+                Param(156, "switch"),
+                Param(157, "switch"),
+                Param(158, "text", new
+                {
+                    plugin = "Signal", Operation = "Passthrough", Edge = "BothEdges", Input = "156", Output = "157",
+                    inputValidTimeOn = "", inputValidTimeOff = "", outputOnDelay = "", outputOffDelay = "", outputOnTimer = "", outputOffTimer = ""
+                }));
+            using (EveStandIn eve = StartProgram(project, new Signal_Plugin.Signal_Plugin()))
+            {
+                Base<Signal_Plugin.Signal_Base>("Signal_Base");
+                eve.Set(156, "true");
+                Assert.NotNull(eve.WaitWrite(157, v => v == "1"));
+                eve.Set(156, "false");
+                Assert.NotNull(eve.WaitWrite(157, v => v == "0"));
+            }
+        }
+
+        [Fact]
         public void SurplusControl_switches_the_load_on_surplus_and_off_on_deficit_without_keepon_and_its_settings_page_works()
         {
             string project = Project(

@@ -418,6 +418,44 @@ namespace Logic.Tests
         }
 
         [Fact]
+        public void ChartEnergy_without_an_immission_chart_draws_production_and_consumption()
+        {
+            string project = Project(
+                Param(999999, "text"),
+                Param(110, "text", new { datarecording = "true", incremental = "true" }),
+                Param(112, "text", new { datarecording = "true", incremental = "true" }),
+                ChartParam(30, 110, "Day", "None"),
+                ChartParam(34, 112, "Day", "None"),
+                Param(40, "text", new
+                {
+                    plugin = "chartenergy", productioncolor = "#112233", immissioncolor = "#445566", consumptioncolor = "#778899",
+                    production = "30", immission = "None", consumption = "34", destination = "41", mainChart = "None", selectorInfo = "None",
+                    day = "42", week = "None", month = "None", year = "None", selector = "44"
+                }),
+                Param(41, "text"),
+                Param(42, "pulse"),
+                Param(44, "tuner"));
+            using (EveStandIn eve = StartProgram(project, new Recorder_Plugin.Recorder_Plugin(), new Chart_Plugin.Chart_Plugin(), new ChartEnergy_Plugin.ChartEnergy_Plugin()))
+            {
+                Base<Chart_Plugin.Chart_Base>("Chart_Base");
+                Base<ChartEnergy_Plugin.ChartEnergy_Base>("ChartEnergy_Base");
+                // 5 January 2015, hour by hour: production rises 2 an hour, consumption 1
+                Recorder_Plugin.Recorder_Base rb = Base<Recorder_Plugin.Recorder_Base>("Recorder_Base");
+                DateTime day = new DateTime(2015, 1, 5);
+                for (int h = 0; h < 24; h++)
+                {
+                    rb.insertQueue.Enqueue(new Recorder.widgetFunction.record { uid = "EVEInfo110", date = day.AddHours(h), val_double = 100 + 2 * h });
+                    rb.insertQueue.Enqueue(new Recorder.widgetFunction.record { uid = "EVEInfo112", date = day.AddHours(h), val_double = 100 + h });
+                }
+                Recorder.widgetFunction consumption = (Recorder.widgetFunction)rb.getWidget("EVEInfo112");
+                Assert.True(EveStandIn.WaitFor(() => consumption.readOneDayFromDate(day, "Sensor").Count == 24));
+
+                eve.Set(44, "5");
+                Assert.NotNull(eve.WaitWrite(41, v => v.Contains("\"steps\": [\"2\"], \"rgba\":[\"112233E0\"]") && v.Contains("778899E0")));
+            }
+        }
+
+        [Fact]
         public void ChartEnergy_week_shows_the_rise_of_Sunday()
         {
             using (EveStandIn eve = StartProgram(EnergyProject(93), new Recorder_Plugin.Recorder_Plugin(), new Chart_Plugin.Chart_Plugin(), new ChartEnergy_Plugin.ChartEnergy_Plugin()))

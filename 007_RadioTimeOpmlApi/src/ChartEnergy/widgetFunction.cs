@@ -257,11 +257,14 @@ namespace ChartEnergy
             if (this.selectorInfo != null)
                 selectorInfo.updateValue(date.Day + "/" + date.Month + "/" + date.Year);
 
-            chart_production.change_day_date(date);
+            chart_production?.change_day_date(date);
             List<double> products = null;
             try
             {
-                products = chart_production.getDayData(date);
+                // An absent chart counts as zero in every slot (24 hours, then min and max), as
+                // the later passes read production and immission by slot. The week, month and
+                // year views do the same with their own slot counts.
+                products = chart_production == null ? new List<double>(new double[26]) : chart_production.getDayData(date);
             }
             catch
             {
@@ -311,7 +314,7 @@ namespace ChartEnergy
             List<double> immission = null;
             try
             {
-                immission = chart_immission.getDayData(date);
+                immission = chart_immission == null ? new List<double>(new double[26]) : chart_immission.getDayData(date);
             }
             catch
             {
@@ -352,11 +355,11 @@ namespace ChartEnergy
 
 
             
-            chart_consumption.change_day_date(date);
+            chart_consumption?.change_day_date(date);
             List<double> consumption = null;
             try
             {
-                consumption = chart_consumption.getDayData(date);
+                consumption = chart_consumption == null ? new List<double>(new double[26]) : chart_consumption.getDayData(date);
             }
             catch
             {
@@ -451,8 +454,8 @@ namespace ChartEnergy
             }
             
             // The production widget is moved to the week's Monday before its week data is read.
-            chart_production.change_day_date(date);
-            List<double> prod = chart_production.getWeekData(date);
+            chart_production?.change_day_date(date);
+            List<double> prod = chart_production == null ? new List<double>(new double[9]) : chart_production.getWeekData(date);
 
             double min = 0;
             double max = 0;
@@ -485,8 +488,8 @@ namespace ChartEnergy
             }
 
 
-            chart_immission.change_day_date(date);
-            List<double> immiss = chart_immission.getWeekData(date);
+            chart_immission?.change_day_date(date);
+            List<double> immiss = chart_immission == null ? new List<double>(new double[9]) : chart_immission.getWeekData(date);
             if (immiss.Count > 0)
             {
                 ((ChartBase)bar_immissione).Clear();
@@ -511,8 +514,8 @@ namespace ChartEnergy
                 }
             }
 
-            chart_consumption.change_day_date(date);
-            List<double> consum = chart_consumption.getWeekData(date);
+            chart_consumption?.change_day_date(date);
+            List<double> consum = chart_consumption == null ? new List<double>(new double[9]) : chart_consumption.getWeekData(date);
             try
             {
                 if (consum.Count > 0)
@@ -583,8 +586,8 @@ namespace ChartEnergy
             int daysToSubtract = -(date.Day - 1);
             date = date.AddDays(daysToSubtract);
 
-            chart_production.change_day_date(date);
-            List<double> prod = chart_production.getMonthData(date);
+            chart_production?.change_day_date(date);
+            List<double> prod = chart_production == null ? new List<double>(new double[33]) : chart_production.getMonthData(date);
 
 
             double min = 0;
@@ -620,8 +623,8 @@ namespace ChartEnergy
                 }
             }
 
-            chart_immission.change_day_date(date);
-            List<double> immiss = chart_immission.getMonthData(date);
+            chart_immission?.change_day_date(date);
+            List<double> immiss = chart_immission == null ? new List<double>(new double[33]) : chart_immission.getMonthData(date);
             if (immiss.Count > 0)
             {
                 ((ChartBase)bar_immissione).Clear();
@@ -647,8 +650,8 @@ namespace ChartEnergy
             }
 
             
-            chart_consumption.change_day_date(date);
-            List<double> consum = chart_consumption.getMonthData(date);
+            chart_consumption?.change_day_date(date);
+            List<double> consum = chart_consumption == null ? new List<double>(new double[33]) : chart_consumption.getMonthData(date);
             try
             {
                 if (consum.Count > 0)
@@ -723,8 +726,8 @@ namespace ChartEnergy
             if (this.selectorInfo != null)
                 selectorInfo.updateValue(date.Day + "/" + date.Month + "/" + date.Year);
 
-            chart_production.change_day_date(date);
-            List<double> prod = chart_production.getYearData(date);
+            chart_production?.change_day_date(date);
+            List<double> prod = chart_production == null ? new List<double>(new double[14]) : chart_production.getYearData(date);
 
 
             double min = 0;
@@ -762,8 +765,8 @@ namespace ChartEnergy
             }
 
 
-            chart_immission.change_day_date(date);
-            List<double> immiss = chart_immission.getYearData(date);
+            chart_immission?.change_day_date(date);
+            List<double> immiss = chart_immission == null ? new List<double>(new double[14]) : chart_immission.getYearData(date);
             if (immiss.Count > 0)
             {
                 ((ChartBase)bar_immissione).Clear();
@@ -790,8 +793,8 @@ namespace ChartEnergy
 
 
             
-            chart_consumption.change_day_date(date);
-            List<double> consum = chart_consumption.getYearData(date);
+            chart_consumption?.change_day_date(date);
+            List<double> consum = chart_consumption == null ? new List<double>(new double[14]) : chart_consumption.getYearData(date);
             try
             {
                 if (consum.Count > 0)
@@ -866,7 +869,7 @@ namespace ChartEnergy
             }
 
             // This is returned when no widget matches. The caller then leaves that bar chart out
-            // of the container.
+            // of the container, and the redraws count that series as zero.
             return null;
         }
 

@@ -73,7 +73,7 @@ namespace LoadControl
                 if(lBase != null)
                 {
                     // Expects a JSON array of objects with a numeric "UId" string, e.g.
-                    // [{"UId":"12"}]; a non-numeric id makes Convert.ToInt32 throw.
+                    // [{"UId":"12"}]; a non-numeric id finds no parameter and is reported below.
                     dynamic lids = JsonConvert.DeserializeObject(loadsString);
                     if (lids != null)
                     {
@@ -82,7 +82,8 @@ namespace LoadControl
                            
                             string id = (string)lid["UId"];
 
-                            EVEParameter par = baseObject.searchByParameterId(Convert.ToInt32(id));
+                            EVEParameter par = null;
+                            baseObject.searchByParameterId(id, ref par);
                             if (par != null)
                             {
                                 // Loads keep the order of loadsString, and a repeated id adds the

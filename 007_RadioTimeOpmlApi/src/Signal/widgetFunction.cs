@@ -41,9 +41,9 @@ namespace Signal
 
             if (input == null) return;
 
-            // Both spellings subscribe both edges. Any other edge text subscribes only what the
-            // next lines match, or nothing.
-            if (edge == "Up/Down" || edge == "Rising/Falling")
+            // Any edge text other than the single-edge ones below (Up/Down, Rising/Falling,
+            // BothEdges, or no Edge key at all) subscribes both edges.
+            if (edge != "Up" && edge != "Rising" && edge != "Down" && edge != "Falling")
             {
                 input.toON += input_toON;
                 input.toOFF += input_toOFF;

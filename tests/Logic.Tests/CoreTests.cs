@@ -94,6 +94,61 @@ namespace Logic.Tests
         }
 
         [Fact]
+        public void ComponentListSearchesSkipComponentsWithoutNames()
+        {
+            var list = new ComponentList();
+            var first = new Probe { uid = "first", userDataPlugin = null };
+            first.subComponents.Add(new Probe { uid = "unnamed" });
+            var second = new Probe { uid = "second", parameterName = "Luce", userDataPlugin = "brivivik", userDataUid = "OnOff" };
+            list.Add(first);
+            list.Add(second);
+
+            Assert.Same(second, list.searchByParameterName("LUCE"));
+            Assert.Same(second, list.findComponentsByUserDataPluginAndUID("brivivik", "OnOff"));
+        }
+
+        [Fact]
+        public void ComponentListKeepsRunningWhenAChangeSubscriberThrows()
+        {
+            var list = new ComponentList();
+            var top = new Probe { uid = "top" };
+            list.Add(top);
+            list.ComponentChanged += (s, e) => { throw new InvalidOperationException("subscriber"); };
+
+            top.updateClient();
+            Assert.Same(top, list.getByUID("top"));
+        }
+
+        class Holder : Component
+        {
+            public override void updateValue(object newValue, bool physical) { value = newValue; }
+        }
+
+        [Fact]
+        public void DelayedUpdateOfTheCurrentValueIsCancelledByALaterOne()
+        {
+            var h = new Holder { value = "A" };
+            var requester = new Probe { uid = "requester" };
+            h.updateValue("A", requester, 300);
+            h.updateValue("B", requester, 50);
+
+            Thread.Sleep(700);
+            Assert.Equal("B", h.value);
+        }
+
+        [Fact]
+        public void EthernetConnectReportsAFailedConnect()
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            string port = ((IPEndPoint)probe.LocalEndpoint).Port.ToString();
+            probe.Stop();
+
+            var connection = new GarvoTix.libs.Connections.EthernetConnection(m => { });
+            Assert.False(connection.Connect(new Dictionary<string, string> { { "IP", "127.0.0.1" }, { "Port", port } }));
+        }
+
+        [Fact]
         public void BusMessagesAreDeliveredInOrder()
         {
             var probe = new Probe();

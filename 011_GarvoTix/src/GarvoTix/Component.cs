@@ -1445,11 +1445,12 @@ namespace GarvoTix
                 {
                     value = "";
                 }
-                // When the requested value already equals the current one, ignoring case, the
-                // dictionary entry is dropped. The timer is not stopped, though, so it still
-                // fires, and it can no longer be found by stopTimer.
-                if (newValue.ToString().ToUpper() == value.ToString().ToUpper())
+                // When the requested value already equals the current one, ignoring case, and no
+                // stay time follows, the timer is stopped and its dictionary entry dropped.
+                if (msStayTime == 0 && newValue.ToString().ToUpper() == value.ToString().ToUpper())
                 {
+                    aTimer.Stop();
+                    aTimer.Dispose();
                     lock (timers)
                     if (comp == null)
                     {

@@ -216,9 +216,8 @@ namespace GarvoTix
 
                 foreach (Component c in components[i].subComponents.toList())
                 {
-                    // Unlike the top-level check, a sub-component with a null parameterName throws
-                    // here.
-                    if (name.ToUpper() == c.parameterName.ToUpper())
+                    // Like the top-level check, a sub-component with a null parameterName is skipped.
+                    if (c.parameterName != null && name.ToUpper() == c.parameterName.ToUpper())
                     {
                         return c;
                     }
@@ -419,9 +418,6 @@ namespace GarvoTix
             {
                 Console.WriteLine(ex.Message);
                 Console.WriteLine(ex.StackTrace);
-                // Any exception thrown by a ComponentChanged subscriber terminates the whole
-                // process with exit code -1.
-                Environment.Exit(-1);
             }
         }
 
@@ -858,7 +854,7 @@ namespace GarvoTix
 
         /// <summary>
         /// Plugin name matches ignoring case but uid must match exactly; a null userDataPlugin
-        /// throws and the catch turns it into a null result, ending the search.
+        /// never matches.
         /// </summary>
         public Component findComponentsByUserDataPluginAndUID(string pluginName, string uid)
         {
@@ -868,7 +864,7 @@ namespace GarvoTix
 
                 foreach (Component c in components.ToList<Component>())
                 {
-                    if (c.userDataPlugin.ToUpper() == pluginName.ToUpper())
+                    if (c.userDataPlugin != null && c.userDataPlugin.ToUpper() == pluginName.ToUpper())
                     {
                         if (c.userDataUid == uid)
                         {
@@ -878,7 +874,7 @@ namespace GarvoTix
 
                     foreach (Component subC in c.subComponents.toList())
                     {
-                        if (subC.userDataPlugin.ToUpper() == pluginName.ToUpper())
+                        if (subC.userDataPlugin != null && subC.userDataPlugin.ToUpper() == pluginName.ToUpper())
                         {
                             if (subC.userDataUid == uid)
                             {

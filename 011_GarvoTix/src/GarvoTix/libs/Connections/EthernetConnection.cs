@@ -61,12 +61,12 @@ namespace GarvoTix.libs.Connections
             {
                 _debug(ex.Message);
             }
-            // The reader thread starts and true is returned even when the connect failed;
-            // isConnected reports the real state.
+            // The reader thread starts even when the connect failed; the result, like isConnected,
+            // reports the real state.
             t = new Thread(EventThreadFunction);
             t.Name = "EthernetConnection_Connect";
             t.Start();
-            return true;
+            return isConnected();
         }
 
 

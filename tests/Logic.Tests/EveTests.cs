@@ -102,6 +102,7 @@ namespace Logic.Tests
                 eve.Set(8, "0 21 21.5");
                 Func<object, bool> week21 = v => v is byte[] && BitConverter.ToSingle((byte[])v, 1) == 21f;
                 Assert.True(EveStandIn.WaitFor(() => week21(eve.Parameter(8).lastChangeMessage.value) && week21(eve.Parameter(8).value)));
+                Assert.True(EveStandIn.WaitFor(() => eve.Parameter(8).content == "0"));   // the mode, not the array's type name
                 ((EVEThermoChronoWeek)eve.Parameter(8)).updateValue(1, false);
                 Assert.NotNull(eve.WaitWrite(8, v => v.StartsWith("01 00 00 A8 41")));  // mode 1, then 21.0f
                 Assert.Equal(EveServer.EValue.BinaryData, eve.Server.GetParameter(8).value.type);
@@ -196,6 +197,32 @@ namespace Logic.Tests
                     light.SetValue((byte)0);
                     client.DispatchNodeValue(light);
                     Assert.NotNull(eve.WaitWrite(1, v => v == "0"));
+                }
+                finally
+                {
+                    client.Stop();
+                }
+            }
+        }
+
+        [Fact]
+        public void Client_sdk_registers_the_shell_logic_reference_of_a_downloaded_scene()
+        {
+            JObject project = JObject.Parse(EveStandIn.DefaultProjectJson);
+            ((JArray)project["Components"]).Add(JObject.Parse("{\"UId\": \"999999\", \"type\": \"shell\", \"name\": \"shell\", \"icons\": []}"));
+            using (EveStandIn eve = EveStandIn.Start(project.ToString()))
+            {
+                EveClient client = new EveClient();
+                ManualResetEvent sceneReady = new ManualResetEvent(false);
+                client.onSceneReadyCallback = sender => sceneReady.Set();
+                try
+                {
+                    client.Start("127.0.0.1", (ushort)eve.Port, EveStandIn.User, EveStandIn.Password);
+                    Assert.True(sceneReady.WaitOne(20000), "scene not loaded");
+                    Assert.Equal("999999", client.scene.shell.reference);
+                    // Logic frames reach the parser only for registered references.
+                    System.Collections.IDictionary references = (System.Collections.IDictionary)typeof(EdenLogic).GetField("m_mapParameters", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(client.logic);
+                    Assert.True(references.Contains(999999u));
                 }
                 finally
                 {
@@ -317,6 +344,15 @@ namespace Logic.Tests
         {
             // parameterChanged stores the mode as a single byte
             Assert.True(new EVEThermoChronoWeek { value = (byte)1 }.getAutomaticStatus());
+        }
+
+        [Fact]
+        public void A_week_from_the_bus_exports_its_mode()
+        {
+            System.Xml.XmlDocument doc = new System.Xml.XmlDocument();
+            System.Xml.XmlElement comp = doc.CreateElement("component");
+            new EVEThermoChronoWeek { value = new byte[] { 1, 0, 0, 168, 65 } }.specific(doc, comp);
+            Assert.Equal("1", comp.GetAttribute("value"));
         }
 
         [Fact]

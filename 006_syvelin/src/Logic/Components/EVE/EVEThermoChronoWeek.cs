@@ -121,7 +121,7 @@ namespace Logic.Components.EVE
             attr.Value = "Info";
             comp.Attributes.Append(attr);
             attr = xmlLogic.CreateAttribute("value");
-            attr.Value = value.ToString();
+            attr.Value = (value is byte[] ? ((byte[])value)[0] : value).ToString();
             comp.Attributes.Append(attr);
         }
 
@@ -143,8 +143,9 @@ namespace Logic.Components.EVE
             
                 lastChangeMessage = msg;
                 value = msg.value;
-            content = this.value.ToString();
-            sendChange(this.value.ToString(), this, msg);
+            // A week from busChangeValue is a byte array: its text is the mode, its first byte.
+            content = (this.value is byte[] ? ((byte[])this.value)[0] : this.value).ToString();
+            sendChange(content, this, msg);
 
         }
 

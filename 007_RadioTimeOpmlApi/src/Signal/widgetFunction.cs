@@ -41,8 +41,8 @@ namespace Signal
 
             if (input == null) return;
 
-            // Any edge text other than the single-edge ones below (Up/Down, Rising/Falling,
-            // BothEdges, or no Edge key at all) subscribes both edges.
+            // Up/Down, Rising/Falling, BothEdges, no Edge key at all, or any other text that is
+            // not one of the single edges below, subscribes both edges.
             if (edge != "Up" && edge != "Rising" && edge != "Down" && edge != "Falling")
             {
                 input.toON += input_toON;

@@ -505,7 +505,7 @@ namespace syvelin.Eden {
 							// either throws, the client hash stays stale and a later hash response
 							// triggers another download.
 							m_clientDbMd5 = m_serverDbMd5;
-							_onDbChanged();
+							_onSceneReady();
 						} else {
 						}
 					} else {
@@ -521,36 +521,12 @@ namespace syvelin.Eden {
 			}
 		}
 		/// <summary>
-		/// This reloads the scene after a fresh download. Like _onSceneReady, it registers the
-		/// logic references of the scene before onSceneReadyCallback is raised.
+		/// This reloads the scene without registering logic references. A fresh download goes
+		/// through _onSceneReady instead, which registers them.
 		/// </summary>
 		private void _onDbChanged() {
 			try {
 				m_sceneGraph.ParseFromDb($"{ localDb }", userName, serverVersion);
-
-				#region ADD_REFERECNCE_SCENE_SCRIPT
-
-				UInt32 paramID = 0;
-				foreach (var bag in m_sceneGraph.scene.logicComponents) {
-					for (int pos = 0; pos < bag.Value.Count; ++pos) {
-						string reference = bag.Value[pos].reference;
-						paramID = 0;
-						if (UInt32.TryParse(reference, out paramID)) {
-							m_logic.AddReference(paramID);
-						}
-					}
-				}
-				foreach (var bag in m_sceneGraph.scene.weekTimers) {
-					paramID = 0;
-					if (UInt32.TryParse(bag.Value.reference, out paramID)) {
-						m_logic.AddReference(paramID);
-					}
-				}
-				if (UInt32.TryParse(m_sceneGraph.scene.shell.reference, out paramID)) {
-					m_logic.AddReference(paramID);
-				}
-				#endregion
-
 				if (m_onSceneReadyCallback != null) {
 					m_onSceneReadyCallback(this);
 				}

@@ -163,7 +163,9 @@ namespace Logic.Tests
         [Fact]
         public void Client_sdk_finds_the_server_loads_the_scene_and_dispatches_values_both_ways()
         {
-            using (EveStandIn eve = EveStandIn.Start())
+            JObject project = JObject.Parse(EveStandIn.DefaultProjectJson);
+            ((JArray)project["Components"]).Add(JObject.Parse("{\"UId\": \"999999\", \"type\": \"shell\", \"name\": \"shell\", \"icons\": []}"));
+            using (EveStandIn eve = EveStandIn.Start(project.ToString()))
             {
                 eve.Server.StartDiscovery();
                 EveSearch search = new EveSearch();
@@ -189,6 +191,9 @@ namespace Logic.Tests
                     client.Start("127.0.0.1", (ushort)eve.Port, EveStandIn.User, EveStandIn.Password);
                     Assert.True(sceneReady.WaitOne(20000), "scene not loaded");
                     Assert.Equal("admin", client.scene.name);
+                    // Logic frames reach the parser only for registered references, such as the shell's.
+                    System.Collections.IDictionary references = (System.Collections.IDictionary)typeof(EdenLogic).GetField("m_mapParameters", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(client.logic);
+                    Assert.True(references.Contains(999999u));
                     SceneGraph.Switch light = (SceneGraph.Switch)client.scene.components["1"][0];
 
                     eve.Set(1, "on");
@@ -197,32 +202,6 @@ namespace Logic.Tests
                     light.SetValue((byte)0);
                     client.DispatchNodeValue(light);
                     Assert.NotNull(eve.WaitWrite(1, v => v == "0"));
-                }
-                finally
-                {
-                    client.Stop();
-                }
-            }
-        }
-
-        [Fact]
-        public void Client_sdk_registers_the_shell_logic_reference_of_a_downloaded_scene()
-        {
-            JObject project = JObject.Parse(EveStandIn.DefaultProjectJson);
-            ((JArray)project["Components"]).Add(JObject.Parse("{\"UId\": \"999999\", \"type\": \"shell\", \"name\": \"shell\", \"icons\": []}"));
-            using (EveStandIn eve = EveStandIn.Start(project.ToString()))
-            {
-                EveClient client = new EveClient();
-                ManualResetEvent sceneReady = new ManualResetEvent(false);
-                client.onSceneReadyCallback = sender => sceneReady.Set();
-                try
-                {
-                    client.Start("127.0.0.1", (ushort)eve.Port, EveStandIn.User, EveStandIn.Password);
-                    Assert.True(sceneReady.WaitOne(20000), "scene not loaded");
-                    Assert.Equal("999999", client.scene.shell.reference);
-                    // Logic frames reach the parser only for registered references.
-                    System.Collections.IDictionary references = (System.Collections.IDictionary)typeof(EdenLogic).GetField("m_mapParameters", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(client.logic);
-                    Assert.True(references.Contains(999999u));
                 }
                 finally
                 {

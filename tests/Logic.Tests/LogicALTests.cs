@@ -436,29 +436,12 @@ namespace Logic.Tests
                 Param(141, "text"),     // instant power
                 Param(142, "text", new { plugin = "load", onoff = "143", auto = "None" }),
                 Param(143, "switch"),
-                Param(144, "text", new { plugin = "loadcontrol", enableComponent = "true", consumptionmeter = "140", maxpowerthreshold = "3000", customizablemaxthreshold = "None", shutoffdelay = "0", powerondelay = "0", disable = "None", loads = "[{\"UId\":\"142\"}]" }));
+                Param(144, "text", new { plugin = "loadcontrol", enableComponent = "true", consumptionmeter = "140", maxpowerthreshold = "3000", customizablemaxthreshold = "None", shutoffdelay = "0", powerondelay = "0", disable = "None", loads = "[{\"UId\":\"None\"},{\"UId\":\"142\"}]" }));   // an unlinked id before the load
             using (EveStandIn eve = StartProgram(project, e => e.Set(143, "true"), new PlugIn[] { new LoadControl_Plugin.LoadControl_Plugin(), new Load_Plugin.Load_Plugin(), new PowerMeter_Plugin.PowerMeter_Plugin() }))
             {
                 Base<LoadControl_Plugin.LoadControl_Base>("LoadControl_Base");
                 eve.Set(141, "3500");
                 Assert.NotNull(eve.WaitWrite(143, v => v == "0"));
-            }
-        }
-
-        [Fact]
-        public void LoadControl_sheds_a_load_listed_after_an_unlinked_one()
-        {
-            string project = Project(
-                Param(145, "text", new { plugin = "PowerMeter", enableComponent = "true", activepower = "146", powermaxthreshold = "1000", customizablemaxthreshold = "None", thresholdovertaken = "None", activeenergy = "None" }),
-                Param(146, "text"),     // instant power
-                Param(147, "text", new { plugin = "load", onoff = "148", auto = "None" }),
-                Param(148, "switch"),
-                Param(149, "text", new { plugin = "loadcontrol", enableComponent = "true", consumptionmeter = "145", maxpowerthreshold = "3000", customizablemaxthreshold = "None", shutoffdelay = "0", powerondelay = "0", disable = "None", loads = "[{\"UId\":\"None\"},{\"UId\":\"147\"}]" }));
-            using (EveStandIn eve = StartProgram(project, e => e.Set(148, "true"), new PlugIn[] { new LoadControl_Plugin.LoadControl_Plugin(), new Load_Plugin.Load_Plugin(), new PowerMeter_Plugin.PowerMeter_Plugin() }))
-            {
-                Base<LoadControl_Plugin.LoadControl_Base>("LoadControl_Base");
-                eve.Set(146, "3500");
-                Assert.NotNull(eve.WaitWrite(148, v => v == "0"));
             }
         }
 

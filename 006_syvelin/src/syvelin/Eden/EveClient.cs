@@ -521,20 +521,6 @@ namespace syvelin.Eden {
 			}
 		}
 		/// <summary>
-		/// This reloads the scene without registering logic references. A fresh download goes
-		/// through _onSceneReady instead, which registers them.
-		/// </summary>
-		private void _onDbChanged() {
-			try {
-				m_sceneGraph.ParseFromDb($"{ localDb }", userName, serverVersion);
-				if (m_onSceneReadyCallback != null) {
-					m_onSceneReadyCallback(this);
-				}
-			} catch (Exception e) {
-				_onError(m_eve.state, e.ToString());
-			}
-		}
-		/// <summary>
 		/// After the scene is parsed from the local database, every numeric reference on logic
 		/// components, week timers and the shell is registered with the logic layer. Only then is
 		/// onSceneReadyCallback raised. References that do not parse as UInt32 are skipped.
